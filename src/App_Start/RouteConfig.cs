@@ -1,0 +1,18 @@
+using System.Web.Mvc;
+using System.Web.Routing;
+
+namespace Ixralia.Api
+{
+    public class RouteConfig
+    {
+        public static void RegisterRoutes(RouteCollection routes)
+        {
+            routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+            routes.MapRoute(
+                name: "Default",
+                url: "{controller}/{action}/{id}",
+                defaults: new { controller = "Home", action = "Index", id = UrlParameter.Optional },
+                namespaces: new[] { "Ixralia.Api.Controllers" });
+        }
+    }
+}

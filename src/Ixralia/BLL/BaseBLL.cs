@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ixralia.Common;
+using Ixralia.DAL.Base;
+using Ixralia.Model.BO;
+using Ixralia.Model.Common;
+
+namespace Ixralia.BLL
+{
+    /// <summary>
+    /// The plain business of one entity: TVO is the stored entity, TBO the business object that
+    /// carries its fields and the caller's context. A BLL adds only its special methods.
+    /// </summary>
+    public class BaseBLL<TVO, TBO> where TVO : class, new() where TBO : BaseBO
+    {
+        protected readonly BaseDAL<TVO> dal = new BaseDAL<TVO>();
+
+        public virtual TVO Get(string id)
+        {
+            return dal.Get(id);
+        }
+
+        /// <summary>
+        /// The entities whose columns equal the BO's non-empty ...Id properties, with the
+        /// BO's PageInfo keyword and paging; the full count goes to bo.PageInfo.RowCount
+        /// </summary>
+        public virtual List<TVO> GetList(TBO bo)
+        {
+            var filters = bo.GetType().GetProperties()
+                .Where(p => p.Name.EndsWith("Id") && p.PropertyType == typeof(string) && !string.IsNullOrEmpty((string)p.GetValue(bo)))
+                .ToDictionary(p => p.Name, p => p.GetValue(bo));
+            var page = bo.PageInfo ?? (bo.PageInfo = new PageInfo());
+            var list = dal.GetList(filters, page.Keyword, page.PageIndex, page.PageSize, out int rowCount);
+            page.RowCount = rowCount;
+            return list;
+        }
+
+        /// <summary>Inserts the entity when bo.Id is empty, filling bo.Id; else updates it</summary>
+        public virtual bool Save(TBO bo)
+        {
+            if (string.IsNullOrEmpty(bo.Id))
+                bo.Id = Guid.NewGuid().ToString();
+            return dal.Save(ObjectHelper.AutoMapping<TVO>(bo)) > 0;
+        }
+
+        public virtual bool Delete(string id)
+        {
+            return dal.Delete(id) > 0;
+        }
+
+        public virtual bool Delete(string[] ids)
+        {
+            return dal.Delete(ids) > 0;
+        }
+
+        public virtual bool SoftDelete(string id)
+        {
+            return dal.SoftDelete(id) > 0;
+        }
+
+        /// <summary>Drop-down entries of the entities: Value is the Id, Text the Name</summary>
+        public virtual List<DataEntryVO> GetEntryList(TBO bo)
+        {
+            return GetList(bo).Select(vo => new DataEntryVO
+            {
+                Value = (string)typeof(TVO).GetProperty("Id").GetValue(vo),
+                Text = typeof(TVO).GetProperty("Name")?.GetValue(vo) as string
+            }).ToList();
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.Linq;
+using Dapper;
+using Ixralia.DAL;
+using Ixralia.Model.BO;
+using Ixralia.Model.VO;
+
+namespace Ixralia.BLL
+{
+    /// <summary>研究项目</summary>
+    public class StudyBLL : BaseBLL<StudyVO, BaseBO>
+    {
+        /// <summary>The studies the user holds a role in, each with its centres</summary>
+        public List<StudyVO> GetListByUser(string userId)
+        {
+            using (var connection = SQLServerDAL.Open())
+            {
+                var studies = connection.Query<StudyVO>("SELECT s.* FROM Study s WHERE s.Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @userId) ORDER BY s.rowid", new { userId }).ToList();
+                var hospitals = connection.Query<HospitalVO>("SELECT * FROM Hospital WHERE StudyId IN @ids ORDER BY rowid", new { ids = studies.Select(s => s.Id) }).ToList();
+                studies.ForEach(s => s.HospitalList = hospitals.Where(h => h.StudyId == s.Id).ToList());
+                return studies;
+            }
+        }
+    }
+
+    /// <summary>用户的项目角色</summary>
+    public class RoleUserBLL
+    {
+        /// <summary>The role the user holds in the study (empty when none)</summary>
+        public LoginRoleBO GetByUserId(string userId, string studyId)
+        {
+            using (var connection = SQLServerDAL.Open())
+            {
+                var role = connection.QueryFirstOrDefault<RoleVO>("SELECT r.* FROM RoleUser ru JOIN Role r ON r.Id = ru.RoleId WHERE ru.UserId = @userId AND ru.StudyId = @studyId", new { userId, studyId });
+                return new LoginRoleBO { StudyId = studyId, CurrentRoleId = role?.Id, CurrentRoleName = role?.Name, CurrentRole = role };
+            }
+        }
+    }
+}
