@@ -1,14 +1,18 @@
 #!/usr/bin/env python3
-"""Stand-in for the outside services the back end calls that can't run here (cloud IAM,
-later the cloud file service, Alfresco, IGCP, gtrial). Python 3 standard library only.
+"""Stand-in for the outside services the back end calls that can't run here. Python 3
+standard library only.
 
     python3 stubs/server.py [--port 8090] [--state stubs/state]
 
 Listens on 127.0.0.1. Each part sits under its own path prefix (PARTS below) and keeps
-its state as JSON files in the state dir, so it survives restarts.
+its state as JSON files in the state dir, so it survives restarts:
+  /iam   cloud IAM: sign-in tokens, users (users.json + registered ones), PIN, password
+  /file  cloud file service: upload tokens, uploads (bytes in state/files), previews
+  /igcp  IGCP/GBase platform: site users in IGCP's own format
 """
-import argparse, json, os, secrets, threading
+import argparse, json, os, secrets, threading, uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from urllib.parse import parse_qsl
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 STATE = os.path.join(HERE, 'state')
@@ -37,21 +41,33 @@ class Reply(Exception):
         self.status, self.body = status, {'Message': message}
 
 
-# ---- /iam: cloud IAM sign-in (users from users.json, tokens it issued in tokens.json) ----
+# ---- /iam: cloud IAM (users.json + registered.json; tokens, passwords, pins it keeps) ----
 
 def iam_users():
     with open(os.path.join(HERE, 'users.json'), encoding='utf-8') as f:
-        return json.load(f)
+        return json.load(f) + load('registered.json', [])
 
 
 def iam_public(user):
     return {k: v for k, v in user.items() if k != 'Password'}
 
 
+def iam_password(user):
+    return load('passwords.json', {}).get(user['UserId'], user['Password'])
+
+
+def token_user(req):
+    user_id = load('tokens.json', {}).get(req.headers.get('AccessToken', ''))
+    user = next((u for u in iam_users() if user_id and u['UserId'] == user_id), None)
+    if not user:
+        raise Reply(401, 'access token is unknown')
+    return user
+
+
 def iam_token(req):
     body = req.json()
     user = next((u for u in iam_users() if u['UserName'] == body.get('UserName')
-                 and u['Password'] == body.get('Password')), None)
+                 and iam_password(u) == body.get('Password')), None)
     if not user:
         raise Reply(401, 'user name or password is wrong')
     token = secrets.token_hex(16)
@@ -63,26 +79,163 @@ def iam_token(req):
 
 
 def iam_user(req):
-    user_id = load('tokens.json', {}).get(req.headers.get('AccessToken', ''))
-    user = next((u for u in iam_users() if user_id and u['UserId'] == user_id), None)
-    if not user:
-        raise Reply(401, 'access token is unknown')
+    user, tenant = token_user(req), req.query().get('tenantId')
+    if tenant and tenant != user['TenantId']:
+        raise Reply(403, 'user is not in tenant ' + tenant)
     return iam_public(user)
 
 
-# prefix -> {(method, rest of path): handler(req) -> JSON-able}
+def iam_list(req):
+    q, users = req.query(), iam_users()
+    if 'ids' in q:
+        by_id = {u['UserId']: u for u in users}
+        found = [by_id[i] for i in q['ids'].split(',') if i in by_id]
+        keep = q.get('includeDisabled') == 'true'
+        return [iam_public(u) for u in found if keep or u.get('Enabled') is not False]
+    tenant, study, site = token_user(req)['TenantId'], q.get('studyId'), q.get('siteId')
+    return [iam_public(u) for u in users if u.get('TenantId') == tenant
+            and (not study or study in u.get('Studies', {}))
+            and (not study or not site or site in u.get('Studies', {}).get(study, []))]
+
+
+def iam_pin(req):
+    user, _ = token_user(req), req.json()
+    with LOCK:
+        pins = load('pins.json', {})
+        pins[user['UserId']] = '%06d' % secrets.randbelow(10 ** 6)
+        save('pins.json', pins)
+    return {'Message': 'PIN sent'}
+
+
+def iam_pin_verify(req):
+    user, pin = token_user(req), str(req.json().get('Pin', ''))
+    with LOCK:
+        pins = load('pins.json', {})
+        if not pin or pins.get(user['UserId']) != pin:
+            raise Reply(400, 'PIN is wrong')
+        del pins[user['UserId']]
+        save('pins.json', pins)
+    return {'Message': 'PIN verified'}
+
+
+def iam_change_password(req):
+    user, body = token_user(req), req.json()
+    if body.get('OldPassword') != iam_password(user):
+        raise Reply(400, 'old password is wrong')
+    if not body.get('NewPassword'):
+        raise Reply(400, 'new password is empty')
+    with LOCK:
+        passwords = load('passwords.json', {})
+        passwords[user['UserId']] = body['NewPassword']
+        save('passwords.json', passwords)
+    return {'Message': 'password changed'}
+
+
+def iam_verify_password(req):
+    if req.json().get('Password') != iam_password(token_user(req)):
+        raise Reply(400, 'password is wrong')
+    return {'Message': 'password verified'}
+
+
+def iam_register(req):
+    body = req.json()
+    if not body.get('UserName') or not body.get('Password'):
+        raise Reply(400, 'UserName and Password are required')
+    user = {'UserId': str(uuid.uuid4())}
+    user.update((k, body.get(k, '')) for k in ('UserName', 'Name', 'Password', 'Email',
+                                               'Phone', 'TenantId', 'TenantName'))
+    user.update(Image='', Enabled=body.get('Enabled', True), Studies=body.get('Studies') or {})
+    with LOCK:
+        if any(u['UserName'] == user['UserName'] for u in iam_users()):
+            raise Reply(409, 'user name exists: ' + user['UserName'])
+        save('registered.json', load('registered.json', []) + [user])
+    return {'UserId': user['UserId']}
+
+
+# ---- /file: cloud file service (file_tokens.json, files.json, bytes in state/files) ----
+
+def file_info(req, info):
+    return dict(info, PreviewUrl='%s/file/preview?id=%s' % (req.base(), info['Id']))
+
+
+def file_token(req):
+    user, control = token_user(req), req.json().get('ControlId')
+    token = secrets.token_hex(16)
+    with LOCK:
+        tokens = load('file_tokens.json', {})
+        tokens[token] = {'ControlId': control, 'UserId': user['UserId']}
+        save('file_tokens.json', tokens)
+    return {'Token': token, 'UploadUrl': '%s/file/upload?token=%s' % (req.base(), token)}
+
+
+def file_upload(req):
+    q = req.query()
+    grant = load('file_tokens.json', {}).get(q.get('token', ''))
+    if not grant:
+        raise Reply(401, 'upload token is unknown')
+    data, file_id = req.raw(), str(uuid.uuid4())
+    os.makedirs(os.path.join(STATE, 'files'), exist_ok=True)
+    with open(os.path.join(STATE, 'files', file_id), 'wb') as f:
+        f.write(data)
+    info = {'Id': file_id, 'Name': q.get('name', ''), 'Size': len(data), **grant}
+    with LOCK:
+        files = load('files.json', {})
+        files[file_id] = info
+        save('files.json', files)
+    return file_info(req, info)
+
+
+def file_list(req):
+    files = load('files.json', {})
+    ids = [i for i in req.query().get('ids', '').split(',') if i in files]
+    return [file_info(req, files[i]) for i in ids]
+
+
+def file_preview(req):
+    file_id = req.query().get('id', '')
+    if file_id not in load('files.json', {}):
+        raise Reply(404, 'no such file: ' + file_id)
+    with open(os.path.join(STATE, 'files', file_id), 'rb') as f:
+        return f.read()  # bytes: sent as application/octet-stream
+
+
+# ---- /igcp: IGCP/GBase platform (site users from the IAM users, in IGCP's format) ----
+
+def igcp_site_users(req):
+    site = req.query().get('siteId')
+    return [{'id': u['UserId'], 'account': u['UserName'], 'real_name': u.get('Name'),
+             'email': u.get('Email'), 'mobile': u.get('Phone'), 'site_id': u['TenantId']}
+            for u in iam_users() if site and u.get('TenantId') == site]
+
+
+# prefix -> {(method, rest of path): handler(req) -> JSON-able, or bytes for raw data}
 PARTS = {
-    '/iam': {('POST', '/token'): iam_token, ('GET', '/user'): iam_user},
+    '/iam': {('POST', '/token'): iam_token, ('GET', '/user'): iam_user,
+             ('GET', '/users'): iam_list, ('POST', '/users'): iam_register,
+             ('POST', '/pin'): iam_pin, ('POST', '/pin/verify'): iam_pin_verify,
+             ('POST', '/password'): iam_change_password,
+             ('POST', '/password/verify'): iam_verify_password},
+    '/file': {('POST', '/token'): file_token, ('POST', '/upload'): file_upload,
+              ('GET', '/files'): file_list, ('GET', '/preview'): file_preview},
+    '/igcp': {('GET', '/site/users'): igcp_site_users},
 }
 
 
 class Handler(BaseHTTPRequestHandler):
     protocol_version = 'HTTP/1.1'
 
+    def raw(self):
+        return self.body
+
+    def query(self):
+        return dict(parse_qsl(self.path.partition('?')[2]))
+
+    def base(self):
+        return 'http://' + self.headers.get('Host', '')
+
     def json(self):
-        n = int(self.headers.get('Content-Length') or 0)
         try:
-            data = json.loads(self.rfile.read(n) or b'{}')
+            data = json.loads(self.raw() or b'{}')
         except ValueError:
             raise Reply(400, 'body is not JSON')
         if not isinstance(data, dict):
@@ -90,6 +243,7 @@ class Handler(BaseHTTPRequestHandler):
         return data
 
     def handle_any(self):
+        self.body = self.rfile.read(int(self.headers.get('Content-Length') or 0))
         path = self.path.split('?', 1)[0].rstrip('/')
         status, body = 404, {'Message': 'no such endpoint: ' + path}
         for prefix, routes in PARTS.items():
@@ -102,9 +256,11 @@ class Handler(BaseHTTPRequestHandler):
                         status, body = r.status, r.body
                     except Exception as e:  # keep serving; tell the caller
                         status, body = 500, {'Message': '%s: %s' % (type(e).__name__, e)}
-        data = json.dumps(body, ensure_ascii=False).encode('utf-8')
+        raw = isinstance(body, bytes)
+        data = body if raw else json.dumps(body, ensure_ascii=False).encode('utf-8')
         self.send_response(status)
-        self.send_header('Content-Type', 'application/json; charset=utf-8')
+        self.send_header('Content-Type', 'application/octet-stream' if raw
+                         else 'application/json; charset=utf-8')
         self.send_header('Content-Length', str(len(data)))
         self.end_headers()
         self.wfile.write(data)

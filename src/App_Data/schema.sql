@@ -27,3 +27,5 @@ INSERT INTO RoleUser VALUES ('20200000-0000-4000-8000-000000000003', '0b8f2a8e-4
 -- The reminder configs the code names by Flag
 INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000001', 'SendEthicsResearcherEmail', '伦理审查通知研究者', '伦理审查结果通知', '您好，项目的伦理审查已有结果，请登录系统查看。', 1);
 INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000002', 'SendEthicsClerkEmail', '伦理审查通知秘书', '伦理审查待处理', '您好，有新的伦理审查申请待处理，请登录系统查看。', 1);
+
+CREATE TABLE ImHistory (Id TEXT PRIMARY KEY, FromUserId TEXT, ToUserId TEXT, Content TEXT, MessageType INTEGER, CreateTime DATETIME);

@@ -22,6 +22,7 @@ namespace Ixralia.Api.Tests
         public string Root { get; }
         public string BaseUrl { get; }
         public string StubUrl { get; }
+        public string StubState { get; }
         private readonly Process process;
         private readonly StringBuilder output = new StringBuilder();
 
@@ -39,7 +40,8 @@ namespace Ixralia.Api.Tests
             info.EnvironmentVariables["FASTCGI_PORT"] = FreePort().ToString();
             info.EnvironmentVariables["MEMCACHED_PORT"] = FreePort().ToString();
             info.EnvironmentVariables["STUB_PORT"] = stubPort.ToString();
-            info.EnvironmentVariables["STUB_STATE"] = Path.Combine(temp, "stubs");
+            StubState = Path.Combine(temp, "stubs");
+            info.EnvironmentVariables["STUB_STATE"] = StubState;
             info.EnvironmentVariables["DATA_DIR"] = Path.Combine(temp, "data");
             // Mono keeps the compiled pages under TMPDIR: a folder of its own keeps this run apart from another one
             info.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(temp, "tmp")).FullName;

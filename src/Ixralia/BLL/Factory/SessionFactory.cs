@@ -26,5 +26,7 @@ namespace Ixralia.BLL.Factory
         public RemindConfigBLL RemindConfigBLL => Get<RemindConfigBLL>();
         public StudyBLL StudyBLL => Get<StudyBLL>();
         public RoleUserBLL RoleUserBLL => Get<RoleUserBLL>();
+        public ImHistoryBLL ImHistoryBLL => Get<ImHistoryBLL>();
+        public DataOperate DataOperate => Get<DataOperate>();
     }
 }

@@ -41,3 +41,12 @@ namespace Ixralia.Model.BO
     {
     }
 }
+
+namespace Ixralia.Model.BO
+{
+    /// <summary>A site of the IGCP platform</summary>
+    public class IGCPRsidBO
+    {
+        public string SiteId { get; set; }
+    }
+}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Ixralia.Model.Enum;
+using Newtonsoft.Json;
 
 namespace Ixralia.Model.VO
 {
@@ -55,5 +56,25 @@ namespace Ixralia.Model.VO
         /// <summary>邮件内容</summary>
         public string Content { get; set; }
         public bool IsEnabled { get; set; }
+    }
+}
+
+namespace Ixralia.Model.VO
+{
+    /// <summary>A user as the IGCP platform gives it</summary>
+    public class IGCPUserInfoVO
+    {
+        [JsonProperty("id")]
+        public string Id { get; set; }
+        [JsonProperty("account")]
+        public string Account { get; set; }
+        [JsonProperty("real_name")]
+        public string RealName { get; set; }
+        [JsonProperty("email")]
+        public string Email { get; set; }
+        [JsonProperty("mobile")]
+        public string Mobile { get; set; }
+        [JsonProperty("site_id")]
+        public string SiteId { get; set; }
     }
 }
