@@ -66,13 +66,13 @@ namespace Ixralia.Api
 
         private string HeaderValue(string name)
         {
-            return Request != null && Request.Headers.TryGetValues(name, out var values) ? string.Join(",", values) : null;
+            return Request == null ? null : IxraliaActionFilter.Header(Request, name);
         }
 
         [NonAction]
         protected ApiResult<CommonResponse> CallbackData(bool result)
         {
-            return new ApiResult<CommonResponse> { SubCode = result ? SubCode.Success : SubCode.Failure, Body = new CommonResponse { IsSuccess = result, Count = result ? 1 : 0 } };
+            return CallbackData(result ? 1 : 0);
         }
 
         [NonAction]

@@ -93,7 +93,8 @@ namespace Ixralia.API.Filter
             return user;
         }
 
-        private static string Header(HttpRequestMessage request, string name)
+        /// <summary>The request header's value, or null</summary>
+        internal static string Header(HttpRequestMessage request, string name)
         {
             return request.Headers.TryGetValues(name, out var values) ? string.Join(",", values) : null;
         }
