@@ -29,3 +29,17 @@ INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000001', 'SendEt
 INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000002', 'SendEthicsClerkEmail', '伦理审查通知秘书', '伦理审查待处理', '您好，有新的伦理审查申请待处理，请登录系统查看。', 1);
 
 CREATE TABLE ImHistory (Id TEXT PRIMARY KEY, FromUserId TEXT, ToUserId TEXT, Content TEXT, MessageType INTEGER, CreateTime DATETIME);
+
+-- ethics review, meetings, appointments, customizations
+CREATE TABLE EthicConfig (Id TEXT PRIMARY KEY, Name TEXT, IsOpen INTEGER, Remark TEXT, CreateTime DATETIME);
+CREATE TABLE EthicConfigNode (Id TEXT PRIMARY KEY, EthicConfigId TEXT, Name TEXT, SortIndex INTEGER, IsMeeting INTEGER, Remark TEXT);
+CREATE TABLE EthicConfigOperate (Id TEXT PRIMARY KEY, EthicConfigNodeId TEXT, Name TEXT, NextNodeId TEXT, SortIndex INTEGER);
+CREATE TABLE EthicFlow (Id TEXT PRIMARY KEY, StudyId TEXT, EthicConfigId TEXT, Name TEXT, Status INTEGER, CreateUserId TEXT, CreateTime DATETIME);
+CREATE TABLE EthicFlowNode (Id TEXT PRIMARY KEY, EthicFlowId TEXT, EthicConfigNodeId TEXT, Name TEXT, Status INTEGER, PrevNodeId TEXT, Remark TEXT, UserId TEXT, CreateTime DATETIME, FinishTime DATETIME);
+CREATE TABLE EthicProgress (Id TEXT PRIMARY KEY, StudyId TEXT, EthicFlowId TEXT, EthicConfigId TEXT, Name TEXT, StartDate DATETIME, PassDate DATETIME, SuperviseDate DATETIME, Remark TEXT);
+CREATE TABLE EthicMeetingInfo (Id TEXT PRIMARY KEY, EthicFlowNodeId TEXT, StudyId TEXT, MeetingType TEXT, Content TEXT, UserId TEXT, CreateTime DATETIME);
+CREATE TABLE EthicFinish (Id TEXT PRIMARY KEY, EthicProgressId TEXT, EthicFlowNodeId TEXT, Decision TEXT, Opinion TEXT, UserId TEXT, CreateTime DATETIME);
+CREATE TABLE Meeting (Id TEXT PRIMARY KEY, Name TEXT, StudyId TEXT, MeetingTime DATETIME, Address TEXT, Status INTEGER, Remark TEXT, CreateUserId TEXT, CreateTime DATETIME);
+CREATE TABLE MeetingUser (Id TEXT PRIMARY KEY, MeetingId TEXT, UserId TEXT, IsHost INTEGER, IsSignin INTEGER, SigninTime DATETIME);
+CREATE TABLE MeetingEthic (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, EthicFlowNodeId TEXT, Mode INTEGER, Presiding TEXT, Consultant TEXT, VoteCode TEXT, Answers TEXT, Discuss TEXT, Report TEXT, ReviewDecisions TEXT, Voting TEXT, ReporterName TEXT);
+CREATE TABLE EthicMeetingVote (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, UserId TEXT, Result INTEGER, Comment TEXT, CreateTime DATETIME);

@@ -28,5 +28,13 @@ namespace Ixralia.BLL.Factory
         public RoleUserBLL RoleUserBLL => Get<RoleUserBLL>();
         public ImHistoryBLL ImHistoryBLL => Get<ImHistoryBLL>();
         public DataOperate DataOperate => Get<DataOperate>();
+
+        // ethics review, meetings, appointments, customizations
+        public EthicConfigBLL EthicConfigBLL => Get<EthicConfigBLL>();
+        public EthicConfigNodeBLL EthicConfigNodeBLL => Get<EthicConfigNodeBLL>();
+        public EthicConfigOperateBLL EthicConfigOperateBLL => Get<EthicConfigOperateBLL>();
+        public EthicCoreBLL EthicCoreBLL => Get<EthicCoreBLL>();
+        public EthicFlowBLL EthicFlowBLL => Get<EthicFlowBLL>();
+        public EthicProgressListBLL EthicProgressListBLL => Get<EthicProgressListBLL>();
     }
 }
