@@ -39,7 +39,8 @@ CREATE TABLE EthicFlowNode (Id TEXT PRIMARY KEY, EthicFlowId TEXT, EthicConfigNo
 CREATE TABLE EthicProgress (Id TEXT PRIMARY KEY, StudyId TEXT, EthicFlowId TEXT, EthicConfigId TEXT, Name TEXT, StartDate DATETIME, PassDate DATETIME, SuperviseDate DATETIME, Remark TEXT);
 CREATE TABLE EthicMeetingInfo (Id TEXT PRIMARY KEY, EthicFlowNodeId TEXT, StudyId TEXT, MeetingType TEXT, Content TEXT, UserId TEXT, CreateTime DATETIME);
 CREATE TABLE EthicFinish (Id TEXT PRIMARY KEY, EthicProgressId TEXT, EthicFlowNodeId TEXT, Decision TEXT, Opinion TEXT, UserId TEXT, CreateTime DATETIME);
-CREATE TABLE Meeting (Id TEXT PRIMARY KEY, Name TEXT, StudyId TEXT, MeetingTime DATETIME, Address TEXT, Status INTEGER, Remark TEXT, CreateUserId TEXT, CreateTime DATETIME);
+CREATE TABLE Meeting (Id TEXT PRIMARY KEY, Name TEXT, MeetingTime DATETIME, Address TEXT, Status INTEGER, Remark TEXT, CreateUserId TEXT, CreateTime DATETIME);
 CREATE TABLE MeetingUser (Id TEXT PRIMARY KEY, MeetingId TEXT, UserId TEXT, IsHost INTEGER, IsSignin INTEGER, SigninTime DATETIME);
 CREATE TABLE MeetingEthic (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, EthicFlowNodeId TEXT, Mode INTEGER, Presiding TEXT, Consultant TEXT, VoteCode TEXT, Answers TEXT, Discuss TEXT, Report TEXT, ReviewDecisions TEXT, Voting TEXT, ReporterName TEXT);
 CREATE TABLE EthicMeetingVote (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, UserId TEXT, Result INTEGER, Comment TEXT, CreateTime DATETIME);
+INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000101', 'SendMeetingRemindEmail', '伦理会提醒', '伦理会提醒：{MeetingName}', '您好，伦理会 {MeetingName} 将于 {MeetingTime} 在 {Address} 召开，请准时参加。', 1);

@@ -36,5 +36,6 @@ namespace Ixralia.BLL.Factory
         public EthicCoreBLL EthicCoreBLL => Get<EthicCoreBLL>();
         public EthicFlowBLL EthicFlowBLL => Get<EthicFlowBLL>();
         public EthicProgressListBLL EthicProgressListBLL => Get<EthicProgressListBLL>();
+        public MeetingBLL MeetingBLL => Get<MeetingBLL>();
     }
 }
