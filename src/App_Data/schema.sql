@@ -44,3 +44,7 @@ CREATE TABLE MeetingUser (Id TEXT PRIMARY KEY, MeetingId TEXT, UserId TEXT, IsHo
 CREATE TABLE MeetingEthic (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, EthicFlowNodeId TEXT, Mode INTEGER, Presiding TEXT, Consultant TEXT, VoteCode TEXT, Answers TEXT, Discuss TEXT, Report TEXT, ReviewDecisions TEXT, Voting TEXT, ReporterName TEXT);
 CREATE TABLE EthicMeetingVote (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, UserId TEXT, Result INTEGER, Comment TEXT, CreateTime DATETIME);
 INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000101', 'SendMeetingRemindEmail', '伦理会提醒', '伦理会提醒：{MeetingName}', '您好，伦理会 {MeetingName} 将于 {MeetingTime} 在 {Address} 召开，请准时参加。', 1);
+INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000102', 'SendAppointmentRemindEmail', '预约提醒', '预约提醒：{AppointDate}', '您好，您预约了 {AppointDate} {PointTime} 的医师门诊，请按时前往。', 1);
+CREATE TABLE AppointmentConfig (Id TEXT PRIMARY KEY, RoleId TEXT, Name TEXT, LimitNum INTEGER, Weekdays TEXT, DaysAhead INTEGER, Remark TEXT);
+CREATE TABLE AppointmentMain (Id TEXT PRIMARY KEY, AppointmentConfigId TEXT, Year INTEGER, Month INTEGER, Day INTEGER, AppointDate DATETIME, PointTime INTEGER, LimitNum INTEGER);
+CREATE TABLE AppointmentItem (Id TEXT PRIMARY KEY, AppointmentMainId TEXT, UserId TEXT, StudyId TEXT, NodeId TEXT, Status INTEGER, Remark TEXT, CreateTime DATETIME, RemindTime DATETIME);

@@ -37,5 +37,8 @@ namespace Ixralia.BLL.Factory
         public EthicFlowBLL EthicFlowBLL => Get<EthicFlowBLL>();
         public EthicProgressListBLL EthicProgressListBLL => Get<EthicProgressListBLL>();
         public MeetingBLL MeetingBLL => Get<MeetingBLL>();
+        public AppointmentConfigBLL AppointmentConfigBLL => Get<AppointmentConfigBLL>();
+        public AppointmentMainBLL AppointmentMainBLL => Get<AppointmentMainBLL>();
+        public AppointmentItemBLL AppointmentItemBLL => Get<AppointmentItemBLL>();
     }
 }

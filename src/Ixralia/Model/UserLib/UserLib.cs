@@ -8,6 +8,8 @@ namespace Ixralia.Model.UserLib.Info
     public class UserInfo
     {
         public string UserId { get; set; }
+        /// <summary>Same as UserId</summary>
+        public string Id => UserId;
         public string UserName { get; set; }
         public string Name { get; set; }
         public string Email { get; set; }
