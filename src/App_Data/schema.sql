@@ -48,3 +48,17 @@ INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000102', 'SendAp
 CREATE TABLE AppointmentConfig (Id TEXT PRIMARY KEY, RoleId TEXT, Name TEXT, LimitNum INTEGER, Weekdays TEXT, DaysAhead INTEGER, Remark TEXT);
 CREATE TABLE AppointmentMain (Id TEXT PRIMARY KEY, AppointmentConfigId TEXT, Year INTEGER, Month INTEGER, Day INTEGER, AppointDate DATETIME, PointTime INTEGER, LimitNum INTEGER);
 CREATE TABLE AppointmentItem (Id TEXT PRIMARY KEY, AppointmentMainId TEXT, UserId TEXT, StudyId TEXT, NodeId TEXT, Status INTEGER, Remark TEXT, CreateTime DATETIME, RemindTime DATETIME);
+CREATE TABLE StudyReferee (Id TEXT PRIMARY KEY, StudyId TEXT, NodeId TEXT, UserIds TEXT, Title TEXT, Content TEXT, SendTime DATETIME);
+CREATE TABLE StudyFileMap (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, MapJson TEXT);
+CREATE TABLE StudySignConfig (Id TEXT PRIMARY KEY, Name TEXT);
+INSERT INTO StudySignConfig VALUES ('EthicApproval', 'Ethics approval');
+INSERT INTO StudySignConfig VALUES ('MeetingRecord', 'Meeting record');
+INSERT INTO Role VALUES ('20100000-0000-4000-8000-000000000101', 'Referee');
+INSERT INTO RoleUser VALUES ('20200000-0000-4000-8000-000000000101', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e01', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RoleUser VALUES ('20200000-0000-4000-8000-000000000102', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e02', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RoleUser VALUES ('20200000-0000-4000-8000-000000000103', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e03', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000103', 'SendEthicsEmail', '伦理审查通知', '{StudyName}：{EthicName}', '{EthicName} 当前节点 {NodeName}，审查决定 {Decision}。', 1);
+INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000104', 'SendEthicsStartingEmail', '启动会通知', '{StudyName} 启动会', '{UserName}：{StudyName} 启动会将于 {MeetingTime} 在 {Address} 召开。', 1);
+INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000105', 'SendEthicsClosingEmail', '关闭会通知', '{StudyName} 关闭会', '{UserName}：{StudyName} 关闭会将于 {MeetingTime} 在 {Address} 召开。', 1);
+INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000106', 'SendStudyEmail', '项目流程通知', '{StudyName}：{FlowName}', '您发起的 {FlowName} 已到节点 {NodeName}。', 1);
+INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000107', 'SendStudyRefereeEmail', '评审邀请', '{StudyName} 评审邀请', '您被选为 {StudyName} 的评审员，请登录系统评审。', 1);

@@ -38,6 +38,7 @@ namespace Ixralia.Common
                 using (var message = new MailMessage { Subject = subject ?? "", Body = body ?? "", IsBodyHtml = isHtml, BodyEncoding = System.Text.Encoding.UTF8, SubjectEncoding = System.Text.Encoding.UTF8 })
                 using (var client = new SmtpClient())
                 {
+                    // Mono's SmtpClient does not take the delivery settings from Web.config: set them from the section
                     var smtp = (SmtpSection)WebConfigurationManager.GetSection("system.net/mailSettings/smtp");
                     message.From = new MailAddress(smtp?.From ?? "ctms@localhost");
                     addresses.ForEach(a => message.To.Add(a));
@@ -45,7 +46,13 @@ namespace Ixralia.Common
                     if (dir != null)
                     {
                         Directory.CreateDirectory(dir);
+                        client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
                         client.PickupDirectoryLocation = dir;
+                    }
+                    else if (smtp?.Network?.Host != null)
+                    {
+                        client.Host = smtp.Network.Host;
+                        client.Port = smtp.Network.Port;
                     }
                     client.Send(message);
                 }

@@ -40,5 +40,6 @@ namespace Ixralia.BLL.Factory
         public AppointmentConfigBLL AppointmentConfigBLL => Get<AppointmentConfigBLL>();
         public AppointmentMainBLL AppointmentMainBLL => Get<AppointmentMainBLL>();
         public AppointmentItemBLL AppointmentItemBLL => Get<AppointmentItemBLL>();
+        public CustomizedBLL CustomizedBLL => Get<CustomizedBLL>();
     }
 }

@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dapper;
+using Ixralia.Common;
+using Ixralia.Common.Code;
+using Ixralia.Common.Utility;
+using Ixralia.DAL;
+using Ixralia.DAL.Base;
+using Ixralia.Model.BO;
+using Ixralia.Model.TO.Response;
+using Ixralia.Model.VO;
+using Ixralia.Model.VO.Customized;
+using Ixralia.Model.VO.Ethic;
+
+namespace Ixralia.BLL
+{
+    /// <summary>伦理定制：邮件、评审员、文档映射、签章数据、导出与业务编号</summary>
+    public class CustomizedBLL
+    {
+        private const string RefereeRole = "Referee";
+        private readonly BaseDAL<StudyRefereeVO> refereeDal = new BaseDAL<StudyRefereeVO>();
+        private readonly BaseDAL<StudyFileMapVO> fileMapDal = new BaseDAL<StudyFileMapVO>();
+
+        private static T One<T>(string sql, object args)
+        {
+            using (var db = SQLServerDAL.Open())
+                return db.QueryFirstOrDefault<T>(sql, args);
+        }
+
+        private static List<T> Many<T>(string sql, object args = null)
+        {
+            using (var db = SQLServerDAL.Open())
+                return db.Query<T>(sql, args).ToList();
+        }
+
+        private static string StudyName(string studyId) => One<string>("SELECT Name FROM Study WHERE Id = @studyId", new { studyId });
+
+        private static EthicsEmailVO Email(string flag, IEnumerable<string> userIds, Dictionary<string, string> values)
+        {
+            var mail = RemindMail.Fill(flag, values);
+            return mail == null ? null : new EthicsEmailVO { Title = mail.Title, Content = mail.Content, ToList = RemindMail.Emails(userIds) };
+        }
+
+        private static List<string> StudyUsers(string studyId) => Many<string>("SELECT UserId FROM RoleUser WHERE StudyId = @studyId", new { studyId });
+
+        /// <summary>伦理过程 Id 的审查通知：项目、当前节点、最新审查决定，发给项目人员</summary>
+        public EthicsEmailVO GetEthicsEmail(BaseBO bo)
+        {
+            var p = One<dynamic>("SELECT p.Name, p.StudyId, (SELECT Name FROM EthicFlowNode WHERE EthicFlowId = p.EthicFlowId AND Status = 0) AS NodeName, " +
+                "(SELECT Decision FROM EthicFinish WHERE EthicProgressId = p.Id ORDER BY CreateTime DESC, rowid DESC) AS Decision FROM EthicProgress p WHERE p.Id = @Id", new { bo.Id });
+            if (p == null)
+                return null;
+            return Email("SendEthicsEmail", StudyUsers((string)p.StudyId), new Dictionary<string, string> { ["StudyName"] = StudyName((string)p.StudyId), ["EthicName"] = p.Name, ["NodeName"] = p.NodeName, ["Decision"] = p.Decision });
+        }
+
+        private static Dictionary<string, string> MeetingValues(CustomizedEmailBO bo, out MeetingVO meeting)
+        {
+            meeting = One<MeetingVO>("SELECT * FROM Meeting WHERE Id = @Id", new { bo.Id });
+            return meeting == null ? null : new Dictionary<string, string>
+            {
+                ["StudyName"] = StudyName(bo.StudyId), ["MeetingName"] = meeting.Name, ["MeetingTime"] = meeting.MeetingTime?.ToString("yyyy-MM-dd HH:mm"), ["Address"] = meeting.Address,
+                ["UserName"] = bo.ReceiveEmailFlag == "DefaultName" ? "各位老师" : bo.Online.UserName
+            };
+        }
+
+        /// <summary>会议 Id 的通知（模板 RemindConfigFlag），发给项目人员</summary>
+        public EthicsEmailVO GetEthicsCRAEmail(CustomizedEmailBO bo)
+        {
+            var values = MeetingValues(bo, out _);
+            return values == null ? null : Email(bo.RemindConfigFlag, StudyUsers(bo.StudyId), values);
+        }
+
+        /// <summary>会议 Id 的秘书通知，发给会议主持人</summary>
+        public EthicsEmailVO GetEthicsClerkEmail(CustomizedEmailBO bo)
+        {
+            var values = MeetingValues(bo, out var meeting);
+            return values == null ? null : Email(bo.RemindConfigFlag, Many<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id AND IsHost = 1", meeting), values);
+        }
+
+        /// <summary>流程节点 Id 的通知，发给流程发起人</summary>
+        public StudyEmailVO GetStudyEmail(BaseBO bo)
+        {
+            var f = One<dynamic>("SELECT f.StudyId, f.Name AS FlowName, f.CreateUserId, n.Name AS NodeName FROM EthicFlowNode n JOIN EthicFlow f ON f.Id = n.EthicFlowId WHERE n.Id = @Id", new { bo.Id });
+            var mail = f == null ? null : Email("SendStudyEmail", new[] { (string)f.CreateUserId }, new Dictionary<string, string> { ["StudyName"] = StudyName((string)f.StudyId), ["FlowName"] = f.FlowName, ["NodeName"] = f.NodeName });
+            return mail == null ? null : new StudyEmailVO { Title = mail.Title, Content = mail.Content, ToList = mail.ToList };
+        }
+
+        private static int RefereeNum => int.TryParse(Config.Setting("RefereeNum"), out int n) && n > 0 ? n : 2;
+
+        /// <summary>评审员（角色 Referee 的用户）</summary>
+        public List<RefereeUserVO> GetRefereeUserList(BaseBO bo)
+        {
+            var ids = Many<string>("SELECT DISTINCT ru.UserId FROM RoleUser ru JOIN Role r ON r.Id = ru.RoleId WHERE r.Name = @RefereeRole", new { RefereeRole });
+            return Users(ids);
+        }
+
+        private static List<RefereeUserVO> Users(IEnumerable<string> ids)
+        {
+            var list = ids.Where(i => !string.IsNullOrEmpty(i)).ToArray();
+            return list.Length == 0 ? new List<RefereeUserVO>() : ExtensionData.GetUserList(list, false).Select(u => new RefereeUserVO { UserId = u.UserId, Name = u.Name, Email = u.Email }).ToList();
+        }
+
+        public StudyRefereeSettingVO GetStudyRefereeSetting(BaseBO bo)
+        {
+            var selected = Selected(bo.StudyId, bo.Id);
+            return new StudyRefereeSettingVO { StudyId = bo.StudyId, DataId = bo.Id, RefereeNum = RefereeNum, PoolCount = GetRefereeUserList(bo).Count, SelectedCount = Split(selected?.UserIds).Count };
+        }
+
+        /// <summary>随机选出 RefereeNum 名评审员，不含 ids</summary>
+        public List<RandomRefereeUserVO> RandomRefereeUserList(BaseBO bo, string nodeId, List<string> ids)
+        {
+            var exclude = new HashSet<string>(ids ?? new List<string>());
+            return RandomHelper.Pick(GetRefereeUserList(bo), RefereeNum, u => exclude.Contains(u.UserId)).Select(u => new RandomRefereeUserVO { UserId = u.UserId, Name = u.Name, Email = u.Email }).ToList();
+        }
+
+        private StudyRefereeVO Selected(string studyId, string nodeId) => One<StudyRefereeVO>("SELECT * FROM StudyReferee WHERE StudyId = @studyId AND NodeId = @nodeId", new { studyId, nodeId });
+
+        private static List<string> Split(string ids) => (ids ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+
+        public SelectedRefereeUserVO SelectedRefereeUserList(BaseBO bo, string nodeId)
+        {
+            var s = Selected(bo.StudyId, nodeId);
+            return new SelectedRefereeUserVO { NodeId = nodeId, SendTime = s?.SendTime, UserList = Users(Split(s?.UserIds)) };
+        }
+
+        /// <summary>节点已存的评审通知，未存时按模板 SendStudyRefereeEmail 填写</summary>
+        public StudyRefereeEmailVO GetStudyRefereeEmail(BaseBO bo, string nodeId)
+        {
+            var vo = new StudyRefereeEmailVO { StudyId = bo.StudyId, NodeId = nodeId };
+            var s = Selected(bo.StudyId, nodeId);
+            if (s != null)
+                ObjectHelper.AutoMapping(s, vo);
+            else
+            {
+                var mail = RemindMail.Fill("SendStudyRefereeEmail", new Dictionary<string, string> { ["StudyName"] = StudyName(bo.StudyId) });
+                vo.Title = mail?.Title;
+                vo.Content = mail?.Content;
+            }
+            return vo;
+        }
+
+        /// <summary>存节点选定的评审员与通知，并发邮件给他们</summary>
+        public bool SaveStudyRefereeEmail(SaveStudyRefereeEmailBO bo)
+        {
+            if (string.IsNullOrEmpty(bo.NodeId) || bo.UserIds == null || bo.UserIds.Count == 0)
+                return false;
+            var vo = GetStudyRefereeEmail(bo, bo.NodeId);
+            vo.Id = vo.Id ?? Guid.NewGuid().ToString();
+            vo.UserIds = string.Join(",", bo.UserIds.Distinct());
+            vo.Title = bo.Title ?? vo.Title;
+            vo.Content = bo.Content ?? vo.Content;
+            vo.SendTime = MailHelper.Send(RemindMail.Emails(bo.UserIds), vo.Title, vo.Content) ? DateTime.Now : vo.SendTime;
+            return refereeDal.Save(vo) > 0;
+        }
+
+        public bool SaveStudyFileMap(SaveStudyFileMapBO bo)
+        {
+            var vo = ObjectHelper.AutoMapping<StudyFileMapVO>(bo);
+            vo.Id = string.IsNullOrEmpty(vo.Id) ? Guid.NewGuid().ToString() : vo.Id;
+            return fileMapDal.Save(vo) > 0;
+        }
+
+        /// <summary>映射 Id 的，或项目 Id 的最新一条</summary>
+        public StudyFileMapVO GetStudyFileMap(BaseBO bo) => One<StudyFileMapVO>("SELECT * FROM StudyFileMap WHERE Id = @Id OR StudyId = @Id ORDER BY (Id = @Id) DESC, rowid DESC", new { bo.Id });
+
+        public List<KeyValue> GetStudySignForConfig(BaseBO bo) => Many<KeyValue>("SELECT Id, Name FROM StudySignConfig ORDER BY rowid");
+
+        /// <summary>签章 key 的数据：项目、最新伦理过程及其节点、审查决定、会议</summary>
+        public StudySignForVO GetStudySignFor(BaseBO bo, string key, string nodeId)
+        {
+            if (One<string>("SELECT Id FROM StudySignConfig WHERE Id = @key", new { key }) == null || StudyName(bo.StudyId) == null)
+                return null;
+            var p = One<dynamic>("SELECT p.Id, p.Name, p.StartDate, (SELECT Name FROM EthicFlowNode WHERE Id = @nodeId OR (@nodeId IS NULL AND EthicFlowId = p.EthicFlowId AND Status = 0)) AS NodeName FROM EthicProgress p WHERE p.StudyId = @StudyId " +
+                "AND (@nodeId IS NULL OR p.EthicFlowId = (SELECT EthicFlowId FROM EthicFlowNode WHERE Id = @nodeId)) ORDER BY p.rowid DESC", new { bo.StudyId, nodeId });
+            string progressId = p?.Id;
+            var finish = One<EthicFinish>("SELECT Decision, CreateTime FROM EthicFinish WHERE EthicProgressId = @progressId ORDER BY CreateTime DESC, rowid DESC", new { progressId });
+            var meeting = One<DateTime?>("SELECT m.MeetingTime FROM MeetingEthic e JOIN Meeting m ON m.Id = e.MeetingId WHERE e.EthicId = @progressId ORDER BY m.MeetingTime DESC", new { progressId });
+            return new StudySignForVO
+            {
+                Key = key, StudyId = bo.StudyId, StudyName = StudyName(bo.StudyId), NodeId = nodeId,
+                Data = new Dictionary<string, string>
+                {
+                    ["StudyName"] = StudyName(bo.StudyId), ["EthicName"] = p?.Name, ["StartDate"] = ((DateTime?)p?.StartDate)?.ToString("yyyy-MM-dd"), ["NodeName"] = p?.NodeName,
+                    ["Decision"] = finish?.Decision, ["DecisionDate"] = finish?.CreateTime?.ToString("yyyy-MM-dd"), ["MeetingTime"] = meeting?.ToString("yyyy-MM-dd HH:mm")
+                }
+            };
+        }
+
+        private class EthicFinish
+        {
+            public string Decision { get; set; }
+            public DateTime? CreateTime { get; set; }
+        }
+
+        /// <summary>签章数据的上报：各项及已有值的项数</summary>
+        public ReportProgressVO GetStudySignForReport(StudySignBO bo)
+        {
+            var data = GetStudySignFor(bo, bo.Key, string.IsNullOrEmpty(bo.DataId) ? null : bo.DataId)?.Data ?? new Dictionary<string, string>();
+            return new ReportProgressVO
+            {
+                Api = bo.Api, Total = data.Count, Finished = data.Count(d => !string.IsNullOrEmpty(d.Value)),
+                Rows = data.Select(d => new Dictionary<string, string> { ["Field"] = d.Key, ["Value"] = d.Value }).ToList()
+            };
+        }
+
+        public TrialExportButtonVO TrialShowButton(BaseBO bo)
+        {
+            using (var db = SQLServerDAL.Open())
+                return db.QueryFirst<TrialExportButtonVO>("SELECT EXISTS (SELECT 1 FROM EthicProgress WHERE StudyId = @StudyId) AS ShowEthicReport, " +
+                    "EXISTS (SELECT 1 FROM EthicFinish f JOIN EthicProgress p ON p.Id = f.EthicProgressId WHERE p.StudyId = @StudyId) AS ShowDecision, " +
+                    "EXISTS (SELECT 1 FROM MeetingEthic e JOIN EthicProgress p ON p.Id = e.EthicId WHERE p.StudyId = @StudyId) AS ShowMeeting", new { bo.StudyId });
+        }
+
+        /// <summary>签章数据导出为 Word，TemplateFlag 含 pdf 时为 PDF；IsWatermark 时加操作人与日期水印</summary>
+        public ExportWordVO ExportByFlag(ExportWordBO bo)
+        {
+            var key = string.IsNullOrEmpty(bo.SignForKey) ? GetStudySignForConfig(bo).FirstOrDefault()?.Id : bo.SignForKey;
+            var data = GetStudySignFor(bo, key, null) ?? throw new Exception("无签章数据: " + key);
+            var title = One<string>("SELECT Name FROM StudySignConfig WHERE Id = @key", new { key }) + " - " + data.StudyName;
+            var rows = data.Data.Select(d => new[] { d.Key, d.Value }).ToList();
+            string watermark = bo.IsWatermark ? bo.Online.UserName + " " + DateTime.Now.ToString("yyyy-MM-dd") : null;
+            bool pdf = (bo.TemplateFlag ?? "").IndexOf("pdf", StringComparison.OrdinalIgnoreCase) >= 0;
+            return new ExportWordVO { FilePath = pdf ? DocumentHelper.Pdf(DocumentHelper.TempFile(".pdf"), title, rows, watermark) : DocumentHelper.Word(DocumentHelper.TempFile(".docx"), title, rows, watermark) };
+        }
+
+        /// <summary>用户 id 参与的项目及角色</summary>
+        public object PartakeStudyByCRC(string id)
+        {
+            return Many<dynamic>("SELECT s.Id AS StudyId, s.Name AS StudyName, r.Name AS RoleName FROM RoleUser ru JOIN Study s ON s.Id = ru.StudyId JOIN Role r ON r.Id = ru.RoleId WHERE ru.UserId = @id ORDER BY s.rowid", new { id });
+        }
+
+        /// <summary>业务编号：前缀-首次伦理年份-该年第几个开始伦理的项目</summary>
+        public QueryStudyBizNumberVO GetStudyBizNumber(QueryStudyBizNumberBO bo)
+        {
+            var starts = Many<(string StudyId, DateTime Start)>("SELECT StudyId, MIN(StartDate) FROM EthicProgress WHERE StartDate IS NOT NULL GROUP BY StudyId ORDER BY MIN(StartDate)");
+            var mine = starts.FirstOrDefault(s => s.StudyId == bo.StudyId);
+            if (mine.StudyId == null)
+                return new QueryStudyBizNumberVO { StudyId = bo.StudyId };
+            int seq = starts.Count(s => s.Start.Year == mine.Start.Year && s.Start <= mine.Start);
+            return new QueryStudyBizNumberVO { StudyId = bo.StudyId, BizNumber = SerialNumber.Format(bo.Prefix, mine.Start.Year, seq) };
+        }
+    }
+}
