@@ -62,15 +62,18 @@ namespace Ixralia.BLL
             return users.GroupBy(u => u.UserId).Select(g => new { Id = Guid.NewGuid().ToString(), MeetingId = meetingId, UserId = g.Key, IsHost = g.Any(u => u.IsHost) }).ToList();
         }
 
+        /// <summary>会议项目；未给流程节点时取伦理过程当前待处理的节点</summary>
         private static IEnumerable<MeetingEthicVO> Ethics(string meetingId, IEnumerable<MeetingEthicBO> ethics)
         {
-            return ethics.Select(e =>
-            {
-                var vo = ObjectHelper.AutoMapping<MeetingEthicVO>(e);
-                vo.Id = Guid.NewGuid().ToString();
-                vo.MeetingId = meetingId;
-                return vo;
-            }).ToList();
+            using (var db = SQLServerDAL.Open())
+                return ethics.Select(e =>
+                {
+                    var vo = ObjectHelper.AutoMapping<MeetingEthicVO>(e);
+                    vo.Id = Guid.NewGuid().ToString();
+                    vo.MeetingId = meetingId;
+                    vo.EthicFlowNodeId = vo.EthicFlowNodeId ?? db.QueryFirstOrDefault<string>("SELECT n.Id FROM EthicFlowNode n JOIN EthicProgress p ON p.EthicFlowId = n.EthicFlowId WHERE p.Id = @EthicId AND n.Status = 0", vo);
+                    return vo;
+                }).ToList();
         }
 
         /// <summary>添加会议中还没有的人员</summary>
