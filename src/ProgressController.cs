@@ -9,6 +9,7 @@ namespace Ixralia.Api.Controllers
     using Ixralia.Model.BO;
     using Ixralia.Model.BO.Progress;
     using Ixralia.Model.BO.SysMgr;
+    using Ixralia.Model.Common;
     using Ixralia.Model.Enum;
     using Ixralia.Model.TO;
     using Ixralia.Model.TO.Request;

@@ -29,3 +29,34 @@ INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000001', 'SendEt
 INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000002', 'SendEthicsClerkEmail', '伦理审查通知秘书', '伦理审查待处理', '您好，有新的伦理审查申请待处理，请登录系统查看。', 1);
 
 CREATE TABLE ImHistory (Id TEXT PRIMARY KEY, FromUserId TEXT, ToUserId TEXT, Content TEXT, MessageType INTEGER, CreateTime DATETIME);
+
+-- progress, milestones, tasks, study history (issue 8)
+ALTER TABLE Study ADD COLUMN Code TEXT;
+ALTER TABLE Study ADD COLUMN Department TEXT;
+ALTER TABLE Study ADD COLUMN Status INTEGER DEFAULT 0;
+ALTER TABLE Study ADD COLUMN Stage INTEGER DEFAULT 0;
+CREATE TABLE ProgressTemplate (Id TEXT PRIMARY KEY, Name TEXT, Stage INTEGER, Remark TEXT, CreateUserId TEXT);
+CREATE TABLE Progress (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressTemplateId TEXT, ParentId TEXT, MainId TEXT, Name TEXT, Stage INTEGER, Flag TEXT, Days INTEGER, IsDynamic INTEGER, SortIndex INTEGER, NodeType TEXT, ChildId TEXT, X REAL, Y REAL, Width REAL, Height REAL);
+CREATE TABLE FlowChart (Id TEXT PRIMARY KEY, StudyId TEXT, Stage INTEGER, ProgressId TEXT, Name TEXT, Step INTEGER, SortIndex INTEGER, PrevIds TEXT, NextIds TEXT);
+CREATE TABLE ProgressRunning (Id TEXT PRIMARY KEY, StudyId TEXT, Status INTEGER, StartTime DATETIME, DueDate DATETIME, FinishTime DATETIME);
+CREATE TABLE ProgressRunningHistory (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Action TEXT, FromStatus INTEGER, ToStatus INTEGER, UserId TEXT, UserName TEXT, Remark TEXT, CreateTime DATETIME);
+CREATE TABLE ProgressRecord (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Content TEXT, UserId TEXT, UserName TEXT, CreateTime DATETIME);
+CREATE TABLE ProgressRole (Id TEXT PRIMARY KEY, StudyId TEXT, RoleId TEXT, ProgressIds TEXT);
+CREATE TABLE ProgressEvent (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Name TEXT, EventDate DATETIME, Remark TEXT);
+CREATE TABLE ProgressRemind (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressTemplateId TEXT, Stage INTEGER, ProgressId TEXT, Name TEXT, Days INTEGER, Content TEXT);
+CREATE TABLE ProgressConfig (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Flag TEXT, Value TEXT);
+CREATE TABLE ProgressSwitch (Id TEXT PRIMARY KEY, StudyId TEXT, IsDebug INTEGER, IsRemind INTEGER, IsTask INTEGER);
+CREATE TABLE ProgressDebugLog (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, ProgressName TEXT, UserId TEXT, UserName TEXT, Content TEXT, ItemIds TEXT, CreateTime DATETIME);
+CREATE TABLE ProgressDebugLogItem (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, Value TEXT);
+CREATE TABLE DynamicProgress (Id TEXT PRIMARY KEY, StudyId TEXT, DynamicId TEXT, DataId TEXT, Name TEXT, CreateTime DATETIME);
+CREATE TABLE StudyStatusLog (Id TEXT PRIMARY KEY, StudyId TEXT, Status INTEGER, Remark TEXT, UserId TEXT, CreateTime DATETIME);
+CREATE TABLE StudyFileCategory (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Name TEXT, NodeId TEXT);
+CREATE TABLE MilepostEvent (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, EventDate DATETIME, Status INTEGER, Remark TEXT);
+CREATE TABLE Task (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, RoleId TEXT, Name TEXT, DueDate DATETIME, Status INTEGER, AdmitUserId TEXT, AdmitTime DATETIME, CreateTime DATETIME);
+CREATE TABLE TaskRemind (Id TEXT PRIMARY KEY, RemindId TEXT, StudyId TEXT, ProgressId TEXT, UserId TEXT, Title TEXT, Content TEXT, IsRead INTEGER, CreateTime DATETIME);
+CREATE TABLE StudyHistory (Id TEXT PRIMARY KEY, StudyId TEXT, Code TEXT, Name TEXT, Department TEXT, Status INTEGER, Stage INTEGER, UserName TEXT, UserId TEXT, RoleId TEXT, StartDate DATETIME);
+UPDATE Study SET Code = 'DSA-001', Department = 'Oncology', Status = 1, Stage = 20 WHERE Id = '5a1c0000-0000-4000-8000-000000000001';
+UPDATE Study SET Code = 'DSB-002', Department = 'Cardiology', Status = 0, Stage = 10 WHERE Id = '5a1c0000-0000-4000-8000-000000000002';
+INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000001', '', 'HIS-101', 'History Study 101', 'Oncology', 3, 30, 'admin', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e01', '20100000-0000-4000-8000-000000000001', '2019-03-01');
+INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000002', '', 'HIS-102', 'History Study 102', 'Neurology', 1, 20, 'cra', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e02', '20100000-0000-4000-8000-000000000002', '2020-06-15');
+INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000003', '', 'HIS-102', 'History Study 102', '', 1, 20, 'pi', '', '', '2020-06-15');

@@ -28,5 +28,17 @@ namespace Ixralia.BLL.Factory
         public RoleUserBLL RoleUserBLL => Get<RoleUserBLL>();
         public ImHistoryBLL ImHistoryBLL => Get<ImHistoryBLL>();
         public DataOperate DataOperate => Get<DataOperate>();
+        // progress, milestones, statistics, tasks, study history (issue 8)
+        public ProgressBLL ProgressBLL => Get<ProgressBLL>();
+        public ProgressRunningBLL ProgressRunningBLL => Get<ProgressRunningBLL>();
+        public ProgressTemplateBLL ProgressTemplateBLL => Get<ProgressTemplateBLL>();
+        public ProgressConfigBLL ProgressConfigBLL => Get<ProgressConfigBLL>();
+        public ProgressEventBLL ProgressEventBLL => Get<ProgressEventBLL>();
+        public ProgressRemindBLL ProgressRemindBLL => Get<ProgressRemindBLL>();
+        public ProgressRecordBLL ProgressRecordBLL => Get<ProgressRecordBLL>();
+        public ProgressSwitchBLL ProgressSwitchBLL => Get<ProgressSwitchBLL>();
+        public ProgressDebugLogBLL ProgressDebugLogBLL => Get<ProgressDebugLogBLL>();
+        public DynamicProgressBLL DynamicProgressBLL => Get<DynamicProgressBLL>();
+        public StudyStatusLogBLL StudyStatusLogBLL => Get<StudyStatusLogBLL>();
     }
 }

@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using Ixralia.Common;
+using Ixralia.DAL.Base;
+using Ixralia.Model.BO;
+using Ixralia.Model.TO;
+using Ixralia.Model.VO.Progress;
+using Newtonsoft.Json.Linq;
+
+namespace Ixralia.BLL.Form.FormLogic
+{
+    /// <summary>项目文件库（Alfresco，设置 AlfrescoUrl）：项目一个文件夹，主流程每个节点一个分类文件夹</summary>
+    public static class AlfrescoStudyLibrary
+    {
+        /// <summary>The id of the folder of that name under the parent, made when missing</summary>
+        private static string Folder(string parentId, string name)
+        {
+            var result = ServiceClient.Send<JObject>("POST", Config.Setting("AlfrescoUrl") + "/nodes/children?parentId=" + Uri.EscapeDataString(parentId), null, new { name, nodeType = "cm:folder" });
+            if (result.SubCode != SubCode.Success)
+                throw new InvalidOperationException("Alfresco: " + result.Message);
+            return (string)result.Body["entry"]["id"];
+        }
+
+        /// <summary>Makes the study's folder and its file categories and keeps their node ids</summary>
+        public static bool InitStudyFileCategory(BaseBO bo)
+        {
+            string name = ProgressSql.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo);
+            if (name == null)
+                return false;
+            string root = Folder("-root-", name + " (" + bo.StudyId + ")");
+            var dal = new BaseDAL<StudyFileCategoryVO>();
+            var old = ProgressSql.Query<StudyFileCategoryVO>("SELECT * FROM StudyFileCategory WHERE StudyId = @StudyId", bo);
+            foreach (var node in ProgressBLL.Nodes(bo.StudyId, "", 0, ""))
+                dal.Save(new StudyFileCategoryVO
+                {
+                    Id = old.FirstOrDefault(c => c.ProgressId == node.Id)?.Id ?? Guid.NewGuid().ToString(),
+                    StudyId = bo.StudyId, ProgressId = node.Id, Name = node.Name, NodeId = Folder(root, node.Name)
+                });
+            return true;
+        }
+    }
+}
