@@ -9,6 +9,7 @@ its state as JSON files in the state dir, so it survives restarts:
   /iam   cloud IAM: sign-in tokens, users (users.json + registered ones), PIN, password
   /file  cloud file service: upload tokens, uploads (bytes in state/files), previews
   /igcp  IGCP/GBase platform: site users in IGCP's own format
+  /alfresco  Alfresco document library: folders (alfresco.json) with their node ids
 """
 import argparse, json, os, secrets, threading, uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -208,6 +209,33 @@ def igcp_site_users(req):
             for u in iam_users() if site and u.get('TenantId') == site]
 
 
+# ---- /alfresco: Alfresco document library (folders in alfresco.json, node id -> folder) ----
+
+def alf_entry(node):
+    return {'entry': dict(node, isFolder=True)}
+
+
+def alf_children(req):
+    parent = req.query().get('parentId', '-root-')
+    nodes = load('alfresco.json', {})
+    if req.command == 'GET':
+        return {'list': {'entries': [alf_entry(n) for n in nodes.values() if n['parentId'] == parent]}}
+    name = str(req.json().get('name') or '').strip()
+    if not name:
+        raise Reply(400, 'name is required')
+    if parent != '-root-' and parent not in nodes:
+        raise Reply(404, 'no such node: ' + parent)
+    with LOCK:
+        nodes = load('alfresco.json', {})
+        node = next((n for n in nodes.values() if n['parentId'] == parent and n['name'] == name), None)
+        if not node:
+            node = {'id': str(uuid.uuid4()), 'name': name, 'parentId': parent,
+                    'nodeType': req.json().get('nodeType', 'cm:folder')}
+            nodes[node['id']] = node
+            save('alfresco.json', nodes)
+    return alf_entry(node)
+
+
 # prefix -> {(method, rest of path): handler(req) -> JSON-able, or bytes for raw data}
 PARTS = {
     '/iam': {('POST', '/token'): iam_token, ('GET', '/user'): iam_user,
@@ -218,6 +246,7 @@ PARTS = {
     '/file': {('POST', '/token'): file_token, ('POST', '/upload'): file_upload,
               ('GET', '/files'): file_list, ('GET', '/preview'): file_preview},
     '/igcp': {('GET', '/site/users'): igcp_site_users},
+    '/alfresco': {('GET', '/nodes/children'): alf_children, ('POST', '/nodes/children'): alf_children},
 }
 
 
