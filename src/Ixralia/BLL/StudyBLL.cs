@@ -3,6 +3,10 @@ using System.Linq;
 using Dapper;
 using Ixralia.DAL;
 using Ixralia.Model.BO;
+using Ixralia.Model.BO.Progress;
+using Ixralia.Model.BO.Report;
+using Ixralia.Model.Enum;
+using Ixralia.Model.VO.Report;
 using Ixralia.Model.VO;
 
 namespace Ixralia.BLL
@@ -20,6 +24,23 @@ namespace Ixralia.BLL
                 studies.ForEach(s => s.HospitalList = hospitals.Where(h => h.StudyId == s.Id).ToList());
                 return studies;
             }
+        }
+        /// <summary>When the study's status, progress and tasks last changed</summary>
+        public FTimeStampVO GetFTimeStamp(string studyId)
+        {
+            return ProgressSql.Query<FTimeStampVO>("SELECT @studyId StudyId, (SELECT MAX(CreateTime) FROM StudyStatusLog WHERE StudyId = @studyId) StatusTime, " +
+                "(SELECT MAX(CreateTime) FROM ProgressRunningHistory WHERE StudyId = @studyId) ProgressTime, (SELECT MAX(CreateTime) FROM Task WHERE StudyId = @studyId) TaskTime", new { studyId }).First();
+        }
+
+        /// <summary>Pauses a running study, else starts it; the change is logged</summary>
+        public bool FlipStudyStatus(StudyStatusFlipBO bo)
+        {
+            var status = ProgressSql.Query<StudyStatus?>("SELECT IFNULL(Status, 0) FROM Study WHERE Id = @StudyId", bo).FirstOrDefault();
+            if (status == null)
+                return false;
+            var to = status == StudyStatus.Running ? StudyStatus.Paused : StudyStatus.Running;
+            ProgressSql.Execute("UPDATE Study SET Status = @to WHERE Id = @StudyId", new { to = (int)to, bo.StudyId });
+            return new StudyStatusLogBLL().GetStudyStatusLog(new StudyStatusLogBo { StudyId = bo.StudyId, Status = to, Remark = bo.Remark, Online = bo.Online });
         }
     }
 

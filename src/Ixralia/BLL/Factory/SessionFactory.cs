@@ -40,5 +40,8 @@ namespace Ixralia.BLL.Factory
         public ProgressDebugLogBLL ProgressDebugLogBLL => Get<ProgressDebugLogBLL>();
         public DynamicProgressBLL DynamicProgressBLL => Get<DynamicProgressBLL>();
         public StudyStatusLogBLL StudyStatusLogBLL => Get<StudyStatusLogBLL>();
+        public MilepostBLL MilepostBLL => Get<MilepostBLL>();
+        public TaskCoreBLL TaskCoreBLL => Get<TaskCoreBLL>();
+        public StudyHistoryBLL StudyHistoryBLL => Get<StudyHistoryBLL>();
     }
 }

@@ -112,11 +112,4 @@ namespace Ixralia.Model.TO.Request.Progress
         public string DataId { get; set; }
         public string Name { get; set; }
     }
-
-    /// <summary>项目启动/暂停</summary>
-    public class StudyStatusFlipRequest
-    {
-        public string StudyId { get; set; }
-        public string Remark { get; set; }
-    }
 }

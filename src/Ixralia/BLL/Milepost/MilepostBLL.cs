@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using Ixralia.Model.BO.EntityExt;
+using Ixralia.Model.DO.Milepost;
+using Ixralia.Model.VO.Ethic;
+
+namespace Ixralia.BLL
+{
+    /// <summary>里程碑事件</summary>
+    public class MilepostBLL : BaseBLL<MilepostEventVO, MilepostEventBO>
+    {
+        public MilepostEventVO Get(MilepostEventBO bo)
+        {
+            return Get(bo.Id);
+        }
+
+        /// <summary>The events of the studies the user holds a role in, by date, paged</summary>
+        public List<MilepostEventVO> GetEventList(MilepostEventBO bo)
+        {
+            return Paged("StudyId IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId)", bo, new { bo.Online.UserId });
+        }
+
+        /// <summary>The events of the study, by date, paged</summary>
+        public List<MilepostEventVO> GetEventInfoList(MilepostEventBO bo)
+        {
+            return Paged("StudyId = @StudyId", bo, new { bo.StudyId });
+        }
+
+        private List<MilepostEventVO> Paged(string where, MilepostEventBO bo, object args)
+        {
+            var query = new Dapper.DynamicParameters(args);
+            query.Add("keyword", "%" + bo.PageInfo.Keyword + "%");
+            string sql = " FROM MilepostEvent WHERE " + where + " AND Name LIKE @keyword";
+            bo.PageInfo.RowCount = ProgressSql.Scalar<int>("SELECT COUNT(*)" + sql, query);
+            if (bo.PageInfo.PageSize > 0)
+            {
+                sql += " ORDER BY EventDate, rowid LIMIT @size OFFSET @skip";
+                query.Add("size", bo.PageInfo.PageSize);
+                query.Add("skip", (System.Math.Max(bo.PageInfo.PageIndex, 1) - 1) * bo.PageInfo.PageSize);
+            }
+            else
+                sql += " ORDER BY EventDate, rowid";
+            return ProgressSql.Query<MilepostEventVO>("SELECT *" + sql, query);
+        }
+
+        public List<MilepostDateVO> GetEventDateList(List<string> studyIds)
+        {
+            return ProgressSql.Query<MilepostDateVO>("SELECT StudyId, Id EventId, Name, EventDate, Status FROM MilepostEvent WHERE StudyId IN @ids ORDER BY StudyId, EventDate", new { ids = studyIds ?? new List<string>() });
+        }
+    }
+}

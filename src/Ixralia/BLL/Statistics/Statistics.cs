@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ixralia.Model.BO;
+using Ixralia.Model.BO.Statistics;
+using Ixralia.Model.Enum;
+using Ixralia.Model.VO.Flow;
+using Ixralia.Model.VO.Statistics;
+
+namespace Ixralia.BLL.Statistics
+{
+    /// <summary>首页项目概况：调用者参与的项目</summary>
+    public static class StudySumary
+    {
+        public static StudySumaryVO GetData(StudySumaryBO bo)
+        {
+            return ProgressSql.Query<StudySumaryVO>(
+                "WITH s AS (SELECT * FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) AND (IFNULL(@Department, '') = '' OR Department = @Department)), " +
+                "p AS (SELECT p.Id, IFNULL(r.Status, 0) Status FROM Progress p LEFT JOIN ProgressRunning r ON r.Id = p.Id WHERE p.StudyId IN (SELECT Id FROM s) AND IFNULL(p.MainId, '') = '') " +
+                "SELECT COUNT(*) StudyCount, IFNULL(SUM(Status = 1), 0) RunningCount, IFNULL(SUM(Status = 2), 0) PausedCount, IFNULL(SUM(Status = 3), 0) FinishedCount, " +
+                "(SELECT COUNT(*) FROM p) ProgressCount, (SELECT COUNT(*) FROM p WHERE Status = 2) DoneProgressCount FROM s",
+                new { bo.Online.UserId, bo.Department }).First();
+        }
+    }
+
+    /// <summary>项目进展情况：各阶段的项目数</summary>
+    public static class StudyProgressSumary
+    {
+        public static List<IdNameCommonVO> GetData()
+        {
+            var counts = ProgressSql.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study GROUP BY IFNULL(Stage, 0)");
+            return Enum.GetValues(typeof(ProgressStage)).Cast<ProgressStage>().Select(s => new IdNameCommonVO
+            {
+                Id = ((int)s).ToString(), Name = s.ToString(), Count = counts.FirstOrDefault(c => c.Id == ((int)s).ToString())?.Count ?? 0
+            }).ToList();
+        }
+    }
+
+    /// <summary>各科室的项目数</summary>
+    public static class StudyDepartmentSumary
+    {
+        public static List<StudyDepartmentSumaryVO> GetData(StudySumaryBO bo)
+        {
+            return ProgressSql.Query<StudyDepartmentSumaryVO>("SELECT IFNULL(Department, '') Department, COUNT(*) StudyCount, IFNULL(SUM(Status = 1), 0) RunningCount, IFNULL(SUM(Status = 3), 0) FinishedCount " +
+                "FROM Study WHERE IFNULL(@Department, '') = '' OR Department = @Department GROUP BY IFNULL(Department, '') ORDER BY Department", new { bo.Department });
+        }
+    }
+
+    /// <summary>节点完成情况：每个角色负责的节点及其中已完成的</summary>
+    public static class ProgressRoleSumary
+    {
+        public static List<ProgressRoleSumaryVO> GetData()
+        {
+            var done = new HashSet<string>(ProgressSql.Query<string>("SELECT Id FROM ProgressRunning WHERE Status = 2"));
+            var roles = ProgressSql.Query<Model.VO.RoleVO>("SELECT * FROM Role").ToDictionary(r => r.Id, r => r.Name);
+            return ProgressSql.Query<Model.VO.Role.ProgressRoleVO>("SELECT pr.* FROM ProgressRole pr JOIN Study s ON s.Id = pr.StudyId")
+                .GroupBy(r => r.RoleId).Select(g =>
+                {
+                    var ids = g.SelectMany(r => ProgressSql.Ids(r.ProgressIds)).Distinct().ToList();
+                    return new ProgressRoleSumaryVO { RoleId = g.Key, RoleName = roles.TryGetValue(g.Key ?? "", out var n) ? n : null, Total = ids.Count, Done = ids.Count(done.Contains) };
+                }).OrderBy(r => r.RoleName).ToList();
+        }
+    }
+
+    /// <summary>调用者参与项目的状态统计</summary>
+    public static class StudyProgressStatusSumary
+    {
+        public static List<IdNameCommonVO> GetData(OnlineInfo online)
+        {
+            var counts = ProgressSql.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Status, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) GROUP BY IFNULL(Status, 0)", new { online.UserId });
+            return Enum.GetValues(typeof(StudyStatus)).Cast<StudyStatus>().Select(s => new IdNameCommonVO
+            {
+                Id = ((int)s).ToString(), Name = s.ToString(), Count = counts.FirstOrDefault(c => c.Id == ((int)s).ToString())?.Count ?? 0
+            }).ToList();
+        }
+    }
+}

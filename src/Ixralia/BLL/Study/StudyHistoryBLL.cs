@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Ixralia.Common.Utility;
+using Ixralia.IBLL;
+using Ixralia.Model.BO;
+using Ixralia.Model.BO.Study;
+using Ixralia.Model.TO.Response.Role;
+using Ixralia.Model.VO.Study;
+
+namespace Ixralia.BLL
+{
+    /// <summary>历史项目：据旧系统的项目行建立、同步项目，合并账号与重复行，项目概况</summary>
+    public class StudyHistoryBLL : BaseBLL<StudyHistoryVO, BaseBO>, IStudyHistoryBLL
+    {
+        private List<StudyHistoryVO> Rows(BaseBO bo, string where)
+        {
+            return ProgressSql.Query<StudyHistoryVO>($"SELECT * FROM StudyHistory WHERE {where} ORDER BY rowid LIMIT @size OFFSET @skip",
+                new { size = bo.PageInfo.PageSize > 0 ? bo.PageInfo.PageSize : -1, skip = bo.PageInfo.PageSize > 0 ? (Math.Max(bo.PageInfo.PageIndex, 1) - 1) * bo.PageInfo.PageSize : 0 });
+        }
+
+        /// <summary>A study for each history row of the page that has none; the count made</summary>
+        public int CreateStudies(FormDataBO bo)
+        {
+            int count = 0;
+            foreach (var row in Rows(bo, "IFNULL(StudyId, '') = ''"))
+            {
+                row.StudyId = Guid.NewGuid().ToString();
+                ProgressSql.Execute("INSERT INTO Study (Id, Name, Code, Department, Status, Stage) VALUES (@StudyId, @Name, @Code, @Department, @Status, @Stage)", row);
+                count += ProgressSql.Execute("UPDATE StudyHistory SET StudyId = @StudyId WHERE Id = @Id", row);
+            }
+            return count;
+        }
+
+        /// <summary>Copies the history rows of the page onto their studies; the count updated</summary>
+        public int SynCtdms(FormDataBO bo)
+        {
+            return Rows(bo, "IFNULL(StudyId, '') <> ''").Sum(row => ProgressSql.Execute(
+                "UPDATE Study SET Name = @Name, Code = @Code, Department = @Department, Status = @Status, Stage = @Stage WHERE Id = @StudyId", row));
+        }
+
+        public StudyHistoryVO GetStudyHistoryById(string studyId)
+        {
+            return ProgressSql.Query<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE StudyId = @studyId OR Id = @studyId", new { studyId }).FirstOrDefault();
+        }
+
+        /// <summary>Gives each history row's account its role in the row's study; the count of roles given</summary>
+        public int MergeAccount()
+        {
+            var roles = ProgressSql.Query<AccountRoleResponse>("SELECT DISTINCT UserId, StudyId, RoleId FROM StudyHistory WHERE IFNULL(UserId, '') <> '' AND IFNULL(RoleId, '') <> '' AND IFNULL(StudyId, '') <> ''");
+            return roles.Sum(r => ProgressSql.Execute("INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) SELECT @Id, @UserId, @StudyId, @RoleId WHERE NOT EXISTS (SELECT 1 FROM RoleUser WHERE UserId = @UserId AND StudyId = @StudyId)",
+                new { Id = Guid.NewGuid().ToString(), r.UserId, r.StudyId, r.RoleId }));
+        }
+
+        /// <summary>Merges history rows of the same code into the first: its empty fields are taken from the others, which go; the count removed</summary>
+        public int MergeStudyHistoryData()
+        {
+            int count = 0;
+            foreach (var group in ProgressSql.Query<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE IFNULL(Code, '') <> '' ORDER BY rowid").GroupBy(r => r.Code).Where(g => g.Count() > 1))
+            {
+                var first = group.First();
+                foreach (var other in group.Skip(1))
+                {
+                    foreach (var p in typeof(StudyHistoryVO).GetProperties().Where(p => p.PropertyType == typeof(string) && string.IsNullOrEmpty((string)p.GetValue(first))))
+                        p.SetValue(first, p.GetValue(other));
+                    count += dal.Delete(other.Id);
+                }
+                dal.Save(first);
+            }
+            return count;
+        }
+
+        private List<StudyOverViewVO> OverView(StudyExportQueryBO bo)
+        {
+            return ProgressSql.Query<StudyOverViewVO>(
+                "SELECT s.Id StudyId, s.Code, s.Name, s.Department, IFNULL(s.Status, 0) Status, IFNULL(s.Stage, 0) Stage, " +
+                "(SELECT COUNT(*) FROM Progress p WHERE p.StudyId = s.Id AND IFNULL(p.MainId, '') = '') ProgressCount, " +
+                "(SELECT COUNT(*) FROM Progress p JOIN ProgressRunning r ON r.Id = p.Id WHERE p.StudyId = s.Id AND IFNULL(p.MainId, '') = '' AND r.Status = 2) DoneCount, " +
+                "(SELECT COUNT(*) FROM MilepostEvent m WHERE m.StudyId = s.Id) MilepostCount FROM Study s " +
+                "WHERE (s.Name LIKE @keyword OR s.Code LIKE @keyword) AND (IFNULL(@Department, '') = '' OR s.Department = @Department) AND (@Status IS NULL OR s.Status = @Status) ORDER BY s.rowid",
+                new { keyword = "%" + bo.Keyword + "%", bo.Department, Status = (int?)bo.Status });
+        }
+
+        public List<StudyOverViewVO> QueryStudyOverView(StudyExportQueryBO bo, ref int totalCount, int pageIndex, int pageSize)
+        {
+            var all = OverView(bo);
+            totalCount = all.Count;
+            return pageSize > 0 ? all.Skip((Math.Max(pageIndex, 1) - 1) * pageSize).Take(pageSize).ToList() : all;
+        }
+
+        /// <summary>Writes the overview to an xlsx file in the temp folder; its path</summary>
+        public string WriteExcel(StudyExportQueryBO bo)
+        {
+            var rows = OverView(bo).Select(s => (IList<object>)new object[] { s.Code, s.Name, s.Department, s.Status.ToString(), s.Stage.ToString(), s.ProgressCount, s.DoneCount, s.MilepostCount });
+            byte[] data = ExcelHelper.ToXlsx("StudyOverView", new[] { "Code", "Name", "Department", "Status", "Stage", "Progress", "Done", "Milepost" }, rows);
+            string path = Path.Combine(Path.GetTempPath(), "StudyOverView_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".xlsx");
+            File.WriteAllBytes(path, data);
+            return path;
+        }
+    }
+}

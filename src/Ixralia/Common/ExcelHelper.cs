@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.IO;
+using ClosedXML.Excel;
+
+namespace Ixralia.Common.Utility
+{
+    /// <summary>Excel files (ClosedXML)</summary>
+    public static class ExcelHelper
+    {
+        /// <summary>The bytes of an xlsx file with one sheet: the headers in row 1, then a row per item of rows</summary>
+        public static byte[] ToXlsx(string sheetName, IList<string> headers, IEnumerable<IList<object>> rows)
+        {
+            using (var book = new XLWorkbook())
+            using (var stream = new MemoryStream())
+            {
+                var sheet = book.Worksheets.Add(sheetName);
+                for (int c = 0; c < headers.Count; c++)
+                    sheet.Cell(1, c + 1).Value = headers[c];
+                int r = 2;
+                foreach (var row in rows)
+                {
+                    for (int c = 0; c < row.Count; c++)
+                        sheet.Cell(r, c + 1).Value = row[c];
+                    r++;
+                }
+                book.SaveAs(stream);
+                return stream.ToArray();
+            }
+        }
+    }
+}
