@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -23,7 +22,7 @@ namespace Ixralia.Api.Tests
 
         private static string Id(JArray list, string name) => (string)list.Single(n => (string)n["Name"] == name)["Id"];
 
-        /// <summary>Saves nodes named so in that order, then links them: each name to the names after its colon</summary>
+        /// <summary>Saves the nodes, then links each to the names after its colon</summary>
         private static JArray Chart(HttpClient c, object owner, string[] names, params string[] links)
         {
             foreach (string name in names)
@@ -147,7 +146,7 @@ namespace Ixralia.Api.Tests
         }
 
         [Fact]
-        public void NodeSettingsAreKept()
+        public void NodeSettingsAndFileFoldersAreKept()
         {
             using (var c = server.Client("admin", "Admin@123"))
             {
@@ -162,19 +161,11 @@ namespace Ixralia.Api.Tests
                 Assert.Equal("v", (string)c.Get("/api/Progress/GetProgressDebugLogItemList?ItemIds=" + log["ItemIds"])["Body"]["List"].Single()["Value"]);
                 Assert.Equal("Success", c.Get("/api/Progress/DeleteDebugLog?StudyId=" + StudyB).SubCode());
                 Assert.Empty(c.Get("/api/Progress/GetProgressDebugLogUserList?StudyId=" + StudyB)["Body"]["List"]);
-            }
-        }
 
-        [Fact]
-        public void StudyFileCategoriesAreAlfrescoFolders()
-        {
-            using (var c = server.Client("admin", "Admin@123"))
-            {
-                c.Post("/api/Progress/Save", new { StudyId = StudyB, Stage = 20, Name = "Filed node" });
                 Assert.Equal("Success", c.Get("/api/Progress/InitStudyFile?studyId=" + StudyB).SubCode());
                 var folders = JObject.Parse(File.ReadAllText(Path.Combine(server.StubState, "alfresco.json"))).Properties().Select(p => p.Value).ToList();
                 var study = folders.Single(f => ((string)f["name"]).Contains(StudyB));
-                Assert.Contains(folders, f => (string)f["name"] == "Filed node" && (string)f["parentId"] == (string)study["id"]);
+                Assert.Contains(folders, f => (string)f["name"] == "Settings node" && (string)f["parentId"] == (string)study["id"]);
             }
         }
     }

@@ -7,7 +7,7 @@ namespace Ixralia.Common.Utility
     /// <summary>Excel files (ClosedXML)</summary>
     public static class ExcelHelper
     {
-        /// <summary>The bytes of an xlsx file with one sheet: the headers in row 1, then a row per item of rows</summary>
+        /// <summary>An xlsx file: the headers, then the rows</summary>
         public static byte[] ToXlsx(string sheetName, IList<string> headers, IEnumerable<IList<object>> rows)
         {
             using (var book = new XLWorkbook())

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using Ixralia.Model.BO.EntityExt;
+using Ixralia.Model.BO.Util;
 using Ixralia.Model.DO.Milepost;
 using Ixralia.Model.VO.Ethic;
 
@@ -27,19 +29,8 @@ namespace Ixralia.BLL
 
         private List<MilepostEventVO> Paged(string where, MilepostEventBO bo, object args)
         {
-            var query = new Dapper.DynamicParameters(args);
-            query.Add("keyword", "%" + bo.PageInfo.Keyword + "%");
-            string sql = " FROM MilepostEvent WHERE " + where + " AND Name LIKE @keyword";
-            bo.PageInfo.RowCount = ProgressSql.Scalar<int>("SELECT COUNT(*)" + sql, query);
-            if (bo.PageInfo.PageSize > 0)
-            {
-                sql += " ORDER BY EventDate, rowid LIMIT @size OFFSET @skip";
-                query.Add("size", bo.PageInfo.PageSize);
-                query.Add("skip", (System.Math.Max(bo.PageInfo.PageIndex, 1) - 1) * bo.PageInfo.PageSize);
-            }
-            else
-                sql += " ORDER BY EventDate, rowid";
-            return ProgressSql.Query<MilepostEventVO>("SELECT *" + sql, query);
+            return ProgressSql.Query<MilepostEventVO>("SELECT * FROM MilepostEvent WHERE " + where + " ORDER BY EventDate, rowid", args)
+                .Where(e => (e.Name ?? "").Contains(bo.PageInfo.Keyword ?? "")).Page(bo.PageInfo);
         }
 
         public List<MilepostDateVO> GetEventDateList(List<string> studyIds)

@@ -9,10 +9,10 @@ using Newtonsoft.Json.Linq;
 
 namespace Ixralia.BLL.Form.FormLogic
 {
-    /// <summary>项目文件库（Alfresco，设置 AlfrescoUrl）：项目一个文件夹，主流程每个节点一个分类文件夹</summary>
+    /// <summary>项目文件库（Alfresco）：项目一个文件夹，每节点一个分类</summary>
     public static class AlfrescoStudyLibrary
     {
-        /// <summary>The id of the folder of that name under the parent, made when missing</summary>
+        /// <summary>The folder under the parent, made when missing</summary>
         private static string Folder(string parentId, string name)
         {
             var result = ServiceClient.Send<JObject>("POST", Config.Setting("AlfrescoUrl") + "/nodes/children?parentId=" + Uri.EscapeDataString(parentId), null, new { name, nodeType = "cm:folder" });
@@ -21,7 +21,7 @@ namespace Ixralia.BLL.Form.FormLogic
             return (string)result.Body["entry"]["id"];
         }
 
-        /// <summary>Makes the study's folder and its file categories and keeps their node ids</summary>
+        /// <summary>Makes the study's folders, keeping their node ids</summary>
         public static bool InitStudyFileCategory(BaseBO bo)
         {
             string name = ProgressSql.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo);

@@ -36,7 +36,7 @@ namespace Ixralia.BLL
                 .Select(f => new DataEntryVO { Value = f, Text = f }).ToList();
         }
 
-        /// <summary>The nodes of the BO's study (of its template when StudyId is empty), stage (all when 0) and MainId, in order</summary>
+        /// <summary>The nodes of a study (of the template when studyId is empty), stage (0: all) and MainId</summary>
         internal static List<ProgressPavedVO> Nodes(string studyId, string templateId, ProgressStage stage, string mainId)
         {
             return ProgressSql.Query<ProgressPavedVO>(
@@ -65,7 +65,7 @@ namespace Ixralia.BLL
                 "UPDATE Progress SET NodeType = @NodeType, ChildId = @ChildId, X = @X, Y = @Y, Width = @Width, Height = @Height WHERE Id = @NodeId", n)) > 0;
         }
 
-        /// <summary>Orders the nodes along their links: Step is 1 for nodes no link leads to, else one more than the latest node before</summary>
+        /// <summary>Orders the nodes along their links; Step is one more than the latest node before</summary>
         internal static List<FlowChartNodeVO> Order(List<ProgressPavedVO> nodes)
         {
             var ids = new HashSet<string>(nodes.Select(n => n.Id));
@@ -91,7 +91,7 @@ namespace Ixralia.BLL
             return result;
         }
 
-        /// <summary>Computes and stores the flow chart of each stage of the study's main flow</summary>
+        /// <summary>Computes and stores the study's flow chart</summary>
         public bool CalculateFlowChart(string studyId)
         {
             var nodes = Nodes(studyId, "", 0, "");
@@ -106,7 +106,7 @@ namespace Ixralia.BLL
             return ProgressSql.Query<FlowChartNodeVO>("SELECT * FROM FlowChart WHERE StudyId = @studyId AND Stage = @stage ORDER BY SortIndex", new { studyId, stage = (int)stage });
         }
 
-        /// <summary>Saves the nodes a role is responsible for in a study (one row per role and study)</summary>
+        /// <summary>Saves the nodes a role is responsible for in a study</summary>
         public bool SaveProgressRole(ProgressRoleSaveBO bo)
         {
             var row = GetProgressRole(bo.RoleId, bo.StudyId ?? "");
@@ -119,7 +119,7 @@ namespace Ixralia.BLL
             return ProgressSql.Query<ProgressRoleVO>("SELECT * FROM ProgressRole WHERE RoleId = @roleId AND StudyId = @studyId", new { roleId, studyId }).FirstOrDefault();
         }
 
-        /// <summary>Copies nodes with new ids, their parent and link ids turned to the copies; adjust sets the rest</summary>
+        /// <summary>Copies nodes with new ids, links turned to the copies</summary>
         internal Dictionary<string, string> CopyNodes(IEnumerable<ProgressVO> nodes, Action<ProgressVO> adjust)
         {
             var list = nodes.ToList();
@@ -136,7 +136,7 @@ namespace Ixralia.BLL
             return map;
         }
 
-        /// <summary>Gives the study the template's nodes of the stage (replacing the ones it had) and the template's reminders</summary>
+        /// <summary>Gives the study the template's nodes of the stage</summary>
         public bool InitProgress(ProgressBO bo)
         {
             var template = new ProgressTemplateBLL().Get(bo.ProgressTemplateId);
@@ -148,21 +148,12 @@ namespace Ixralia.BLL
                 return false;
             foreach (var old in Nodes(bo.StudyId, "", stage, bo.MainId))
                 Delete(old.Id);
-            var map = CopyNodes(source, n => { n.StudyId = bo.StudyId; n.MainId = bo.MainId ?? ""; });
-            ProgressSql.Execute("DELETE FROM ProgressRemind WHERE StudyId = @StudyId AND Stage = @stage", new { bo.StudyId, stage });
-            foreach (var remind in ProgressSql.Query<ProgressRemindVO>("SELECT * FROM ProgressRemind WHERE StudyId = '' AND ProgressTemplateId = @Id AND Stage = @stage", new { template.Id, stage }))
-            {
-                remind.Id = Guid.NewGuid().ToString();
-                remind.StudyId = bo.StudyId;
-                remind.ProgressTemplateId = "";
-                remind.ProgressId = remind.ProgressId != null && map.ContainsKey(remind.ProgressId) ? map[remind.ProgressId] : remind.ProgressId;
-                new DAL.Base.BaseDAL<ProgressRemindVO>().Save(remind);
-            }
+            CopyNodes(source, n => { n.StudyId = bo.StudyId; n.MainId = bo.MainId ?? ""; });
             ProgressSql.Execute("UPDATE Study SET Stage = @stage WHERE Id = @StudyId", new { stage, bo.StudyId });
             return true;
         }
 
-        /// <summary>Copies a node, with the nodes under it when withChildren, into studyId and mainId (the node's own when empty)</summary>
+        /// <summary>Copies a node (with the nodes under it when withChildren)</summary>
         public bool ProgressCopy(string progressId, OnlineInfo online, ref string msg, string studyId, bool withChildren, string mainId)
         {
             var node = Get(progressId);
@@ -186,7 +177,7 @@ namespace Ixralia.BLL
             return true;
         }
 
-        /// <summary>The stage's ethics node (Flag "Ethic") of the study; added after the stage's last node when missing</summary>
+        /// <summary>The stage's ethics node (Flag Ethic), added when missing</summary>
         public ProgressAddStudyEthic AddStudyEthic(string studyId, ProgressStage stage)
         {
             var nodes = Nodes(studyId, "", stage, "");
@@ -196,9 +187,6 @@ namespace Ixralia.BLL
             {
                 var bo = new ProgressBO { StudyId = studyId, Stage = stage, Name = "伦理审查", Flag = "Ethic", Days = 30, SortIndex = nodes.Select(n => n.SortIndex).DefaultIfEmpty(0).Max() + 1, ParentId = "" };
                 Save(bo);
-                var last = Order(nodes).LastOrDefault();
-                if (last != null)
-                    ProgressSql.Execute("UPDATE Progress SET ChildId = TRIM(IFNULL(ChildId, '') || ',' || @Id, ',') WHERE Id = @ProgressId", new { bo.Id, last.ProgressId });
                 ethic = new ProgressPavedVO { Id = bo.Id, Name = bo.Name };
             }
             result.ProgressId = ethic.Id;
@@ -206,7 +194,7 @@ namespace Ixralia.BLL
             return result;
         }
 
-        /// <summary>The sub-progress of the dynamic node for the data; made from the node's child nodes (and started) when missing</summary>
+        /// <summary>The sub-progress of the dynamic node for the data, made from its child nodes when missing</summary>
         public SubProgressVO CheckAndInitSubProgress(CheckAndInitSubProgressBO bo)
         {
             var sub = CheckAndGetSubProgress(bo);
@@ -239,7 +227,7 @@ namespace Ixralia.BLL
             return true;
         }
 
-        /// <summary>Running nodes reminders are due for become personal reminders of the users of the responsible roles, once each</summary>
+        /// <summary>Due reminders of running nodes become reminders of the responsible users</summary>
         public bool GetProgressInfos()
         {
             var due = ProgressSql.Query<ProgressRemindVO>(
@@ -253,7 +241,7 @@ namespace Ixralia.BLL
             return true;
         }
 
-        /// <summary>Running nodes that are due or overdue become tasks of their responsible roles, once each</summary>
+        /// <summary>Due running nodes become tasks of their responsible roles</summary>
         public bool GetTaskInfos()
         {
             var due = ProgressSql.Query<ProgressInfoVO>("SELECT p.*, r.DueDate FROM Progress p JOIN ProgressRunning r ON r.Id = p.Id WHERE r.Status = 1 AND julianday(r.DueDate) <= julianday(@now)", new { now = DateTime.Now });

@@ -83,7 +83,7 @@ namespace Ixralia.BLL
             return base.Save(bo);
         }
 
-        /// <summary>The study's reminders, or the template's when studyId is empty; of the stage unless it is 0</summary>
+        /// <summary>The study's reminders, or the template's when studyId is empty</summary>
         public List<ProgressRemindVO> GetList(string studyId, string templateId, ProgressStage stage)
         {
             return ProgressSql.Query<ProgressRemindVO>("SELECT * FROM ProgressRemind WHERE StudyId = @studyId AND (@studyId <> '' OR ProgressTemplateId = @templateId) AND (@stage = 0 OR Stage = @stage) ORDER BY rowid",
@@ -160,7 +160,7 @@ namespace Ixralia.BLL
     /// <summary>动态子项目</summary>
     public class DynamicProgressBLL : BaseBLL<DynamicProgressVO, BaseBO>
     {
-        /// <summary>The sub-progresses of the dynamic node, with their nodes when withNodes</summary>
+        /// <summary>The sub-progresses of the dynamic node</summary>
         public List<DynamicProgressVO> List(string dynamicId, bool withNodes)
         {
             var list = ProgressSql.Query<SubProgressVO>("SELECT * FROM DynamicProgress WHERE DynamicId = @dynamicId ORDER BY rowid", new { dynamicId });

@@ -9,13 +9,13 @@ using Ixralia.Model.VO.Progress;
 namespace Ixralia.BLL
 {
     /// <summary>
-    /// 流程运行：每个节点一行运行状态（Waiting, Running, Done），前进、后退、撤销各留历史
+    /// 流程运行：每节点一行运行状态，每步留历史
     /// </summary>
     public class ProgressRunningBLL : BaseBLL<ProgressRunningVO, BaseBO>
     {
         private readonly BaseDAL<ProgressRunningHistoryVO> history = new BaseDAL<ProgressRunningHistoryVO>();
 
-        /// <summary>Starts the study's flow of the stage (and MainId): nodes no link leads to run, the rest wait</summary>
+        /// <summary>Starts the flow: nodes no link leads to run, the rest wait</summary>
         public bool InitRunning(ProgressBO bo)
         {
             var nodes = ProgressBLL.Nodes(bo.StudyId, "", bo.Stage, bo.MainId);
@@ -67,7 +67,7 @@ namespace Ixralia.BLL
             return node == null ? null : new Flow { Node = node, Nodes = ProgressBLL.Nodes(node.StudyId, "", node.Stage, node.MainId) };
         }
 
-        /// <summary>Finishes the running node; each next node whose nodes before are all done starts</summary>
+        /// <summary>Finishes the running node; next nodes ready start</summary>
         public bool NextProgress(ProgressBO bo)
         {
             var flow = Load(bo.Id);
@@ -81,7 +81,7 @@ namespace Ixralia.BLL
             return true;
         }
 
-        /// <summary>Sends the running node back: it waits, and the done nodes before it run again (their other running next nodes wait)</summary>
+        /// <summary>Sends the running node back: the done nodes before it run again</summary>
         public bool PrevProgress(ProgressBO bo)
         {
             var flow = Load(bo.Id);
@@ -97,7 +97,7 @@ namespace Ixralia.BLL
             return true;
         }
 
-        /// <summary>Takes back the finishing of a done node whose next nodes are not done: it runs again, they wait</summary>
+        /// <summary>Takes back the finishing of a done node</summary>
         public bool RevokeProgress(ProgressBO bo)
         {
             var flow = Load(bo.Id);
@@ -117,7 +117,7 @@ namespace Ixralia.BLL
             return info;
         }
 
-        /// <summary>The nodes the caller's current role is responsible for in the study</summary>
+        /// <summary>The nodes the caller's role is responsible for</summary>
         private static List<string> Responsible(string studyId, OnlineInfo online)
         {
             return ProgressSql.Ids(new ProgressBLL().GetProgressRole(online?.Role?.CurrentRoleId, studyId)?.ProgressIds);
@@ -128,24 +128,19 @@ namespace Ixralia.BLL
             return ProgressSql.Query<ProgressRunningHistoryVO>("SELECT * FROM ProgressRunningHistory WHERE ProgressId = @Id ORDER BY rowid DESC", bo);
         }
 
-        /// <summary>The study (root) with its nodes of the stage and MainId under it by ParentId, marked where the current role is responsible</summary>
+        /// <summary>The study with its nodes under it by ParentId, marked where the current role is responsible</summary>
         public ProgressRunningTreeVO GetRunningTree(ProgressBO bo)
         {
             var nodes = ProgressBLL.Nodes(bo.StudyId, "", bo.Stage, bo.MainId);
             var mine = Responsible(bo.StudyId, bo.Online);
             var tree = nodes.ToDictionary(n => n.Id, n => new ProgressRunningTreeVO { Id = n.Id, Name = n.Name, Status = n.Status, IsResponsible = mine.Contains(n.Id) });
-            var root = new ProgressRunningTreeVO
-            {
-                Id = bo.StudyId,
-                Name = ProgressSql.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo),
-                Status = nodes.Count > 0 && nodes.All(n => n.Status == ProgressStatus.Done) ? ProgressStatus.Done : nodes.Any(n => n.Status != ProgressStatus.Waiting) ? ProgressStatus.Running : ProgressStatus.Waiting
-            };
+            var root = new ProgressRunningTreeVO { Id = bo.StudyId, Name = ProgressSql.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo) };
             foreach (var n in nodes)
                 (n.ParentId != null && tree.ContainsKey(n.ParentId) ? tree[n.ParentId] : root).Children.Add(tree[n.Id]);
             return root;
         }
 
-        /// <summary>Per study: its main-flow nodes, how many run, are done and run past their due date</summary>
+        /// <summary>Per study: nodes running, done and overdue</summary>
         public List<ProgessCountViewListVO> StatisticView()
         {
             return ProgressSql.Query<ProgessCountViewListVO>(

@@ -28,10 +28,15 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<IdNameCommonVO> GetData()
         {
-            var counts = ProgressSql.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study GROUP BY IFNULL(Stage, 0)");
-            return Enum.GetValues(typeof(ProgressStage)).Cast<ProgressStage>().Select(s => new IdNameCommonVO
+            return ByCode<ProgressStage>(ProgressSql.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study GROUP BY IFNULL(Stage, 0)"));
+        }
+
+        /// <summary>A count per value of the enum</summary>
+        internal static List<IdNameCommonVO> ByCode<T>(List<IdNameCommonVO> counts)
+        {
+            return Enum.GetValues(typeof(T)).Cast<object>().Select(v => new IdNameCommonVO
             {
-                Id = ((int)s).ToString(), Name = s.ToString(), Count = counts.FirstOrDefault(c => c.Id == ((int)s).ToString())?.Count ?? 0
+                Id = ((int)v).ToString(), Name = v.ToString(), Count = counts.FirstOrDefault(c => c.Id == ((int)v).ToString())?.Count ?? 0
             }).ToList();
         }
     }
@@ -67,11 +72,8 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<IdNameCommonVO> GetData(OnlineInfo online)
         {
-            var counts = ProgressSql.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Status, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) GROUP BY IFNULL(Status, 0)", new { online.UserId });
-            return Enum.GetValues(typeof(StudyStatus)).Cast<StudyStatus>().Select(s => new IdNameCommonVO
-            {
-                Id = ((int)s).ToString(), Name = s.ToString(), Count = counts.FirstOrDefault(c => c.Id == ((int)s).ToString())?.Count ?? 0
-            }).ToList();
+            return StudyProgressSumary.ByCode<StudyStatus>(ProgressSql.Query<IdNameCommonVO>(
+                "SELECT CAST(IFNULL(Status, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) GROUP BY IFNULL(Status, 0)", new { online.UserId }));
         }
     }
 }

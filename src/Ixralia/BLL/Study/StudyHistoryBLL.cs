@@ -6,12 +6,13 @@ using Ixralia.Common.Utility;
 using Ixralia.IBLL;
 using Ixralia.Model.BO;
 using Ixralia.Model.BO.Study;
+using Ixralia.Model.BO.Util;
 using Ixralia.Model.TO.Response.Role;
 using Ixralia.Model.VO.Study;
 
 namespace Ixralia.BLL
 {
-    /// <summary>历史项目：据旧系统的项目行建立、同步项目，合并账号与重复行，项目概况</summary>
+    /// <summary>历史项目与项目概况</summary>
     public class StudyHistoryBLL : BaseBLL<StudyHistoryVO, BaseBO>, IStudyHistoryBLL
     {
         private List<StudyHistoryVO> Rows(BaseBO bo, string where)
@@ -20,7 +21,7 @@ namespace Ixralia.BLL
                 new { size = bo.PageInfo.PageSize > 0 ? bo.PageInfo.PageSize : -1, skip = bo.PageInfo.PageSize > 0 ? (Math.Max(bo.PageInfo.PageIndex, 1) - 1) * bo.PageInfo.PageSize : 0 });
         }
 
-        /// <summary>A study for each history row of the page that has none; the count made</summary>
+        /// <summary>A study per row of the page that has none</summary>
         public int CreateStudies(FormDataBO bo)
         {
             int count = 0;
@@ -33,7 +34,7 @@ namespace Ixralia.BLL
             return count;
         }
 
-        /// <summary>Copies the history rows of the page onto their studies; the count updated</summary>
+        /// <summary>Copies the rows of the page onto their studies</summary>
         public int SynCtdms(FormDataBO bo)
         {
             return Rows(bo, "IFNULL(StudyId, '') <> ''").Sum(row => ProgressSql.Execute(
@@ -45,7 +46,7 @@ namespace Ixralia.BLL
             return ProgressSql.Query<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE StudyId = @studyId OR Id = @studyId", new { studyId }).FirstOrDefault();
         }
 
-        /// <summary>Gives each history row's account its role in the row's study; the count of roles given</summary>
+        /// <summary>Gives the rows' accounts their roles; the count given</summary>
         public int MergeAccount()
         {
             var roles = ProgressSql.Query<AccountRoleResponse>("SELECT DISTINCT UserId, StudyId, RoleId FROM StudyHistory WHERE IFNULL(UserId, '') <> '' AND IFNULL(RoleId, '') <> '' AND IFNULL(StudyId, '') <> ''");
@@ -53,7 +54,7 @@ namespace Ixralia.BLL
                 new { Id = Guid.NewGuid().ToString(), r.UserId, r.StudyId, r.RoleId }));
         }
 
-        /// <summary>Merges history rows of the same code into the first: its empty fields are taken from the others, which go; the count removed</summary>
+        /// <summary>Merges rows of one code into the first; the count removed</summary>
         public int MergeStudyHistoryData()
         {
             int count = 0;
@@ -84,9 +85,10 @@ namespace Ixralia.BLL
 
         public List<StudyOverViewVO> QueryStudyOverView(StudyExportQueryBO bo, ref int totalCount, int pageIndex, int pageSize)
         {
-            var all = OverView(bo);
-            totalCount = all.Count;
-            return pageSize > 0 ? all.Skip((Math.Max(pageIndex, 1) - 1) * pageSize).Take(pageSize).ToList() : all;
+            var page = new PageInfo { PageIndex = pageIndex, PageSize = pageSize };
+            var list = OverView(bo).Page(page);
+            totalCount = page.RowCount;
+            return list;
         }
 
         /// <summary>Writes the overview to an xlsx file in the temp folder; its path</summary>

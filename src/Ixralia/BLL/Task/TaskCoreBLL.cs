@@ -8,10 +8,10 @@ using Ixralia.Model.VO.Task;
 
 namespace Ixralia.BLL
 {
-    /// <summary>任务（ProgressBLL.GetTaskInfos 生成）与个人提醒（GetProgressInfos 生成）</summary>
+    /// <summary>任务与个人提醒</summary>
     public class TaskCoreBLL : ITaskCoreBLL
     {
-        /// <summary>The study's tasks of the caller's current role (and of no role), newest first, paged</summary>
+        /// <summary>The study's tasks of the caller's role, paged</summary>
         public List<TaskVo> GetTaskList(TaskBo bo)
         {
             return ProgressSql.Query<TaskVo>("SELECT * FROM Task WHERE StudyId = @StudyId AND (RoleId = '' OR RoleId = @RoleId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",

@@ -3,7 +3,7 @@ using Ixralia.Model.Enum;
 
 namespace Ixralia.Model.VO.Study
 {
-    /// <summary>历史项目（旧系统导入的项目行，StudyId 为据此建立的项目）</summary>
+    /// <summary>历史项目</summary>
     public class StudyHistoryVO
     {
         public string Id { get; set; }
@@ -37,7 +37,7 @@ namespace Ixralia.Model.VO.Study
 
 namespace Ixralia.Model.VO.Report
 {
-    /// <summary>项目各类数据的最后变化时间，供拉取方判断是否需要拉取</summary>
+    /// <summary>项目数据的最后变化时间</summary>
     public class FTimeStampVO
     {
         public string StudyId { get; set; }

@@ -7,7 +7,7 @@ namespace Ixralia.Model.BO.Util
     /// <summary>Paging of a list read in full</summary>
     public static class PageUtil
     {
-        /// <summary>The page of the list that page asks for (all when PageSize &lt;= 0); page.RowCount gets the full count</summary>
+        /// <summary>The page of the list; page.RowCount gets the full count</summary>
         public static List<T> Page<T>(this IEnumerable<T> list, PageInfo page)
         {
             var all = list.ToList();

@@ -4,7 +4,7 @@ using Ixralia.Model.Enum;
 
 namespace Ixralia.Model.VO.Progress
 {
-    /// <summary>进度节点（项目的或模板的，StudyId 为空时属于模板）</summary>
+    /// <summary>进度节点（StudyId 为空时属于模板）</summary>
     public class ProgressVO
     {
         public string Id { get; set; }
@@ -77,11 +77,9 @@ namespace Ixralia.Model.VO.Progress
     }
 
     /// <summary>节点运行信息</summary>
-    public class ProgressInfoVO : ProgressVO
+    public class ProgressInfoVO : ProgressPavedVO
     {
-        public ProgressStatus Status { get; set; }
         public DateTime? StartTime { get; set; }
-        public DateTime? DueDate { get; set; }
         public DateTime? FinishTime { get; set; }
         /// <summary>当前角色是否为责任者</summary>
         public bool IsResponsible { get; set; }
@@ -226,7 +224,7 @@ namespace Ixralia.Model.VO.Progress
         public bool IsNew { get; set; }
     }
 
-    /// <summary>动态子项目：DynamicId 为动态节点Id，其节点的 MainId 为本行Id</summary>
+    /// <summary>动态子项目</summary>
     public class DynamicProgressVO
     {
         public string Id { get; set; }
