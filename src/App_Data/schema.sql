@@ -29,3 +29,41 @@ INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000001', 'SendEt
 INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000002', 'SendEthicsClerkEmail', '伦理审查通知秘书', '伦理审查待处理', '您好，有新的伦理审查申请待处理，请登录系统查看。', 1);
 
 CREATE TABLE ImHistory (Id TEXT PRIMARY KEY, FromUserId TEXT, ToUserId TEXT, Content TEXT, MessageType INTEGER, CreateTime DATETIME);
+
+-- Form designer and translations
+CREATE TABLE Module (Id TEXT PRIMARY KEY, ParentId TEXT, Name TEXT, Text TEXT, Flag TEXT, SortIndex INTEGER, ReportType INTEGER);
+CREATE TABLE ModuleVersion (Id TEXT PRIMARY KEY, ModuleId TEXT, Name TEXT, Remark TEXT, SortIndex INTEGER);
+CREATE TABLE FormNav (Id TEXT PRIMARY KEY, VersionId TEXT, ModuleFlag TEXT, ParentId TEXT, Flag TEXT, Name TEXT, TableName TEXT, Level INTEGER, SortIndex INTEGER, IsRepeat INTEGER, IsShowName INTEGER, Prefix TEXT, CreateUserId TEXT);
+CREATE TABLE FormItem (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, Flag TEXT, TypeId TEXT, DictionaryId TEXT, SortIndex INTEGER);
+CREATE TABLE FormItemType (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormItemSystem (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormSearch (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE FormSearchItem (Id TEXT PRIMARY KEY, SearchId TEXT, ItemId TEXT, Name TEXT, Operator TEXT, SortIndex INTEGER);
+CREATE TABLE FormSearchItemCondition (Id TEXT PRIMARY KEY, SearchItemId TEXT, Text TEXT, Value TEXT, SortIndex INTEGER);
+CREATE TABLE FormFilter (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, SortIndex INTEGER, CreateUserId TEXT);
+CREATE TABLE FormFilterCondition (Id TEXT PRIMARY KEY, FilterId TEXT, ItemId TEXT, Operator TEXT, Value TEXT, SortIndex INTEGER);
+CREATE TABLE FormSort (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE FormSortItem (Id TEXT PRIMARY KEY, SortId TEXT, ItemId TEXT, Name TEXT, IsDesc INTEGER, SortIndex INTEGER);
+CREATE TABLE FormLayout (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormLayoutItem (Id TEXT PRIMARY KEY, LayoutId TEXT, ItemId TEXT, Name TEXT, Width INTEGER, LayoutIndex INTEGER);
+CREATE TABLE FormPage (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormPageItem (Id TEXT PRIMARY KEY, PageId TEXT, NavId TEXT, Name TEXT, PageIndex INTEGER);
+CREATE TABLE FormView (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormViewItem (Id TEXT PRIMARY KEY, ViewId TEXT, NavId TEXT, Name TEXT, ViewIndex INTEGER);
+CREATE TABLE FormDataSet (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE FormDataSetFilter (Id TEXT PRIMARY KEY, DataSetId TEXT, ItemId TEXT, Operator TEXT, Value TEXT);
+CREATE TABLE FormGrid (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, Flag TEXT, SortIndex INTEGER, CreateUserId TEXT);
+CREATE TABLE FormGridItem (Id TEXT PRIMARY KEY, GridId TEXT, ItemId TEXT, Name TEXT, Width INTEGER, SortIndex INTEGER);
+CREATE TABLE FormGridItemButton (Id TEXT PRIMARY KEY, GridItemId TEXT, ButtonId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE FormGridItemButtonMap (Id TEXT PRIMARY KEY, ItemButtonId TEXT, Name TEXT, FromItemId TEXT, ToItemId TEXT);
+CREATE TABLE Button (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, Icon TEXT, SortIndex INTEGER);
+CREATE TABLE ItemDictionary (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT);
+CREATE TABLE ItemDictionaryEntry (Id TEXT PRIMARY KEY, DictionaryId TEXT, Name TEXT, Value TEXT, SortIndex INTEGER);
+CREATE TABLE Autocode (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, Prefix TEXT, Digits INTEGER, CurrentValue INTEGER);
+CREATE TABLE Translate (Id TEXT PRIMARY KEY, ObjectId TEXT, Language TEXT, Name TEXT, UNIQUE (ObjectId, Language));
+-- The system fields every form has (GetFormOrSystemField lists them after the form's own)
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000001', '创建人', 'CreateUserId', 1);
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000002', '创建时间', 'CreateTime', 2);
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000003', '修改人', 'UpdateUserId', 3);
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000004', '修改时间', 'UpdateTime', 4);
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000005', '研究中心', 'HospitalId', 5);

@@ -5,6 +5,7 @@ using Ixralia.Common;
 using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
 using Ixralia.Model.Common;
+using Ixralia.Model.Enum;
 
 namespace Ixralia.BLL
 {
@@ -16,9 +17,19 @@ namespace Ixralia.BLL
     {
         protected readonly BaseDAL<TVO> dal = new BaseDAL<TVO>();
 
+        /// <summary>The column that orders the entities and that UpdateSortIndex numbers</summary>
+        protected virtual string SortColumn => "SortIndex";
+
         public virtual TVO Get(string id)
         {
             return dal.Get(id);
+        }
+
+        /// <summary>The entity with its Name in the language, where a translation is stored</summary>
+        public virtual TVO Get(string id, string language)
+        {
+            var vo = Get(id);
+            return vo == null ? null : dal.Translate(new List<TVO> { vo }, language)[0];
         }
 
         /// <summary>
@@ -31,7 +42,7 @@ namespace Ixralia.BLL
                 .Where(p => p.Name.EndsWith("Id") && p.PropertyType == typeof(string) && !string.IsNullOrEmpty((string)p.GetValue(bo)))
                 .ToDictionary(p => p.Name, p => p.GetValue(bo));
             var page = bo.PageInfo ?? (bo.PageInfo = new PageInfo());
-            var list = dal.GetList(filters, page.Keyword, page.PageIndex, page.PageSize, out int rowCount);
+            var list = dal.GetList(filters, page.Keyword, page.PageIndex, page.PageSize, out int rowCount, SortColumn);
             page.RowCount = rowCount;
             return list;
         }
@@ -57,6 +68,17 @@ namespace Ixralia.BLL
         public virtual bool SoftDelete(string id)
         {
             return dal.SoftDelete(id) > 0;
+        }
+
+        /// <summary>Moves fromId before or after toId among the entities under parentId and renumbers them</summary>
+        public virtual int UpdateSortIndex(string fromId, ShiftType shiftType, string toId, string parentId)
+        {
+            return dal.UpdateSortIndex(fromId, shiftType == ShiftType.After, toId, parentId, SortColumn);
+        }
+
+        public virtual int UpdateSortIndex(UpdateSortIndexBO bo)
+        {
+            return UpdateSortIndex(bo.FromId, bo.ShiftType, bo.ToId, bo.ParentId);
         }
 
         /// <summary>Drop-down entries of the entities: Value is the Id, Text the Name</summary>

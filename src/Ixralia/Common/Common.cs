@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Web;
@@ -18,6 +20,9 @@ namespace Ixralia.Common
         {
             return Environment.GetEnvironmentVariable("IXRALIA_" + key) ?? WebConfigurationManager.AppSettings[key];
         }
+
+        /// <summary>The languages names are translated into: the setting Languages, comma-separated</summary>
+        public static List<string> Languages => (Setting("Languages") ?? "zh-CN,en-US").Split(',').Select(l => l.Trim()).Where(l => l != "").ToList();
     }
 
     /// <summary>Log files under the Log folder of the web root, a subfolder per kind</summary>

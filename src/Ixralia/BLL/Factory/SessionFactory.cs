@@ -28,5 +28,35 @@ namespace Ixralia.BLL.Factory
         public RoleUserBLL RoleUserBLL => Get<RoleUserBLL>();
         public ImHistoryBLL ImHistoryBLL => Get<ImHistoryBLL>();
         public DataOperate DataOperate => Get<DataOperate>();
+
+        // Form designer and translations
+        public ModuleBLL ModuleBLL => Get<ModuleBLL>();
+        public VersionBLL VersionBLL => Get<VersionBLL>();
+        public FormNavBLL FormNavBLL => Get<FormNavBLL>();
+        public FormItemBLL FormItemBLL => Get<FormItemBLL>();
+        public FormItemTypeBLL FormItemTypeBLL => Get<FormItemTypeBLL>();
+        public FormItemSystemBLL FormItemSystemBLL => Get<FormItemSystemBLL>();
+        public FormSearchBLL FormSearchBLL => Get<FormSearchBLL>();
+        public FormSearchItemBLL FormSearchItemBLL => Get<FormSearchItemBLL>();
+        public FormFilterBLL FormFilterBLL => Get<FormFilterBLL>();
+        public FormFilterConditionBLL FormFilterConditionBLL => Get<FormFilterConditionBLL>();
+        public FormSortBLL FormSortBLL => Get<FormSortBLL>();
+        public FormSortItemBLL FormSortItemBLL => Get<FormSortItemBLL>();
+        public FormLayoutBLL FormLayoutBLL => Get<FormLayoutBLL>();
+        public FormLayoutItemBLL FormLayoutItemBLL => Get<FormLayoutItemBLL>();
+        public FormPageBLL FormPageBLL => Get<FormPageBLL>();
+        public FormPageItemBLL FormPageItemBLL => Get<FormPageItemBLL>();
+        public FormViewBLL FormViewBLL => Get<FormViewBLL>();
+        public FormDataSetBLL FormDataSetBLL => Get<FormDataSetBLL>();
+        public FormDataSetFilterBLL FormDataSetFilterBLL => Get<FormDataSetFilterBLL>();
+        public FormGridBLL FormGridBLL => Get<FormGridBLL>();
+        public FormGridItemBLL FormGridItemBLL => Get<FormGridItemBLL>();
+        public FormGridItemButtonBLL FormGridItemButtonBLL => Get<FormGridItemButtonBLL>();
+        public FormGridItemButtonMapBLL FormGridItemButtonMapBLL => Get<FormGridItemButtonMapBLL>();
+        public ButtonBLL ButtonBLL => Get<ButtonBLL>();
+        public ItemDictionaryBLL ItemDictionaryBLL => Get<ItemDictionaryBLL>();
+        public ItemDictionaryEntryBLL ItemDictionaryEntryBLL => Get<ItemDictionaryEntryBLL>();
+        public AutocodeBLL AutocodeBLL => Get<AutocodeBLL>();
+        public TranslateBLL TranslateBLL => Get<TranslateBLL>();
     }
 }

@@ -24,10 +24,10 @@ namespace Ixralia.DAL.Base
 
         /// <summary>
         /// The rows whose columns equal the filters, whose Name holds the keyword where one is
-        /// given, ordered by SortIndex where the table has it; one page of them when pageSize &gt; 0.
+        /// given, ordered by the sort column where the table has it; one page of them when pageSize &gt; 0.
         /// rowCount is the count of all rows that fit.
         /// </summary>
-        public List<TVO> GetList(IDictionary<string, object> filters, string keyword, int pageIndex, int pageSize, out int rowCount)
+        public List<TVO> GetList(IDictionary<string, object> filters, string keyword, int pageIndex, int pageSize, out int rowCount, string sortColumn = "SortIndex")
         {
             var where = new List<string> { "1 = 1" + NotDeleted };
             var args = new DynamicParameters();
@@ -42,7 +42,7 @@ namespace Ixralia.DAL.Base
                 args.Add("keyword", "%" + keyword + "%");
             }
             string sql = $"FROM [{Table.Name}] WHERE " + string.Join(" AND ", where);
-            string order = Table.Has("SortIndex") ? " ORDER BY SortIndex, rowid" : " ORDER BY rowid";
+            string order = Table.Has(sortColumn) ? $" ORDER BY [{sortColumn}], rowid" : " ORDER BY rowid";
             string page = "";
             if (pageSize > 0)
             {
@@ -82,10 +82,52 @@ namespace Ixralia.DAL.Base
                 return connection.Execute($"UPDATE [{Table.Name}] SET IsDeleted = 1 WHERE Id = @id", new { id });
         }
 
-        public int UpdateSortIndex(string id, int sortIndex)
+        /// <summary>
+        /// Moves the row fromId before or after the row toId among its siblings (the rows whose
+        /// column that holds parentId equals it; all rows when parentId is empty) and numbers the
+        /// siblings' sort column 1, 2, ... in the new order. Returns the count of rows numbered.
+        /// </summary>
+        public int UpdateSortIndex(string fromId, bool after, string toId, string parentId, string sortColumn = "SortIndex")
         {
             using (var connection = SQLServerDAL.Open())
-                return connection.Execute($"UPDATE [{Table.Name}] SET SortIndex = @sortIndex WHERE Id = @id", new { id, sortIndex });
+            {
+                var from = (IDictionary<string, object>)connection.QueryFirstOrDefault($"SELECT * FROM [{Table.Name}] WHERE Id = @fromId", new { fromId });
+                if (from == null || !Table.Has(sortColumn))
+                    return 0;
+                string parent = string.IsNullOrEmpty(parentId) ? null
+                    : from.Keys.FirstOrDefault(k => k != "Id" && k.EndsWith("Id") && Table.Has(k) && Equals(from[k], parentId));
+                if (!string.IsNullOrEmpty(parentId) && parent == null)
+                    return 0;
+                var ids = connection.Query<string>($"SELECT Id FROM [{Table.Name}] WHERE " + (parent == null ? "1 = 1" : $"[{parent}] = @parentId")
+                    + NotDeleted + $" ORDER BY [{sortColumn}], rowid", new { parentId }).ToList();
+                ids.Remove(fromId);
+                int at = ids.IndexOf(toId);
+                ids.Insert(at < 0 ? (after ? ids.Count : 0) : (after ? at + 1 : at), fromId);
+                using (var transaction = connection.BeginTransaction())
+                {
+                    int count = ids.Select((id, i) => connection.Execute($"UPDATE [{Table.Name}] SET [{sortColumn}] = @sortIndex WHERE Id = @id", new { id, sortIndex = i + 1 }, transaction)).Sum();
+                    transaction.Commit();
+                    return count;
+                }
+            }
+        }
+
+        /// <summary>Sets the Name of each entity to its stored translation into the language, where there is one</summary>
+        public List<TVO> Translate(List<TVO> list, string language)
+        {
+            var id = typeof(TVO).GetProperty("Id");
+            var name = typeof(TVO).GetProperty("Name");
+            if (name == null || string.IsNullOrEmpty(language) || list.Count == 0)
+                return list;
+            Dictionary<string, string> names;
+            using (var connection = SQLServerDAL.Open())
+                names = connection.Query("SELECT ObjectId, Name FROM Translate WHERE Language = @language AND ObjectId IN @ids",
+                    new { language, ids = list.Select(vo => (string)id.GetValue(vo)).ToList() })
+                    .GroupBy(r => (string)r.ObjectId).ToDictionary(g => g.Key, g => (string)g.First().Name);
+            foreach (var vo in list)
+                if (names.TryGetValue((string)id.GetValue(vo), out string text) && !string.IsNullOrEmpty(text))
+                    name.SetValue(vo, text);
+            return list;
         }
     }
 }
