@@ -123,9 +123,9 @@ namespace Ixralia.DAL.Base
             using (var connection = SQLServerDAL.Open())
                 names = connection.Query("SELECT ObjectId, Name FROM Translate WHERE Language = @language AND ObjectId IN @ids",
                     new { language, ids = list.Select(vo => (string)id.GetValue(vo)).ToList() })
-                    .GroupBy(r => (string)r.ObjectId).ToDictionary(g => g.Key, g => (string)g.First().Name);
+                    .ToDictionary(r => (string)r.ObjectId, r => (string)r.Name);
             foreach (var vo in list)
-                if (names.TryGetValue((string)id.GetValue(vo), out string text) && !string.IsNullOrEmpty(text))
+                if (names.TryGetValue((string)id.GetValue(vo), out string text))
                     name.SetValue(vo, text);
             return list;
         }
