@@ -185,7 +185,7 @@ namespace Ixralia.BLL
             var result = new ProgressAddStudyEthic { StudyId = studyId, Stage = stage, IsNew = ethic == null };
             if (ethic == null)
             {
-                var bo = new ProgressBO { StudyId = studyId, Stage = stage, Name = "伦理审查", Flag = "Ethic", Days = 30, SortIndex = nodes.Select(n => n.SortIndex).DefaultIfEmpty(0).Max() + 1, ParentId = "" };
+                var bo = new ProgressBO { StudyId = studyId, Stage = stage, Name = "伦理审查", Flag = "Ethic", SortIndex = nodes.Select(n => n.SortIndex).DefaultIfEmpty(0).Max() + 1, ParentId = "" };
                 Save(bo);
                 ethic = new ProgressPavedVO { Id = bo.Id, Name = bo.Name };
             }
