@@ -30,6 +30,75 @@ INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000002', 'SendEt
 
 CREATE TABLE ImHistory (Id TEXT PRIMARY KEY, FromUserId TEXT, ToUserId TEXT, Content TEXT, MessageType INTEGER, CreateTime DATETIME);
 
+-- Form designer and translations
+CREATE TABLE Module (Id TEXT PRIMARY KEY, ParentId TEXT, Name TEXT, Text TEXT, Flag TEXT, SortIndex INTEGER, ReportType INTEGER);
+CREATE TABLE ModuleVersion (Id TEXT PRIMARY KEY, ModuleId TEXT, Name TEXT, Remark TEXT, SortIndex INTEGER);
+CREATE TABLE FormNav (Id TEXT PRIMARY KEY, VersionId TEXT, ModuleFlag TEXT, ParentId TEXT, Flag TEXT, Name TEXT, TableName TEXT, Level INTEGER, SortIndex INTEGER, IsRepeat INTEGER, IsShowName INTEGER, Prefix TEXT, CreateUserId TEXT);
+CREATE TABLE FormItem (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, Flag TEXT, TypeId TEXT, DictionaryId TEXT, SortIndex INTEGER);
+CREATE TABLE FormItemType (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormItemSystem (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormSearch (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE FormSearchItem (Id TEXT PRIMARY KEY, SearchId TEXT, ItemId TEXT, Name TEXT, Operator TEXT, SortIndex INTEGER);
+CREATE TABLE FormSearchItemCondition (Id TEXT PRIMARY KEY, SearchItemId TEXT, Text TEXT, Value TEXT, SortIndex INTEGER);
+CREATE TABLE FormFilter (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, SortIndex INTEGER, CreateUserId TEXT);
+CREATE TABLE FormFilterCondition (Id TEXT PRIMARY KEY, FilterId TEXT, ItemId TEXT, Operator TEXT, Value TEXT, SortIndex INTEGER);
+CREATE TABLE FormSort (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE FormSortItem (Id TEXT PRIMARY KEY, SortId TEXT, ItemId TEXT, Name TEXT, IsDesc INTEGER, SortIndex INTEGER);
+CREATE TABLE FormLayout (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormLayoutItem (Id TEXT PRIMARY KEY, LayoutId TEXT, ItemId TEXT, Name TEXT, Width INTEGER, LayoutIndex INTEGER);
+CREATE TABLE FormPage (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormPageItem (Id TEXT PRIMARY KEY, PageId TEXT, NavId TEXT, Name TEXT, PageIndex INTEGER);
+CREATE TABLE FormView (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, SortIndex INTEGER);
+CREATE TABLE FormViewItem (Id TEXT PRIMARY KEY, ViewId TEXT, NavId TEXT, Name TEXT, ViewIndex INTEGER);
+CREATE TABLE FormDataSet (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE FormDataSetFilter (Id TEXT PRIMARY KEY, DataSetId TEXT, ItemId TEXT, Operator TEXT, Value TEXT);
+CREATE TABLE FormGrid (Id TEXT PRIMARY KEY, NavId TEXT, Name TEXT, Flag TEXT, SortIndex INTEGER, CreateUserId TEXT);
+CREATE TABLE FormGridItem (Id TEXT PRIMARY KEY, GridId TEXT, ItemId TEXT, Name TEXT, Width INTEGER, SortIndex INTEGER);
+CREATE TABLE FormGridItemButton (Id TEXT PRIMARY KEY, GridItemId TEXT, ButtonId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE FormGridItemButtonMap (Id TEXT PRIMARY KEY, ItemButtonId TEXT, Name TEXT, FromItemId TEXT, ToItemId TEXT);
+CREATE TABLE Button (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, Icon TEXT, SortIndex INTEGER);
+CREATE TABLE ItemDictionary (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT);
+CREATE TABLE ItemDictionaryEntry (Id TEXT PRIMARY KEY, DictionaryId TEXT, Name TEXT, Value TEXT, SortIndex INTEGER);
+CREATE TABLE Autocode (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, Prefix TEXT, Digits INTEGER, CurrentValue INTEGER);
+CREATE TABLE Translate (Id TEXT PRIMARY KEY, ObjectId TEXT, Language TEXT, Name TEXT, UNIQUE (ObjectId, Language));
+-- The system fields every form has (GetFormOrSystemField lists them after the form's own)
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000001', '创建人', 'CreateUserId', 1);
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000002', '创建时间', 'CreateTime', 2);
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000003', '修改人', 'UpdateUserId', 3);
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000004', '修改时间', 'UpdateTime', 4);
+INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000005', '研究中心', 'HospitalId', 5);
+
+-- progress, milestones, tasks, study history (issue 8)
+ALTER TABLE Study ADD COLUMN Code TEXT;
+ALTER TABLE Study ADD COLUMN Department TEXT;
+ALTER TABLE Study ADD COLUMN Status INTEGER DEFAULT 0;
+ALTER TABLE Study ADD COLUMN Stage INTEGER DEFAULT 0;
+CREATE TABLE ProgressTemplate (Id TEXT PRIMARY KEY, Name TEXT, Stage INTEGER, Remark TEXT, CreateUserId TEXT);
+CREATE TABLE Progress (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressTemplateId TEXT, ParentId TEXT, MainId TEXT, Name TEXT, Stage INTEGER, Flag TEXT, Days INTEGER, IsDynamic INTEGER, SortIndex INTEGER, NodeType TEXT, ChildId TEXT, X REAL, Y REAL, Width REAL, Height REAL);
+CREATE TABLE FlowChart (Id TEXT PRIMARY KEY, StudyId TEXT, Stage INTEGER, ProgressId TEXT, Name TEXT, Step INTEGER, SortIndex INTEGER, PrevIds TEXT, NextIds TEXT);
+CREATE TABLE ProgressRunning (Id TEXT PRIMARY KEY, StudyId TEXT, Status INTEGER, StartTime DATETIME, DueDate DATETIME, FinishTime DATETIME);
+CREATE TABLE ProgressRunningHistory (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Action TEXT, FromStatus INTEGER, ToStatus INTEGER, UserId TEXT, UserName TEXT, Remark TEXT, CreateTime DATETIME);
+CREATE TABLE ProgressRecord (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Content TEXT, UserId TEXT, UserName TEXT, CreateTime DATETIME);
+CREATE TABLE ProgressRole (Id TEXT PRIMARY KEY, StudyId TEXT, RoleId TEXT, ProgressIds TEXT);
+CREATE TABLE ProgressEvent (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Name TEXT, EventDate DATETIME, Remark TEXT);
+CREATE TABLE ProgressRemind (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressTemplateId TEXT, Stage INTEGER, ProgressId TEXT, Name TEXT, Days INTEGER, Content TEXT);
+CREATE TABLE ProgressConfig (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Flag TEXT, Value TEXT);
+CREATE TABLE ProgressSwitch (Id TEXT PRIMARY KEY, StudyId TEXT, IsDebug INTEGER, IsRemind INTEGER, IsTask INTEGER);
+CREATE TABLE ProgressDebugLog (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, ProgressName TEXT, UserId TEXT, UserName TEXT, Content TEXT, ItemIds TEXT, CreateTime DATETIME);
+CREATE TABLE ProgressDebugLogItem (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, Value TEXT);
+CREATE TABLE DynamicProgress (Id TEXT PRIMARY KEY, StudyId TEXT, DynamicId TEXT, DataId TEXT, Name TEXT, CreateTime DATETIME);
+CREATE TABLE StudyStatusLog (Id TEXT PRIMARY KEY, StudyId TEXT, Status INTEGER, Remark TEXT, UserId TEXT, CreateTime DATETIME);
+CREATE TABLE StudyFileCategory (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Name TEXT, NodeId TEXT);
+CREATE TABLE MilepostEvent (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, EventDate DATETIME, Status INTEGER, Remark TEXT);
+CREATE TABLE Task (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, RoleId TEXT, Name TEXT, DueDate DATETIME, Status INTEGER, AdmitUserId TEXT, AdmitTime DATETIME, CreateTime DATETIME);
+CREATE TABLE TaskRemind (Id TEXT PRIMARY KEY, RemindId TEXT, StudyId TEXT, ProgressId TEXT, UserId TEXT, Title TEXT, Content TEXT, IsRead INTEGER, CreateTime DATETIME);
+CREATE TABLE StudyHistory (Id TEXT PRIMARY KEY, StudyId TEXT, Code TEXT, Name TEXT, Department TEXT, Status INTEGER, Stage INTEGER, UserName TEXT, UserId TEXT, RoleId TEXT, StartDate DATETIME);
+UPDATE Study SET Code = 'DSA-001', Department = 'Oncology', Status = 1, Stage = 20 WHERE Id = '5a1c0000-0000-4000-8000-000000000001';
+UPDATE Study SET Code = 'DSB-002', Department = 'Cardiology', Status = 0, Stage = 10 WHERE Id = '5a1c0000-0000-4000-8000-000000000002';
+INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000001', '', 'HIS-101', 'History Study 101', 'Oncology', 3, 30, 'admin', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e01', '20100000-0000-4000-8000-000000000001', '2019-03-01');
+INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000002', '', 'HIS-102', 'History Study 102', 'Neurology', 1, 20, 'cra', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e02', '20100000-0000-4000-8000-000000000002', '2020-06-15');
+INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000003', '', 'HIS-102', 'History Study 102', '', 1, 20, 'pi', '', '', '2020-06-15');
+
 -- ethics review, meetings, appointments, customizations
 CREATE TABLE EthicConfig (Id TEXT PRIMARY KEY, Name TEXT, IsOpen INTEGER, Remark TEXT, CreateTime DATETIME);
 CREATE TABLE EthicConfigNode (Id TEXT PRIMARY KEY, EthicConfigId TEXT, Name TEXT, SortIndex INTEGER, IsMeeting INTEGER, Remark TEXT);

@@ -6,8 +6,6 @@ namespace RCommon
     /// <summary>Extension methods on strings and JSON values the controllers call</summary>
     public static class StringExtend
     {
-        public static bool isNullOrEmpty(this string value) => string.IsNullOrEmpty(value);
-
         /// <summary>Whether the text holds a value (not empty, "false", "0" or "null")</summary>
         public static bool istrue(this string value)
         {

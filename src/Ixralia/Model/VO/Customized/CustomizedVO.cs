@@ -177,22 +177,9 @@ namespace Ixralia.Model.TO.Request
 
 namespace Ixralia.Model.TO.Response
 {
-    /// <summary>一个文件：名称与内容</summary>
-    public class DownloadResponse
-    {
-        public string Name { get; set; }
-        public byte[] Data { get; set; }
-    }
-
     public class DynamicResponse
     {
         public object Dynamic { get; set; }
-    }
-
-    public class KeyValue
-    {
-        public string Id { get; set; }
-        public string Name { get; set; }
     }
 
     public class QueryStudyBizNumberResponse : QueryStudyBizNumberVO { }
