@@ -1,120 +1,87 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dapper;
 using Ixralia.Common;
 using Ixralia.Common.Code;
 using Ixralia.Common.Utility;
-using Ixralia.DAL;
 using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
 using Ixralia.Model.TO.Response;
 using Ixralia.Model.VO;
 using Ixralia.Model.VO.Customized;
 using Ixralia.Model.VO.Ethic;
+using static Ixralia.BLL.EthicDb;
 
 namespace Ixralia.BLL
 {
     /// <summary>伦理定制：邮件、评审员、文档映射、签章数据、导出与业务编号</summary>
     public class CustomizedBLL
     {
-        private const string RefereeRole = "Referee";
-        private readonly BaseDAL<StudyRefereeVO> refereeDal = new BaseDAL<StudyRefereeVO>();
-        private readonly BaseDAL<StudyFileMapVO> fileMapDal = new BaseDAL<StudyFileMapVO>();
-
-        private static T One<T>(string sql, object args)
-        {
-            using (var db = SQLServerDAL.Open())
-                return db.QueryFirstOrDefault<T>(sql, args);
-        }
-
-        private static List<T> Many<T>(string sql, object args = null)
-        {
-            using (var db = SQLServerDAL.Open())
-                return db.Query<T>(sql, args).ToList();
-        }
-
         private static string StudyName(string studyId) => One<string>("SELECT Name FROM Study WHERE Id = @studyId", new { studyId });
-
-        private static EthicsEmailVO Email(string flag, IEnumerable<string> userIds, Dictionary<string, string> values)
-        {
-            var mail = RemindMail.Fill(flag, values);
-            return mail == null ? null : new EthicsEmailVO { Title = mail.Title, Content = mail.Content, ToList = RemindMail.Emails(userIds) };
-        }
 
         private static List<string> StudyUsers(string studyId) => Many<string>("SELECT UserId FROM RoleUser WHERE StudyId = @studyId", new { studyId });
 
-        /// <summary>伦理过程 Id 的审查通知：项目、当前节点、最新审查决定，发给项目人员</summary>
+        private static EthicsEmailVO Email(string flag, IEnumerable<string> userIds, Dictionary<string, string> values)
+        {
+            var mail = values == null ? null : RemindMail.Fill(flag, values);
+            return mail == null ? null : new EthicsEmailVO { Title = mail.Title, Content = mail.Content, ToList = RemindMail.Emails(userIds) };
+        }
+
+        /// <summary>伦理过程 Id 的通知：当前节点、最新审查决定，发给项目人员</summary>
         public EthicsEmailVO GetEthicsEmail(BaseBO bo)
         {
             var p = One<dynamic>("SELECT p.Name, p.StudyId, (SELECT Name FROM EthicFlowNode WHERE EthicFlowId = p.EthicFlowId AND Status = 0) AS NodeName, " +
                 "(SELECT Decision FROM EthicFinish WHERE EthicProgressId = p.Id ORDER BY CreateTime DESC, rowid DESC) AS Decision FROM EthicProgress p WHERE p.Id = @Id", new { bo.Id });
-            if (p == null)
-                return null;
-            return Email("SendEthicsEmail", StudyUsers((string)p.StudyId), new Dictionary<string, string> { ["StudyName"] = StudyName((string)p.StudyId), ["EthicName"] = p.Name, ["NodeName"] = p.NodeName, ["Decision"] = p.Decision });
+            return p == null ? null : Email("SendEthicsEmail", StudyUsers(p.StudyId), new Dictionary<string, string> { ["StudyName"] = StudyName(p.StudyId), ["EthicName"] = p.Name, ["NodeName"] = p.NodeName, ["Decision"] = p.Decision });
         }
 
-        private static Dictionary<string, string> MeetingValues(CustomizedEmailBO bo, out MeetingVO meeting)
+        private static Dictionary<string, string> MeetingValues(CustomizedEmailBO bo)
         {
-            meeting = One<MeetingVO>("SELECT * FROM Meeting WHERE Id = @Id", new { bo.Id });
-            return meeting == null ? null : new Dictionary<string, string>
+            var m = One<MeetingVO>("SELECT * FROM Meeting WHERE Id = @Id", new { bo.Id });
+            return m == null ? null : new Dictionary<string, string>
             {
-                ["StudyName"] = StudyName(bo.StudyId), ["MeetingName"] = meeting.Name, ["MeetingTime"] = meeting.MeetingTime?.ToString("yyyy-MM-dd HH:mm"), ["Address"] = meeting.Address,
+                ["StudyName"] = StudyName(bo.StudyId), ["MeetingName"] = m.Name, ["MeetingTime"] = m.MeetingTime?.ToString("yyyy-MM-dd HH:mm"), ["Address"] = m.Address,
                 ["UserName"] = bo.ReceiveEmailFlag == "DefaultName" ? "各位老师" : bo.Online.UserName
             };
         }
 
         /// <summary>会议 Id 的通知（模板 RemindConfigFlag），发给项目人员</summary>
-        public EthicsEmailVO GetEthicsCRAEmail(CustomizedEmailBO bo)
-        {
-            var values = MeetingValues(bo, out _);
-            return values == null ? null : Email(bo.RemindConfigFlag, StudyUsers(bo.StudyId), values);
-        }
+        public EthicsEmailVO GetEthicsCRAEmail(CustomizedEmailBO bo) => Email(bo.RemindConfigFlag, StudyUsers(bo.StudyId), MeetingValues(bo));
 
         /// <summary>会议 Id 的秘书通知，发给会议主持人</summary>
-        public EthicsEmailVO GetEthicsClerkEmail(CustomizedEmailBO bo)
-        {
-            var values = MeetingValues(bo, out var meeting);
-            return values == null ? null : Email(bo.RemindConfigFlag, Many<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id AND IsHost = 1", meeting), values);
-        }
+        public EthicsEmailVO GetEthicsClerkEmail(CustomizedEmailBO bo) => Email(bo.RemindConfigFlag, Many<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id AND IsHost = 1", new { bo.Id }), MeetingValues(bo));
 
         /// <summary>流程节点 Id 的通知，发给流程发起人</summary>
         public StudyEmailVO GetStudyEmail(BaseBO bo)
         {
             var f = One<dynamic>("SELECT f.StudyId, f.Name AS FlowName, f.CreateUserId, n.Name AS NodeName FROM EthicFlowNode n JOIN EthicFlow f ON f.Id = n.EthicFlowId WHERE n.Id = @Id", new { bo.Id });
-            var mail = f == null ? null : Email("SendStudyEmail", new[] { (string)f.CreateUserId }, new Dictionary<string, string> { ["StudyName"] = StudyName((string)f.StudyId), ["FlowName"] = f.FlowName, ["NodeName"] = f.NodeName });
-            return mail == null ? null : new StudyEmailVO { Title = mail.Title, Content = mail.Content, ToList = mail.ToList };
+            var mail = f == null ? null : Email("SendStudyEmail", new string[] { f.CreateUserId }, new Dictionary<string, string> { ["StudyName"] = StudyName(f.StudyId), ["FlowName"] = f.FlowName, ["NodeName"] = f.NodeName });
+            return mail == null ? null : ObjectHelper.AutoMapping<StudyEmailVO>(mail);
         }
 
+        /// <summary>每次选出的评审员数：设置 RefereeNum，默认 2</summary>
         private static int RefereeNum => int.TryParse(Config.Setting("RefereeNum"), out int n) && n > 0 ? n : 2;
 
-        /// <summary>评审员（角色 Referee 的用户）</summary>
-        public List<RefereeUserVO> GetRefereeUserList(BaseBO bo)
-        {
-            var ids = Many<string>("SELECT DISTINCT ru.UserId FROM RoleUser ru JOIN Role r ON r.Id = ru.RoleId WHERE r.Name = @RefereeRole", new { RefereeRole });
-            return Users(ids);
-        }
+        /// <summary>评审员：角色 Referee 的用户</summary>
+        public List<RefereeUserVO> GetRefereeUserList(BaseBO bo) => Users(Many<string>("SELECT DISTINCT ru.UserId FROM RoleUser ru JOIN Role r ON r.Id = ru.RoleId WHERE r.Name = 'Referee'"));
 
-        private static List<RefereeUserVO> Users(IEnumerable<string> ids)
+        private static List<RefereeUserVO> Users(List<string> ids)
         {
-            var list = ids.Where(i => !string.IsNullOrEmpty(i)).ToArray();
-            return list.Length == 0 ? new List<RefereeUserVO>() : ExtensionData.GetUserList(list, false).Select(u => new RefereeUserVO { UserId = u.UserId, Name = u.Name, Email = u.Email }).ToList();
+            return ids.Count == 0 ? new List<RefereeUserVO>() : ExtensionData.GetUserList(ids.ToArray(), false).Select(u => new RefereeUserVO { UserId = u.UserId, Name = u.Name, Email = u.Email }).ToList();
         }
 
         public StudyRefereeSettingVO GetStudyRefereeSetting(BaseBO bo)
         {
-            var selected = Selected(bo.StudyId, bo.Id);
-            return new StudyRefereeSettingVO { StudyId = bo.StudyId, DataId = bo.Id, RefereeNum = RefereeNum, PoolCount = GetRefereeUserList(bo).Count, SelectedCount = Split(selected?.UserIds).Count };
+            return new StudyRefereeSettingVO { StudyId = bo.StudyId, DataId = bo.Id, RefereeNum = RefereeNum, PoolCount = GetRefereeUserList(bo).Count, SelectedCount = Split(Selected(bo.StudyId, bo.Id)?.UserIds).Count };
         }
 
         /// <summary>随机选出 RefereeNum 名评审员，不含 ids</summary>
         public List<RandomRefereeUserVO> RandomRefereeUserList(BaseBO bo, string nodeId, List<string> ids)
         {
-            var exclude = new HashSet<string>(ids ?? new List<string>());
-            return RandomHelper.Pick(GetRefereeUserList(bo), RefereeNum, u => exclude.Contains(u.UserId)).Select(u => new RandomRefereeUserVO { UserId = u.UserId, Name = u.Name, Email = u.Email }).ToList();
+            return RandomHelper.Pick(GetRefereeUserList(bo), RefereeNum, u => ids?.Contains(u.UserId) == true).Select(ObjectHelper.AutoMapping<RandomRefereeUserVO>).ToList();
         }
 
-        private StudyRefereeVO Selected(string studyId, string nodeId) => One<StudyRefereeVO>("SELECT * FROM StudyReferee WHERE StudyId = @studyId AND NodeId = @nodeId", new { studyId, nodeId });
+        private static StudyRefereeVO Selected(string studyId, string nodeId) => One<StudyRefereeVO>("SELECT * FROM StudyReferee WHERE StudyId = @studyId AND NodeId = @nodeId", new { studyId, nodeId });
 
         private static List<string> Split(string ids) => (ids ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
@@ -127,16 +94,9 @@ namespace Ixralia.BLL
         /// <summary>节点已存的评审通知，未存时按模板 SendStudyRefereeEmail 填写</summary>
         public StudyRefereeEmailVO GetStudyRefereeEmail(BaseBO bo, string nodeId)
         {
-            var vo = new StudyRefereeEmailVO { StudyId = bo.StudyId, NodeId = nodeId };
-            var s = Selected(bo.StudyId, nodeId);
-            if (s != null)
-                ObjectHelper.AutoMapping(s, vo);
-            else
-            {
-                var mail = RemindMail.Fill("SendStudyRefereeEmail", new Dictionary<string, string> { ["StudyName"] = StudyName(bo.StudyId) });
-                vo.Title = mail?.Title;
-                vo.Content = mail?.Content;
-            }
+            var mail = RemindMail.Fill("SendStudyRefereeEmail", new Dictionary<string, string> { ["StudyName"] = StudyName(bo.StudyId) });
+            var vo = new StudyRefereeEmailVO { StudyId = bo.StudyId, NodeId = nodeId, Title = mail?.Title, Content = mail?.Content };
+            ObjectHelper.AutoMapping(Selected(bo.StudyId, nodeId), vo);
             return vo;
         }
 
@@ -146,57 +106,50 @@ namespace Ixralia.BLL
             if (string.IsNullOrEmpty(bo.NodeId) || bo.UserIds == null || bo.UserIds.Count == 0)
                 return false;
             var vo = GetStudyRefereeEmail(bo, bo.NodeId);
-            vo.Id = vo.Id ?? Guid.NewGuid().ToString();
+            vo.Id = vo.Id ?? Id();
             vo.UserIds = string.Join(",", bo.UserIds.Distinct());
             vo.Title = bo.Title ?? vo.Title;
             vo.Content = bo.Content ?? vo.Content;
             vo.SendTime = MailHelper.Send(RemindMail.Emails(bo.UserIds), vo.Title, vo.Content) ? DateTime.Now : vo.SendTime;
-            return refereeDal.Save(vo) > 0;
+            return new BaseDAL<StudyRefereeVO>().Save(vo) > 0;
         }
 
         public bool SaveStudyFileMap(SaveStudyFileMapBO bo)
         {
             var vo = ObjectHelper.AutoMapping<StudyFileMapVO>(bo);
-            vo.Id = string.IsNullOrEmpty(vo.Id) ? Guid.NewGuid().ToString() : vo.Id;
-            return fileMapDal.Save(vo) > 0;
+            vo.Id = string.IsNullOrEmpty(vo.Id) ? Id() : vo.Id;
+            return new BaseDAL<StudyFileMapVO>().Save(vo) > 0;
         }
 
         /// <summary>映射 Id 的，或项目 Id 的最新一条</summary>
-        public StudyFileMapVO GetStudyFileMap(BaseBO bo) => One<StudyFileMapVO>("SELECT * FROM StudyFileMap WHERE Id = @Id OR StudyId = @Id ORDER BY (Id = @Id) DESC, rowid DESC", new { bo.Id });
+        public StudyFileMapVO GetStudyFileMap(BaseBO bo) => One<StudyFileMapVO>("SELECT * FROM StudyFileMap WHERE Id = @Id OR StudyId = @Id ORDER BY Id = @Id DESC, rowid DESC", new { bo.Id });
 
         public List<KeyValue> GetStudySignForConfig(BaseBO bo) => Many<KeyValue>("SELECT Id, Name FROM StudySignConfig ORDER BY rowid");
 
-        /// <summary>签章 key 的数据：项目、最新伦理过程及其节点、审查决定、会议</summary>
+        /// <summary>签章 key 的数据：项目、最新伦理过程（节点 nodeId 所在的，有时）及节点、审查决定、会议</summary>
         public StudySignForVO GetStudySignFor(BaseBO bo, string key, string nodeId)
         {
-            if (One<string>("SELECT Id FROM StudySignConfig WHERE Id = @key", new { key }) == null || StudyName(bo.StudyId) == null)
+            string study = StudyName(bo.StudyId);
+            if (One<string>("SELECT Id FROM StudySignConfig WHERE Id = @key", new { key }) == null || study == null)
                 return null;
-            var p = One<dynamic>("SELECT p.Id, p.Name, p.StartDate, (SELECT Name FROM EthicFlowNode WHERE Id = @nodeId OR (@nodeId IS NULL AND EthicFlowId = p.EthicFlowId AND Status = 0)) AS NodeName FROM EthicProgress p WHERE p.StudyId = @StudyId " +
+            nodeId = string.IsNullOrEmpty(nodeId) ? null : nodeId;
+            var p = One<dynamic>("SELECT p.Id, p.Name, p.StartDate, (SELECT Name FROM EthicFlowNode WHERE Id = @nodeId OR (@nodeId IS NULL AND EthicFlowId = p.EthicFlowId AND Status = 0)) AS NodeName, " +
+                "(SELECT Decision FROM EthicFinish WHERE EthicProgressId = p.Id ORDER BY CreateTime DESC, rowid DESC) AS Decision, (SELECT MAX(CreateTime) FROM EthicFinish WHERE EthicProgressId = p.Id) AS DecisionDate, " +
+                "(SELECT MAX(m.MeetingTime) FROM MeetingEthic e JOIN Meeting m ON m.Id = e.MeetingId WHERE e.EthicId = p.Id) AS MeetingTime FROM EthicProgress p WHERE p.StudyId = @StudyId " +
                 "AND (@nodeId IS NULL OR p.EthicFlowId = (SELECT EthicFlowId FROM EthicFlowNode WHERE Id = @nodeId)) ORDER BY p.rowid DESC", new { bo.StudyId, nodeId });
-            string progressId = p?.Id;
-            var finish = One<EthicFinish>("SELECT Decision, CreateTime FROM EthicFinish WHERE EthicProgressId = @progressId ORDER BY CreateTime DESC, rowid DESC", new { progressId });
-            var meeting = One<DateTime?>("SELECT m.MeetingTime FROM MeetingEthic e JOIN Meeting m ON m.Id = e.MeetingId WHERE e.EthicId = @progressId ORDER BY m.MeetingTime DESC", new { progressId });
-            return new StudySignForVO
-            {
-                Key = key, StudyId = bo.StudyId, StudyName = StudyName(bo.StudyId), NodeId = nodeId,
-                Data = new Dictionary<string, string>
+            var data = new Dictionary<string, string> { ["StudyName"] = study };
+            foreach (var field in new[] { "Name", "StartDate", "NodeName", "Decision", "DecisionDate", "MeetingTime" })
                 {
-                    ["StudyName"] = StudyName(bo.StudyId), ["EthicName"] = p?.Name, ["StartDate"] = ((DateTime?)p?.StartDate)?.ToString("yyyy-MM-dd"), ["NodeName"] = p?.NodeName,
-                    ["Decision"] = finish?.Decision, ["DecisionDate"] = finish?.CreateTime?.ToString("yyyy-MM-dd"), ["MeetingTime"] = meeting?.ToString("yyyy-MM-dd HH:mm")
-                }
-            };
-        }
-
-        private class EthicFinish
-        {
-            public string Decision { get; set; }
-            public DateTime? CreateTime { get; set; }
+                object v = ((IDictionary<string, object>)p)?[field];
+                data[field == "Name" ? "EthicName" : field] = v is DateTime t ? t.ToString("yyyy-MM-dd HH:mm") : v?.ToString();
+            }
+            return new StudySignForVO { Key = key, StudyId = bo.StudyId, StudyName = study, NodeId = nodeId, Data = data };
         }
 
         /// <summary>签章数据的上报：各项及已有值的项数</summary>
         public ReportProgressVO GetStudySignForReport(StudySignBO bo)
         {
-            var data = GetStudySignFor(bo, bo.Key, string.IsNullOrEmpty(bo.DataId) ? null : bo.DataId)?.Data ?? new Dictionary<string, string>();
+            var data = GetStudySignFor(bo, bo.Key, bo.DataId)?.Data ?? new Dictionary<string, string>();
             return new ReportProgressVO
             {
                 Api = bo.Api, Total = data.Count, Finished = data.Count(d => !string.IsNullOrEmpty(d.Value)),
@@ -206,10 +159,9 @@ namespace Ixralia.BLL
 
         public TrialExportButtonVO TrialShowButton(BaseBO bo)
         {
-            using (var db = SQLServerDAL.Open())
-                return db.QueryFirst<TrialExportButtonVO>("SELECT EXISTS (SELECT 1 FROM EthicProgress WHERE StudyId = @StudyId) AS ShowEthicReport, " +
-                    "EXISTS (SELECT 1 FROM EthicFinish f JOIN EthicProgress p ON p.Id = f.EthicProgressId WHERE p.StudyId = @StudyId) AS ShowDecision, " +
-                    "EXISTS (SELECT 1 FROM MeetingEthic e JOIN EthicProgress p ON p.Id = e.EthicId WHERE p.StudyId = @StudyId) AS ShowMeeting", new { bo.StudyId });
+            return One<TrialExportButtonVO>("SELECT EXISTS (SELECT 1 FROM EthicProgress WHERE StudyId = @StudyId) AS ShowEthicReport, " +
+                "EXISTS (SELECT 1 FROM EthicFinish f JOIN EthicProgress p ON p.Id = f.EthicProgressId WHERE p.StudyId = @StudyId) AS ShowDecision, " +
+                "EXISTS (SELECT 1 FROM MeetingEthic e JOIN EthicProgress p ON p.Id = e.EthicId WHERE p.StudyId = @StudyId) AS ShowMeeting", new { bo.StudyId });
         }
 
         /// <summary>签章数据导出为 Word，TemplateFlag 含 pdf 时为 PDF；IsWatermark 时加操作人与日期水印</summary>
@@ -220,8 +172,11 @@ namespace Ixralia.BLL
             var title = One<string>("SELECT Name FROM StudySignConfig WHERE Id = @key", new { key }) + " - " + data.StudyName;
             var rows = data.Data.Select(d => new[] { d.Key, d.Value }).ToList();
             string watermark = bo.IsWatermark ? bo.Online.UserName + " " + DateTime.Now.ToString("yyyy-MM-dd") : null;
-            bool pdf = (bo.TemplateFlag ?? "").IndexOf("pdf", StringComparison.OrdinalIgnoreCase) >= 0;
-            return new ExportWordVO { FilePath = pdf ? DocumentHelper.Pdf(DocumentHelper.TempFile(".pdf"), title, rows, watermark) : DocumentHelper.Word(DocumentHelper.TempFile(".docx"), title, rows, watermark) };
+            return new ExportWordVO
+            {
+                FilePath = (bo.TemplateFlag ?? "").IndexOf("pdf", StringComparison.OrdinalIgnoreCase) >= 0
+                    ? DocumentHelper.Pdf(DocumentHelper.TempFile(".pdf"), title, rows, watermark) : DocumentHelper.Word(DocumentHelper.TempFile(".docx"), title, rows, watermark)
+            };
         }
 
         /// <summary>用户 id 参与的项目及角色</summary>
@@ -230,15 +185,16 @@ namespace Ixralia.BLL
             return Many<dynamic>("SELECT s.Id AS StudyId, s.Name AS StudyName, r.Name AS RoleName FROM RoleUser ru JOIN Study s ON s.Id = ru.StudyId JOIN Role r ON r.Id = ru.RoleId WHERE ru.UserId = @id ORDER BY s.rowid", new { id });
         }
 
-        /// <summary>业务编号：前缀-首次伦理年份-该年第几个开始伦理的项目</summary>
+        /// <summary>业务编号：前缀-首次伦理的年份-该年第几个开始伦理的项目</summary>
         public QueryStudyBizNumberVO GetStudyBizNumber(QueryStudyBizNumberBO bo)
         {
             var starts = Many<(string StudyId, DateTime Start)>("SELECT StudyId, MIN(StartDate) FROM EthicProgress WHERE StartDate IS NOT NULL GROUP BY StudyId ORDER BY MIN(StartDate)");
             var mine = starts.FirstOrDefault(s => s.StudyId == bo.StudyId);
-            if (mine.StudyId == null)
-                return new QueryStudyBizNumberVO { StudyId = bo.StudyId };
-            int seq = starts.Count(s => s.Start.Year == mine.Start.Year && s.Start <= mine.Start);
-            return new QueryStudyBizNumberVO { StudyId = bo.StudyId, BizNumber = SerialNumber.Format(bo.Prefix, mine.Start.Year, seq) };
+            return new QueryStudyBizNumberVO
+            {
+                StudyId = bo.StudyId,
+                BizNumber = mine.StudyId == null ? null : SerialNumber.Format(bo.Prefix, mine.Start.Year, starts.Count(s => s.Start.Year == mine.Start.Year && s.Start <= mine.Start))
+            };
         }
     }
 }

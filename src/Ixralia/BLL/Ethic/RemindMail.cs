@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
+using Dapper;
 using Ixralia.BLL.Factory;
 using Ixralia.Common;
+using Ixralia.DAL;
 using Ixralia.Model.VO;
 
 namespace Ixralia.BLL
@@ -17,24 +21,69 @@ namespace Ixralia.BLL
                 return null;
             foreach (var v in values)
             {
-                config.Title = (config.Title ?? "").Replace("{" + v.Key + "}", v.Value ?? "");
-                config.Content = (config.Content ?? "").Replace("{" + v.Key + "}", v.Value ?? "");
+                config.Title = (config.Title ?? "").Replace("{" + v.Key + "}", v.Value);
+                config.Content = (config.Content ?? "").Replace("{" + v.Key + "}", v.Value);
             }
             return config;
         }
 
-        /// <summary>用户的邮箱</summary>
         public static List<string> Emails(IEnumerable<string> userIds)
         {
             var ids = userIds.Where(i => !string.IsNullOrEmpty(i)).Distinct().ToArray();
-            return ids.Length == 0 ? new List<string>() : ExtensionData.GetUserList(ids, false).Select(u => u.Email).Where(e => !string.IsNullOrEmpty(e)).ToList();
+            return ids.Length == 0 ? new List<string>() : ExtensionData.GetUserList(ids, false).Select(u => u.Email).ToList();
         }
 
-        /// <summary>按模板给用户发一封邮件</summary>
         public static bool Send(string flag, IEnumerable<string> userIds, IDictionary<string, string> values)
         {
             var mail = Fill(flag, values);
             return mail != null && MailHelper.Send(Emails(userIds), mail.Title, mail.Content);
         }
+    }
+
+    /// <summary>伦理、会议、预约各表的查询</summary>
+    internal static class EthicDb
+    {
+        public static List<T> Many<T>(string sql, object args = null)
+        {
+            using (var db = SQLServerDAL.Open())
+                return db.Query<T>(sql, args).ToList();
+        }
+
+        public static T One<T>(string sql, object args = null)
+        {
+            using (var db = SQLServerDAL.Open())
+                return db.QueryFirstOrDefault<T>(sql, args);
+        }
+
+        public static int Exec(string sql, object args = null)
+        {
+            using (var db = SQLServerDAL.Open())
+                return db.Execute(sql, args);
+        }
+
+        /// <summary>在一个事务中执行 work，其为 false 时回滚</summary>
+        public static bool Tx(Func<IDbConnection, IDbTransaction, bool> work)
+        {
+            using (var db = SQLServerDAL.Open())
+            using (var tx = db.BeginTransaction())
+            {
+                if (!work(db, tx))
+                    return false;
+                tx.Commit();
+                return true;
+            }
+        }
+
+        /// <summary>分页：pageSize 为 0 时取全部，RowCount 为总数</summary>
+        public static List<T> Page<T>(string select, string from, object args, Model.BO.PageInfo page)
+        {
+            var p = new DynamicParameters(args);
+            p.Add("size", page.PageSize > 0 ? page.PageSize : -1);
+            p.Add("offset", page.PageSize > 0 ? (Math.Max(page.PageIndex, 1) - 1) * page.PageSize : 0);
+            page.RowCount = One<int>("SELECT COUNT(*) " + from, p);
+            return Many<T>(select + " " + from + " LIMIT @size OFFSET @offset", p);
+        }
+
+        public static string Id() => Guid.NewGuid().ToString();
     }
 }
