@@ -35,10 +35,8 @@ namespace Ixralia.Common
                 var main = doc.AddMainDocumentPart();
                 var body = new Body(new Paragraph(new ParagraphProperties(new Justification { Val = JustificationValues.Center }),
                     new Run(new RunProperties(new Bold(), new FontSize { Val = "32" }), new Text(title ?? ""))));
-                var border = new TableBorders(new TopBorder { Val = BorderValues.Single, Size = 4 }, new BottomBorder { Val = BorderValues.Single, Size = 4 },
-                    new LeftBorder { Val = BorderValues.Single, Size = 4 }, new RightBorder { Val = BorderValues.Single, Size = 4 },
-                    new InsideHorizontalBorder { Val = BorderValues.Single, Size = 4 }, new InsideVerticalBorder { Val = BorderValues.Single, Size = 4 });
-                var table = new Table(new TableProperties(border, new TableWidth { Type = TableWidthUnitValues.Pct, Width = "5000" }));
+                var line = new TableBorders(new InsideHorizontalBorder { Val = BorderValues.Single, Size = 4 }, new InsideVerticalBorder { Val = BorderValues.Single, Size = 4 });
+                var table = new Table(new TableProperties(line, new TableWidth { Type = TableWidthUnitValues.Pct, Width = "5000" }));
                 foreach (var row in rows)
                     table.Append(new TableRow(row.Select(c => new TableCell(new Paragraph(new Run(new Text(c ?? "") { Space = SpaceProcessingModeValues.Preserve }))))));
                 body.Append(table);
@@ -47,7 +45,7 @@ namespace Ixralia.Common
                 {
                     var header = main.AddNewPart<HeaderPart>();
                     header.Header = new Header("<w:hdr xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\" xmlns:v=\"urn:schemas-microsoft-com:vml\"><w:p><w:r><w:pict>" +
-                        "<v:shape id=\"Watermark\" type=\"#_x0000_t136\" style=\"position:absolute;margin-left:0;margin-top:0;width:415pt;height:103pt;rotation:315;z-index:-251657216;mso-position-horizontal:center;mso-position-horizontal-relative:margin;mso-position-vertical:center;mso-position-vertical-relative:margin\" fillcolor=\"silver\" stroked=\"f\">" +
+                        "<v:shape type=\"#_x0000_t136\" style=\"position:absolute;width:415pt;height:103pt;rotation:315;z-index:-1;mso-position-horizontal:center;mso-position-vertical:center\" fillcolor=\"silver\" stroked=\"f\">" +
                         "<v:fill opacity=\".5\"/><v:textpath style=\"font-family:&quot;SimSun&quot;;font-size:1pt\" string=\"" + System.Security.SecurityElement.Escape(watermark) + "\"/></v:shape></w:pict></w:r></w:p></w:hdr>");
                     section.Append(new HeaderReference { Type = HeaderFooterValues.Default, Id = main.GetIdOfPart(header) });
                 }

@@ -155,7 +155,6 @@ namespace Ixralia.Model.QO.Sys
 
 namespace Ixralia.Model.IMPORT
 {
-    /// <summary>会议状态</summary>
     public class MeetingStatusBO : BO.BaseBO
     {
         public int Status { get; set; }

@@ -5,7 +5,6 @@ using Ixralia.Model.VO.Customized;
 
 namespace Ixralia.Model
 {
-    /// <summary>预约状态</summary>
     public enum AppointmentType
     {
         BeforSubmit = 1,
@@ -43,7 +42,6 @@ namespace Ixralia.Model.VO
         public int SurplusNum { get; set; }
     }
 
-    /// <summary>预约</summary>
     public class AppointmentItemVO
     {
         public string Id { get; set; }

@@ -55,7 +55,6 @@ namespace Ixralia.Model.VO.Customized
         public List<RefereeUserVO> UserList { get; set; } = new List<RefereeUserVO>();
     }
 
-    /// <summary>项目文档映射</summary>
     public class StudyFileMapVO
     {
         public string Id { get; set; }
@@ -64,7 +63,6 @@ namespace Ixralia.Model.VO.Customized
         public string MapJson { get; set; }
     }
 
-    /// <summary>签章数据</summary>
     public class StudySignForVO
     {
         public string Key { get; set; }

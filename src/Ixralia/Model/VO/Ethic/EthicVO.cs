@@ -16,7 +16,6 @@ namespace Ixralia.Model.VO.Ethic
         public DateTime? CreateTime { get; set; }
     }
 
-    /// <summary>模板节点</summary>
     public class EthicConfigNodeVO
     {
         public string Id { get; set; }
@@ -67,7 +66,6 @@ namespace Ixralia.Model.VO.Ethic
         public List<EthicConfigOperateVO> OperateList { get; set; }
     }
 
-    /// <summary>伦理过程</summary>
     public class EthicProgressVO
     {
         public string Id { get; set; }
@@ -125,7 +123,6 @@ namespace Ixralia.Model.VO.Ethic
         public DateTime? CreateTime { get; set; }
     }
 
-    /// <summary>审查决定</summary>
     public class EthicFinishVO
     {
         public string Id { get; set; }
@@ -137,7 +134,6 @@ namespace Ixralia.Model.VO.Ethic
         public DateTime? CreateTime { get; set; }
     }
 
-    /// <summary>伦理会</summary>
     public class MeetingVO
     {
         public string Id { get; set; }
@@ -258,7 +254,6 @@ namespace Ixralia.Model.DO.Ethic
 
 namespace Ixralia.Model.DO.Ethic.Enum
 {
-    /// <summary>投票结果</summary>
     public enum VoteResult
     {
         Agree = 1,
@@ -270,7 +265,6 @@ namespace Ixralia.Model.DO.Ethic.Enum
 
 namespace Ixralia.Model.DO.Meeting
 {
-    /// <summary>参会人员</summary>
     public class MeetingUser
     {
         public string Id { get; set; }
