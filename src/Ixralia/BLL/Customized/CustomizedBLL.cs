@@ -4,7 +4,6 @@ using System.Linq;
 using Ixralia.Common;
 using Ixralia.Common.Code;
 using Ixralia.Common.Utility;
-using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
 using Ixralia.Model.TO.Response;
 using Ixralia.Model.VO;
@@ -111,14 +110,14 @@ namespace Ixralia.BLL
             vo.Title = bo.Title ?? vo.Title;
             vo.Content = bo.Content ?? vo.Content;
             vo.SendTime = MailHelper.Send(RemindMail.Emails(bo.UserIds), vo.Title, vo.Content) ? DateTime.Now : vo.SendTime;
-            return new BaseDAL<StudyRefereeVO>().Save(vo) > 0;
+            return Store<StudyRefereeVO>(vo);
         }
 
         public bool SaveStudyFileMap(SaveStudyFileMapBO bo)
         {
             var vo = ObjectHelper.AutoMapping<StudyFileMapVO>(bo);
             vo.Id = string.IsNullOrEmpty(vo.Id) ? Id() : vo.Id;
-            return new BaseDAL<StudyFileMapVO>().Save(vo) > 0;
+            return Store(vo);
         }
 
         /// <summary>映射 Id 的，或项目 Id 的最新一条</summary>

@@ -33,21 +33,18 @@ namespace Ixralia.BLL
         public bool CopyConfigFlow(string configId)
         {
             var config = Get(configId);
-            return config != null && Tx((db, tx) =>
-            {
-                var nodes = db.Query<EthicConfigNodeVO>("SELECT * FROM EthicConfigNode WHERE EthicConfigId = @configId", new { configId }, tx).ToList();
-                var operates = db.Query<EthicConfigOperateVO>("SELECT * FROM EthicConfigOperate WHERE EthicConfigNodeId IN @ids", new { ids = nodes.Select(n => n.Id) }, tx).ToList();
-                var map = nodes.ToDictionary(n => n.Id, n => Id());
-                config.Id = Id();
-                config.Name += " - 副本";
-                config.CreateTime = DateTime.Now;
-                db.Execute("INSERT INTO EthicConfig (Id, Name, IsOpen, Remark, CreateTime) VALUES (@Id, @Name, @IsOpen, @Remark, @CreateTime)", config, tx);
-                nodes.ForEach(n => { n.Id = map[n.Id]; n.EthicConfigId = config.Id; });
-                db.Execute("INSERT INTO EthicConfigNode (Id, EthicConfigId, Name, SortIndex, IsMeeting, Remark) VALUES (@Id, @EthicConfigId, @Name, @SortIndex, @IsMeeting, @Remark)", nodes, tx);
-                operates.ForEach(o => { o.Id = Id(); o.EthicConfigNodeId = map[o.EthicConfigNodeId]; o.NextNodeId = map.TryGetValue(o.NextNodeId ?? "", out var next) ? next : o.NextNodeId; });
-                db.Execute("INSERT INTO EthicConfigOperate (Id, EthicConfigNodeId, Name, NextNodeId, SortIndex) VALUES (@Id, @EthicConfigNodeId, @Name, @NextNodeId, @SortIndex)", operates, tx);
-                return true;
-            });
+            if (config == null)
+                return false;
+            var nodes = Many<EthicConfigNodeVO>("SELECT * FROM EthicConfigNode WHERE EthicConfigId = @configId", new { configId });
+            var operates = Many<EthicConfigOperateVO>("SELECT * FROM EthicConfigOperate WHERE EthicConfigNodeId IN @ids", new { ids = nodes.Select(n => n.Id) });
+            var map = nodes.ToDictionary(n => n.Id, n => Id());
+            config.Id = Id();
+            config.Name += " - 副本";
+            config.CreateTime = DateTime.Now;
+            dal.Save(config);
+            nodes.ForEach(n => { n.Id = map[n.Id]; n.EthicConfigId = config.Id; Store(n); });
+            operates.ForEach(o => { o.Id = Id(); o.EthicConfigNodeId = map[o.EthicConfigNodeId]; o.NextNodeId = map.TryGetValue(o.NextNodeId ?? "", out var next) ? next : o.NextNodeId; Store(o); });
+            return true;
         }
     }
 
@@ -64,8 +61,6 @@ namespace Ixralia.BLL
     /// <summary>伦理流程的流转：新建、提交、退回、撤回、结束</summary>
     public class EthicCoreBLL
     {
-        private const string InsertNode = "INSERT INTO EthicFlowNode (Id, EthicFlowId, EthicConfigNodeId, Name, Status, PrevNodeId, CreateTime) VALUES (@Id, @EthicFlowId, @EthicConfigNodeId, @Name, 0, @PrevNodeId, @CreateTime)";
-
         internal static EthicFlowNodeVO Node(string id) => One<EthicFlowNodeVO>("SELECT * FROM EthicFlowNode WHERE Id = @id", new { id });
 
         /// <summary>按模板 Id 为项目 StudyId 新建流程：第一个节点待处理，并记一条伦理过程</summary>
@@ -76,14 +71,13 @@ namespace Ixralia.BLL
             if (config == null || first == null || string.IsNullOrEmpty(bo.StudyId))
                 return false;
             var flow = new EthicFlow { Id = Id(), StudyId = bo.StudyId, EthicConfigId = config.Id, Name = config.Name, CreateUserId = bo.Online.UserId, CreateTime = DateTime.Now };
-            return Tx((db, tx) =>
-            {
-                db.Execute("INSERT INTO EthicFlow (Id, StudyId, EthicConfigId, Name, Status, CreateUserId, CreateTime) VALUES (@Id, @StudyId, @EthicConfigId, @Name, 0, @CreateUserId, @CreateTime)", flow, tx);
-                db.Execute(InsertNode, new { Id = Id(), EthicFlowId = flow.Id, EthicConfigNodeId = first.Id, first.Name, PrevNodeId = (string)null, flow.CreateTime }, tx);
-                db.Execute("INSERT INTO EthicProgress (Id, StudyId, EthicFlowId, EthicConfigId, Name, StartDate) VALUES (@Id, @StudyId, @EthicFlowId, @EthicConfigId, @Name, @CreateTime)",
-                    new { Id = Id(), flow.StudyId, EthicFlowId = flow.Id, flow.EthicConfigId, flow.Name, flow.CreateTime }, tx);
-                return true;
-            });
+            return Store(flow) && AddNode(flow.Id, first.Id, first.Name, null)
+                && Store(new EthicProgressVO { Id = Id(), StudyId = flow.StudyId, EthicFlowId = flow.Id, EthicConfigId = flow.EthicConfigId, Name = flow.Name, StartDate = flow.CreateTime });
+        }
+
+        private static bool AddNode(string flowId, string configNodeId, string name, string prevNodeId)
+        {
+            return Store(new EthicFlowNodeVO { Id = Id(), EthicFlowId = flowId, EthicConfigNodeId = configNodeId, Name = name, PrevNodeId = prevNodeId, CreateTime = DateTime.Now });
         }
 
         public EthicFlowNodeInfoVO GetFlowNodeInfo(EthicFlowNodeBO bo)
@@ -110,9 +104,8 @@ namespace Ixralia.BLL
 
         private static bool Move(EthicFlowNodeVO node, EthicNodeStatus status, EthicFlowPrevNodeBO bo, string configNodeId, string name, string prevNodeId)
         {
-            return Tx((db, tx) => db.Execute("UPDATE EthicFlowNode SET Status = @status, Remark = @Remark, UserId = @UserId, FinishTime = @now WHERE Id = @Id AND Status = 0 AND EthicFlowId IN (SELECT Id FROM EthicFlow WHERE Status = 0)",
-                    new { status, bo.Remark, bo.Online.UserId, now = DateTime.Now, node.Id }, tx) > 0
-                && db.Execute(InsertNode, new { Id = Id(), node.EthicFlowId, EthicConfigNodeId = configNodeId, Name = name, PrevNodeId = prevNodeId, CreateTime = DateTime.Now }, tx) > 0);
+            return Exec("UPDATE EthicFlowNode SET Status = @status, Remark = @Remark, UserId = @UserId, FinishTime = @now WHERE Id = @Id AND Status = 0 AND EthicFlowId IN (SELECT Id FROM EthicFlow WHERE Status = 0)",
+                new { status, bo.Remark, bo.Online.UserId, now = DateTime.Now, node.Id }) > 0 && AddNode(node.EthicFlowId, configNodeId, name, prevNodeId);
         }
 
         /// <summary>撤回：本人最近处理的节点重新待处理，其后的待处理节点删除</summary>
@@ -216,7 +209,7 @@ namespace Ixralia.BLL
             vo.Id = vo.Id ?? Id();
             vo.UserId = bo.Online.UserId;
             vo.CreateTime = DateTime.Now;
-            return EthicCoreBLL.Node(bo.EthicFlowNodeId) != null && new DAL.Base.BaseDAL<EthicMeetingInfo>().Save(vo) > 0;
+            return EthicCoreBLL.Node(bo.EthicFlowNodeId) != null && Store(vo);
         }
 
         /// <summary>设置申请（Id 或流程节点的最新一条）的会议类型</summary>
@@ -239,8 +232,7 @@ namespace Ixralia.BLL
         /// <summary>记一条审查决定</summary>
         public bool EthicFinish(EthicFinishBO bo)
         {
-            return (bo.EthicProgressId ?? bo.EthicFlowNodeId) != null && Exec("INSERT INTO EthicFinish (Id, EthicProgressId, EthicFlowNodeId, Decision, Opinion, UserId, CreateTime) VALUES (@Id, @EthicProgressId, @EthicFlowNodeId, @Decision, @Opinion, @UserId, @now)",
-                new { Id = Id(), bo.EthicProgressId, bo.EthicFlowNodeId, bo.Decision, bo.Opinion, bo.Online.UserId, now = DateTime.Now }) > 0;
+            return (bo.EthicProgressId ?? bo.EthicFlowNodeId) != null && Store(new EthicFinishVO { Id = Id(), EthicProgressId = bo.EthicProgressId, EthicFlowNodeId = bo.EthicFlowNodeId, Decision = bo.Decision, Opinion = bo.Opinion, UserId = bo.Online.UserId, CreateTime = DateTime.Now });
         }
 
         /// <summary>伦理过程或流程节点 id 的最新审查决定</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dapper;
 using Ixralia.Common;
 using Ixralia.Model.BO;
 using Ixralia.Model.BO.EntityExt;
@@ -19,9 +18,6 @@ namespace Ixralia.BLL
     /// <summary>伦理会：人员、审查项目、签到、投票与报告</summary>
     public class MeetingBLL : BaseBLL<MeetingVO, MeetingBO>
     {
-        private const string InsertUser = "INSERT INTO MeetingUser (Id, MeetingId, UserId, IsHost, IsSignin) VALUES (@Id, @MeetingId, @UserId, @IsHost, 0)";
-        private const string InsertEthic = "INSERT INTO MeetingEthic (Id, MeetingId, EthicId, EthicFlowNodeId, Mode, Presiding, Consultant, VoteCode, Answers, Discuss, Report, ReviewDecisions, Voting, ReporterName) " +
-            "VALUES (@Id, @MeetingId, @EthicId, @EthicFlowNodeId, @Mode, @Presiding, @Consultant, @VoteCode, @Answers, @Discuss, @Report, @ReviewDecisions, @Voting, @ReporterName)";
         /// <summary>报告类别对应的审查方式：1 快审，2 会审；其他为全部</summary>
         private static readonly Dictionary<string, int> ReportModes = new Dictionary<string, int> { ["EthicMeeting_EthicFast"] = 1, ["EthicMeeting_EthicMeeting"] = 2 };
 
@@ -33,52 +29,54 @@ namespace Ixralia.BLL
             vo.Id = old?.Id ?? Id();
             vo.CreateUserId = old?.CreateUserId ?? bo.Online.UserId;
             vo.CreateTime = old?.CreateTime ?? DateTime.Now;
-            var users = Users(vo.Id, bo.UserList);
-            var ethics = Ethics(vo.Id, bo.EthicList);
-            return !string.IsNullOrEmpty(bo.Name) && Tx((db, tx) =>
-            {
-                db.Execute(old == null ? "INSERT INTO Meeting (Id, Name, MeetingTime, Address, Status, Remark, CreateUserId, CreateTime) VALUES (@Id, @Name, @MeetingTime, @Address, @Status, @Remark, @CreateUserId, @CreateTime)"
-                    : "UPDATE Meeting SET Name = @Name, MeetingTime = @MeetingTime, Address = @Address, Status = @Status, Remark = @Remark WHERE Id = @Id", vo, tx);
-                if (bo.UserList != null)
-                    db.Execute("DELETE FROM MeetingUser WHERE MeetingId = @Id", vo, tx);
-                if (bo.EthicList != null)
-                    db.Execute("DELETE FROM MeetingEthic WHERE MeetingId = @Id", vo, tx);
-                db.Execute(InsertUser, users, tx);
-                db.Execute(InsertEthic, ethics, tx);
-                return true;
-            }) ? vo.Id : null;
+            if (string.IsNullOrEmpty(bo.Name) || !Store(vo))
+                return null;
+            if (bo.UserList != null)
+                Exec("DELETE FROM MeetingUser WHERE MeetingId = @Id", vo);
+            if (bo.EthicList != null)
+                Exec("DELETE FROM MeetingEthic WHERE MeetingId = @Id", vo);
+            AddUsers(vo.Id, bo.UserList);
+            AddEthics(vo.Id, bo.EthicList);
+            return vo.Id;
         }
 
-        private static List<object> Users(string meetingId, IEnumerable<MeetingUserBO> users)
+        private static void AddUsers(string meetingId, IEnumerable<MeetingUserBO> users)
         {
-            return (users ?? new MeetingUserBO[0]).GroupBy(u => u.UserId).Select(g => (object)new { Id = Id(), MeetingId = meetingId, UserId = g.Key, IsHost = g.Any(u => u.IsHost) }).ToList();
+            foreach (var g in (users ?? new MeetingUserBO[0]).GroupBy(u => u.UserId))
+                Store(new MeetingUser { Id = Id(), MeetingId = meetingId, UserId = g.Key, IsHost = g.Any(u => u.IsHost) });
         }
 
         /// <summary>会议项目；未给流程节点时取伦理过程（EthicId）当前待处理的节点</summary>
-        private static List<MeetingEthicVO> Ethics(string meetingId, IEnumerable<MeetingEthicBO> ethics)
+        private static void AddEthics(string meetingId, IEnumerable<MeetingEthicBO> ethics)
         {
-            return (ethics ?? new MeetingEthicBO[0]).Select(e =>
+            foreach (var e in ethics ?? new MeetingEthicBO[0])
             {
                 var vo = ObjectHelper.AutoMapping<MeetingEthicVO>(e);
                 vo.Id = Id();
                 vo.MeetingId = meetingId;
                 vo.EthicFlowNodeId = vo.EthicFlowNodeId ?? One<string>("SELECT n.Id FROM EthicFlowNode n JOIN EthicProgress p ON p.EthicFlowId = n.EthicFlowId WHERE p.Id = @EthicId AND n.Status = 0", vo);
-                return vo;
-            }).ToList();
+                Store(vo);
+            }
         }
 
         /// <summary>添加会议中还没有的人员</summary>
         public bool SaveUser(SaveMeetingUserBO bo)
         {
             var have = Many<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id", new { bo.Id });
-            return Get(bo.Id) != null && Exec(InsertUser, Users(bo.Id, bo.UserList.Where(u => !have.Contains(u.UserId)))) >= 0;
+            if (Get(bo.Id) == null)
+                return false;
+            AddUsers(bo.Id, bo.UserList.Where(u => !have.Contains(u.UserId)));
+            return true;
         }
 
         /// <summary>添加会议中还没有的审查项目</summary>
         public bool SaveEthic(SaveMeetingEthicBO bo)
         {
             var have = Many<string>("SELECT EthicId FROM MeetingEthic WHERE MeetingId = @Id", new { bo.Id });
-            return Get(bo.Id) != null && bo.EthicList != null && Exec(InsertEthic, Ethics(bo.Id, bo.EthicList.Where(e => !have.Contains(e.EthicId)))) >= 0;
+            if (Get(bo.Id) == null || bo.EthicList == null)
+                return false;
+            AddEthics(bo.Id, bo.EthicList.Where(e => !have.Contains(e.EthicId)));
+            return true;
         }
 
         public MeetingEthicVO GetMeetingEthic(string id) => One<MeetingEthicVO>("SELECT * FROM MeetingEthic WHERE Id = @id", new { id });

@@ -85,5 +85,8 @@ namespace Ixralia.BLL
         }
 
         public static string Id() => Guid.NewGuid().ToString();
+
+        /// <summary>Inserts or updates the entity on its table</summary>
+        public static bool Store<T>(T vo) where T : class => new DAL.Base.BaseDAL<T>().Save(vo) > 0;
     }
 }
