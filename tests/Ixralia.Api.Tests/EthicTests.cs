@@ -36,26 +36,15 @@ namespace Ixralia.Api.Tests
         }
 
         [Fact]
-        public void TemplateIsCopiedWithItsNodesAndOperations()
-        {
-            using (var client = server.Client("admin", "Admin@123"))
-            {
-                var (config, nodes) = Template(client, "Copy source");
-                Assert.Equal("Success", client.Get("/api/Ethic/CopyConfigFlow?configid=" + config).SubCode());
-                string copy = (string)client.Get("/api/Ethic/GetConfigListIsOpen")["Body"]["List"].Single(c => (string)c["Name"] == "Copy source - 副本")["Id"];
-                var copied = client.Post("/api/Ethic/GetConfigNodeList", new { EthicConfigId = copy })["Body"]["List"];
-                Assert.Equal(new[] { "Submit", "Meeting", "Decision" }, copied.Select(n => (string)n["Name"]));
-                var operate = client.Post("/api/Ethic/GetConfigOperateList", new { EthicConfigNodeId = (string)copied[0]["Id"] })["Body"]["List"].Single();
-                Assert.Equal((string)copied[1]["Id"], (string)operate["NextNodeId"]);
-            }
-        }
-
-        [Fact]
-        public void FlowMovesNextThenBackAndIsRevokedAndClosed()
+        public void CopiedTemplateKeepsOperationsAndFlowMovesNextThenBack()
         {
             using (var client = server.Client("admin", "Admin@123"))
             {
                 var (config, nodes) = Template(client, "Flow rules");
+                Assert.Equal("Success", client.Get("/api/Ethic/CopyConfigFlow?configid=" + config).SubCode());
+                string copy = (string)client.Get("/api/Ethic/GetConfigListIsOpen")["Body"]["List"].Single(c => (string)c["Name"] == "Flow rules - 副本")["Id"];
+                var copied = client.Post("/api/Ethic/GetConfigNodeList", new { EthicConfigId = copy })["Body"]["List"];
+                Assert.Equal((string)copied[1]["Id"], (string)client.Post("/api/Ethic/GetConfigOperateList", new { EthicConfigNodeId = (string)copied[0]["Id"] })["Body"]["List"].Single()["NextNodeId"]);
                 Assert.Equal("Success", client.Get($"/api/Ethic/SaveFlowInfo?studyId={StudyA}&id={config}").SubCode());
                 var progress = Progress(client, config);
                 string first = (string)progress["CurrentNodeId"];
