@@ -4,6 +4,7 @@ using System.Linq;
 using Dapper;
 using Ixralia.Common;
 using Ixralia.Model.BO;
+using Ixralia.Model.BO.Util;
 using Ixralia.Model.DO;
 using Ixralia.Model.DO.Ethic;
 using Ixralia.Model.VO.Ethic;
@@ -152,8 +153,7 @@ namespace Ixralia.BLL
     /// <summary>伦理过程、上会申请、伦理委员会列表与审查决定</summary>
     public class EthicProgressListBLL : BaseBLL<EthicProgressVO, EthicProgressBO>
     {
-        private const string ListSql = "SELECT p.*, s.Name AS StudyName, f.Status AS FlowStatus, n.Id AS CurrentNodeId, n.Name AS CurrentNodeName";
-        private const string ListFrom = " FROM EthicProgress p LEFT JOIN Study s ON s.Id = p.StudyId LEFT JOIN EthicFlow f ON f.Id = p.EthicFlowId LEFT JOIN EthicFlowNode n ON n.EthicFlowId = p.EthicFlowId AND n.Status = 0 ";
+        private const string ListSql = "SELECT p.*, s.Name AS StudyName, f.Status AS FlowStatus, n.Id AS CurrentNodeId, n.Name AS CurrentNodeName FROM EthicProgress p LEFT JOIN Study s ON s.Id = p.StudyId LEFT JOIN EthicFlow f ON f.Id = p.EthicFlowId LEFT JOIN EthicFlowNode n ON n.EthicFlowId = p.EthicFlowId AND n.Status = 0 ";
         private const string NodeSql = "SELECT n.Id AS NodeId, n.Name AS NodeName, n.Status, n.CreateTime, f.Id AS EthicFlowId, f.StudyId, f.Name AS ConfigName, s.Name AS StudyName, " +
             "(SELECT Id FROM EthicProgress WHERE EthicFlowId = f.Id) AS EthicProgressId FROM EthicFlowNode n JOIN EthicFlow f ON f.Id = n.EthicFlowId LEFT JOIN Study s ON s.Id = f.StudyId ";
 
@@ -176,7 +176,7 @@ namespace Ixralia.BLL
 
         public List<EthicProgressListVO> getEthicProgressList(EthicProgressBO bo)
         {
-            return Many<EthicProgressListVO>(ListSql + ListFrom + "WHERE p.StudyId = @StudyId AND (@EthicFlowId IS NULL OR p.EthicFlowId = @EthicFlowId) ORDER BY p.rowid", new { bo.StudyId, bo.EthicFlowId });
+            return Many<EthicProgressListVO>(ListSql + "WHERE p.StudyId = @StudyId AND (@EthicFlowId IS NULL OR p.EthicFlowId = @EthicFlowId) ORDER BY p.rowid", new { bo.StudyId, bo.EthicFlowId });
         }
 
         /// <summary>删除 Id 的，无 Id 时删除项目下流程或模板相符的伦理过程</summary>
@@ -225,8 +225,8 @@ namespace Ixralia.BLL
         public List<EthicProgressListVO> GetStudyEthicList(StudyEthicListBO bo)
         {
             string kw = string.IsNullOrEmpty(bo.PageInfo.Keyword) ? null : "%" + bo.PageInfo.Keyword + "%";
-            return Page<EthicProgressListVO>(ListSql, ListFrom + "WHERE IFNULL(@StudyId, p.StudyId) = p.StudyId AND (@kw IS NULL OR s.Name LIKE @kw OR p.Name LIKE @kw) ORDER BY p.rowid",
-                new { StudyId = string.IsNullOrEmpty(bo.StudyId) ? null : bo.StudyId, kw }, bo.PageInfo);
+            return Many<EthicProgressListVO>(ListSql + "WHERE IFNULL(@StudyId, p.StudyId) = p.StudyId AND (@kw IS NULL OR s.Name LIKE @kw OR p.Name LIKE @kw) ORDER BY p.rowid",
+                new { StudyId = string.IsNullOrEmpty(bo.StudyId) ? null : bo.StudyId, kw }).Page(bo.PageInfo);
         }
 
         /// <summary>记一条审查决定</summary>

@@ -121,14 +121,13 @@ namespace Ixralia.BLL
         /// <summary>有审查项目的会议，分页</summary>
         public List<EthicMeetingVO> GetEthicList(MeetingBO bo)
         {
-            return Page<EthicMeetingVO>("SELECT m.*, (SELECT COUNT(*) FROM MeetingEthic e WHERE e.MeetingId = m.Id) AS EthicCount",
-                "FROM Meeting m WHERE EXISTS (SELECT 1 FROM MeetingEthic e WHERE e.MeetingId = m.Id) ORDER BY m.MeetingTime DESC", null, bo.PageInfo);
+            return Many<EthicMeetingVO>("SELECT m.*, (SELECT COUNT(*) FROM MeetingEthic e WHERE e.MeetingId = m.Id) AS EthicCount FROM Meeting m WHERE EthicCount > 0 ORDER BY m.MeetingTime DESC").Page(bo.PageInfo);
         }
 
         /// <summary>专家 UserId 参加的会议</summary>
         public List<MeetingVO> GetListByUserId(MeetingSearchBO bo)
         {
-            return Page<MeetingVO>("SELECT m.*", "FROM Meeting m WHERE m.Id IN (SELECT MeetingId FROM MeetingUser WHERE UserId = @UserId) ORDER BY m.MeetingTime DESC", new { bo.UserId }, bo.PageInfo);
+            return Many<MeetingVO>("SELECT * FROM Meeting WHERE Id IN (SELECT MeetingId FROM MeetingUser WHERE UserId = @UserId) ORDER BY MeetingTime DESC", new { bo.UserId }).Page(bo.PageInfo);
         }
 
         public List<EthicMeetingVoteVO> GetEthicVoteList(MeetingBO bo) => Many<EthicMeetingVoteVO>("SELECT * FROM EthicMeetingVote WHERE MeetingId = @Id ORDER BY EthicId, rowid", new { bo.Id });

@@ -74,16 +74,6 @@ namespace Ixralia.BLL
             }
         }
 
-        /// <summary>分页：pageSize 为 0 时取全部，RowCount 为总数</summary>
-        public static List<T> Page<T>(string select, string from, object args, Model.BO.PageInfo page)
-        {
-            var p = new DynamicParameters(args);
-            p.Add("size", page.PageSize > 0 ? page.PageSize : -1);
-            p.Add("offset", page.PageSize > 0 ? (Math.Max(page.PageIndex, 1) - 1) * page.PageSize : 0);
-            page.RowCount = One<int>("SELECT COUNT(*) " + from, p);
-            return Many<T>(select + " " + from + " LIMIT @size OFFSET @offset", p);
-        }
-
         public static string Id() => Guid.NewGuid().ToString();
 
         /// <summary>Inserts or updates the entity on its table</summary>
