@@ -67,3 +67,21 @@ INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000002', '创�
 INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000003', '修改人', 'UpdateUserId', 3);
 INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000004', '修改时间', 'UpdateTime', 4);
 INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000005', '研究中心', 'HospitalId', 5);
+
+-- Flows, roles and powers
+CREATE TABLE FlowRemind (Id TEXT PRIMARY KEY, StudyId TEXT, CategoryId TEXT, IsRemind INTEGER, RemindDays INTEGER, Content TEXT);
+CREATE TABLE FlowCategory (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, SortIndex INTEGER, IsDeleted INTEGER);
+CREATE TABLE FlowConfig (Id TEXT PRIMARY KEY, StudyId TEXT, CategoryId TEXT, Name TEXT, IsAuto INTEGER, FlowDivide INTEGER, Remark TEXT);
+CREATE TABLE FlowConfigNode (Id TEXT PRIMARY KEY, TemplateId TEXT, Name TEXT, SortIndex INTEGER, CreateUserId TEXT);
+CREATE TABLE FlowConfigNodeUser (Id TEXT PRIMARY KEY, NodeId TEXT, UserId TEXT, UserName TEXT, SortIndex INTEGER);
+CREATE TABLE Flow (Id TEXT PRIMARY KEY, StudyId TEXT, ReportId TEXT, TemplateId TEXT, CategoryId TEXT, Name TEXT, Status INTEGER, CurrentNodeId TEXT, CreateUserId TEXT, CreateUserName TEXT, CreateTime DATETIME);
+CREATE TABLE FlowNode (Id TEXT PRIMARY KEY, FlowId TEXT, Name TEXT, SortIndex INTEGER, Status INTEGER);
+CREATE TABLE FlowNodeUser (Id TEXT PRIMARY KEY, FlowId TEXT, NodeId TEXT, UserId TEXT, UserName TEXT, Status INTEGER, Describe TEXT, File TEXT, UpdateTime DATETIME);
+CREATE TABLE FlowLog (Id TEXT PRIMARY KEY, FlowId TEXT, ReportId TEXT, NodeId TEXT, UserId TEXT, UserName TEXT, Action TEXT, Describe TEXT, File TEXT, CreateTime DATETIME);
+ALTER TABLE Role ADD COLUMN StudyId TEXT;
+ALTER TABLE Role ADD COLUMN TenantId TEXT;
+ALTER TABLE Role ADD COLUMN Remark TEXT;
+CREATE TABLE RolePower (Id TEXT PRIMARY KEY, RoleId TEXT, PowerId TEXT);
+CREATE TABLE RoleFileCatalog (Id TEXT PRIMARY KEY, RoleId TEXT, FileCatalogId TEXT);
+CREATE TABLE PowerNode (Id TEXT PRIMARY KEY, ParentId TEXT, Name TEXT, Url TEXT, Icon TEXT, SortIndex INTEGER, IsMenu INTEGER);
+CREATE TABLE ActionHistory (Id TEXT PRIMARY KEY, StudyId TEXT, UserId TEXT, UserName TEXT, Name TEXT, Url TEXT, Parameter TEXT, CreateTime DATETIME);

@@ -24,7 +24,7 @@ namespace Ixralia.BLL
     }
 
     /// <summary>用户的项目角色</summary>
-    public class RoleUserBLL
+    public partial class RoleUserBLL
     {
         /// <summary>The role the user holds in the study (empty when none)</summary>
         public LoginRoleBO GetByUserId(string userId, string studyId)

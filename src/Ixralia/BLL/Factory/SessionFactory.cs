@@ -58,5 +58,20 @@ namespace Ixralia.BLL.Factory
         public ItemDictionaryEntryBLL ItemDictionaryEntryBLL => Get<ItemDictionaryEntryBLL>();
         public AutocodeBLL AutocodeBLL => Get<AutocodeBLL>();
         public TranslateBLL TranslateBLL => Get<TranslateBLL>();
+
+        // Flows, roles and powers
+        public FlowBLL FlowBLL => Get<FlowBLL>();
+        public FlowNodeBLL FlowNodeBLL => Get<FlowNodeBLL>();
+        public FlowNodeUserBLL FlowNodeUserBLL => Get<FlowNodeUserBLL>();
+        public FlowCategoryBLL FlowCategoryBLL => Get<FlowCategoryBLL>();
+        public FlowConfigBLL FlowConfigBLL => Get<FlowConfigBLL>();
+        public FlowConfigNodeBLL FlowConfigNodeBLL => Get<FlowConfigNodeBLL>();
+        public FlowConfigNodeUserBLL FlowConfigNodeUserBLL => Get<FlowConfigNodeUserBLL>();
+        public FlowRemindBLL FlowRemindBLL => Get<FlowRemindBLL>();
+        public RoleBLL RoleBLL => Get<RoleBLL>();
+        public RolePowerBLL RolePowerBLL => Get<RolePowerBLL>();
+        public RoleFileCatalogBLL RoleFileCatalogBLL => Get<RoleFileCatalogBLL>();
+        public PowerBLL PowerBLL => Get<PowerBLL>();
+        public ActionHistoryBLL ActionHistoryBLL => Get<ActionHistoryBLL>();
     }
 }

@@ -28,6 +28,12 @@ namespace Ixralia.Model.VO
     {
         public string Id { get; set; }
         public string Name { get; set; }
+        /// <summary>所属项目</summary>
+        public string StudyId { get; set; }
+        public string TenantId { get; set; }
+        public string Remark { get; set; }
+        /// <summary>角色的用户</summary>
+        public List<RoleUserVO> UserList { get; set; }
     }
 
     /// <summary>受试者当前访视</summary>
