@@ -59,6 +59,14 @@ namespace Ixralia.BLL
             return base.Save(bo);
         }
 
+        /// <summary>Deletes the node with its users</summary>
+        public override bool Delete(string id)
+        {
+            using (var c = SQLServerDAL.Open())
+                c.Execute("DELETE FROM FlowConfigNodeUser WHERE NodeId = @id", new { id });
+            return base.Delete(id);
+        }
+
         public List<FlowConfigNodeVO> GetList(string templateId, OnlineInfo online)
         {
             return templateId == null ? new List<FlowConfigNodeVO>() : GetList(new FlowConfigNodeBO { TemplateId = templateId });
@@ -115,7 +123,7 @@ namespace Ixralia.BLL
         public static FlowStepDO PendingStep(IDbConnection c, string reportId, string nodeId, string userId)
         {
             return c.QueryFirstOrDefault<FlowStepDO>(
-                "SELECT nu.Id, nu.FlowId, nu.NodeId, nu.UserId, f.ReportId, n.SortIndex FROM FlowNodeUser nu JOIN FlowNode n ON n.Id = nu.NodeId JOIN Flow f ON f.Id = nu.FlowId " +
+                "SELECT nu.Id, nu.FlowId, nu.NodeId, nu.UserId, nu.UserName, f.ReportId, n.SortIndex FROM FlowNodeUser nu JOIN FlowNode n ON n.Id = nu.NodeId JOIN Flow f ON f.Id = nu.FlowId " +
                 "WHERE nu.UserId = @userId AND nu.Status = @pending AND f.Status = @running AND (nu.NodeId = @nodeId OR f.ReportId = @reportId) ORDER BY nu.rowid DESC LIMIT 1",
                 new { reportId, nodeId, userId, pending = (int)FlowNodeUserStatus.Pending, running = (int)FlowStatus.Running });
         }
@@ -404,6 +412,7 @@ namespace Ixralia.BLL
                 var step = FlowEngine.PendingStep(c, bo.ReportId, bo.NodeId, bo.FlowUserId);
                 if (step == null)
                     return false;
+                bo.Online.UserName = bo.Online.UserName ?? step.UserName;
                 action(c, step);
                 return true;
             }

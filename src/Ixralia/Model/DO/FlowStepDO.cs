@@ -7,6 +7,7 @@ namespace Ixralia.Model.DO
         public string FlowId { get; set; }
         public string NodeId { get; set; }
         public string UserId { get; set; }
+        public string UserName { get; set; }
         public string ReportId { get; set; }
         public int SortIndex { get; set; }
     }

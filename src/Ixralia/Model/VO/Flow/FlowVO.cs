@@ -21,6 +21,7 @@ namespace Ixralia.Model.VO.Flow
         public string StudyId { get; set; }
         public string Name { get; set; }
         public int SortIndex { get; set; }
+        public bool IsDeleted { get; set; }
     }
 
     /// <summary>流程模板</summary>
