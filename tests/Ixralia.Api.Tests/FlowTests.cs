@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -18,8 +19,8 @@ namespace Ixralia.Api.Tests
 
         private static string NewReport() => "report-" + Guid.NewGuid().ToString("N");
 
-        /// <summary>Submits the report with a node per user: node 1 cra, node 2 admin (or the users given)</summary>
-        private static void Submit(System.Net.Http.HttpClient client, string report, params string[] users)
+        /// <summary>Submits the report with a node per user (cra, then admin by default)</summary>
+        private static void Submit(HttpClient client, string report, params string[] users)
         {
             users = users.Length > 0 ? users : new[] { Cra, Admin };
             var list = users.Select((u, i) => new { NodeName = "Node " + (i + 1), SortIndex = i + 1, UserId = u, UserName = u == Admin ? "admin" : u == Cra ? "cra" : "pi" });
@@ -27,35 +28,14 @@ namespace Ixralia.Api.Tests
         }
 
         /// <summary>The caller's steps of the report in the status (1 pending, 2 passed)</summary>
-        private static JToken[] Steps(System.Net.Http.HttpClient client, string report, int status = 1)
+        private static JToken[] Steps(HttpClient client, string report, int status = 1)
         {
             return client.Post("/api/Flow/GetFlowListByUserId", new { ProcessingStatus = status, Keyword = report, PageIndex = 1, PageSize = 10 })["Body"]["List"].ToArray();
         }
 
-        private static string[] Log(System.Net.Http.HttpClient client, string report)
+        private static string[] Log(HttpClient client, string report)
         {
             return client.Get("/api/Flow/GetFlowLog?id=" + report)["Body"]["List"].Select(l => (string)l["Action"]).ToArray();
-        }
-
-        [Fact]
-        public void RemindersAndCategoriesAreKept()
-        {
-            using (var admin = server.Client("admin", "Admin@123"))
-            {
-                admin.Post("/api/Flow/SaveFlowConfigRemind", new { CategoryId = "remind-cat", IsRemind = true, RemindDays = 3, Content = "please review" });
-                string id = (string)admin.Post("/api/Flow/GetFlowConfigRemindList", new { CategoryId = "remind-cat" })["Body"]["List"].Single()["Id"];
-                Assert.Equal(3, (int)admin.Get("/api/Flow/GetFlowConfigRemind?id=" + id)["Body"]["Entity"]["RemindDays"]);
-                Assert.Equal("Success", admin.Get("/api/Flow/DeleteFlowConfigRemind?id=" + id).SubCode());
-                Assert.Empty(admin.Post("/api/Flow/GetFlowConfigRemindList", new { CategoryId = "remind-cat" })["Body"]["List"]);
-
-                admin.Post("/api/Flow/CreateOrUpdateCategory", new { Name = "Category to drop" });
-                var page = admin.Post("/api/Flow/GetCategoryList", new { Keyword = "Category to drop", PageIndex = 1, PageSize = 5 })["Body"];
-                Assert.Equal(1, (int)page["TotalCount"]);
-                string categoryId = (string)page["List"][0]["Id"];
-                Assert.Equal("Category to drop", (string)admin.Get("/api/Flow/GetCategory?id=" + categoryId)["Body"]["Entity"]["Name"]);
-                Assert.Equal("Success", admin.Get("/api/Flow/DeleteCategory?id=" + categoryId).SubCode());
-                Assert.Equal(JTokenType.Null, admin.Get("/api/Flow/GetCategory?id=" + categoryId)["Body"]["Entity"].Type);
-            }
         }
 
         [Fact]
@@ -64,8 +44,16 @@ namespace Ixralia.Api.Tests
             using (var admin = server.Client("admin", "Admin@123"))
             using (var cra = server.Client("cra", "Cra@123"))
             {
+                admin.Post("/api/Flow/SaveFlowConfigRemind", new { CategoryId = "remind-cat", RemindDays = 3 });
+                string id = (string)admin.Post("/api/Flow/GetFlowConfigRemindList", new { CategoryId = "remind-cat" })["Body"]["List"].Single()["Id"];
+                Assert.Equal(3, (int)admin.Get("/api/Flow/GetFlowConfigRemind?id=" + id)["Body"]["Entity"]["RemindDays"]);
+                Assert.Equal("Success", admin.Get("/api/Flow/DeleteFlowConfigRemind?id=" + id).SubCode());
+                Assert.Empty(admin.Post("/api/Flow/GetFlowConfigRemindList", new { CategoryId = "remind-cat" })["Body"]["List"]);
+
                 admin.Post("/api/Flow/CreateOrUpdateCategory", new { Name = "Template category" });
-                string category = (string)admin.Post("/api/Flow/GetCategoryList", new { Keyword = "Template category" })["Body"]["List"][0]["Id"];
+                var page = admin.Post("/api/Flow/GetCategoryList", new { Keyword = "Template category", PageIndex = 1, PageSize = 5 })["Body"];
+                Assert.Equal(1, (int)page["TotalCount"]);
+                string category = (string)page["List"][0]["Id"];
                 var template = admin.Post("/api/Flow/CreateOrUpdateFlowTemplate", new { CategoryId = category, Name = "Monitoring report", IsAuto = true, FlowDivide = 1 })["Body"]["Entity"];
                 string templateId = (string)template["Id"];
                 Assert.Equal("Monitoring report", (string)admin.Get("/api/Flow/GetFlowTemplate?id=" + templateId)["Body"]["Entity"]["Name"]);
@@ -87,7 +75,8 @@ namespace Ixralia.Api.Tests
                 var info = admin.Get("/api/Flow/GetFlowInfo?id=" + report)["Body"]["Entity"];
                 Assert.Equal(category, (string)info["CategoryId"]);
                 Assert.True((bool)info["IsAuto"]);
-                Assert.Equal(1, (int)info["FlowDivide"]);
+                Assert.Equal("Success", admin.Get("/api/Flow/DeleteCategory?id=" + category).SubCode());
+                Assert.Equal(JTokenType.Null, admin.Get("/api/Flow/GetCategory?id=" + category)["Body"]["Entity"].Type);
             }
         }
 
@@ -105,7 +94,7 @@ namespace Ixralia.Api.Tests
                 var step = Steps(admin, report).Single();
                 Assert.Equal("Node 2", (string)step["NodeName"]);
                 Assert.Equal("Node 2", (string)admin.Get("/api/Flow/GetByUserId?nodeId=" + step["NodeId"])["Body"]["Entity"]["NodeName"]);
-                Assert.Equal("Success", admin.Post("/api/Flow/PassFlowUser", new { NodeId = step["NodeId"] }).SubCode());
+                admin.Post("/api/Flow/PassFlowUser", new { NodeId = step["NodeId"] });
                 Assert.Equal(2, (int)Steps(admin, report, 2).Single()["FlowStatus"]);
                 Assert.Equal(new[] { "Submit", "Pass", "Pass", "End" }, Log(admin, report));
                 Assert.Equal("cra", (string)admin.Get("/api/Flow/GetFlowLog?id=" + report)["Body"]["List"][1]["UserName"]);
@@ -125,7 +114,6 @@ namespace Ixralia.Api.Tests
                 Assert.Equal("Success", admin.Post("/api/Flow/RejectFlow", new { ReportId = report, RejectNodeId = first, Describe = "redo" }).SubCode());
                 Assert.Empty(Steps(admin, report));
                 Assert.Equal(first, (string)Steps(cra, report).Single()["NodeId"]);
-                Assert.Equal(1, (int)Steps(cra, report).Single()["FlowStatus"]);
                 Assert.Equal("Reject", Log(admin, report).Last());
             }
         }

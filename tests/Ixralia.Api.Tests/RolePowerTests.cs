@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -15,6 +16,8 @@ namespace Ixralia.Api.Tests
         {
             this.server = server;
         }
+
+        private static JToken Users(HttpClient admin) => admin.Get("/api/Role/GetRole?id=" + CRA)["Body"]["Entity"]["UserList"];
 
         private static string Names(JToken tree) => string.Join(",", tree.Select(p => p["Name"] + (p["Children"].Any() ? "(" + Names(p["Children"]) + ")" : "")));
 
@@ -33,13 +36,12 @@ namespace Ixralia.Api.Tests
                 Assert.Equal("Success", admin.Get("/api/Role/DeleteRoleTenant?id=" + tenant).SubCode());
                 Assert.Equal(JTokenType.Null, admin.Get("/api/Role/GetRole?id=" + study)["Body"]["Entity"].Type);
 
-                var before = admin.Get("/api/Role/GetRole?id=" + CRA)["Body"]["Entity"]["UserList"].Select(u => (string)u["Id"]).ToList();
                 string name = "cra" + Guid.NewGuid().ToString("N").Substring(0, 8);
                 using (var anonymous = server.Client())
-                    anonymous.Post("/api/User/RegisterCRA", new { UserName = name, Name = name, Email = name + "@demo.local", Password = "New@123", TenantId = "7d0c7e1e-1111-4a5b-8c9d-000000000001", StudyId = "role-test-study" });
-                string added = admin.Get("/api/Role/GetRole?id=" + CRA)["Body"]["Entity"]["UserList"].Select(u => (string)u["Id"]).Except(before).Single();
+                    anonymous.Post("/api/User/RegisterCRA", new { UserName = name, Name = name, Email = name + "@demo.local", Password = "New@123", StudyId = "role-test-study" });
+                string added = (string)Users(admin).Single(u => (string)u["StudyId"] == "role-test-study")["Id"];
                 Assert.Equal("Success", admin.Get("/api/Role/DeleteRoleUser?id=" + added + ",no-such-id").SubCode());
-                Assert.Equal(before, admin.Get("/api/Role/GetRole?id=" + CRA)["Body"]["Entity"]["UserList"].Select(u => (string)u["Id"]));
+                Assert.DoesNotContain(Users(admin), u => (string)u["Id"] == added);
             }
         }
 

@@ -15,9 +15,7 @@ using Ixralia.Model.VO.Flow;
 namespace Ixralia.BLL
 {
     /// <summary>报告流程短信提醒配置</summary>
-    public class FlowRemindBLL : BaseBLL<FlowRemindVO, FlowRemindBO>
-    {
-    }
+    public class FlowRemindBLL : BaseBLL<FlowRemindVO, FlowRemindBO> { }
 
     /// <summary>流程频道</summary>
     public class FlowCategoryBLL : BaseBLL<FlowCategoryVO, FlowCategoryBO>
@@ -111,7 +109,18 @@ namespace Ixralia.BLL
         public static readonly BaseDAL<FlowNodeUserVO> Users = new BaseDAL<FlowNodeUserVO>();
         private static readonly BaseDAL<FlowLogVO> Logs = new BaseDAL<FlowLogVO>();
 
-        public static IDbConnection Open() => SQLServerDAL.Open();
+        /// <summary>The arguments and the status values the SQL names</summary>
+        public static DynamicParameters Args(object args)
+        {
+            var p = new DynamicParameters(new
+            {
+                none = (int)FlowNodeUserStatus.None, pending = (int)FlowNodeUserStatus.Pending, pass = (int)FlowNodeUserStatus.Pass, transfer = (int)FlowNodeUserStatus.Transfer,
+                begin = (int)FlowNodeStatus.BeginFlow, processing = (int)FlowNodeStatus.Processing, nodePass = (int)FlowNodeStatus.Pass,
+                running = (int)FlowStatus.Running, flowPass = (int)FlowStatus.Pass, flowReject = (int)FlowStatus.Reject, cancel = (int)FlowStatus.Cancel
+            });
+            p.AddDynamicParams(args);
+            return p;
+        }
 
         /// <summary>The report's latest flow</summary>
         public static FlowVO FlowOf(IDbConnection c, string reportId)
@@ -125,7 +134,7 @@ namespace Ixralia.BLL
             return c.QueryFirstOrDefault<FlowStepDO>(
                 "SELECT nu.Id, nu.FlowId, nu.NodeId, nu.UserId, nu.UserName, f.ReportId, n.SortIndex FROM FlowNodeUser nu JOIN FlowNode n ON n.Id = nu.NodeId JOIN Flow f ON f.Id = nu.FlowId " +
                 "WHERE nu.UserId = @userId AND nu.Status = @pending AND f.Status = @running AND (nu.NodeId = @nodeId OR f.ReportId = @reportId) ORDER BY nu.rowid DESC LIMIT 1",
-                new { reportId, nodeId, userId, pending = (int)FlowNodeUserStatus.Pending, running = (int)FlowStatus.Running });
+                Args(new { reportId, nodeId, userId }));
         }
 
         public static void SetStep(IDbConnection c, string id, FlowNodeUserStatus status, string describe, string file)
@@ -143,32 +152,36 @@ namespace Ixralia.BLL
             });
         }
 
+        public static void Log(FlowStepDO step, OnlineInfo online, string action, string describe = null, string file = null)
+        {
+            Log(step.FlowId, step.ReportId, step.NodeId, online, action, describe, file);
+        }
+
         /// <summary>Makes the node the current one: processing, its users pending</summary>
         public static void StartNode(IDbConnection c, FlowNodeVO node)
         {
             c.Execute("UPDATE FlowNode SET Status = @processing WHERE Id = @Id; UPDATE FlowNodeUser SET Status = @pending WHERE NodeId = @Id AND Status <> @transfer; " +
                 "UPDATE Flow SET CurrentNodeId = @Id, Status = @running WHERE Id = @FlowId",
-                new { node.Id, node.FlowId, processing = (int)FlowNodeStatus.Processing, pending = (int)FlowNodeUserStatus.Pending, transfer = (int)FlowNodeUserStatus.Transfer, running = (int)FlowStatus.Running });
+                Args(new { node.Id, node.FlowId }));
         }
 
         /// <summary>Passes the step's node when no user of it is left to pass; then starts the next node or ends the flow</summary>
         public static void Advance(IDbConnection c, FlowStepDO step, OnlineInfo online)
         {
             if (c.ExecuteScalar<int>("SELECT COUNT(*) FROM FlowNodeUser WHERE NodeId = @NodeId AND Status IN (@none, @pending)",
-                new { step.NodeId, none = (int)FlowNodeUserStatus.None, pending = (int)FlowNodeUserStatus.Pending }) > 0)
+                Args(new { step.NodeId })) > 0)
                 return;
-            c.Execute("UPDATE FlowNode SET Status = @pass WHERE Id = @NodeId", new { step.NodeId, pass = (int)FlowNodeStatus.Pass });
+            c.Execute("UPDATE FlowNode SET Status = @nodePass WHERE Id = @NodeId", Args(new { step.NodeId }));
             var next = c.QueryFirstOrDefault<FlowNodeVO>("SELECT * FROM FlowNode WHERE FlowId = @FlowId AND SortIndex > @SortIndex ORDER BY SortIndex LIMIT 1", step);
             if (next != null)
             {
                 StartNode(c, next);
                 return;
             }
-            c.Execute("UPDATE Flow SET Status = @pass, CurrentNodeId = NULL WHERE Id = @FlowId", new { step.FlowId, pass = (int)FlowStatus.Pass });
-            Log(step.FlowId, step.ReportId, step.NodeId, online, "End");
+            c.Execute("UPDATE Flow SET Status = @flowPass, CurrentNodeId = NULL WHERE Id = @FlowId", Args(new { step.FlowId }));
+            Log(step, online, "End");
         }
 
-        /// <summary>The caller's steps, with their flows and nodes</summary>
         public const string CombinSql = "SELECT f.Id FlowId, f.ReportId, f.Name FlowName, f.Status FlowStatus, f.CategoryId, f.CreateUserName, f.CreateTime, n.Id NodeId, n.Name NodeName, nu.Id NodeUserId, nu.Status " +
             "FROM FlowNodeUser nu JOIN FlowNode n ON n.Id = nu.NodeId JOIN Flow f ON f.Id = nu.FlowId WHERE nu.UserId = @UserId";
     }
@@ -182,7 +195,7 @@ namespace Ixralia.BLL
         /// </summary>
         public bool SaveNew(FlowSaveBO bo)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
             {
                 if (string.IsNullOrEmpty(bo.ReportId) || FlowEngine.FlowOf(c, bo.ReportId)?.Status == (int)FlowStatus.Running)
                     return false;
@@ -191,7 +204,7 @@ namespace Ixralia.BLL
                     users = c.Query<FlowNodeUserBO>("SELECT n.Name NodeName, n.SortIndex, u.UserId, u.UserName FROM FlowConfigNode n JOIN FlowConfigNodeUser u ON u.NodeId = n.Id WHERE n.TemplateId = @TemplateId ORDER BY n.SortIndex, u.SortIndex, u.rowid", bo).ToList();
                 if (users == null || users.Count == 0)
                     return false;
-                var template = string.IsNullOrEmpty(bo.TemplateId) ? null : Template(bo.TemplateId);
+                var template = new BaseDAL<FlowConfigVO>().Get(bo.TemplateId ?? "");
                 var flow = new FlowVO
                 {
                     Id = Guid.NewGuid().ToString(), StudyId = bo.StudyId, ReportId = bo.ReportId, TemplateId = bo.TemplateId,
@@ -214,18 +227,16 @@ namespace Ixralia.BLL
             }
         }
 
-        private static FlowConfigVO Template(string id) => new BaseDAL<FlowConfigVO>().Get(id);
-
         /// <summary>Withdraws the report's running flow</summary>
         public bool CancelFlow(FlowCancelBO bo)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
             {
                 var flow = FlowEngine.FlowOf(c, bo.ReportId);
                 if (flow?.Status != (int)FlowStatus.Running)
                     return false;
                 c.Execute("UPDATE Flow SET Status = @cancel, CurrentNodeId = NULL WHERE Id = @Id; UPDATE FlowNodeUser SET Status = @none WHERE FlowId = @Id AND Status = @pending",
-                    new { flow.Id, cancel = (int)FlowStatus.Cancel, none = (int)FlowNodeUserStatus.None, pending = (int)FlowNodeUserStatus.Pending });
+                    FlowEngine.Args(new { flow.Id }));
                 FlowEngine.Log(flow.Id, flow.ReportId, flow.CurrentNodeId, bo.Online, "Cancel", bo.Describe);
                 return true;
             }
@@ -234,7 +245,7 @@ namespace Ixralia.BLL
         /// <summary>Sets the status of the report's running flow; a pass passes all its nodes and steps left</summary>
         public bool UpdateStatus(UpdateFlowStatusBO bo)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
             {
                 var flow = FlowEngine.FlowOf(c, bo.ReportId);
                 if (flow?.Status != (int)FlowStatus.Running)
@@ -242,7 +253,7 @@ namespace Ixralia.BLL
                 c.Execute("UPDATE Flow SET Status = @status, CurrentNodeId = NULL WHERE Id = @Id", new { flow.Id, status = (int)bo.Status });
                 if (bo.Status == FlowStatus.Pass)
                     c.Execute("UPDATE FlowNodeUser SET Status = @pass, UpdateTime = @now WHERE FlowId = @Id AND Status IN (@none, @pending); UPDATE FlowNode SET Status = @nodePass WHERE FlowId = @Id",
-                        new { flow.Id, pass = (int)FlowNodeUserStatus.Pass, now = DateTime.Now, none = (int)FlowNodeUserStatus.None, pending = (int)FlowNodeUserStatus.Pending, nodePass = (int)FlowNodeStatus.Pass });
+                        FlowEngine.Args(new { flow.Id, now = DateTime.Now }));
                 FlowEngine.Log(flow.Id, flow.ReportId, flow.CurrentNodeId, bo.Online, "Flow" + bo.Status, bo.Describe, bo.File);
                 return true;
             }
@@ -251,7 +262,7 @@ namespace Ixralia.BLL
         /// <summary>The caller's latest step in the node</summary>
         public FlowCombinVO GetByUserId(string nodeId, OnlineInfo online)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
                 return c.QueryFirstOrDefault<FlowCombinVO>(FlowEngine.CombinSql + " AND nu.NodeId = @nodeId ORDER BY nu.rowid DESC LIMIT 1", new { online.UserId, nodeId });
         }
 
@@ -261,7 +272,7 @@ namespace Ixralia.BLL
             string sql = FlowEngine.CombinSql + " AND nu.Status = @NodeStatus" + (string.IsNullOrEmpty(bo.CategoryId) ? "" : " AND f.CategoryId = @CategoryId") +
                 (string.IsNullOrEmpty(bo.PageInfo.Keyword) ? "" : " AND f.Name LIKE @keyword");
             var args = new { bo.Online.UserId, bo.NodeStatus, bo.CategoryId, keyword = "%" + bo.PageInfo.Keyword + "%", bo.PageInfo.PageSize, offset = (Math.Max(bo.PageInfo.PageIndex, 1) - 1) * bo.PageInfo.PageSize };
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
             {
                 bo.PageInfo.RowCount = c.ExecuteScalar<int>("SELECT COUNT(*) FROM (" + sql + ")", args);
                 return c.Query<FlowCombinVO>(sql + " ORDER BY nu.rowid DESC" + (bo.PageInfo.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args).ToList();
@@ -271,13 +282,13 @@ namespace Ixralia.BLL
         /// <summary>The log of all flows of the report, oldest first</summary>
         public List<FlowLogVO> GetFlowLogByReportId(FlowBO bo)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
                 return c.Query<FlowLogVO>("SELECT * FROM FlowLog WHERE ReportId = @ReportId ORDER BY rowid", bo).ToList();
         }
 
         public bool ClearFlowData()
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
                 c.Execute("DELETE FROM FlowLog; DELETE FROM FlowNodeUser; DELETE FROM FlowNode; DELETE FROM Flow");
             return true;
         }
@@ -289,7 +300,7 @@ namespace Ixralia.BLL
         /// <summary>Adds a node with its users right after the current node of the report's running flow</summary>
         public override bool Save(FlowNodeBO bo)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
             {
                 var flow = FlowEngine.FlowOf(c, bo.ReportId);
                 var current = flow?.Status == (int)FlowStatus.Running ? FlowEngine.Nodes.Get(flow.CurrentNodeId) : null;
@@ -342,7 +353,7 @@ namespace Ixralia.BLL
             return Act(bo, (c, step) =>
             {
                 FlowEngine.SetStep(c, step.Id, FlowNodeUserStatus.Pass, bo.Describe, bo.File);
-                FlowEngine.Log(step.FlowId, step.ReportId, step.NodeId, bo.Online, "Pass", bo.Describe, bo.File);
+                FlowEngine.Log(step, bo.Online, "Pass", bo.Describe, bo.File);
                 FlowEngine.Advance(c, step, bo.Online);
             });
         }
@@ -354,8 +365,8 @@ namespace Ixralia.BLL
             {
                 FlowEngine.SetStep(c, step.Id, FlowNodeUserStatus.Pass, bo.Describe, bo.File);
                 c.Execute("UPDATE FlowNodeUser SET Status = @pass, UpdateTime = @now WHERE NodeId = @NodeId AND Status IN (@none, @pending)",
-                    new { step.NodeId, pass = (int)FlowNodeUserStatus.Pass, now = DateTime.Now, none = (int)FlowNodeUserStatus.None, pending = (int)FlowNodeUserStatus.Pending });
-                FlowEngine.Log(step.FlowId, step.ReportId, step.NodeId, bo.Online, "PassNode", bo.Describe, bo.File);
+                    FlowEngine.Args(new { step.NodeId, now = DateTime.Now }));
+                FlowEngine.Log(step, bo.Online, "PassNode", bo.Describe, bo.File);
                 FlowEngine.Advance(c, step, bo.Online);
             });
         }
@@ -366,23 +377,23 @@ namespace Ixralia.BLL
         /// </summary>
         public bool Reject(FlowNodeUserRejectBO bo)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
             {
                 var step = FlowEngine.PendingStep(c, bo.ReportId, bo.NodeId, bo.FlowUserId);
                 var target = string.IsNullOrEmpty(bo.RejectNodeId) ? null : FlowEngine.Nodes.Get(bo.RejectNodeId);
                 if (step == null || target != null && (target.FlowId != step.FlowId || target.SortIndex > step.SortIndex))
                     return false;
                 FlowEngine.SetStep(c, step.Id, (FlowNodeUserStatus)bo.Status, bo.Describe, bo.File);
-                FlowEngine.Log(step.FlowId, step.ReportId, step.NodeId, bo.Online, "Reject", bo.Describe, bo.File);
+                FlowEngine.Log(step, bo.Online, "Reject", bo.Describe, bo.File);
                 if (target == null)
                 {
-                    c.Execute("UPDATE Flow SET Status = @reject, CurrentNodeId = NULL WHERE Id = @FlowId; UPDATE FlowNodeUser SET Status = @none WHERE FlowId = @FlowId AND Status = @pending",
-                        new { step.FlowId, reject = (int)FlowStatus.Reject, none = (int)FlowNodeUserStatus.None, pending = (int)FlowNodeUserStatus.Pending });
+                    c.Execute("UPDATE Flow SET Status = @flowReject, CurrentNodeId = NULL WHERE Id = @FlowId; UPDATE FlowNodeUser SET Status = @none WHERE FlowId = @FlowId AND Status = @pending",
+                        FlowEngine.Args(new { step.FlowId }));
                     return true;
                 }
                 c.Execute("UPDATE FlowNodeUser SET Status = @none WHERE Status <> @transfer AND NodeId IN (SELECT Id FROM FlowNode WHERE FlowId = @FlowId AND SortIndex >= @SortIndex); " +
                     "UPDATE FlowNode SET Status = @begin WHERE FlowId = @FlowId AND SortIndex >= @SortIndex",
-                    new { target.FlowId, target.SortIndex, none = (int)FlowNodeUserStatus.None, transfer = (int)FlowNodeUserStatus.Transfer, begin = (int)FlowNodeStatus.BeginFlow });
+                    FlowEngine.Args(new { target.FlowId, target.SortIndex }));
                 FlowEngine.StartNode(c, target);
                 return true;
             }
@@ -391,23 +402,23 @@ namespace Ixralia.BLL
         /// <summary>Moves a pending step (the given one, or the caller's in the report) to another user</summary>
         public bool TransferUser(FlowTransferBO bo)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
             {
                 var step = string.IsNullOrEmpty(bo.NodeUserId) ? FlowEngine.PendingStep(c, bo.ReportId, null, bo.Online.UserId)
                     : c.QueryFirstOrDefault<FlowStepDO>("SELECT nu.Id, nu.FlowId, nu.NodeId, nu.UserId, f.ReportId FROM FlowNodeUser nu JOIN Flow f ON f.Id = nu.FlowId WHERE nu.Id = @NodeUserId AND nu.Status = @pending",
-                        new { bo.NodeUserId, pending = (int)FlowNodeUserStatus.Pending });
+                        FlowEngine.Args(new { bo.NodeUserId }));
                 if (step == null || string.IsNullOrEmpty(bo.ToUserId) || bo.ToUserId == step.UserId)
                     return false;
                 FlowEngine.SetStep(c, step.Id, FlowNodeUserStatus.Transfer, bo.Describe, null);
                 dal.Save(new FlowNodeUserVO { Id = Guid.NewGuid().ToString(), FlowId = step.FlowId, NodeId = step.NodeId, UserId = bo.ToUserId, UserName = bo.ToUserName, Status = (int)FlowNodeUserStatus.Pending });
-                FlowEngine.Log(step.FlowId, step.ReportId, step.NodeId, bo.Online, "Transfer", bo.ToUserName ?? bo.ToUserId);
+                FlowEngine.Log(step, bo.Online, "Transfer", bo.ToUserName ?? bo.ToUserId);
                 return true;
             }
         }
 
         private static bool Act(FlowNodeUserBO bo, Action<IDbConnection, FlowStepDO> action)
         {
-            using (var c = FlowEngine.Open())
+            using (var c = SQLServerDAL.Open())
             {
                 var step = FlowEngine.PendingStep(c, bo.ReportId, bo.NodeId, bo.FlowUserId);
                 if (step == null)

@@ -104,10 +104,8 @@ namespace Ixralia.BLL
         {
             if (string.IsNullOrEmpty(bo.RoleId))
                 return false;
-            Clear("RolePower", bo.RoleId);
+            Save(new RolePowerListBO { RoleId = bo.RoleId, PowerIdList = bo.BOList.Select(g => g.PowerId).Where(p => !string.IsNullOrEmpty(p)).ToList() });
             Clear("RoleFileCatalog", bo.RoleId);
-            foreach (string powerId in bo.BOList.Select(g => g.PowerId).Where(p => !string.IsNullOrEmpty(p)).Distinct())
-                dal.Save(new RolePowerVO { Id = Guid.NewGuid().ToString(), RoleId = bo.RoleId, PowerId = powerId });
             foreach (string catalogId in bo.BOList.Select(g => g.FileCatalogId).Where(p => !string.IsNullOrEmpty(p)).Distinct())
                 catalogDal.Save(new RoleFileCatalogVO { Id = Guid.NewGuid().ToString(), RoleId = bo.RoleId, FileCatalogId = catalogId });
             return true;

@@ -26,7 +26,6 @@ namespace Ixralia.Model.BO.Flow
         public string Remark { get; set; }
     }
 
-    /// <summary>流程模板列表查询</summary>
     public class FlowConfigListBO : FlowConfigBO
     {
         public string Keyword { get; set; }
@@ -50,19 +49,16 @@ namespace Ixralia.Model.BO.Flow
         public int SortIndex { get; set; }
     }
 
-    /// <summary>模板节点的全部审批人</summary>
     public class FlowConfigNodeUserListBO : BaseBO
     {
         public string NodeId { get; set; }
         public List<FlowConfigNodeUserBO> BoList { get; set; } = new List<FlowConfigNodeUserBO>();
     }
 
-    /// <summary>节点审批人，或审批人的一步操作</summary>
     public class FlowNodeUserBO : BaseBO
     {
         public string ReportId { get; set; }
         public string NodeId { get; set; }
-        /// <summary>送审时：节点名与节点顺序</summary>
         public string NodeName { get; set; }
         public int SortIndex { get; set; }
         public string UserId { get; set; }
@@ -70,7 +66,6 @@ namespace Ixralia.Model.BO.Flow
         public int Status { get; set; }
         public string Describe { get; set; }
         public string File { get; set; }
-        /// <summary>操作的审批人</summary>
         public string FlowUserId { get; set; }
     }
 
@@ -80,7 +75,6 @@ namespace Ixralia.Model.BO.Flow
         public List<FlowNodeUserBO> BoList { get; set; } = new List<FlowNodeUserBO>();
     }
 
-    /// <summary>送审</summary>
     public class FlowSaveBO : BaseBO
     {
         public string ReportId { get; set; }
@@ -96,7 +90,6 @@ namespace Ixralia.Model.BO.Flow
         public string Describe { get; set; }
     }
 
-    /// <summary>驳回到所选节点（为空则驳回给送审人）</summary>
     public class FlowNodeUserRejectBO : FlowNodeUserBO
     {
         public string RejectNodeId { get; set; }
@@ -105,7 +98,6 @@ namespace Ixralia.Model.BO.Flow
     public class FlowListByUserIdBO : BaseBO
     {
         public string CategoryId { get; set; }
-        /// <summary>FlowNodeUserStatus of the caller's steps</summary>
         public int NodeStatus { get; set; }
     }
 
@@ -118,7 +110,6 @@ namespace Ixralia.Model.BO.Flow
         public string FTimeStamp { get; set; }
     }
 
-    /// <summary>加在当前节点之后的节点</summary>
     public class FlowNodeBO : BaseBO
     {
         public string ReportId { get; set; }
@@ -131,11 +122,9 @@ namespace Ixralia.Model.BO.Flow
         public string ReportId { get; set; }
     }
 
-    /// <summary>把待审批的一步转给他人</summary>
     public class FlowTransferBO : BaseBO
     {
         public string ReportId { get; set; }
-        /// <summary>转移的审批人记录；为空则为当前用户在该报告中的待审批</summary>
         public string NodeUserId { get; set; }
         public string ToUserId { get; set; }
         public string ToUserName { get; set; }

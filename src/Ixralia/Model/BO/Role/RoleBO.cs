@@ -11,23 +11,19 @@ namespace Ixralia.Model.BO.Role
         public string Remark { get; set; }
     }
 
-    /// <summary>角色及其用户的查询</summary>
     public class RoleUserListBO : BaseBO
     {
         public string RoleId { get; set; }
-        /// <summary>只列真实项目的角色</summary>
         public bool SearchStudy { get; set; }
         public HeaderInfo mHeader { get; set; }
     }
 
-    /// <summary>角色的全部权限</summary>
     public class RolePowerListBO
     {
         public string RoleId { get; set; }
         public List<string> PowerIdList { get; set; } = new List<string>();
     }
 
-    /// <summary>项目角色的全部授权</summary>
     public class RoleFileCatalogListBO
     {
         public string RoleId { get; set; }
@@ -55,7 +51,6 @@ namespace Ixralia.Model.BO
         public string Parameter { get; set; }
     }
 
-    /// <summary>操作记录查询：可按用户</summary>
     public class ActionHistoryListBO : BaseBO
     {
         public string UserId { get; set; }
