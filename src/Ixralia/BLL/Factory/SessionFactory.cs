@@ -59,6 +59,22 @@ namespace Ixralia.BLL.Factory
         public AutocodeBLL AutocodeBLL => Get<AutocodeBLL>();
         public TranslateBLL TranslateBLL => Get<TranslateBLL>();
 
+        // progress, milestones, statistics, tasks, study history (issue 8)
+        public ProgressBLL ProgressBLL => Get<ProgressBLL>();
+        public ProgressRunningBLL ProgressRunningBLL => Get<ProgressRunningBLL>();
+        public ProgressTemplateBLL ProgressTemplateBLL => Get<ProgressTemplateBLL>();
+        public ProgressConfigBLL ProgressConfigBLL => Get<ProgressConfigBLL>();
+        public ProgressEventBLL ProgressEventBLL => Get<ProgressEventBLL>();
+        public ProgressRemindBLL ProgressRemindBLL => Get<ProgressRemindBLL>();
+        public ProgressRecordBLL ProgressRecordBLL => Get<ProgressRecordBLL>();
+        public ProgressSwitchBLL ProgressSwitchBLL => Get<ProgressSwitchBLL>();
+        public ProgressDebugLogBLL ProgressDebugLogBLL => Get<ProgressDebugLogBLL>();
+        public DynamicProgressBLL DynamicProgressBLL => Get<DynamicProgressBLL>();
+        public StudyStatusLogBLL StudyStatusLogBLL => Get<StudyStatusLogBLL>();
+        public MilepostBLL MilepostBLL => Get<MilepostBLL>();
+        public TaskCoreBLL TaskCoreBLL => Get<TaskCoreBLL>();
+        public StudyHistoryBLL StudyHistoryBLL => Get<StudyHistoryBLL>();
+
         // Flows, roles and powers
         public FlowBLL FlowBLL => Get<FlowBLL>();
         public FlowNodeBLL FlowNodeBLL => Get<FlowNodeBLL>();
