@@ -99,6 +99,24 @@ INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000001', '', 'HI
 INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000002', '', 'HIS-102', 'History Study 102', 'Neurology', 1, 20, 'cra', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e02', '20100000-0000-4000-8000-000000000002', '2020-06-15');
 INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000003', '', 'HIS-102', 'History Study 102', '', 1, 20, 'pi', '', '', '2020-06-15');
 
+-- Flows, roles and powers
+CREATE TABLE FlowRemind (Id TEXT PRIMARY KEY, StudyId TEXT, CategoryId TEXT, IsRemind INTEGER, RemindDays INTEGER, Content TEXT);
+CREATE TABLE FlowCategory (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, SortIndex INTEGER, IsDeleted INTEGER);
+CREATE TABLE FlowConfig (Id TEXT PRIMARY KEY, StudyId TEXT, CategoryId TEXT, Name TEXT, IsAuto INTEGER, FlowDivide INTEGER, Remark TEXT);
+CREATE TABLE FlowConfigNode (Id TEXT PRIMARY KEY, TemplateId TEXT, Name TEXT, SortIndex INTEGER, CreateUserId TEXT);
+CREATE TABLE FlowConfigNodeUser (Id TEXT PRIMARY KEY, NodeId TEXT, UserId TEXT, UserName TEXT, SortIndex INTEGER);
+CREATE TABLE Flow (Id TEXT PRIMARY KEY, StudyId TEXT, ReportId TEXT, TemplateId TEXT, CategoryId TEXT, Name TEXT, Status INTEGER, CurrentNodeId TEXT, CreateUserId TEXT, CreateUserName TEXT, CreateTime DATETIME);
+CREATE TABLE FlowNode (Id TEXT PRIMARY KEY, FlowId TEXT, Name TEXT, SortIndex INTEGER, Status INTEGER);
+CREATE TABLE FlowNodeUser (Id TEXT PRIMARY KEY, FlowId TEXT, NodeId TEXT, UserId TEXT, UserName TEXT, Status INTEGER, Describe TEXT, File TEXT, UpdateTime DATETIME);
+CREATE TABLE FlowLog (Id TEXT PRIMARY KEY, FlowId TEXT, ReportId TEXT, NodeId TEXT, UserId TEXT, UserName TEXT, Action TEXT, Describe TEXT, File TEXT, CreateTime DATETIME);
+ALTER TABLE Role ADD COLUMN StudyId TEXT;
+ALTER TABLE Role ADD COLUMN TenantId TEXT;
+ALTER TABLE Role ADD COLUMN Remark TEXT;
+CREATE TABLE RolePower (Id TEXT PRIMARY KEY, RoleId TEXT, PowerId TEXT);
+CREATE TABLE RoleFileCatalog (Id TEXT PRIMARY KEY, RoleId TEXT, FileCatalogId TEXT);
+CREATE TABLE PowerNode (Id TEXT PRIMARY KEY, ParentId TEXT, Name TEXT, Url TEXT, Icon TEXT, SortIndex INTEGER, IsMenu INTEGER);
+CREATE TABLE ActionHistory (Id TEXT PRIMARY KEY, StudyId TEXT, UserId TEXT, UserName TEXT, Name TEXT, Url TEXT, Parameter TEXT, CreateTime DATETIME);
+
 -- ethics review, meetings, appointments, customizations
 CREATE TABLE EthicConfig (Id TEXT PRIMARY KEY, Name TEXT, IsOpen INTEGER, Remark TEXT, CreateTime DATETIME);
 CREATE TABLE EthicConfigNode (Id TEXT PRIMARY KEY, EthicConfigId TEXT, Name TEXT, SortIndex INTEGER, IsMeeting INTEGER, Remark TEXT);
@@ -112,8 +130,8 @@ CREATE TABLE Meeting (Id TEXT PRIMARY KEY, Name TEXT, MeetingTime DATETIME, Addr
 CREATE TABLE MeetingUser (Id TEXT PRIMARY KEY, MeetingId TEXT, UserId TEXT, IsHost INTEGER, IsSignin INTEGER, SigninTime DATETIME);
 CREATE TABLE MeetingEthic (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, EthicFlowNodeId TEXT, Mode INTEGER, Presiding TEXT, Consultant TEXT, VoteCode TEXT, Answers TEXT, Discuss TEXT, Report TEXT, ReviewDecisions TEXT, Voting TEXT, ReporterName TEXT);
 CREATE TABLE EthicMeetingVote (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, UserId TEXT, Result INTEGER, Comment TEXT, CreateTime DATETIME);
-INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000101', 'SendMeetingRemindEmail', '伦理会提醒', '伦理会提醒：{MeetingName}', '您好，伦理会 {MeetingName} 将于 {MeetingTime} 在 {Address} 召开，请准时参加。', 1);
-INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000102', 'SendAppointmentRemindEmail', '预约提醒', '预约提醒：{AppointDate}', '您好，您预约了 {AppointDate} {PointTime} 的医师门诊，请按时前往。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000101', 'SendMeetingRemindEmail', '伦理会提醒', '伦理会提醒：{MeetingName}', '您好，伦理会 {MeetingName} 将于 {MeetingTime} 在 {Address} 召开，请准时参加。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000102', 'SendAppointmentRemindEmail', '预约提醒', '预约提醒：{AppointDate}', '您好，您预约了 {AppointDate} {PointTime} 的医师门诊，请按时前往。', 1);
 CREATE TABLE AppointmentConfig (Id TEXT PRIMARY KEY, RoleId TEXT, Name TEXT, LimitNum INTEGER, Weekdays TEXT, DaysAhead INTEGER, Remark TEXT);
 CREATE TABLE AppointmentMain (Id TEXT PRIMARY KEY, AppointmentConfigId TEXT, Year INTEGER, Month INTEGER, Day INTEGER, AppointDate DATETIME, PointTime INTEGER, LimitNum INTEGER);
 CREATE TABLE AppointmentItem (Id TEXT PRIMARY KEY, AppointmentMainId TEXT, UserId TEXT, StudyId TEXT, NodeId TEXT, Status INTEGER, Remark TEXT, CreateTime DATETIME, RemindTime DATETIME);
@@ -122,12 +140,12 @@ CREATE TABLE StudyFileMap (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, MapJson
 CREATE TABLE StudySignConfig (Id TEXT PRIMARY KEY, Name TEXT);
 INSERT INTO StudySignConfig VALUES ('EthicApproval', 'Ethics approval');
 INSERT INTO StudySignConfig VALUES ('MeetingRecord', 'Meeting record');
-INSERT INTO Role VALUES ('20100000-0000-4000-8000-000000000101', 'Referee');
-INSERT INTO RoleUser VALUES ('20200000-0000-4000-8000-000000000101', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e01', NULL, '20100000-0000-4000-8000-000000000101');
-INSERT INTO RoleUser VALUES ('20200000-0000-4000-8000-000000000102', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e02', NULL, '20100000-0000-4000-8000-000000000101');
-INSERT INTO RoleUser VALUES ('20200000-0000-4000-8000-000000000103', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e03', NULL, '20100000-0000-4000-8000-000000000101');
-INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000103', 'SendEthicsEmail', '伦理审查通知', '{StudyName}：{EthicName}', '{EthicName} 当前节点 {NodeName}，审查决定 {Decision}。', 1);
-INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000104', 'SendEthicsStartingEmail', '启动会通知', '{StudyName} 启动会', '{UserName}：{StudyName} 启动会将于 {MeetingTime} 在 {Address} 召开。', 1);
-INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000105', 'SendEthicsClosingEmail', '关闭会通知', '{StudyName} 关闭会', '{UserName}：{StudyName} 关闭会将于 {MeetingTime} 在 {Address} 召开。', 1);
-INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000106', 'SendStudyEmail', '项目流程通知', '{StudyName}：{FlowName}', '您发起的 {FlowName} 已到节点 {NodeName}。', 1);
-INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000107', 'SendStudyRefereeEmail', '评审邀请', '{StudyName} 评审邀请', '您被选为 {StudyName} 的评审员，请登录系统评审。', 1);
+INSERT INTO Role (Id, Name) VALUES ('20100000-0000-4000-8000-000000000101', 'Referee');
+INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) VALUES ('20200000-0000-4000-8000-000000000101', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e01', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) VALUES ('20200000-0000-4000-8000-000000000102', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e02', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) VALUES ('20200000-0000-4000-8000-000000000103', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e03', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000103', 'SendEthicsEmail', '伦理审查通知', '{StudyName}：{EthicName}', '{EthicName} 当前节点 {NodeName}，审查决定 {Decision}。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000104', 'SendEthicsStartingEmail', '启动会通知', '{StudyName} 启动会', '{UserName}：{StudyName} 启动会将于 {MeetingTime} 在 {Address} 召开。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000105', 'SendEthicsClosingEmail', '关闭会通知', '{StudyName} 关闭会', '{UserName}：{StudyName} 关闭会将于 {MeetingTime} 在 {Address} 召开。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000106', 'SendStudyEmail', '项目流程通知', '{StudyName}：{FlowName}', '您发起的 {FlowName} 已到节点 {NodeName}。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000107', 'SendStudyRefereeEmail', '评审邀请', '{StudyName} 评审邀请', '您被选为 {StudyName} 的评审员，请登录系统评审。', 1);

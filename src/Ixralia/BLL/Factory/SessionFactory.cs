@@ -75,6 +75,21 @@ namespace Ixralia.BLL.Factory
         public TaskCoreBLL TaskCoreBLL => Get<TaskCoreBLL>();
         public StudyHistoryBLL StudyHistoryBLL => Get<StudyHistoryBLL>();
 
+        // Flows, roles and powers
+        public FlowBLL FlowBLL => Get<FlowBLL>();
+        public FlowNodeBLL FlowNodeBLL => Get<FlowNodeBLL>();
+        public FlowNodeUserBLL FlowNodeUserBLL => Get<FlowNodeUserBLL>();
+        public FlowCategoryBLL FlowCategoryBLL => Get<FlowCategoryBLL>();
+        public FlowConfigBLL FlowConfigBLL => Get<FlowConfigBLL>();
+        public FlowConfigNodeBLL FlowConfigNodeBLL => Get<FlowConfigNodeBLL>();
+        public FlowConfigNodeUserBLL FlowConfigNodeUserBLL => Get<FlowConfigNodeUserBLL>();
+        public FlowRemindBLL FlowRemindBLL => Get<FlowRemindBLL>();
+        public RoleBLL RoleBLL => Get<RoleBLL>();
+        public RolePowerBLL RolePowerBLL => Get<RolePowerBLL>();
+        public RoleFileCatalogBLL RoleFileCatalogBLL => Get<RoleFileCatalogBLL>();
+        public PowerBLL PowerBLL => Get<PowerBLL>();
+        public ActionHistoryBLL ActionHistoryBLL => Get<ActionHistoryBLL>();
+
         // ethics review, meetings, appointments, customizations
         public EthicConfigBLL EthicConfigBLL => Get<EthicConfigBLL>();
         public EthicConfigNodeBLL EthicConfigNodeBLL => Get<EthicConfigNodeBLL>();
