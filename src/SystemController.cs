@@ -10,6 +10,7 @@ using Ixralia.Common;
 using Ixralia.Common.Tools;
 using Ixralia.IBLL;
 using Ixralia.Model;
+using Ixralia.Model.TO;
 using Ixralia.Model.TO.Response;
 using Newtonsoft.Json.Linq;
 using Ixralia.BLL.ExtensionAPI;
@@ -186,7 +187,7 @@ namespace Ixralia.Api.Controllers
         {
             var newUsr = "";
             string json = "{\"datas\":[{\"group_code\":\"1111111111111\",\"accept_number\":\"YW2020114\",\"original_patient_id\":\"00000001\",\"name\":\"示例患者2\",\"gender\":\"0\",\"born_date\":\"1990-01-01\",\"nation\":\"\",\"cert_id\":\"000000199001010000\",\"cost_type\":\"55\",\"contact_addr\":\"示例地址-\",\"phone\":\"-\",\"contact_name\":\"示例联系人\",\"contact_telephone\":\"13800000000\",\"medical_record_no\":\"00000000\",\"in_hospital_department\":\"25001\",\"in_hospital_date\":\"2020-01-06 08:38:09\",\"zyxh\":\"000001\",\"diagnose\":\"\"}]}";
-            string url = "http://203.0.113.10:9100/api/gtrial/recruit/sync_subject";
+            string url = Config.Setting("GtrialUrl") + "/recruit/sync_subject";
             byte[] dataBytes = System.Text.Encoding.UTF8.GetBytes(json);
             HttpWebRequest req = WebRequest.Create(url) as HttpWebRequest;
             req.Method = "POST";

@@ -10,6 +10,7 @@ its state as JSON files in the state dir, so it survives restarts:
   /file  cloud file service: upload tokens, uploads (bytes in state/files), previews
   /igcp  IGCP/GBase platform: site users in IGCP's own format
   /alfresco  Alfresco document library: folders (alfresco.json) with their node ids
+  /gtrial  gtrial recruit service: subjects synced to it (gtrial.json, by original_patient_id)
 """
 import argparse, json, os, secrets, threading, uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -236,6 +237,19 @@ def alf_children(req):
     return alf_entry(node)
 
 
+# ---- /gtrial: recruit service (subjects in gtrial.json by original_patient_id) ----
+
+def gtrial_sync(req):
+    datas = req.json().get('datas')
+    if not isinstance(datas, list) or not all(isinstance(d, dict) and d.get('original_patient_id') for d in datas):
+        raise Reply(400, 'datas must be a list of subjects with original_patient_id')
+    with LOCK:
+        subjects = load('gtrial.json', {})
+        subjects.update({d['original_patient_id']: d for d in datas})
+        save('gtrial.json', subjects)
+    return {'code': 0, 'msg': 'ok', 'count': len(datas)}
+
+
 # prefix -> {(method, rest of path): handler(req) -> JSON-able, or bytes for raw data}
 PARTS = {
     '/iam': {('POST', '/token'): iam_token, ('GET', '/user'): iam_user,
@@ -247,6 +261,7 @@ PARTS = {
               ('GET', '/files'): file_list, ('GET', '/preview'): file_preview},
     '/igcp': {('GET', '/site/users'): igcp_site_users},
     '/alfresco': {('GET', '/nodes/children'): alf_children, ('POST', '/nodes/children'): alf_children},
+    '/gtrial': {('POST', '/recruit/sync_subject'): gtrial_sync},
 }
 
 

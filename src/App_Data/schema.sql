@@ -149,3 +149,7 @@ INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e
 INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000105', 'SendEthicsClosingEmail', '关闭会通知', '{StudyName} 关闭会', '{UserName}：{StudyName} 关闭会将于 {MeetingTime} 在 {Address} 召开。', 1);
 INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000106', 'SendStudyEmail', '项目流程通知', '{StudyName}：{FlowName}', '您发起的 {FlowName} 已到节点 {NodeName}。', 1);
 INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000107', 'SendStudyRefereeEmail', '评审邀请', '{StudyName} 评审邀请', '您被选为 {StudyName} 的评审员，请登录系统评审。', 1);
+
+-- drop-down lists, system callbacks, IGCP
+CREATE TABLE SystemConfig (Id TEXT PRIMARY KEY, Name TEXT, SystemName TEXT, Logo TEXT, Copyright TEXT, IsEnabled INTEGER);
+INSERT INTO SystemConfig (Id, Name, SystemName, Logo, Copyright, IsEnabled) VALUES ('1', 'Default', 'Ixralia CTMS', '/Content/logo.png', 'Ixralia', 1), ('2', 'Demo', 'Ixralia CTMS Demo', '/Content/logo-demo.png', 'Ixralia', 0);

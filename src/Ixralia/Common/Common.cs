@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Web;
 using System.Web.Configuration;
+using Ixralia.Model;
 using Ixralia.Model.Constant;
 
 namespace Ixralia.Common
@@ -23,6 +24,19 @@ namespace Ixralia.Common
 
         /// <summary>The languages names are translated into: the setting Languages, comma-separated</summary>
         public static List<string> Languages => (Setting("Languages") ?? "zh-CN,en-US").Split(',').Select(l => l.Trim()).Where(l => l != "").ToList();
+
+        /// <summary>The stored system configs (table SystemConfig)</summary>
+        public static List<SystemConfig> ConfigList
+        {
+            get
+            {
+                using (var connection = Ixralia.DAL.SQLServerDAL.Open())
+                    return Dapper.SqlMapper.Query<SystemConfig>(connection, "SELECT * FROM SystemConfig").ToList();
+            }
+        }
+
+        /// <summary>The enabled system config</summary>
+        public static SystemConfig CurrentConfig => ConfigList.OrderBy(c => c.Id).FirstOrDefault(c => c.IsEnabled);
     }
 
     /// <summary>Log files under the Log folder of the web root, a subfolder per kind</summary>

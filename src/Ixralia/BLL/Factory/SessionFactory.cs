@@ -102,5 +102,8 @@ namespace Ixralia.BLL.Factory
         public AppointmentMainBLL AppointmentMainBLL => Get<AppointmentMainBLL>();
         public AppointmentItemBLL AppointmentItemBLL => Get<AppointmentItemBLL>();
         public CustomizedBLL CustomizedBLL => Get<CustomizedBLL>();
+
+        // drop-down lists, system callbacks, IGCP
+        public ProgressRemindTaskBLL ProgressRemindTaskBLL => Get<ProgressRemindTaskBLL>();
     }
 }

@@ -149,5 +149,10 @@ namespace Ixralia.BLL
                 "FROM Study s LEFT JOIN Progress p ON p.StudyId = s.Id AND IFNULL(p.MainId, '') = '' LEFT JOIN ProgressRunning r ON r.Id = p.Id GROUP BY s.Id, s.Name ORDER BY s.rowid",
                 new { now = DateTime.Now });
         }
+
+        /// <summary>Overdue running nodes become tasks of their responsible roles</summary>
+        public bool OverdueProgressCallback() => new ProgressBLL().GetTaskInfos();
+
+        public List<FlowChartNodeVO> GetFlowChart(string studyId, ProgressStage stage) => new ProgressBLL().GetFlowChart(studyId, stage);
     }
 }

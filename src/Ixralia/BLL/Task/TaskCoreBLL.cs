@@ -41,5 +41,11 @@ namespace Ixralia.BLL
             ProgressSql.Execute("DELETE FROM Task WHERE Status = 1; DELETE FROM TaskRemind WHERE IsRead = 1");
             return true;
         }
+
+        /// <summary>New tasks whose node is done are closed; returns their count</summary>
+        public int CheckUpdateTask()
+        {
+            return ProgressSql.Execute("UPDATE Task SET Status = 1, AdmitTime = @now WHERE Status = 0 AND ProgressId IN (SELECT Id FROM ProgressRunning WHERE Status = 2)", new { now = DateTime.Now });
+        }
     }
 }
