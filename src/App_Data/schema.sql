@@ -29,3 +29,13 @@ INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000001', 'SendEt
 INSERT INTO RemindConfig VALUES ('7e300000-0000-4000-8000-000000000002', 'SendEthicsClerkEmail', '伦理审查通知秘书', '伦理审查待处理', '您好，有新的伦理审查申请待处理，请登录系统查看。', 1);
 
 CREATE TABLE ImHistory (Id TEXT PRIMARY KEY, FromUserId TEXT, ToUserId TEXT, Content TEXT, MessageType INTEGER, CreateTime DATETIME);
+
+-- Running forms: triggers, directory templates
+CREATE TABLE FormTrigger (Id TEXT PRIMARY KEY, StudyId TEXT, NavId TEXT, Name TEXT, IsEnabled INTEGER, Remark TEXT);
+CREATE TABLE FormTriggerStep (Id TEXT PRIMARY KEY, TriggerId TEXT, ItemId TEXT, Operator TEXT, Value TEXT, Logic TEXT, SortIndex INTEGER);
+CREATE TABLE FormTriggerAction (Id TEXT PRIMARY KEY, TriggerId TEXT, Name TEXT, ActionType TEXT, TargetItemId TEXT, SortIndex INTEGER);
+CREATE TABLE FormTriggerActionParam (Id TEXT PRIMARY KEY, ActionId TEXT, Name TEXT, Value TEXT, SortIndex INTEGER);
+CREATE TABLE DirTemplate (Id TEXT PRIMARY KEY, Name TEXT, Remark TEXT, IsDeleted INTEGER);
+CREATE TABLE DirTemplateEntry (Id TEXT PRIMARY KEY, TplId TEXT, ParentId TEXT, Name TEXT, SortIndex INTEGER, IsDeleted INTEGER);
+CREATE TABLE DirTemplateEntryRule (Id TEXT PRIMARY KEY, EntryId TEXT, Name TEXT, FileType TEXT, IsRequired INTEGER, IsDeleted INTEGER);
+CREATE TABLE DirTemplateRef (Id TEXT PRIMARY KEY, TplId TEXT, RefTplId TEXT, Name TEXT, IsDeleted INTEGER);

@@ -28,5 +28,14 @@ namespace Ixralia.BLL.Factory
         public RoleUserBLL RoleUserBLL => Get<RoleUserBLL>();
         public ImHistoryBLL ImHistoryBLL => Get<ImHistoryBLL>();
         public DataOperate DataOperate => Get<DataOperate>();
+        // Running forms
+        public FormTriggerBLL FormTriggerBLL => Get<FormTriggerBLL>();
+        public FormTriggerStepBLL FormTriggerStepBLL => Get<FormTriggerStepBLL>();
+        public FormTriggerActionBLL FormTriggerActionBLL => Get<FormTriggerActionBLL>();
+        public FormTriggerActionParamBLL FormTriggerActionParamBLL => Get<FormTriggerActionParamBLL>();
+        public DirTemplateBLL DirTemplateBLL => Get<DirTemplateBLL>();
+        public DirTemplateEntryBLL DirTemplateEntryBLL => Get<DirTemplateEntryBLL>();
+        public DirTemplateEntryRuleBLL DirTemplateEntryRuleBLL => Get<DirTemplateEntryRuleBLL>();
+        public DirTemplateRefBLL DirTemplateRefBLL => Get<DirTemplateRefBLL>();
     }
 }
