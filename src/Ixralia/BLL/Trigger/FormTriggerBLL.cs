@@ -12,8 +12,8 @@ using Ixralia.Model.VO.Trigger;
 namespace Ixralia.BLL
 {
     /// <summary>
-    /// The create-or-update, delete, paged query and reorder of one level of the trigger tree;
-    /// the rows of a level hang under the parent named by ParentColumn
+    /// The create-or-update, delete and paged query of one level of the trigger tree; the rows
+    /// of a level hang under the parent named by ParentColumn, numbered in order
     /// </summary>
     public abstract class FormTriggerLevelBLL<TVO, TBO> : BaseBLL<TVO, TBO> where TVO : class, new() where TBO : BaseBO
     {
@@ -42,18 +42,6 @@ namespace Ixralia.BLL
         public TVO QueryOne(string id)
         {
             return Get(id);
-        }
-
-        /// <summary>Moves fromId before (shiftType 0) or after (1) toId among the rows of parentId and renumbers them</summary>
-        public int UpdateSortIndex(string fromId, int shiftType, string toId, string parentId)
-        {
-            var ids = SiblingIds(parentId);
-            if (fromId == toId || !ids.Remove(fromId) || !ids.Contains(toId))
-                return 0;
-            ids.Insert(ids.IndexOf(toId) + (shiftType == 1 ? 1 : 0), fromId);
-            for (int i = 0; i < ids.Count; i++)
-                dal.UpdateSortIndex(ids[i], i + 1);
-            return 1;
         }
 
         private List<string> SiblingIds(string parentId)

@@ -169,15 +169,3 @@ namespace Ixralia.Model.TO.Response.Trigger
         public FormTriggerActionParamVO TriggerActionParamItem { get; set; }
     }
 }
-
-namespace Ixralia.Model.TO.Request
-{
-    /// <summary>排序：把 FromId 移到同一父级（ParentId）下 ToId 的前面（ShiftType 0）或后面（1）</summary>
-    public class UpdateSortIndexRequset
-    {
-        public string FromId { get; set; }
-        public int ShiftType { get; set; }
-        public string ToId { get; set; }
-        public string ParentId { get; set; }
-    }
-}
