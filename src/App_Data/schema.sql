@@ -99,6 +99,24 @@ INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000001', '', 'HI
 INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000002', '', 'HIS-102', 'History Study 102', 'Neurology', 1, 20, 'cra', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e02', '20100000-0000-4000-8000-000000000002', '2020-06-15');
 INSERT INTO StudyHistory VALUES ('57d00000-0000-4000-8000-000000000003', '', 'HIS-102', 'History Study 102', '', 1, 20, 'pi', '', '', '2020-06-15');
 
+-- Flows, roles and powers
+CREATE TABLE FlowRemind (Id TEXT PRIMARY KEY, StudyId TEXT, CategoryId TEXT, IsRemind INTEGER, RemindDays INTEGER, Content TEXT);
+CREATE TABLE FlowCategory (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, SortIndex INTEGER, IsDeleted INTEGER);
+CREATE TABLE FlowConfig (Id TEXT PRIMARY KEY, StudyId TEXT, CategoryId TEXT, Name TEXT, IsAuto INTEGER, FlowDivide INTEGER, Remark TEXT);
+CREATE TABLE FlowConfigNode (Id TEXT PRIMARY KEY, TemplateId TEXT, Name TEXT, SortIndex INTEGER, CreateUserId TEXT);
+CREATE TABLE FlowConfigNodeUser (Id TEXT PRIMARY KEY, NodeId TEXT, UserId TEXT, UserName TEXT, SortIndex INTEGER);
+CREATE TABLE Flow (Id TEXT PRIMARY KEY, StudyId TEXT, ReportId TEXT, TemplateId TEXT, CategoryId TEXT, Name TEXT, Status INTEGER, CurrentNodeId TEXT, CreateUserId TEXT, CreateUserName TEXT, CreateTime DATETIME);
+CREATE TABLE FlowNode (Id TEXT PRIMARY KEY, FlowId TEXT, Name TEXT, SortIndex INTEGER, Status INTEGER);
+CREATE TABLE FlowNodeUser (Id TEXT PRIMARY KEY, FlowId TEXT, NodeId TEXT, UserId TEXT, UserName TEXT, Status INTEGER, Describe TEXT, File TEXT, UpdateTime DATETIME);
+CREATE TABLE FlowLog (Id TEXT PRIMARY KEY, FlowId TEXT, ReportId TEXT, NodeId TEXT, UserId TEXT, UserName TEXT, Action TEXT, Describe TEXT, File TEXT, CreateTime DATETIME);
+ALTER TABLE Role ADD COLUMN StudyId TEXT;
+ALTER TABLE Role ADD COLUMN TenantId TEXT;
+ALTER TABLE Role ADD COLUMN Remark TEXT;
+CREATE TABLE RolePower (Id TEXT PRIMARY KEY, RoleId TEXT, PowerId TEXT);
+CREATE TABLE RoleFileCatalog (Id TEXT PRIMARY KEY, RoleId TEXT, FileCatalogId TEXT);
+CREATE TABLE PowerNode (Id TEXT PRIMARY KEY, ParentId TEXT, Name TEXT, Url TEXT, Icon TEXT, SortIndex INTEGER, IsMenu INTEGER);
+CREATE TABLE ActionHistory (Id TEXT PRIMARY KEY, StudyId TEXT, UserId TEXT, UserName TEXT, Name TEXT, Url TEXT, Parameter TEXT, CreateTime DATETIME);
+
 -- Running forms: triggers, directory templates
 CREATE TABLE FormTrigger (Id TEXT PRIMARY KEY, StudyId TEXT, NavId TEXT, Name TEXT, IsEnabled INTEGER, Remark TEXT);
 CREATE TABLE FormTriggerStep (Id TEXT PRIMARY KEY, TriggerId TEXT, ItemId TEXT, Operator TEXT, Value TEXT, Logic TEXT, SortIndex INTEGER);
