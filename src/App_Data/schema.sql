@@ -117,6 +117,39 @@ CREATE TABLE RoleFileCatalog (Id TEXT PRIMARY KEY, RoleId TEXT, FileCatalogId TE
 CREATE TABLE PowerNode (Id TEXT PRIMARY KEY, ParentId TEXT, Name TEXT, Url TEXT, Icon TEXT, SortIndex INTEGER, IsMenu INTEGER);
 CREATE TABLE ActionHistory (Id TEXT PRIMARY KEY, StudyId TEXT, UserId TEXT, UserName TEXT, Name TEXT, Url TEXT, Parameter TEXT, CreateTime DATETIME);
 
+-- ethics review, meetings, appointments, customizations
+CREATE TABLE EthicConfig (Id TEXT PRIMARY KEY, Name TEXT, IsOpen INTEGER, Remark TEXT, CreateTime DATETIME);
+CREATE TABLE EthicConfigNode (Id TEXT PRIMARY KEY, EthicConfigId TEXT, Name TEXT, SortIndex INTEGER, IsMeeting INTEGER, Remark TEXT);
+CREATE TABLE EthicConfigOperate (Id TEXT PRIMARY KEY, EthicConfigNodeId TEXT, Name TEXT, NextNodeId TEXT, SortIndex INTEGER);
+CREATE TABLE EthicFlow (Id TEXT PRIMARY KEY, StudyId TEXT, EthicConfigId TEXT, Name TEXT, Status INTEGER, CreateUserId TEXT, CreateTime DATETIME);
+CREATE TABLE EthicFlowNode (Id TEXT PRIMARY KEY, EthicFlowId TEXT, EthicConfigNodeId TEXT, Name TEXT, Status INTEGER, PrevNodeId TEXT, Remark TEXT, UserId TEXT, CreateTime DATETIME, FinishTime DATETIME);
+CREATE TABLE EthicProgress (Id TEXT PRIMARY KEY, StudyId TEXT, EthicFlowId TEXT, EthicConfigId TEXT, Name TEXT, StartDate DATETIME, PassDate DATETIME, SuperviseDate DATETIME, Remark TEXT);
+CREATE TABLE EthicMeetingInfo (Id TEXT PRIMARY KEY, EthicFlowNodeId TEXT, StudyId TEXT, MeetingType TEXT, Content TEXT, UserId TEXT, CreateTime DATETIME);
+CREATE TABLE EthicFinish (Id TEXT PRIMARY KEY, EthicProgressId TEXT, EthicFlowNodeId TEXT, Decision TEXT, Opinion TEXT, UserId TEXT, CreateTime DATETIME);
+CREATE TABLE Meeting (Id TEXT PRIMARY KEY, Name TEXT, MeetingTime DATETIME, Address TEXT, Status INTEGER, Remark TEXT, CreateUserId TEXT, CreateTime DATETIME);
+CREATE TABLE MeetingUser (Id TEXT PRIMARY KEY, MeetingId TEXT, UserId TEXT, IsHost INTEGER, IsSignin INTEGER, SigninTime DATETIME);
+CREATE TABLE MeetingEthic (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, EthicFlowNodeId TEXT, Mode INTEGER, Presiding TEXT, Consultant TEXT, VoteCode TEXT, Answers TEXT, Discuss TEXT, Report TEXT, ReviewDecisions TEXT, Voting TEXT, ReporterName TEXT);
+CREATE TABLE EthicMeetingVote (Id TEXT PRIMARY KEY, MeetingId TEXT, EthicId TEXT, UserId TEXT, Result INTEGER, Comment TEXT, CreateTime DATETIME);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000101', 'SendMeetingRemindEmail', '伦理会提醒', '伦理会提醒：{MeetingName}', '您好，伦理会 {MeetingName} 将于 {MeetingTime} 在 {Address} 召开，请准时参加。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000102', 'SendAppointmentRemindEmail', '预约提醒', '预约提醒：{AppointDate}', '您好，您预约了 {AppointDate} {PointTime} 的医师门诊，请按时前往。', 1);
+CREATE TABLE AppointmentConfig (Id TEXT PRIMARY KEY, RoleId TEXT, Name TEXT, LimitNum INTEGER, Weekdays TEXT, DaysAhead INTEGER, Remark TEXT);
+CREATE TABLE AppointmentMain (Id TEXT PRIMARY KEY, AppointmentConfigId TEXT, Year INTEGER, Month INTEGER, Day INTEGER, AppointDate DATETIME, PointTime INTEGER, LimitNum INTEGER);
+CREATE TABLE AppointmentItem (Id TEXT PRIMARY KEY, AppointmentMainId TEXT, UserId TEXT, StudyId TEXT, NodeId TEXT, Status INTEGER, Remark TEXT, CreateTime DATETIME, RemindTime DATETIME);
+CREATE TABLE StudyReferee (Id TEXT PRIMARY KEY, StudyId TEXT, NodeId TEXT, UserIds TEXT, Title TEXT, Content TEXT, SendTime DATETIME);
+CREATE TABLE StudyFileMap (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, MapJson TEXT);
+CREATE TABLE StudySignConfig (Id TEXT PRIMARY KEY, Name TEXT);
+INSERT INTO StudySignConfig VALUES ('EthicApproval', 'Ethics approval');
+INSERT INTO StudySignConfig VALUES ('MeetingRecord', 'Meeting record');
+INSERT INTO Role (Id, Name) VALUES ('20100000-0000-4000-8000-000000000101', 'Referee');
+INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) VALUES ('20200000-0000-4000-8000-000000000101', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e01', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) VALUES ('20200000-0000-4000-8000-000000000102', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e02', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) VALUES ('20200000-0000-4000-8000-000000000103', '0b8f2a8e-4d2c-4f57-9c3e-1a2b3c4d5e03', NULL, '20100000-0000-4000-8000-000000000101');
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000103', 'SendEthicsEmail', '伦理审查通知', '{StudyName}：{EthicName}', '{EthicName} 当前节点 {NodeName}，审查决定 {Decision}。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000104', 'SendEthicsStartingEmail', '启动会通知', '{StudyName} 启动会', '{UserName}：{StudyName} 启动会将于 {MeetingTime} 在 {Address} 召开。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000105', 'SendEthicsClosingEmail', '关闭会通知', '{StudyName} 关闭会', '{UserName}：{StudyName} 关闭会将于 {MeetingTime} 在 {Address} 召开。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000106', 'SendStudyEmail', '项目流程通知', '{StudyName}：{FlowName}', '您发起的 {FlowName} 已到节点 {NodeName}。', 1);
+INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000107', 'SendStudyRefereeEmail', '评审邀请', '{StudyName} 评审邀请', '您被选为 {StudyName} 的评审员，请登录系统评审。', 1);
+
 -- Running forms: triggers, directory templates
 CREATE TABLE FormTrigger (Id TEXT PRIMARY KEY, StudyId TEXT, NavId TEXT, Name TEXT, IsEnabled INTEGER, Remark TEXT);
 CREATE TABLE FormTriggerStep (Id TEXT PRIMARY KEY, TriggerId TEXT, ItemId TEXT, Operator TEXT, Value TEXT, Logic TEXT, SortIndex INTEGER);

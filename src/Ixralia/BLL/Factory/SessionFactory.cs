@@ -90,6 +90,19 @@ namespace Ixralia.BLL.Factory
         public PowerBLL PowerBLL => Get<PowerBLL>();
         public ActionHistoryBLL ActionHistoryBLL => Get<ActionHistoryBLL>();
 
+        // ethics review, meetings, appointments, customizations
+        public EthicConfigBLL EthicConfigBLL => Get<EthicConfigBLL>();
+        public EthicConfigNodeBLL EthicConfigNodeBLL => Get<EthicConfigNodeBLL>();
+        public EthicConfigOperateBLL EthicConfigOperateBLL => Get<EthicConfigOperateBLL>();
+        public EthicCoreBLL EthicCoreBLL => Get<EthicCoreBLL>();
+        public EthicFlowBLL EthicFlowBLL => Get<EthicFlowBLL>();
+        public EthicProgressListBLL EthicProgressListBLL => Get<EthicProgressListBLL>();
+        public MeetingBLL MeetingBLL => Get<MeetingBLL>();
+        public AppointmentConfigBLL AppointmentConfigBLL => Get<AppointmentConfigBLL>();
+        public AppointmentMainBLL AppointmentMainBLL => Get<AppointmentMainBLL>();
+        public AppointmentItemBLL AppointmentItemBLL => Get<AppointmentItemBLL>();
+        public CustomizedBLL CustomizedBLL => Get<CustomizedBLL>();
+
         // Running forms
         public FormTriggerBLL FormTriggerBLL => Get<FormTriggerBLL>();
         public FormTriggerStepBLL FormTriggerStepBLL => Get<FormTriggerStepBLL>();
