@@ -150,7 +150,7 @@ INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e
 INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000106', 'SendStudyEmail', '项目流程通知', '{StudyName}：{FlowName}', '您发起的 {FlowName} 已到节点 {NodeName}。', 1);
 INSERT INTO RemindConfig (Id, Flag, Name, Title, Content, IsEnabled) VALUES ('7e300000-0000-4000-8000-000000000107', 'SendStudyRefereeEmail', '评审邀请', '{StudyName} 评审邀请', '您被选为 {StudyName} 的评审员，请登录系统评审。', 1);
 
--- Running forms: triggers, directory templates
+-- Running forms: triggers, directory templates, reports, exports, synced accounts
 CREATE TABLE FormTrigger (Id TEXT PRIMARY KEY, StudyId TEXT, NavId TEXT, Name TEXT, IsEnabled INTEGER, Remark TEXT);
 CREATE TABLE FormTriggerStep (Id TEXT PRIMARY KEY, TriggerId TEXT, ItemId TEXT, Operator TEXT, Value TEXT, Logic TEXT, SortIndex INTEGER);
 CREATE TABLE FormTriggerAction (Id TEXT PRIMARY KEY, TriggerId TEXT, Name TEXT, ActionType TEXT, TargetItemId TEXT, SortIndex INTEGER);
@@ -159,3 +159,7 @@ CREATE TABLE DirTemplate (Id TEXT PRIMARY KEY, Name TEXT, Remark TEXT, IsDeleted
 CREATE TABLE DirTemplateEntry (Id TEXT PRIMARY KEY, TplId TEXT, ParentId TEXT, Name TEXT, SortIndex INTEGER, IsDeleted INTEGER);
 CREATE TABLE DirTemplateEntryRule (Id TEXT PRIMARY KEY, EntryId TEXT, Name TEXT, FileType TEXT, IsRequired INTEGER, IsDeleted INTEGER);
 CREATE TABLE DirTemplateRef (Id TEXT PRIMARY KEY, TplId TEXT, RefTplId TEXT, Name TEXT, IsDeleted INTEGER);
+CREATE TABLE ReportRemark (Id TEXT PRIMARY KEY, StudyId TEXT, ReportId TEXT, NavId TEXT, ItemId TEXT, Content TEXT, IsQuery INTEGER, CreateUserId TEXT, CreateUserName TEXT, CreateTime DATETIME);
+CREATE TABLE ReportDownloadProgress (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, Api TEXT, State TEXT, FileName TEXT, FilePath TEXT, CreateTime DATETIME);
+CREATE TABLE ReportDownloadTemplate (Id TEXT PRIMARY KEY, Name TEXT, Flag TEXT, ModuleId TEXT, FileType TEXT);
+CREATE TABLE AccountUser (Id TEXT PRIMARY KEY, UserName TEXT, Name TEXT, Email TEXT, Phone TEXT, SiteId TEXT, SyncTime DATETIME);

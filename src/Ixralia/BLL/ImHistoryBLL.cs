@@ -35,7 +35,7 @@ namespace Ixralia.BLL
     }
 
     /// <summary>Operations that span the program and the outside services</summary>
-    public class DataOperate
+    public partial class DataOperate
     {
         /// <summary>Registers a CRA: the user with the IAM, and the CRA role in the study here</summary>
         public bool RegisterCRA(Model.TO.Common.HeaderInfo header, Model.TO.Request.TenantUserCTMSRequest request)

@@ -18,7 +18,7 @@ namespace Ixralia.BLL
     public class VersionBLL : BaseBLL<ModuleVersionVO, ModuleVersionBO> { }
 
     /// <summary>表单导航</summary>
-    public class FormNavBLL : BaseBLL<FormNavVO, FormNavBO>
+    public partial class FormNavBLL : BaseBLL<FormNavVO, FormNavBO>
     {
         /// <summary>All navs of bo.VersionId (and bo.ModuleFlag where given), named in bo.Online.Language</summary>
         public List<FormNavVO> GetTree(FormNavBO bo)
@@ -287,7 +287,7 @@ namespace Ixralia.BLL
     }
 
     /// <summary>表单数据集</summary>
-    public class FormDataSetBLL : BaseBLL<FormDataSetVO, FormDataSetBO>
+    public partial class FormDataSetBLL : BaseBLL<FormDataSetVO, FormDataSetBO>
     {
         public FormDataSetVO Get(FormDataSetBO bo)
         {

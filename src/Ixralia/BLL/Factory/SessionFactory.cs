@@ -112,5 +112,10 @@ namespace Ixralia.BLL.Factory
         public DirTemplateEntryBLL DirTemplateEntryBLL => Get<DirTemplateEntryBLL>();
         public DirTemplateEntryRuleBLL DirTemplateEntryRuleBLL => Get<DirTemplateEntryRuleBLL>();
         public DirTemplateRefBLL DirTemplateRefBLL => Get<DirTemplateRefBLL>();
+        public DataQuery DataQuery => Get<DataQuery>();
+        public DataExport DataExport => Get<DataExport>();
+        public DataExportSpecialBLL DataExportSpecialBLL => Get<DataExportSpecialBLL>();
+        public ReportBLL ReportBLL => Get<ReportBLL>();
+        public ReportDownloadTemplateBLL ReportDownloadTemplateBLL => Get<ReportDownloadTemplateBLL>();
     }
 }

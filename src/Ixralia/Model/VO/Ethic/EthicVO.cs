@@ -214,13 +214,16 @@ namespace Ixralia.Model.VO.Ethic
 
 namespace Ixralia.Model.VO
 {
-    /// <summary>一份报告：名称、条目总数与已完成数、各行</summary>
+    /// <summary>一份报告：名称、条目总数与已完成数、各行；生成了文件时其状态与文件</summary>
     public class ReportProgressVO
     {
         public string Api { get; set; }
         public int Total { get; set; }
         public int Finished { get; set; }
         public List<Dictionary<string, string>> Rows { get; set; } = new List<Dictionary<string, string>>();
+        public string State { get; set; }
+        public string FileName { get; set; }
+        public string FilePath { get; set; }
     }
 }
 
