@@ -120,7 +120,12 @@ namespace Ixralia.Api.Tests
             Assert.Equal(2, (int)Ok("/api/Data/GetReportRemarkList", new { ReportId = k })["Body"]["TotalCount"]);
         }
 
-        private static string Kind(byte[] data) => Encoding.ASCII.GetString(data, 0, 4) == "%PDF" ? "pdf" : data[0] == 'P' && data[1] == 'K' ? "zip" : "?";
+        /// <summary>pdf, or for a zip package docx or xlsx by the main part it holds</summary>
+        private static string Kind(byte[] data)
+        {
+            string text = Encoding.ASCII.GetString(data);
+            return text.StartsWith("%PDF") ? "pdf" : !text.StartsWith("PK") ? "?" : text.Contains("word/document.xml") ? "docx" : text.Contains("xl/workbook.xml") ? "xlsx" : "zip";
+        }
 
         private static string FileKind(string path) => Kind(File.ReadAllBytes(path));
 
@@ -129,12 +134,12 @@ namespace Ixralia.Api.Tests
         {
             string k = Form("Ann 34", "Bob 17");
             var report = Ok("/api/Data/GetProgressReport", new { Id = k })["Body"]["Entity"];
-            Assert.Equal(new[] { "Finished", ".docx", "zip" }, new[] { (string)report["State"], Path.GetExtension((string)report["FileName"]), FileKind((string)report["FilePath"]) });
+            Assert.Equal(new[] { "Finished", ".docx", "docx" }, new[] { (string)report["State"], Path.GetExtension((string)report["FileName"]), FileKind((string)report["FilePath"]) });
             Assert.Equal(3, (int)report["Total"]);
             Assert.Equal(2, (int)report["Finished"]);
             Assert.Equal("pdf", FileKind((string)Ok("/api/Data/GetBjcancerReport", new { Id = k, pdf = true })["Body"]["Entity"]["FilePath"]));
             var rows = Ok("/api/Data/GetProgressReportTableRow2", new { NavId = k + "n", AdditionalInfo = new { Flag = k + "g" } })["Body"]["Entity"];
-            Assert.Equal(".xlsx", Path.GetExtension((string)rows["FileName"]));
+            Assert.Equal("xlsx", FileKind((string)rows["FilePath"]));
             Assert.Equal(2, ((JObject)rows["Rows"][0]).Count);
             Assert.Equal("TableRow2", (string)Ok("/api/Data/GeReportNode", new { Keyword = "TableRow2", PageIndex = 1, PageSize = 10 })["Body"]["List"].Last()["Api"]);
             Ok("/api/Data/SaveReportTemplate", new { Name = "Template " + k, Flag = k + "t", ModuleId = k, FileType = "pdf" });
@@ -149,16 +154,16 @@ namespace Ixralia.Api.Tests
             string k = Form("Ann 34", "Bob 17");
             byte[] Data(string url) => Convert.FromBase64String((string)Ok(url, null)["Body"]["Data"]);
             Assert.Equal("pdf", Kind(Data($"/api/Export/FormData?studyId={StudyA}&id={k}n&fileType=pdf")));
-            Assert.Equal("zip", Kind(Data($"/api/Export/FormData?studyId={StudyA}&id={k}n&fileType=word")));
-            Assert.Equal("zip", Kind(Data($"/api/Export/FormGrid?studyId={StudyA}&navId={k}n&exportGridId={k}g&dataId=")));
+            Assert.Equal("docx", Kind(Data($"/api/Export/FormData?studyId={StudyA}&id={k}n&fileType=word")));
+            Assert.Equal("xlsx", Kind(Data($"/api/Export/FormGrid?studyId={StudyA}&navId={k}n&exportGridId={k}g&dataId=")));
             Assert.Equal("pdf", Kind(Data($"/api/Export/Report?studyId={StudyA}&id={k}&fileType=pdf")));
             using (var anonymous = server.Client())
             {
                 var response = anonymous.GetAsync("/api/Export/FormData/" + k).Result;
-                Assert.Equal("zip", Kind(response.Content.ReadAsByteArrayAsync().Result));
+                Assert.Equal("xlsx", Kind(response.Content.ReadAsByteArrayAsync().Result));
                 Assert.Contains(".xlsx", response.Content.Headers.ContentDisposition.ToString());
             }
-            Assert.Equal("zip", FileKind((string)Ok("/api/Data/Packing", new { Flag = k + "g" })["Body"]["Entity"]["FilePath"]));
+            Assert.Equal("docx", FileKind((string)Ok("/api/Data/Packing", new { Flag = k + "g" })["Body"]["Entity"]["FilePath"]));
         }
 
         [Fact]
