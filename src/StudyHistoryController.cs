@@ -77,7 +77,7 @@ namespace Ixralia.Api.Controllers
             if (!string.IsNullOrEmpty(path))
             {
                 res.Name = System.IO.Path.GetFileName(path);
-                res.Data = FileHelper.FileToBytes(path);
+                res.Data = Common.Tools.FileHelper.FileToBytes(path);
             }
             return this.CallbackData(res);
         }

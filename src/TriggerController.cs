@@ -31,7 +31,7 @@ namespace Ixralia.Api.Controllers
             var paramBody= new TriggerBO();
             // The request is copied onto a fresh TriggerBO. The list queries below use
             // MappingBaseBO instead.
-            AutoMapping(body, paramBody);
+            AutoMapping<TriggerRequset, TriggerBO>(body, paramBody);
             results = mSession.FormTriggerBLL.CreateOrUpdate(paramBody);
             return CallbackData(results);
         }
@@ -62,7 +62,7 @@ namespace Ixralia.Api.Controllers
             var paramBody = new TriggerBO();
             // The trigger list maps the request with AutoMapping onto a new BO. PageInfo is then
             // filled by hand from the request.
-            AutoMapping(body, paramBody);
+            AutoMapping<TriggerRequset, TriggerBO>(body, paramBody);
             paramBody.PageInfo.PageIndex = body.PageIndex;
             paramBody.PageInfo.PageSize = body.PageSize;
             // The request's Name becomes the paging keyword. Only the trigger list sets a keyword;
@@ -105,7 +105,7 @@ namespace Ixralia.Api.Controllers
             var paramBody = new TriggerStepBO();
             // Steps use the same create-or-update pattern as triggers: a fresh BO filled by
             // AutoMapping.
-            AutoMapping(body, paramBody);
+            AutoMapping<TriggerStepRequset, TriggerStepBO>(body, paramBody);
             results = mSession.FormTriggerStepBLL.CreateOrUpdate(paramBody);
             return CallbackData(results);
         }
@@ -186,7 +186,7 @@ namespace Ixralia.Api.Controllers
             int results = 0;
             var paramBody = new TriggerActionBO();
             // Actions follow the same mapping and create-or-update flow as triggers and steps.
-            AutoMapping(body, paramBody);
+            AutoMapping<TriggerActionRequset, TriggerActionBO>(body, paramBody);
             results = mSession.FormTriggerActionBLL.CreateOrUpdate(paramBody);
             return CallbackData(results);
         }
@@ -266,7 +266,7 @@ namespace Ixralia.Api.Controllers
             var paramBody = new TriggerActionParamBO();
             // Action parameters follow the same mapping and create-or-update flow as the other
             // trigger levels.
-            AutoMapping(body, paramBody);
+            AutoMapping<TriggerActionParamRequset, TriggerActionParamBO>(body, paramBody);
             results = mSession.FormTriggerActionParamBLL.CreateOrUpdate(paramBody);
             return CallbackData(results);
         }

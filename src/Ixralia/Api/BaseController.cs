@@ -121,7 +121,7 @@ namespace Ixralia.Api
         }
 
         [NonAction]
-        protected void AutoMapping(object src, object dst)
+        protected void AutoMapping<TSrc, TDst>(TSrc src, TDst dst)
         {
             ObjectHelper.AutoMapping(src, dst);
         }
