@@ -103,6 +103,21 @@ namespace Ixralia.BLL.Factory
         public AppointmentItemBLL AppointmentItemBLL => Get<AppointmentItemBLL>();
         public CustomizedBLL CustomizedBLL => Get<CustomizedBLL>();
 
+        // Running forms
+        public FormTriggerBLL FormTriggerBLL => Get<FormTriggerBLL>();
+        public FormTriggerStepBLL FormTriggerStepBLL => Get<FormTriggerStepBLL>();
+        public FormTriggerActionBLL FormTriggerActionBLL => Get<FormTriggerActionBLL>();
+        public FormTriggerActionParamBLL FormTriggerActionParamBLL => Get<FormTriggerActionParamBLL>();
+        public DirTemplateBLL DirTemplateBLL => Get<DirTemplateBLL>();
+        public DirTemplateEntryBLL DirTemplateEntryBLL => Get<DirTemplateEntryBLL>();
+        public DirTemplateEntryRuleBLL DirTemplateEntryRuleBLL => Get<DirTemplateEntryRuleBLL>();
+        public DirTemplateRefBLL DirTemplateRefBLL => Get<DirTemplateRefBLL>();
+        public DataQuery DataQuery => Get<DataQuery>();
+        public DataExport DataExport => Get<DataExport>();
+        public DataExportSpecialBLL DataExportSpecialBLL => Get<DataExportSpecialBLL>();
+        public ReportBLL ReportBLL => Get<ReportBLL>();
+        public ReportDownloadTemplateBLL ReportDownloadTemplateBLL => Get<ReportDownloadTemplateBLL>();
+
         // drop-down lists, system callbacks, IGCP
         public ProgressRemindTaskBLL ProgressRemindTaskBLL => Get<ProgressRemindTaskBLL>();
     }
