@@ -8,7 +8,8 @@ Listens on 127.0.0.1. Each part sits under its own path prefix (PARTS below) and
 its state as JSON files in the state dir, so it survives restarts:
   /iam   cloud IAM: sign-in tokens, users (users.json + registered ones), PIN, password
   /file  cloud file service: upload tokens, uploads (bytes in state/files), previews
-  /igcp  IGCP/GBase platform: site users in IGCP's own format
+  /igcp  IGCP/GBase platform: site users in IGCP's own format; site roles, reminders and the
+         GBase sync records it is given (igcp.json: kind -> id -> record)
   /alfresco  Alfresco document library: folders (alfresco.json) with their node ids
   /gtrial  gtrial recruit service: subjects synced to it (gtrial.json, by original_patient_id)
 """
@@ -210,6 +211,43 @@ def igcp_site_users(req):
             for u in iam_users() if site and u.get('TenantId') == site]
 
 
+def igcp_store(kind, rec, key='Id'):
+    with LOCK:
+        data = load('igcp.json', {})
+        box = data.setdefault(kind, {})
+        rec_id = str(rec.get(key) or len(box) + 1)
+        box[rec_id] = rec
+        save('igcp.json', data)
+    return {'code': 0, 'id': rec_id}
+
+
+def igcp_sync_data(req):
+    m = req.json().get('mjson') or {}
+    if not m.get('stype') or not isinstance(m.get('sdata'), dict):
+        raise Reply(400, 'mjson needs stype and sdata')
+    return igcp_store(m['stype'], m['sdata'])
+
+
+def igcp_add(kind):
+    def add(req):
+        rec = req.json()
+        if not rec.get('Name'):
+            raise Reply(400, 'Name is required')
+        return igcp_store(kind, dict(rec, Id=rec.get('Id') or str(uuid.uuid4())))
+    return add
+
+
+def igcp_list(kind):
+    return list(load('igcp.json', {}).get(kind, {}).values())
+
+
+def igcp_reminds(req):
+    q = req.query()
+    size, index = int(q.get('pageSize') or 20), max(int(q.get('pageIndex') or 1), 1)
+    items = igcp_list('remind')
+    return {'List': items[(index - 1) * size:index * size], 'TotalCount': len(items)}
+
+
 # ---- /alfresco: Alfresco document library (folders in alfresco.json, node id -> folder) ----
 
 def alf_entry(node):
@@ -259,7 +297,12 @@ PARTS = {
              ('POST', '/password/verify'): iam_verify_password},
     '/file': {('POST', '/token'): file_token, ('POST', '/upload'): file_upload,
               ('GET', '/files'): file_list, ('GET', '/preview'): file_preview},
-    '/igcp': {('GET', '/site/users'): igcp_site_users},
+    '/igcp': {('GET', '/site/users'): igcp_site_users,
+              ('GET', '/site/roles'): lambda req: [r for r in igcp_list('role') if r.get('SiteId') == req.query().get('siteId')],
+              ('POST', '/site/roles'): igcp_add('role'),
+              ('GET', '/remind/list'): igcp_reminds, ('POST', '/remind'): igcp_add('remind'),
+              ('POST', '/api/gbase/task/sync_ctms_task'): lambda req: igcp_store('task', req.json(), 'other_id'),
+              ('POST', '/api/gbase/table/sync_ctms_data'): igcp_sync_data},
     '/alfresco': {('GET', '/nodes/children'): alf_children, ('POST', '/nodes/children'): alf_children},
     '/gtrial': {('POST', '/recruit/sync_subject'): gtrial_sync},
 }

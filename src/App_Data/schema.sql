@@ -167,3 +167,4 @@ CREATE TABLE AccountUser (Id TEXT PRIMARY KEY, UserName TEXT, Name TEXT, Email T
 -- drop-down lists, system callbacks, IGCP
 CREATE TABLE SystemConfig (Id TEXT PRIMARY KEY, Name TEXT, SystemName TEXT, Logo TEXT, Copyright TEXT, IsEnabled INTEGER);
 INSERT INTO SystemConfig (Id, Name, SystemName, Logo, Copyright, IsEnabled) VALUES ('1', 'Default', 'Ixralia CTMS', '/Content/logo.png', 'Ixralia', 1), ('2', 'Demo', 'Ixralia CTMS Demo', '/Content/logo-demo.png', 'Ixralia', 0);
+ALTER TABLE Study ADD COLUMN IsDeleted INTEGER DEFAULT 0;

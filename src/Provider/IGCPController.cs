@@ -22,6 +22,7 @@ using Ixralia.Model.TO.Request;
 using Ixralia.Model.TO.Request.Progress;
 using Ixralia.Model.TO.Response;
 using Ixralia.Model.VO;
+using Ixralia.Model.VO.Progress;
 using Ixralia.Model.VO.Task;
 
 namespace Ixralia.Api.Controllers.Provider
@@ -388,6 +389,7 @@ namespace Ixralia.Api.Controllers.Provider
         {
             var data = Ixralia.BLL.Factory.SessionFactory.SessionService.DataQuery.GetData("Company", null).AsEnumerable().Select(p => new IGCPSyncCompanyInfoBO
             {
+                Id = p.Get("Id"),
                 Name = p.Get("Name"),
                 AgreementFile = p.GetValue("AgreementFile"),
                 CkG20 = p.GetValue("Gk20"),

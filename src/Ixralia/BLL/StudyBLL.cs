@@ -42,6 +42,23 @@ namespace Ixralia.BLL
             ProgressSql.Execute("UPDATE Study SET Status = @to WHERE Id = @StudyId", new { to = (int)to, bo.StudyId });
             return new StudyStatusLogBLL().GetStudyStatusLog(new StudyStatusLogBo { StudyId = bo.StudyId, Status = to, Remark = bo.Remark, Online = bo.Online });
         }
+
+        public bool UpdateStudyStage(OnlineInfo online, string studyId, ProgressStage stage)
+        {
+            return ProgressSql.Execute("UPDATE Study SET Stage = @stage WHERE Id = @studyId", new { stage = (int)stage, studyId }) > 0;
+        }
+
+        public bool DeleteStudy(string id) => SoftDelete(id);
+
+        /// <summary>Removes the study with its centres, members and progress data</summary>
+        public bool DeleteStudyPhysical(string id, OnlineInfo online)
+        {
+            if (ProgressSql.Execute("DELETE FROM Study WHERE Id = @id", new { id }) == 0)
+                return false;
+            ProgressSql.Execute("DELETE FROM Hospital WHERE StudyId = @id; DELETE FROM RoleUser WHERE StudyId = @id", new { id });
+            Ixralia.Common.Log.Callback("DeleteStudyPhysical", id + " " + online?.UserName);
+            return new ProgressBLL().ClearStudyData();
+        }
     }
 
     /// <summary>用户的项目角色</summary>

@@ -284,6 +284,21 @@ namespace Ixralia.BLL
         {
             return items.UpdateSortIndex(bo);
         }
+
+        /// <summary>The study's values in the forms of the view whose Flag is flag: item name and value</summary>
+        public List<KeyValueVO> GetData(string studyId, string flag)
+        {
+            var result = new List<KeyValueVO>();
+            foreach (var view in GetList(new FormViewBO()).Where(v => v.Flag == flag))
+                foreach (var item in items.GetList(new FormViewItemBO { ViewId = view.Id }))
+                {
+                    var table = FormTable.Of(item.NavId);
+                    var row = table?.Rows(new FormRowQuery { StudyId = studyId, PageSize = 1 }, out _).FirstOrDefault();
+                    if (row != null)
+                        result.AddRange(table.Items.Select(i => new KeyValueVO { Key = i.Name, Value = row.TryGetValue(i.Flag, out string v) ? v : null }));
+                }
+            return result;
+        }
     }
 
     /// <summary>表单数据集</summary>
@@ -371,10 +386,16 @@ namespace Ixralia.BLL
     public class ButtonBLL : BaseBLL<ButtonVO, ButtonBO> { }
 
     /// <summary>字典</summary>
-    public class ItemDictionaryBLL : BaseBLL<ItemDictionaryVO, ItemDictionaryBO> { }
+    public class ItemDictionaryBLL : BaseBLL<ItemDictionaryVO, ItemDictionaryBO>
+    {
+        public List<ItemDictionaryVO> GetAllList() => GetList(new ItemDictionaryBO());
+    }
 
     /// <summary>字典项</summary>
-    public class ItemDictionaryEntryBLL : BaseBLL<ItemDictionaryEntryVO, ItemDictionaryEntryBO> { }
+    public class ItemDictionaryEntryBLL : BaseBLL<ItemDictionaryEntryVO, ItemDictionaryEntryBO>
+    {
+        public List<ItemDictionaryEntryVO> GetAllList() => GetList(new ItemDictionaryEntryBO());
+    }
 
     /// <summary>自增编号</summary>
     public class AutocodeBLL : BaseBLL<AutocodeVO, AutocodeBO> { }

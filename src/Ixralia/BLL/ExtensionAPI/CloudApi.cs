@@ -5,10 +5,12 @@ using Ixralia.Common;
 using Ixralia.Model.FTP;
 using Ixralia.Model.TO;
 using Ixralia.Model.TO.Common;
+using Ixralia.Model.TO.Response;
 using Ixralia.Model.UserLib.Response;
 using Ixralia.Model.UserLib.Info;
 using Ixralia.Model.BO;
 using Ixralia.Model.VO;
+using Newtonsoft.Json.Linq;
 
 namespace Ixralia.BLL
 {
@@ -46,6 +48,24 @@ namespace Ixralia.BLL
         {
             string url = Config.Setting("IGCPUrl") + "/site/users?siteId=" + Uri.EscapeDataString(bo.SiteId ?? "");
             return ServiceClient.Send<List<IGCPUserInfoVO>>("GET", url).Body ?? new List<IGCPUserInfoVO>();
+        }
+
+        /// <summary>The roles of the site</summary>
+        public static List<RoleVO> GetRoleListBySiteId(string siteId)
+        {
+            return ServiceClient.Send<List<RoleVO>>("GET", Config.Setting("IGCPUrl") + "/site/roles?siteId=" + Uri.EscapeDataString(siteId ?? "")).Body ?? new List<RoleVO>();
+        }
+
+        /// <summary>Posts the JSON to the platform's path bo.Url; true when it took it</summary>
+        public static bool SynchronizationIGCP(TranferIGCPBO bo)
+        {
+            return ServiceClient.Send<JToken>("POST", Config.Setting("IGCPUrl") + "/" + bo.Url, null, JToken.Parse(bo.JsonData)).SubCode == SubCode.Success;
+        }
+
+        /// <summary>One page of the platform's reminders</summary>
+        public static ListResponse<DropDownListItemVO> GetRemindList(int pageIndex, int pageSize)
+        {
+            return ServiceClient.Send<ListResponse<DropDownListItemVO>>("GET", Config.Setting("IGCPUrl") + $"/remind/list?pageIndex={pageIndex}&pageSize={pageSize}").Body ?? new ListResponse<DropDownListItemVO>();
         }
 
         /// <summary>IGCP's users as users of the program</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using Dapper;
 using Ixralia.BLL.Factory;
@@ -8,6 +9,7 @@ using Ixralia.DAL;
 using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
 using Ixralia.Model.Common;
+using Ixralia.Model.Enum;
 using Ixralia.Model.VO;
 using Ixralia.Model.VO.Form;
 
@@ -90,6 +92,49 @@ namespace Ixralia.BLL
             result.List = table.Rows(query, out _).Select(r => r[item.Flag]).Where(v => !string.IsNullOrEmpty(v)).Distinct()
                 .Select(v => new DataEntryVO { Value = v, Text = v }).ToList();
             return result;
+        }
+
+        public List<DataEntryVO> GetEntryListByLinkage(FormItemLinkageBO bo) => GetLinkageData(bo).List;
+
+        /// <summary>The entries of the item's dictionary, named in the language</summary>
+        public List<DataEntryVO> GetEntryListByInner(string itemId, string language)
+        {
+            var item = SessionFactory.SessionService.FormItemBLL.Get(itemId);
+            if (string.IsNullOrEmpty(item?.DictionaryId))
+                return new List<DataEntryVO>();
+            var entries = SessionFactory.SessionService.ItemDictionaryEntryBLL.GetList(new ItemDictionaryEntryBO { DictionaryId = item.DictionaryId });
+            return new BaseDAL<ItemDictionaryEntryVO>().Translate(entries, language).Select(e => new DataEntryVO { Value = e.Value ?? e.Id, Text = e.Name }).ToList();
+        }
+
+        /// <summary>The rows of the form whose table is tableName (the study's where bo gives one), with the form's columns</summary>
+        public DataTable GetData(string tableName, BaseBO bo)
+        {
+            string navId;
+            using (var connection = SQLServerDAL.Open())
+                navId = connection.QueryFirstOrDefault<string>("SELECT Id FROM FormNav WHERE TableName = @tableName ORDER BY rowid", new { tableName });
+            return ToTable(FormTable.Of(navId), bo?.StudyId, null);
+        }
+
+        /// <summary>The study bo.Id's row of the form whose Flag is the flag; null when there is none</summary>
+        public DataRow GetValue(BaseBO bo, ExtensionFlag flag)
+        {
+            string navId;
+            using (var connection = SQLServerDAL.Open())
+                navId = connection.QueryFirstOrDefault<string>("SELECT Id FROM FormNav WHERE Flag = @flag ORDER BY rowid", new { flag = flag.ToString() });
+            var table = ToTable(FormTable.Of(navId), bo.Id, 1);
+            return table.Rows.Count > 0 ? table.Rows[0] : null;
+        }
+
+        private static DataTable ToTable(FormTable form, string studyId, int? pageSize)
+        {
+            var table = new DataTable();
+            if (form == null)
+                return table;
+            foreach (string column in FormTable.SystemColumns.Concat(form.Items.Select(i => i.Flag)))
+                table.Columns.Add(column);
+            foreach (var row in form.Rows(new FormRowQuery { StudyId = studyId, PageSize = pageSize ?? 0 }, out _))
+                table.Rows.Add(table.Columns.Cast<DataColumn>().Select(c => row.TryGetValue(c.ColumnName, out string v) ? (object)v : DBNull.Value).ToArray());
+            return table;
         }
 
         /// <summary>The report document (Word) of the study: the report's forms, only the one whose Flag is ReportDumpApi where given</summary>

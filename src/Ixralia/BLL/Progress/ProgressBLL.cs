@@ -9,6 +9,7 @@ using Ixralia.Model.Common;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO.Progress;
 using Ixralia.Model.VO.Role;
+using Ixralia.Model.DAO;
 
 namespace Ixralia.BLL
 {
@@ -261,6 +262,18 @@ namespace Ixralia.BLL
         {
             return ProgressSql.Query<string>("SELECT DISTINCT ru.UserId FROM ProgressRole pr JOIN RoleUser ru ON ru.RoleId = pr.RoleId AND ru.StudyId = pr.StudyId " +
                 "WHERE pr.StudyId = @studyId AND ',' || pr.ProgressIds || ',' LIKE '%,' || @progressId || ',%'", new { studyId, progressId });
+        }
+
+        /// <summary>The template nodes</summary>
+        public List<M_Progress> GetTempList()
+        {
+            return ProgressSql.Query<M_Progress>("SELECT Id, Name, Stage FROM Progress WHERE IFNULL(StudyId, '') = '' ORDER BY SortIndex, rowid");
+        }
+
+        /// <summary>Stores a GBase task as the template node of its id</summary>
+        public bool SaveIGCPTask(IGCPSyncTaskBO task)
+        {
+            return !string.IsNullOrEmpty(task?.taskname) && Save(new ProgressBO { Id = task.other_id, Name = task.taskname, Stage = (ProgressStage)task.taskstep, IsTemplate = true });
         }
     }
 }

@@ -64,6 +64,14 @@ namespace Ixralia.BLL
             using (var c = SQLServerDAL.Open())
                 return c.Query<RoleUserVO>("SELECT * FROM RoleUser WHERE RoleId IN @roleIds ORDER BY rowid", new { roleIds }).ToList();
         }
+
+        /// <summary>Stores the roles of the IGCP site key as roles of that tenant; false when it has none</summary>
+        public bool SyncIGCPRole(string key)
+        {
+            var roles = IGCPApi.GetRoleListBySiteId(key);
+            roles.ForEach(r => dal.Save(new RoleVO { Id = r.Id, Name = r.Name, TenantId = key }));
+            return roles.Count > 0;
+        }
     }
 
     /// <summary>用户的项目角色</summary>

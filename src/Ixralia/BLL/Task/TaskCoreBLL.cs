@@ -5,6 +5,8 @@ using Ixralia.Model.BO;
 using Ixralia.Model.BO.Task;
 using Ixralia.Model.BO.Util;
 using Ixralia.Model.VO.Task;
+using System.Linq;
+using Ixralia.Model.Enum;
 
 namespace Ixralia.BLL
 {
@@ -46,6 +48,31 @@ namespace Ixralia.BLL
         public int CheckUpdateTask()
         {
             return ProgressSql.Execute("UPDATE Task SET Status = 1, AdmitTime = @now WHERE Status = 0 AND ProgressId IN (SELECT Id FROM ProgressRunning WHERE Status = 2)", new { now = DateTime.Now });
+        }
+
+        /// <summary>The tasks of the study (all where none is given) in the status, paged</summary>
+        public List<TaskVo> GetHumanApprovalsList(TaskQueryBO bo)
+        {
+            return ProgressSql.Query<TaskVo>("SELECT * FROM Task WHERE (IFNULL(@StudyId, '') = '' OR StudyId = @StudyId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
+                new { bo.StudyId, bo.Status, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
+        }
+
+        /// <summary>The tasks no role is responsible for (the one of bo.Id where given), paged</summary>
+        public List<TaskUnKnowVO> GetGbaseTaskList(TaskQueryBO bo)
+        {
+            return ProgressSql.Query<TaskUnKnowVO>("SELECT t.*, s.Name StudyName FROM Task t LEFT JOIN Study s ON s.Id = t.StudyId WHERE IFNULL(t.RoleId, '') = '' AND (IFNULL(@Id, '') = '' OR t.Id = @Id) " +
+                "AND (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (@Status IS NULL OR t.Status = @Status) AND t.Name LIKE @keyword ORDER BY t.rowid DESC",
+                new { bo.Id, bo.StudyId, bo.Status, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
+        }
+
+        /// <summary>Task counts per study, stage and role (of the study and role where given)</summary>
+        public Dictionary<string, Dictionary<string, Dictionary<string, TaskNumCount>>> GetTaskNum(TaskStatisticsBO bo)
+        {
+            var rows = ProgressSql.Query<(string Study, int Stage, string Role, int Status)>("SELECT IFNULL(s.Name, t.StudyId), IFNULL(p.Stage, 0), IFNULL(r.Name, ''), t.Status FROM Task t " +
+                "LEFT JOIN Study s ON s.Id = t.StudyId LEFT JOIN Progress p ON p.Id = t.ProgressId LEFT JOIN Role r ON r.Id = t.RoleId " +
+                "WHERE (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (IFNULL(@RoleId, '') = '' OR t.RoleId = @RoleId)", new { bo.StudyId, bo.RoleId });
+            return rows.GroupBy(r => r.Study).ToDictionary(s => s.Key, s => s.GroupBy(r => ((ProgressStage)r.Stage).ToString()).ToDictionary(g => g.Key, g => g.GroupBy(r => r.Role)
+                .ToDictionary(x => x.Key, x => new TaskNumCount { Total = x.Count(), New = x.Count(r => r.Status == 0), Admitted = x.Count(r => r.Status == 1) })));
         }
     }
 }

@@ -5,5 +5,6 @@ namespace Ixralia.Model.Common
     {
         public string Value { get; set; }
         public string Text { get; set; }
+        public string Other { get; set; }
     }
 }

@@ -10,6 +10,7 @@ namespace Ixralia.Model.VO
     {
         public string Id { get; set; }
         public string Name { get; set; }
+        public bool IsDeleted { get; set; }
         /// <summary>研究中心</summary>
         public List<HospitalVO> HospitalList { get; set; } = new List<HospitalVO>();
     }
