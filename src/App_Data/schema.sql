@@ -168,3 +168,4 @@ CREATE TABLE AccountUser (Id TEXT PRIMARY KEY, UserName TEXT, Name TEXT, Email T
 CREATE TABLE SystemConfig (Id TEXT PRIMARY KEY, Name TEXT, SystemName TEXT, Logo TEXT, Copyright TEXT, IsEnabled INTEGER);
 INSERT INTO SystemConfig (Id, Name, SystemName, Logo, Copyright, IsEnabled) VALUES ('1', 'Default', 'Ixralia CTMS', '/Content/logo.png', 'Ixralia', 1), ('2', 'Demo', 'Ixralia CTMS Demo', '/Content/logo-demo.png', 'Ixralia', 0);
 ALTER TABLE Study ADD COLUMN IsDeleted INTEGER DEFAULT 0;
+INSERT INTO Study (Id, Name) VALUES ('5a1c0000-0000-4000-8000-000000000003', 'Demo Study C');

@@ -6,10 +6,10 @@ using Ixralia.Model.BO;
 using Ixralia.Model.BO.Progress;
 using Ixralia.Model.BO.Util;
 using Ixralia.Model.Common;
+using Ixralia.Model.DAO;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO.Progress;
 using Ixralia.Model.VO.Role;
-using Ixralia.Model.DAO;
 
 namespace Ixralia.BLL
 {

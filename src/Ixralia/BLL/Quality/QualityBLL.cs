@@ -1,8 +1,8 @@
-using Ixralia.Model.BO;
-using Ixralia.Model.VO.Quality;
 using System.Collections.Generic;
+using Ixralia.Model.BO;
 using Ixralia.Model.BO.Util;
 using Ixralia.Model.VO;
+using Ixralia.Model.VO.Quality;
 
 namespace Ixralia.BLL
 {

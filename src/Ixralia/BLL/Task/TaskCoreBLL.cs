@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ixralia.IBLL.Lab;
 using Ixralia.Model.BO;
 using Ixralia.Model.BO.Task;
 using Ixralia.Model.BO.Util;
-using Ixralia.Model.VO.Task;
-using System.Linq;
 using Ixralia.Model.Enum;
+using Ixralia.Model.VO.Task;
 
 namespace Ixralia.BLL
 {
