@@ -169,3 +169,15 @@ CREATE TABLE SystemConfig (Id TEXT PRIMARY KEY, Name TEXT, SystemName TEXT, Logo
 INSERT INTO SystemConfig (Id, Name, SystemName, Logo, Copyright, IsEnabled) VALUES ('1', 'Default', 'Ixralia CTMS', '/Content/logo.png', 'Ixralia', 1), ('2', 'Demo', 'Ixralia CTMS Demo', '/Content/logo-demo.png', 'Ixralia', 0);
 ALTER TABLE Study ADD COLUMN IsDeleted INTEGER DEFAULT 0;
 INSERT INTO Study (Id, Name) VALUES ('5a1c0000-0000-4000-8000-000000000003', 'Demo Study C');
+CREATE TABLE VisitVersion (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE Area (Id TEXT PRIMARY KEY, ParentId TEXT, Name TEXT, SortIndex INTEGER);
+CREATE TABLE StepType (Id TEXT PRIMARY KEY, Name TEXT, FType INTEGER, SortIndex INTEGER);
+CREATE TABLE ValueType (Id TEXT PRIMARY KEY, Name TEXT, SortIndex INTEGER);
+CREATE TABLE [Function] (Id TEXT PRIMARY KEY, Name TEXT, IsAction INTEGER, SortIndex INTEGER);
+CREATE TABLE CustomFunction (Id TEXT PRIMARY KEY, Name TEXT, SortIndex INTEGER);
+INSERT INTO VisitVersion (Id, StudyId, Name, SortIndex) VALUES ('vv-a1', '5a1c0000-0000-4000-8000-000000000001', 'Protocol v1.0', 1), ('vv-a2', '5a1c0000-0000-4000-8000-000000000001', 'Protocol v2.0', 2);
+INSERT INTO Area (Id, ParentId, Name, SortIndex) VALUES ('area-bj', '', '北京', 1), ('area-bj-hd', 'area-bj', '海淀区', 1), ('area-sh', '', '上海', 2), ('area-sh-pd', 'area-sh', '浦东新区', 1);
+INSERT INTO StepType (Id, Name, FType, SortIndex) VALUES ('st-screen', '筛选', 1, 1), ('st-visit', '随访', 1, 2), ('st-end', '结束', 2, 1);
+INSERT INTO ValueType (Id, Name, SortIndex) VALUES ('vt-text', '文本', 1), ('vt-number', '数值', 2), ('vt-date', '日期', 3);
+INSERT INTO [Function] (Id, Name, IsAction, SortIndex) VALUES ('fn-range', 'Range', 0, 1), ('fn-required', 'Required', 0, 2), ('fn-alert', 'SendAlert', 1, 1);
+INSERT INTO CustomFunction (Id, Name, SortIndex) VALUES ('cf-bmi', 'BMI', 1), ('cf-age', 'AgeAtVisit', 2);

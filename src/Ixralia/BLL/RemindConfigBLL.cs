@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Ixralia.Model.BO;
+using Ixralia.Model.Common;
 using Ixralia.Model.VO;
 
 namespace Ixralia.BLL
@@ -18,5 +19,7 @@ namespace Ixralia.BLL
         {
             return GetList(new RemindConfigBO());
         }
+
+        public List<DataEntryVO> GetEntryList() => GetEntryList(new RemindConfigBO());
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Ixralia.Model;
 using Ixralia.Model.BO;
+using Ixralia.Model.Common;
 using Ixralia.Model.VO;
 using Ixralia.Model.VO.Customized;
 using static Ixralia.BLL.EthicDb;
@@ -15,6 +16,8 @@ namespace Ixralia.BLL
         public List<AppointmentConfigVO> List(AppointmentConfigBO bo) => GetList(bo);
 
         public AppointmentConfigVO GetByRoleId(string roleId) => One<AppointmentConfigVO>("SELECT * FROM AppointmentConfig WHERE RoleId = @roleId ORDER BY rowid", new { roleId });
+
+        public List<DataEntryVO> GetEntryList() => GetEntryList(new AppointmentConfigBO());
     }
 
     /// <summary>医师排班：每天上下午的名额</summary>

@@ -6,6 +6,7 @@ using Ixralia.BLL.Factory;
 using Ixralia.DAL;
 using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
+using Ixralia.Model.Common;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO;
 
@@ -59,6 +60,18 @@ namespace Ixralia.BLL
                 return connection.Query<QueryVO>($"SELECT * FROM ({union}) ORDER BY Type, Name" + (pageSize > 0 ? " LIMIT @pageSize OFFSET @offset" : ""), args).ToList();
             }
         }
+
+        /// <summary>The root navs of bo.VersionId other than bo.Id</summary>
+        public List<DataEntryVO> GetEntryListIsRoot(FormNavBO bo) => Entries(bo, n => string.IsNullOrEmpty(n.ParentId));
+
+        /// <summary>The navs of bo.VersionId that are forms (name a table), other than bo.Id</summary>
+        public List<DataEntryVO> GetEntryListIsForm(FormNavBO bo) => Entries(bo, n => !string.IsNullOrEmpty(n.TableName));
+
+        private List<DataEntryVO> Entries(FormNavBO bo, Func<FormNavVO, bool> fits)
+        {
+            var list = GetList(new FormNavBO { VersionId = bo.VersionId ?? "" }).Where(n => n.Id != bo.Id && fits(n)).ToList();
+            return dal.Translate(list, bo.Online?.Language).Select(n => new DataEntryVO { Value = n.Id, Text = n.Name }).ToList();
+        }
     }
 
     /// <summary>表单元素</summary>
@@ -81,6 +94,19 @@ namespace Ixralia.BLL
                     item.Value = connection.ExecuteScalar<object>($"SELECT [{item.Flag}] FROM [{nav.TableName}] WHERE StudyId = @StudyId", bo)?.ToString();
             }
             return item;
+        }
+
+        /// <summary>The entries of the dictionary bo.DictionaryId: Value the id, Other the code</summary>
+        public List<DataEntryVO> GetDataSource(DefaultDataSourceBO bo)
+        {
+            return SessionFactory.SessionService.ItemDictionaryEntryBLL.GetList(new ItemDictionaryEntryBO { DictionaryId = bo.DictionaryId ?? "" })
+                .Select(e => new DataEntryVO { Value = e.Id, Text = e.Name, Other = e.Value }).ToList();
+        }
+
+        /// <summary>The values stored in the item's column</summary>
+        public List<DataEntryVO> GetDataValues(FormItemBO bo)
+        {
+            return SessionFactory.SessionService.DataQuery.GetLinkageData(new FormItemLinkageBO { ItemId = bo.Id, StudyId = bo.StudyId }).List;
         }
     }
 
@@ -201,6 +227,17 @@ namespace Ixralia.BLL
         internal static IEnumerable<FormItemVO> FormItems(List<string> ids)
         {
             return (ids ?? new List<string>()).Distinct().Select(SessionFactory.SessionService.FormItemBLL.Get).Where(f => f != null);
+        }
+
+        /// <summary>The items of the layout's form not yet in the layout, named in the language</summary>
+        public List<FormLayoutItemUnselectedVO> GetUnselectedItems(FormLayoutBO bo)
+        {
+            var layout = Get(bo.Id);
+            if (layout == null)
+                return new List<FormLayoutItemUnselectedVO>();
+            var used = SessionFactory.SessionService.FormLayoutItemBLL.GetList(new FormLayoutItemBO { LayoutId = bo.Id }).Select(i => i.ItemId).ToList();
+            var items = SessionFactory.SessionService.FormItemBLL.GetList(new FormItemBO { NavId = layout.NavId }).Where(i => !used.Contains(i.Id)).ToList();
+            return new BaseDAL<FormItemVO>().Translate(items, bo.Online?.Language).Select(i => new FormLayoutItemUnselectedVO { ItemId = i.Id, Name = i.Name, Flag = i.Flag }).ToList();
         }
     }
 
@@ -354,6 +391,12 @@ namespace Ixralia.BLL
             return FormLayoutBLL.FormItems(bo.ItemIdList).Where(f => have.All(h => h.ItemId != f.Id))
                 .Count(f => items.Save(new FormGridItemBO { GridId = bo.GridId, ItemId = f.Id, Name = f.Name, SortIndex = ++index }));
         }
+
+        /// <summary>The grids of bo.NavId: Value the flag the grid is called by, Other its id</summary>
+        public List<DataEntryVO> GetGridList(FormGridBO bo)
+        {
+            return GetList(bo).Select(g => new DataEntryVO { Value = g.Flag, Text = g.Name, Other = g.Id }).ToList();
+        }
     }
 
     /// <summary>报表列</summary>
@@ -389,6 +432,14 @@ namespace Ixralia.BLL
     public class ItemDictionaryBLL : BaseBLL<ItemDictionaryVO, ItemDictionaryBO>
     {
         public List<ItemDictionaryVO> GetAllList() => GetList(new ItemDictionaryBO());
+
+        /// <summary>The entries of the dictionary whose Flag is bo.Flag: Value the code (the id where none)</summary>
+        public List<DataEntryVO> GetEntryListByFlag(ItemDictionaryBO bo)
+        {
+            var dictionary = GetList(new ItemDictionaryBO()).FirstOrDefault(d => d.Flag == bo.Flag);
+            return dictionary == null ? new List<DataEntryVO>() : SessionFactory.SessionService.ItemDictionaryEntryBLL.GetList(new ItemDictionaryEntryBO { DictionaryId = dictionary.Id })
+                .Select(e => new DataEntryVO { Value = e.Value ?? e.Id, Text = e.Name, Other = e.Id }).ToList();
+        }
     }
 
     /// <summary>字典项</summary>

@@ -5,6 +5,7 @@ using Dapper;
 using Ixralia.Common;
 using Ixralia.Model.BO;
 using Ixralia.Model.BO.Util;
+using Ixralia.Model.Common;
 using Ixralia.Model.DO;
 using Ixralia.Model.DO.Ethic;
 using Ixralia.Model.VO.Ethic;
@@ -52,6 +53,14 @@ namespace Ixralia.BLL
     public class EthicConfigNodeBLL : BaseBLL<EthicConfigNodeVO, EthicConfigNodeBO>
     {
         public EthicConfigNodeVO Get(EthicConfigNodeBO bo) => Get(bo.Id);
+
+        public List<DataEntryVO> GetAllNodes() => GetEntryList(new EthicConfigNodeBO());
+
+        /// <summary>The nodes of bo.EthicConfigId other than bo.Id</summary>
+        public List<EthicConfigNodeVO> GetOtherNodeList(EthicConfigNodeBO bo)
+        {
+            return GetList(new EthicConfigNodeBO { EthicConfigId = bo.EthicConfigId ?? "" }).Where(n => n.Id != bo.Id).ToList();
+        }
     }
 
     public class EthicConfigOperateBLL : BaseBLL<EthicConfigOperateVO, EthicConfigOperateBO>

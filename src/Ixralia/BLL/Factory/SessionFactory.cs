@@ -120,5 +120,11 @@ namespace Ixralia.BLL.Factory
 
         // drop-down lists, system callbacks, IGCP
         public ProgressRemindTaskBLL ProgressRemindTaskBLL => Get<ProgressRemindTaskBLL>();
+        public VisitVersionBLL VisitVersionBLL => Get<VisitVersionBLL>();
+        public AreaBLL AreaBLL => Get<AreaBLL>();
+        public StepTypeBLL StepTypeBLL => Get<StepTypeBLL>();
+        public ValueTypeBLL ValueTypeBLL => Get<ValueTypeBLL>();
+        public FunctionBLL FunctionBLL => Get<FunctionBLL>();
+        public CustomFunctionBLL CustomFunctionBLL => Get<CustomFunctionBLL>();
     }
 }

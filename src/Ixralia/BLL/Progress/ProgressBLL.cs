@@ -275,5 +275,19 @@ namespace Ixralia.BLL
         {
             return !string.IsNullOrEmpty(task?.taskname) && Save(new ProgressBO { Id = task.other_id, Name = task.taskname, Stage = (ProgressStage)task.taskstep, IsTemplate = true });
         }
+
+        /// <summary>The nodes of the study (of the template when StudyId is empty) other than bo.Id; only the roots when ParentId is empty</summary>
+        public new List<ProgressDropVO> GetEntryList(ProgressBO bo)
+        {
+            return ProgressSql.Query<ProgressDropVO>("SELECT Id Value, Name Text, NodeType, ParentId FROM Progress WHERE IFNULL(StudyId, '') = @StudyId AND (@tpl = '' OR ProgressTemplateId = @tpl) " +
+                "AND Id <> @Id AND (@ParentId IS NULL OR IFNULL(ParentId, '') = @ParentId) ORDER BY SortIndex, rowid",
+                new { StudyId = bo.StudyId ?? "", tpl = bo.ProgressTemplateId ?? "", Id = bo.Id ?? "", bo.ParentId });
+        }
+
+        /// <summary>The nodes booked in appointments</summary>
+        public List<DataEntryVO> GetAppointProgressList()
+        {
+            return ProgressSql.Query<DataEntryVO>("SELECT DISTINCT p.Id Value, p.Name Text FROM Progress p JOIN AppointmentItem i ON i.NodeId = p.Id WHERE i.Status <> 3 ORDER BY p.Name");
+        }
     }
 }

@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using Dapper;
+using Ixralia.Common.Tools;
 using Ixralia.DAL;
 using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
 using Ixralia.Model.BO.Role;
+using Ixralia.Model.Common;
 using Ixralia.Model.VO;
 using Ixralia.Model.VO.Role;
 
@@ -72,6 +74,8 @@ namespace Ixralia.BLL
             roles.ForEach(r => dal.Save(new RoleVO { Id = r.Id, Name = r.Name, TenantId = key }));
             return roles.Count > 0;
         }
+
+        public List<DataEntryVO> GetEntryList() => GetEntryList(new RoleBO());
     }
 
     /// <summary>用户的项目角色</summary>
@@ -156,6 +160,22 @@ namespace Ixralia.BLL
 
         private List<PowerNodeVO> All() => dal.GetList(new Dictionary<string, object>(), null, 0, 0, out _);
 
+        /// <summary>The whole power tree, kept in memcached until a power changes</summary>
+        public List<PowerNodeVO> GetCache()
+        {
+            if (!(CacheHelper.Memcached.Get(CacheKey) is List<PowerNodeVO> tree))
+                CacheHelper.Memcached.Set(CacheKey, tree = Tree(All(), null));
+            return tree;
+        }
+
+        private const string CacheKey = "PowerTree";
+
+        public override bool Save(PowerBO bo)
+        {
+            CacheHelper.Memcached.Set(CacheKey, null);
+            return base.Save(bo);
+        }
+
         /// <summary>The power tree under bo.Id (the whole tree when empty)</summary>
         public List<PowerNodeVO> GetParentList(PowerBO bo) => Tree(All(), bo.Id);
 
@@ -168,6 +188,7 @@ namespace Ixralia.BLL
             var ids = new List<string> { id };
             void Collect(List<PowerNodeVO> nodes) => nodes.ForEach(n => { ids.Add(n.Id); Collect(n.Children); });
             Collect(Tree(All(), id));
+            CacheHelper.Memcached.Set(CacheKey, null);
             using (var c = SQLServerDAL.Open())
                 c.Execute("DELETE FROM RolePower WHERE PowerId IN @ids", new { ids });
             return Delete(ids.ToArray());

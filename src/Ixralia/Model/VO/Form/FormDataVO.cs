@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ixralia.Model.BO;
 using Ixralia.Model.Common;
 using Ixralia.Model.VO;
@@ -72,6 +73,8 @@ namespace Ixralia.Model.VO.Form
         public string Name { get; set; }
         public List<Dictionary<string, string>> Rows { get; set; } = new List<Dictionary<string, string>>();
         public int TotalCount { get; set; }
+        /// <summary>The rows as entries: Value the row's Id, Text its Name</summary>
+        public List<DataEntryVO> List => Rows.Select(r => new DataEntryVO { Value = r.TryGetValue("Id", out string id) ? id : null, Text = r.TryGetValue("Name", out string name) ? name : null }).ToList();
     }
 }
 

@@ -27,6 +27,8 @@ namespace Ixralia.Model.VO.Role
         /// <summary>是否菜单（网站地图只含菜单）</summary>
         public bool IsMenu { get; set; }
         public List<PowerNodeVO> Children { get; set; }
+        [Newtonsoft.Json.JsonIgnore]
+        public List<PowerNodeVO> ItemList => Children ?? new List<PowerNodeVO>();
     }
 
     /// <summary>角色的权限</summary>
