@@ -18,7 +18,7 @@ namespace Ixralia.Api.Tests
             this.server = server;
         }
 
-        private static JObject Ok(HttpClient c, string url, object body = null)
+        internal static JObject Ok(HttpClient c, string url, object body = null)
         {
             var result = body == null ? c.Get(url) : c.Post(url, body);
             Assert.True(result.SubCode() == "Success", url + ": " + result);
@@ -26,7 +26,7 @@ namespace Ixralia.Api.Tests
         }
 
         /// <summary>A form (table tableName, nav flag) of the items through the designer; gives the nav id</summary>
-        private static string Form(HttpClient c, string flag, string tableName, params string[] items)
+        internal static string Form(HttpClient c, string flag, string tableName, params string[] items)
         {
             string k = "i" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Ok(c, "/api/Config/SaveModule", new { Id = k, Name = k, Flag = k });
@@ -37,7 +37,7 @@ namespace Ixralia.Api.Tests
             return k + "n";
         }
 
-        private static void Row(HttpClient c, string nav, string studyId, params string[] values)
+        internal static void Row(HttpClient c, string nav, string studyId, params string[] values)
         {
             Ok(c, "/api/Data/SaveFormData", new { NavId = nav, StudyId = studyId, ItemList = values.Select(v => v.Split('=')).Select(v => new { Flag = v[0], Value = v[1] }) });
         }
