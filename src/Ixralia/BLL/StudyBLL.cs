@@ -28,24 +28,24 @@ namespace Ixralia.BLL
         /// <summary>When the study's status, progress and tasks last changed</summary>
         public FTimeStampVO GetFTimeStamp(string studyId)
         {
-            return ProgressSql.Query<FTimeStampVO>("SELECT @studyId StudyId, (SELECT MAX(CreateTime) FROM StudyStatusLog WHERE StudyId = @studyId) StatusTime, " +
+            return SQLServerDAL.Query<FTimeStampVO>("SELECT @studyId StudyId, (SELECT MAX(CreateTime) FROM StudyStatusLog WHERE StudyId = @studyId) StatusTime, " +
                 "(SELECT MAX(CreateTime) FROM ProgressRunningHistory WHERE StudyId = @studyId) ProgressTime, (SELECT MAX(CreateTime) FROM Task WHERE StudyId = @studyId) TaskTime", new { studyId }).First();
         }
 
         /// <summary>Pauses a running study, else starts it; the change is logged</summary>
         public bool FlipStudyStatus(StudyStatusFlipBO bo)
         {
-            var status = ProgressSql.Query<StudyStatus?>("SELECT IFNULL(Status, 0) FROM Study WHERE Id = @StudyId", bo).FirstOrDefault();
+            var status = SQLServerDAL.Query<StudyStatus?>("SELECT IFNULL(Status, 0) FROM Study WHERE Id = @StudyId", bo).FirstOrDefault();
             if (status == null)
                 return false;
             var to = status == StudyStatus.Running ? StudyStatus.Paused : StudyStatus.Running;
-            ProgressSql.Execute("UPDATE Study SET Status = @to WHERE Id = @StudyId", new { to = (int)to, bo.StudyId });
+            SQLServerDAL.Execute("UPDATE Study SET Status = @to WHERE Id = @StudyId", new { to = (int)to, bo.StudyId });
             return new StudyStatusLogBLL().GetStudyStatusLog(new StudyStatusLogBo { StudyId = bo.StudyId, Status = to, Remark = bo.Remark, Online = bo.Online });
         }
 
         public bool UpdateStudyStage(OnlineInfo online, string studyId, ProgressStage stage)
         {
-            return ProgressSql.Execute("UPDATE Study SET Stage = @stage WHERE Id = @studyId", new { stage = (int)stage, studyId }) > 0;
+            return SQLServerDAL.Execute("UPDATE Study SET Stage = @stage WHERE Id = @studyId", new { stage = (int)stage, studyId }) > 0;
         }
 
         public bool DeleteStudy(string id) => SoftDelete(id);
@@ -53,9 +53,9 @@ namespace Ixralia.BLL
         /// <summary>Removes the study with its centres, members and progress data</summary>
         public bool DeleteStudyPhysical(string id, OnlineInfo online)
         {
-            if (ProgressSql.Execute("DELETE FROM Study WHERE Id = @id", new { id }) == 0)
+            if (SQLServerDAL.Execute("DELETE FROM Study WHERE Id = @id", new { id }) == 0)
                 return false;
-            ProgressSql.Execute("DELETE FROM Hospital WHERE StudyId = @id; DELETE FROM RoleUser WHERE StudyId = @id", new { id });
+            SQLServerDAL.Execute("DELETE FROM Hospital WHERE StudyId = @id; DELETE FROM RoleUser WHERE StudyId = @id", new { id });
             Ixralia.Common.Log.Callback("DeleteStudyPhysical", id + " " + online?.UserName);
             return new ProgressBLL().ClearStudyData();
         }

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.IO;
+using System.Linq;
+using Dapper;
 using Ixralia.Common;
 using Mono.Data.Sqlite;
 
@@ -37,6 +40,31 @@ namespace Ixralia.DAL
             var connection = new SqliteConnection("Data Source=" + file);
             connection.Open();
             return connection;
+        }
+
+        /// <summary>The rows of a query, on a connection of its own</summary>
+        public static List<T> Query<T>(string sql, object args = null)
+        {
+            using (var connection = Open())
+                return connection.Query<T>(sql, args).ToList();
+        }
+
+        public static T First<T>(string sql, object args = null)
+        {
+            using (var connection = Open())
+                return connection.QueryFirstOrDefault<T>(sql, args);
+        }
+
+        public static int Execute(string sql, object args = null)
+        {
+            using (var connection = Open())
+                return connection.Execute(sql, args);
+        }
+
+        public static T Scalar<T>(string sql, object args = null)
+        {
+            using (var connection = Open())
+                return connection.ExecuteScalar<T>(sql, args);
         }
 
         /// <summary>Rebuilds the demo database from the schema; returns 1</summary>

@@ -10,15 +10,16 @@ using Ixralia.Model.VO;
 using Ixralia.Model.VO.Customized;
 using Ixralia.Model.VO.Ethic;
 using static Ixralia.BLL.EthicDb;
+using static Ixralia.DAL.SQLServerDAL;
 
 namespace Ixralia.BLL
 {
     /// <summary>伦理定制：邮件、评审员、文档映射、签章数据、导出与业务编号</summary>
     public class CustomizedBLL
     {
-        private static string StudyName(string studyId) => One<string>("SELECT Name FROM Study WHERE Id = @studyId", new { studyId });
+        private static string StudyName(string studyId) => First<string>("SELECT Name FROM Study WHERE Id = @studyId", new { studyId });
 
-        private static List<string> StudyUsers(string studyId) => Many<string>("SELECT UserId FROM RoleUser WHERE StudyId = @studyId", new { studyId });
+        private static List<string> StudyUsers(string studyId) => Query<string>("SELECT UserId FROM RoleUser WHERE StudyId = @studyId", new { studyId });
 
         private static EthicsEmailVO Email(string flag, IEnumerable<string> userIds, Dictionary<string, string> values)
         {
@@ -29,14 +30,14 @@ namespace Ixralia.BLL
         /// <summary>伦理过程 Id 的通知：当前节点、最新审查决定，发给项目人员</summary>
         public EthicsEmailVO GetEthicsEmail(BaseBO bo)
         {
-            var p = One<dynamic>("SELECT p.Name, p.StudyId, (SELECT Name FROM EthicFlowNode WHERE EthicFlowId = p.EthicFlowId AND Status = 0) AS NodeName, " +
+            var p = First<dynamic>("SELECT p.Name, p.StudyId, (SELECT Name FROM EthicFlowNode WHERE EthicFlowId = p.EthicFlowId AND Status = 0) AS NodeName, " +
                 "(SELECT Decision FROM EthicFinish WHERE EthicProgressId = p.Id ORDER BY CreateTime DESC, rowid DESC) AS Decision FROM EthicProgress p WHERE p.Id = @Id", new { bo.Id });
             return p == null ? null : Email("SendEthicsEmail", StudyUsers(p.StudyId), new Dictionary<string, string> { ["StudyName"] = StudyName(p.StudyId), ["EthicName"] = p.Name, ["NodeName"] = p.NodeName, ["Decision"] = p.Decision });
         }
 
         private static Dictionary<string, string> MeetingValues(CustomizedEmailBO bo)
         {
-            var m = One<MeetingVO>("SELECT * FROM Meeting WHERE Id = @Id", new { bo.Id });
+            var m = First<MeetingVO>("SELECT * FROM Meeting WHERE Id = @Id", new { bo.Id });
             return m == null ? null : new Dictionary<string, string>
             {
                 ["StudyName"] = StudyName(bo.StudyId), ["MeetingName"] = m.Name, ["MeetingTime"] = m.MeetingTime?.ToString("yyyy-MM-dd HH:mm"), ["Address"] = m.Address,
@@ -48,12 +49,12 @@ namespace Ixralia.BLL
         public EthicsEmailVO GetEthicsCRAEmail(CustomizedEmailBO bo) => Email(bo.RemindConfigFlag, StudyUsers(bo.StudyId), MeetingValues(bo));
 
         /// <summary>会议 Id 的秘书通知，发给会议主持人</summary>
-        public EthicsEmailVO GetEthicsClerkEmail(CustomizedEmailBO bo) => Email(bo.RemindConfigFlag, Many<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id AND IsHost = 1", new { bo.Id }), MeetingValues(bo));
+        public EthicsEmailVO GetEthicsClerkEmail(CustomizedEmailBO bo) => Email(bo.RemindConfigFlag, Query<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id AND IsHost = 1", new { bo.Id }), MeetingValues(bo));
 
         /// <summary>流程节点 Id 的通知，发给流程发起人</summary>
         public StudyEmailVO GetStudyEmail(BaseBO bo)
         {
-            var f = One<dynamic>("SELECT f.StudyId, f.Name AS FlowName, f.CreateUserId, n.Name AS NodeName FROM EthicFlowNode n JOIN EthicFlow f ON f.Id = n.EthicFlowId WHERE n.Id = @Id", new { bo.Id });
+            var f = First<dynamic>("SELECT f.StudyId, f.Name AS FlowName, f.CreateUserId, n.Name AS NodeName FROM EthicFlowNode n JOIN EthicFlow f ON f.Id = n.EthicFlowId WHERE n.Id = @Id", new { bo.Id });
             var mail = f == null ? null : Email("SendStudyEmail", new string[] { f.CreateUserId }, new Dictionary<string, string> { ["StudyName"] = StudyName(f.StudyId), ["FlowName"] = f.FlowName, ["NodeName"] = f.NodeName });
             return mail == null ? null : ObjectHelper.AutoMapping<StudyEmailVO>(mail);
         }
@@ -62,7 +63,7 @@ namespace Ixralia.BLL
         private static int RefereeNum => int.TryParse(Config.Setting("RefereeNum"), out int n) && n > 0 ? n : 2;
 
         /// <summary>评审员：角色 Referee 的用户</summary>
-        public List<RefereeUserVO> GetRefereeUserList(BaseBO bo) => Users(Many<string>("SELECT DISTINCT ru.UserId FROM RoleUser ru JOIN Role r ON r.Id = ru.RoleId WHERE r.Name = 'Referee'"));
+        public List<RefereeUserVO> GetRefereeUserList(BaseBO bo) => Users(Query<string>("SELECT DISTINCT ru.UserId FROM RoleUser ru JOIN Role r ON r.Id = ru.RoleId WHERE r.Name = 'Referee'"));
 
         private static List<RefereeUserVO> Users(List<string> ids)
         {
@@ -80,7 +81,7 @@ namespace Ixralia.BLL
             return RandomHelper.Pick(GetRefereeUserList(bo), RefereeNum, u => ids?.Contains(u.UserId) == true).Select(ObjectHelper.AutoMapping<RandomRefereeUserVO>).ToList();
         }
 
-        private static StudyRefereeVO Selected(string studyId, string nodeId) => One<StudyRefereeVO>("SELECT * FROM StudyReferee WHERE StudyId = @studyId AND NodeId = @nodeId", new { studyId, nodeId });
+        private static StudyRefereeVO Selected(string studyId, string nodeId) => First<StudyRefereeVO>("SELECT * FROM StudyReferee WHERE StudyId = @studyId AND NodeId = @nodeId", new { studyId, nodeId });
 
         private static List<string> Split(string ids) => (ids ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
@@ -121,18 +122,18 @@ namespace Ixralia.BLL
         }
 
         /// <summary>映射 Id 的，或项目 Id 的最新一条</summary>
-        public StudyFileMapVO GetStudyFileMap(BaseBO bo) => One<StudyFileMapVO>("SELECT * FROM StudyFileMap WHERE Id = @Id OR StudyId = @Id ORDER BY Id = @Id DESC, rowid DESC", new { bo.Id });
+        public StudyFileMapVO GetStudyFileMap(BaseBO bo) => First<StudyFileMapVO>("SELECT * FROM StudyFileMap WHERE Id = @Id OR StudyId = @Id ORDER BY Id = @Id DESC, rowid DESC", new { bo.Id });
 
-        public List<KeyValue> GetStudySignForConfig(BaseBO bo) => Many<KeyValue>("SELECT Id, Name FROM StudySignConfig ORDER BY rowid");
+        public List<KeyValue> GetStudySignForConfig(BaseBO bo) => Query<KeyValue>("SELECT Id, Name FROM StudySignConfig ORDER BY rowid");
 
         /// <summary>签章 key 的数据：项目、最新伦理过程（节点 nodeId 所在的，有时）及节点、审查决定、会议</summary>
         public StudySignForVO GetStudySignFor(BaseBO bo, string key, string nodeId)
         {
             string study = StudyName(bo.StudyId);
-            if (One<string>("SELECT Id FROM StudySignConfig WHERE Id = @key", new { key }) == null || study == null)
+            if (First<string>("SELECT Id FROM StudySignConfig WHERE Id = @key", new { key }) == null || study == null)
                 return null;
             nodeId = string.IsNullOrEmpty(nodeId) ? null : nodeId;
-            var p = One<dynamic>("SELECT p.Id, p.Name, p.StartDate, (SELECT Name FROM EthicFlowNode WHERE Id = @nodeId OR (@nodeId IS NULL AND EthicFlowId = p.EthicFlowId AND Status = 0)) AS NodeName, " +
+            var p = First<dynamic>("SELECT p.Id, p.Name, p.StartDate, (SELECT Name FROM EthicFlowNode WHERE Id = @nodeId OR (@nodeId IS NULL AND EthicFlowId = p.EthicFlowId AND Status = 0)) AS NodeName, " +
                 "(SELECT Decision FROM EthicFinish WHERE EthicProgressId = p.Id ORDER BY CreateTime DESC, rowid DESC) AS Decision, (SELECT MAX(CreateTime) FROM EthicFinish WHERE EthicProgressId = p.Id) AS DecisionDate, " +
                 "(SELECT MAX(m.MeetingTime) FROM MeetingEthic e JOIN Meeting m ON m.Id = e.MeetingId WHERE e.EthicId = p.Id) AS MeetingTime FROM EthicProgress p WHERE p.StudyId = @StudyId " +
                 "AND (@nodeId IS NULL OR p.EthicFlowId = (SELECT EthicFlowId FROM EthicFlowNode WHERE Id = @nodeId)) ORDER BY p.rowid DESC", new { bo.StudyId, nodeId });
@@ -158,7 +159,7 @@ namespace Ixralia.BLL
 
         public TrialExportButtonVO TrialShowButton(BaseBO bo)
         {
-            return One<TrialExportButtonVO>("SELECT EXISTS (SELECT 1 FROM EthicProgress WHERE StudyId = @StudyId) AS ShowEthicReport, " +
+            return First<TrialExportButtonVO>("SELECT EXISTS (SELECT 1 FROM EthicProgress WHERE StudyId = @StudyId) AS ShowEthicReport, " +
                 "EXISTS (SELECT 1 FROM EthicFinish f JOIN EthicProgress p ON p.Id = f.EthicProgressId WHERE p.StudyId = @StudyId) AS ShowDecision, " +
                 "EXISTS (SELECT 1 FROM MeetingEthic e JOIN EthicProgress p ON p.Id = e.EthicId WHERE p.StudyId = @StudyId) AS ShowMeeting", new { bo.StudyId });
         }
@@ -168,7 +169,7 @@ namespace Ixralia.BLL
         {
             var key = string.IsNullOrEmpty(bo.SignForKey) ? GetStudySignForConfig(bo).FirstOrDefault()?.Id : bo.SignForKey;
             var data = GetStudySignFor(bo, key, null) ?? throw new Exception("无签章数据: " + key);
-            var title = One<string>("SELECT Name FROM StudySignConfig WHERE Id = @key", new { key }) + " - " + data.StudyName;
+            var title = First<string>("SELECT Name FROM StudySignConfig WHERE Id = @key", new { key }) + " - " + data.StudyName;
             var rows = data.Data.Select(d => new[] { d.Key, d.Value }).ToList();
             string watermark = bo.IsWatermark ? bo.Online.UserName + " " + DateTime.Now.ToString("yyyy-MM-dd") : null;
             return new ExportWordVO
@@ -181,13 +182,13 @@ namespace Ixralia.BLL
         /// <summary>用户 id 参与的项目及角色</summary>
         public object PartakeStudyByCRC(string id)
         {
-            return Many<dynamic>("SELECT s.Id AS StudyId, s.Name AS StudyName, r.Name AS RoleName FROM RoleUser ru JOIN Study s ON s.Id = ru.StudyId JOIN Role r ON r.Id = ru.RoleId WHERE ru.UserId = @id ORDER BY s.rowid", new { id });
+            return Query<dynamic>("SELECT s.Id AS StudyId, s.Name AS StudyName, r.Name AS RoleName FROM RoleUser ru JOIN Study s ON s.Id = ru.StudyId JOIN Role r ON r.Id = ru.RoleId WHERE ru.UserId = @id ORDER BY s.rowid", new { id });
         }
 
         /// <summary>业务编号：前缀-首次伦理的年份-该年第几个开始伦理的项目</summary>
         public QueryStudyBizNumberVO GetStudyBizNumber(QueryStudyBizNumberBO bo)
         {
-            var starts = Many<(string StudyId, DateTime Start)>("SELECT StudyId, MIN(StartDate) FROM EthicProgress WHERE StartDate IS NOT NULL GROUP BY StudyId ORDER BY MIN(StartDate)");
+            var starts = Query<(string StudyId, DateTime Start)>("SELECT StudyId, MIN(StartDate) FROM EthicProgress WHERE StartDate IS NOT NULL GROUP BY StudyId ORDER BY MIN(StartDate)");
             var mine = starts.FirstOrDefault(s => s.StudyId == bo.StudyId);
             return new QueryStudyBizNumberVO
             {

@@ -10,6 +10,7 @@ using Ixralia.Model.DO;
 using Ixralia.Model.DO.Ethic;
 using Ixralia.Model.VO.Ethic;
 using static Ixralia.BLL.EthicDb;
+using static Ixralia.DAL.SQLServerDAL;
 
 namespace Ixralia.BLL
 {
@@ -26,7 +27,7 @@ namespace Ixralia.BLL
 
         public List<EthicConfigVO> GetListIsOpen(EthicConfigBO bo)
         {
-            var list = Many<EthicConfigVO>("SELECT * FROM EthicConfig WHERE IsOpen = 1 ORDER BY rowid");
+            var list = Query<EthicConfigVO>("SELECT * FROM EthicConfig WHERE IsOpen = 1 ORDER BY rowid");
             bo.PageInfo.RowCount = list.Count;
             return list;
         }
@@ -37,8 +38,8 @@ namespace Ixralia.BLL
             var config = Get(configId);
             if (config == null)
                 return false;
-            var nodes = Many<EthicConfigNodeVO>("SELECT * FROM EthicConfigNode WHERE EthicConfigId = @configId", new { configId });
-            var operates = Many<EthicConfigOperateVO>("SELECT * FROM EthicConfigOperate WHERE EthicConfigNodeId IN @ids", new { ids = nodes.Select(n => n.Id) });
+            var nodes = Query<EthicConfigNodeVO>("SELECT * FROM EthicConfigNode WHERE EthicConfigId = @configId", new { configId });
+            var operates = Query<EthicConfigOperateVO>("SELECT * FROM EthicConfigOperate WHERE EthicConfigNodeId IN @ids", new { ids = nodes.Select(n => n.Id) });
             var map = nodes.ToDictionary(n => n.Id, n => Id());
             config.Id = Id();
             config.Name += " - 副本";
@@ -71,13 +72,13 @@ namespace Ixralia.BLL
     /// <summary>伦理流程的流转：新建、提交、退回、撤回、结束</summary>
     public class EthicCoreBLL
     {
-        internal static EthicFlowNodeVO Node(string id) => One<EthicFlowNodeVO>("SELECT * FROM EthicFlowNode WHERE Id = @id", new { id });
+        internal static EthicFlowNodeVO Node(string id) => First<EthicFlowNodeVO>("SELECT * FROM EthicFlowNode WHERE Id = @id", new { id });
 
         /// <summary>按模板 Id 为项目 StudyId 新建流程：第一个节点待处理，并记一条伦理过程</summary>
         public bool NewFlow(EthicConfigBO bo)
         {
-            var config = One<EthicConfigVO>("SELECT * FROM EthicConfig WHERE Id = @Id", bo);
-            var first = One<EthicConfigNodeVO>("SELECT * FROM EthicConfigNode WHERE EthicConfigId = @Id ORDER BY SortIndex, rowid", bo);
+            var config = First<EthicConfigVO>("SELECT * FROM EthicConfig WHERE Id = @Id", bo);
+            var first = First<EthicConfigNodeVO>("SELECT * FROM EthicConfigNode WHERE EthicConfigId = @Id ORDER BY SortIndex, rowid", bo);
             if (config == null || first == null || string.IsNullOrEmpty(bo.StudyId))
                 return false;
             var flow = new EthicFlow { Id = Id(), StudyId = bo.StudyId, EthicConfigId = config.Id, Name = config.Name, CreateUserId = bo.Online.UserId, CreateTime = DateTime.Now };
@@ -93,14 +94,14 @@ namespace Ixralia.BLL
         public EthicFlowNodeInfoVO GetFlowNodeInfo(EthicFlowNodeBO bo)
         {
             var node = Node(bo.Id);
-            return node == null ? null : new EthicFlowNodeInfoVO { Node = node, OperateList = Many<EthicConfigOperateVO>("SELECT * FROM EthicConfigOperate WHERE EthicConfigNodeId = @EthicConfigNodeId ORDER BY SortIndex, rowid", node) };
+            return node == null ? null : new EthicFlowNodeInfoVO { Node = node, OperateList = Query<EthicConfigOperateVO>("SELECT * FROM EthicConfigOperate WHERE EthicConfigNodeId = @EthicConfigNodeId ORDER BY SortIndex, rowid", node) };
         }
 
         /// <summary>完成待处理节点 Id，转到同一模板的节点 NextNodeId</summary>
         public bool GoNext(EthicFlowNextNodeBO bo)
         {
             var node = Node(bo.Id);
-            var target = One<EthicConfigNodeVO>("SELECT n.* FROM EthicConfigNode n JOIN EthicFlow f ON f.EthicConfigId = n.EthicConfigId WHERE n.Id = @NextNodeId AND f.Id = @flowId", new { bo.NextNodeId, flowId = node?.EthicFlowId });
+            var target = First<EthicConfigNodeVO>("SELECT n.* FROM EthicConfigNode n JOIN EthicFlow f ON f.EthicConfigId = n.EthicConfigId WHERE n.Id = @NextNodeId AND f.Id = @flowId", new { bo.NextNodeId, flowId = node?.EthicFlowId });
             return target != null && Move(node, EthicNodeStatus.Done, bo, target.Id, target.Name, node.Id);
         }
 
@@ -114,7 +115,7 @@ namespace Ixralia.BLL
 
         private static bool Move(EthicFlowNodeVO node, EthicNodeStatus status, EthicFlowPrevNodeBO bo, string configNodeId, string name, string prevNodeId)
         {
-            return Exec("UPDATE EthicFlowNode SET Status = @status, Remark = @Remark, UserId = @UserId, FinishTime = @now WHERE Id = @Id AND Status = 0 AND EthicFlowId IN (SELECT Id FROM EthicFlow WHERE Status = 0)",
+            return Execute("UPDATE EthicFlowNode SET Status = @status, Remark = @Remark, UserId = @UserId, FinishTime = @now WHERE Id = @Id AND Status = 0 AND EthicFlowId IN (SELECT Id FROM EthicFlow WHERE Status = 0)",
                 new { status, bo.Remark, bo.Online.UserId, now = DateTime.Now, node.Id }) > 0 && AddNode(node.EthicFlowId, configNodeId, name, prevNodeId);
         }
 
@@ -124,7 +125,7 @@ namespace Ixralia.BLL
             var node = Node(nodeId);
             if (node == null || (node.Status != (int)EthicNodeStatus.Done && node.Status != (int)EthicNodeStatus.Returned) || node.UserId != online.UserId)
                 return false;
-            var last = One<string>("SELECT Id FROM EthicFlowNode WHERE EthicFlowId = @EthicFlowId AND Status IN (1, 2) ORDER BY FinishTime DESC, rowid DESC", node);
+            var last = First<string>("SELECT Id FROM EthicFlowNode WHERE EthicFlowId = @EthicFlowId AND Status IN (1, 2) ORDER BY FinishTime DESC, rowid DESC", node);
             return last == nodeId && Tx((db, tx) => db.Execute("DELETE FROM EthicFlowNode WHERE EthicFlowId = @EthicFlowId AND Status = 0", node, tx) > 0
                 && db.Execute("UPDATE EthicFlowNode SET Status = 0, FinishTime = NULL WHERE Id = @Id", node, tx) > 0);
         }
@@ -143,19 +144,19 @@ namespace Ixralia.BLL
         /// <summary>流程 Id 的信息、各节点（按发生先后）及模板节点</summary>
         public FlowNodesListVO GetFlowNodesList(BaseBO bo)
         {
-            var flow = One<EthicFlow>("SELECT * FROM EthicFlow WHERE Id = @Id", new { bo.Id });
+            var flow = First<EthicFlow>("SELECT * FROM EthicFlow WHERE Id = @Id", new { bo.Id });
             return flow == null ? null : new FlowNodesListVO
             {
                 Flow = flow,
-                NodeList = Many<EthicFlowNodeVO>("SELECT * FROM EthicFlowNode WHERE EthicFlowId = @Id ORDER BY rowid", flow),
-                ConfigNodeList = Many<EthicConfigNodeVO>("SELECT * FROM EthicConfigNode WHERE EthicConfigId = @EthicConfigId ORDER BY SortIndex, rowid", flow)
+                NodeList = Query<EthicFlowNodeVO>("SELECT * FROM EthicFlowNode WHERE EthicFlowId = @Id ORDER BY rowid", flow),
+                ConfigNodeList = Query<EthicConfigNodeVO>("SELECT * FROM EthicConfigNode WHERE EthicConfigId = @EthicConfigId ORDER BY SortIndex, rowid", flow)
             };
         }
 
         /// <summary>节点 Id 所在流程的各节点</summary>
         public List<EthicFlowNodeVO> GetFlowNodesListBySelf(BaseBO bo)
         {
-            return Many<EthicFlowNodeVO>("SELECT * FROM EthicFlowNode WHERE EthicFlowId = (SELECT EthicFlowId FROM EthicFlowNode WHERE Id = @Id) ORDER BY rowid", new { bo.Id });
+            return Query<EthicFlowNodeVO>("SELECT * FROM EthicFlowNode WHERE EthicFlowId = (SELECT EthicFlowId FROM EthicFlowNode WHERE Id = @Id) ORDER BY rowid", new { bo.Id });
         }
     }
 
@@ -185,31 +186,31 @@ namespace Ixralia.BLL
 
         public List<EthicProgressListVO> getEthicProgressList(EthicProgressBO bo)
         {
-            return Many<EthicProgressListVO>(ListSql + "WHERE p.StudyId = @StudyId AND (@EthicFlowId IS NULL OR p.EthicFlowId = @EthicFlowId) ORDER BY p.rowid", new { bo.StudyId, bo.EthicFlowId });
+            return Query<EthicProgressListVO>(ListSql + "WHERE p.StudyId = @StudyId AND (@EthicFlowId IS NULL OR p.EthicFlowId = @EthicFlowId) ORDER BY p.rowid", new { bo.StudyId, bo.EthicFlowId });
         }
 
         /// <summary>删除 Id 的，无 Id 时删除项目下流程或模板相符的伦理过程</summary>
         public bool DelEthicProgressList(EthicProgressBO bo)
         {
             if (!string.IsNullOrEmpty(bo.Id))
-                return Exec("DELETE FROM EthicProgress WHERE Id = @Id", new { bo.Id }) > 0;
-            return (bo.EthicFlowId ?? bo.EthicConfigId) != null && Exec("DELETE FROM EthicProgress WHERE StudyId = @StudyId AND (@EthicFlowId IS NULL OR EthicFlowId = @EthicFlowId) AND (@EthicConfigId IS NULL OR EthicConfigId = @EthicConfigId)",
+                return Execute("DELETE FROM EthicProgress WHERE Id = @Id", new { bo.Id }) > 0;
+            return (bo.EthicFlowId ?? bo.EthicConfigId) != null && Execute("DELETE FROM EthicProgress WHERE StudyId = @StudyId AND (@EthicFlowId IS NULL OR EthicFlowId = @EthicFlowId) AND (@EthicConfigId IS NULL OR EthicConfigId = @EthicConfigId)",
                 new { bo.StudyId, bo.EthicFlowId, bo.EthicConfigId }) > 0;
         }
 
         public List<EthicProgressTemplateListVO> getEthicProgressTemplateList(string studyId)
         {
-            return Many<EthicProgressTemplateListVO>("SELECT c.Id, c.Name, p.EthicFlowId FROM EthicProgress p JOIN EthicConfig c ON c.Id = p.EthicConfigId WHERE p.StudyId = @studyId ORDER BY p.rowid", new { studyId });
+            return Query<EthicProgressTemplateListVO>("SELECT c.Id, c.Name, p.EthicFlowId FROM EthicProgress p JOIN EthicConfig c ON c.Id = p.EthicConfigId WHERE p.StudyId = @studyId ORDER BY p.rowid", new { studyId });
         }
 
         /// <summary>进行中流程的待处理节点中，需上会且尚未排入会议的</summary>
         public List<EthicMeetingWaitListVO> getEthicMeetingWaitList(OnlineInfo online)
         {
-            return Many<EthicMeetingWaitListVO>(NodeSql + "JOIN EthicConfigNode c ON c.Id = n.EthicConfigNodeId WHERE n.Status = 0 AND f.Status = 0 AND c.IsMeeting = 1 " +
+            return Query<EthicMeetingWaitListVO>(NodeSql + "JOIN EthicConfigNode c ON c.Id = n.EthicConfigNodeId WHERE n.Status = 0 AND f.Status = 0 AND c.IsMeeting = 1 " +
                 "AND n.Id NOT IN (SELECT EthicFlowNodeId FROM MeetingEthic WHERE EthicFlowNodeId IS NOT NULL) ORDER BY n.CreateTime");
         }
 
-        public EthicProgressNodeVO GetEthicMeetingNode(string id) => One<EthicProgressNodeVO>(NodeSql + "WHERE n.Id = @id", new { id });
+        public EthicProgressNodeVO GetEthicMeetingNode(string id) => First<EthicProgressNodeVO>(NodeSql + "WHERE n.Id = @id", new { id });
 
         /// <summary>为流程节点提交上会申请</summary>
         public bool saveEthicMeeting(EthicMeetingBO bo)
@@ -225,16 +226,16 @@ namespace Ixralia.BLL
         public bool SaveEthicMeetingType(EthicMeetingBO bo)
         {
             var vo = GetEthicMeetingInfo(new BaseBO { Id = bo.Id ?? bo.EthicFlowNodeId });
-            return vo != null && Exec("UPDATE EthicMeetingInfo SET MeetingType = @MeetingType WHERE Id = @Id", new { bo.MeetingType, vo.Id }) > 0;
+            return vo != null && Execute("UPDATE EthicMeetingInfo SET MeetingType = @MeetingType WHERE Id = @Id", new { bo.MeetingType, vo.Id }) > 0;
         }
 
-        public EthicMeetingInfo GetEthicMeetingInfo(BaseBO bo) => One<EthicMeetingInfo>("SELECT * FROM EthicMeetingInfo WHERE Id = @Id OR EthicFlowNodeId = @Id ORDER BY rowid DESC", new { bo.Id });
+        public EthicMeetingInfo GetEthicMeetingInfo(BaseBO bo) => First<EthicMeetingInfo>("SELECT * FROM EthicMeetingInfo WHERE Id = @Id OR EthicFlowNodeId = @Id ORDER BY rowid DESC", new { bo.Id });
 
         /// <summary>伦理过程（项目 StudyId 的，有时），关键字查项目名与过程名，分页</summary>
         public List<EthicProgressListVO> GetStudyEthicList(StudyEthicListBO bo)
         {
             string kw = string.IsNullOrEmpty(bo.PageInfo.Keyword) ? null : "%" + bo.PageInfo.Keyword + "%";
-            return Many<EthicProgressListVO>(ListSql + "WHERE IFNULL(@StudyId, p.StudyId) = p.StudyId AND (@kw IS NULL OR s.Name LIKE @kw OR p.Name LIKE @kw) ORDER BY p.rowid",
+            return Query<EthicProgressListVO>(ListSql + "WHERE IFNULL(@StudyId, p.StudyId) = p.StudyId AND (@kw IS NULL OR s.Name LIKE @kw OR p.Name LIKE @kw) ORDER BY p.rowid",
                 new { StudyId = string.IsNullOrEmpty(bo.StudyId) ? null : bo.StudyId, kw }).Page(bo.PageInfo);
         }
 
@@ -245,6 +246,6 @@ namespace Ixralia.BLL
         }
 
         /// <summary>伦理过程或流程节点 id 的最新审查决定</summary>
-        public EthicFinishVO GetEthicFinish(string id) => One<EthicFinishVO>("SELECT * FROM EthicFinish WHERE EthicProgressId = @id OR EthicFlowNodeId = @id ORDER BY CreateTime DESC, rowid DESC", new { id });
+        public EthicFinishVO GetEthicFinish(string id) => First<EthicFinishVO>("SELECT * FROM EthicFinish WHERE EthicProgressId = @id OR EthicFlowNodeId = @id ORDER BY CreateTime DESC, rowid DESC", new { id });
     }
 }

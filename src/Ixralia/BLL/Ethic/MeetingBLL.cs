@@ -12,6 +12,7 @@ using Ixralia.Model.QO.Sys;
 using Ixralia.Model.VO;
 using Ixralia.Model.VO.Ethic;
 using static Ixralia.BLL.EthicDb;
+using static Ixralia.DAL.SQLServerDAL;
 
 namespace Ixralia.BLL
 {
@@ -32,9 +33,9 @@ namespace Ixralia.BLL
             if (string.IsNullOrEmpty(bo.Name) || !Store(vo))
                 return null;
             if (bo.UserList != null)
-                Exec("DELETE FROM MeetingUser WHERE MeetingId = @Id", vo);
+                Execute("DELETE FROM MeetingUser WHERE MeetingId = @Id", vo);
             if (bo.EthicList != null)
-                Exec("DELETE FROM MeetingEthic WHERE MeetingId = @Id", vo);
+                Execute("DELETE FROM MeetingEthic WHERE MeetingId = @Id", vo);
             AddUsers(vo.Id, bo.UserList);
             AddEthics(vo.Id, bo.EthicList);
             return vo.Id;
@@ -54,7 +55,7 @@ namespace Ixralia.BLL
                 var vo = ObjectHelper.AutoMapping<MeetingEthicVO>(e);
                 vo.Id = Id();
                 vo.MeetingId = meetingId;
-                vo.EthicFlowNodeId = vo.EthicFlowNodeId ?? One<string>("SELECT n.Id FROM EthicFlowNode n JOIN EthicProgress p ON p.EthicFlowId = n.EthicFlowId WHERE p.Id = @EthicId AND n.Status = 0", vo);
+                vo.EthicFlowNodeId = vo.EthicFlowNodeId ?? First<string>("SELECT n.Id FROM EthicFlowNode n JOIN EthicProgress p ON p.EthicFlowId = n.EthicFlowId WHERE p.Id = @EthicId AND n.Status = 0", vo);
                 Store(vo);
             }
         }
@@ -62,7 +63,7 @@ namespace Ixralia.BLL
         /// <summary>添加会议中还没有的人员</summary>
         public bool SaveUser(SaveMeetingUserBO bo)
         {
-            var have = Many<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id", new { bo.Id });
+            var have = Query<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id", new { bo.Id });
             if (Get(bo.Id) == null)
                 return false;
             AddUsers(bo.Id, bo.UserList.Where(u => !have.Contains(u.UserId)));
@@ -72,16 +73,16 @@ namespace Ixralia.BLL
         /// <summary>添加会议中还没有的审查项目</summary>
         public bool SaveEthic(SaveMeetingEthicBO bo)
         {
-            var have = Many<string>("SELECT EthicId FROM MeetingEthic WHERE MeetingId = @Id", new { bo.Id });
+            var have = Query<string>("SELECT EthicId FROM MeetingEthic WHERE MeetingId = @Id", new { bo.Id });
             if (Get(bo.Id) == null || bo.EthicList == null)
                 return false;
             AddEthics(bo.Id, bo.EthicList.Where(e => !have.Contains(e.EthicId)));
             return true;
         }
 
-        public MeetingEthicVO GetMeetingEthic(string id) => One<MeetingEthicVO>("SELECT * FROM MeetingEthic WHERE Id = @id", new { id });
+        public MeetingEthicVO GetMeetingEthic(string id) => First<MeetingEthicVO>("SELECT * FROM MeetingEthic WHERE Id = @id", new { id });
 
-        public bool SaveStatus(MeetingStatusBO bo) => Exec("UPDATE Meeting SET Status = @Status WHERE Id = @Id", new { bo.Status, bo.Id }) > 0;
+        public bool SaveStatus(MeetingStatusBO bo) => Execute("UPDATE Meeting SET Status = @Status WHERE Id = @Id", new { bo.Status, bo.Id }) > 0;
 
         /// <summary>会议及其人员、审查项目</summary>
         public MeetingVO Get(MeetingBO bo)
@@ -89,15 +90,15 @@ namespace Ixralia.BLL
             var vo = Get(bo.Id);
             if (vo != null)
             {
-                vo.UserList = Many<MeetingUser>("SELECT * FROM MeetingUser WHERE MeetingId = @Id ORDER BY rowid", vo);
-                vo.EthicList = Many<MeetingEthicVO>("SELECT * FROM MeetingEthic WHERE MeetingId = @Id ORDER BY rowid", vo);
+                vo.UserList = Query<MeetingUser>("SELECT * FROM MeetingUser WHERE MeetingId = @Id ORDER BY rowid", vo);
+                vo.EthicList = Query<MeetingEthicVO>("SELECT * FROM MeetingEthic WHERE MeetingId = @Id ORDER BY rowid", vo);
             }
             return vo;
         }
 
         public override bool Delete(string id)
         {
-            Exec("DELETE FROM MeetingUser WHERE MeetingId = @id; DELETE FROM MeetingEthic WHERE MeetingId = @id; DELETE FROM EthicMeetingVote WHERE MeetingId = @id", new { id });
+            Execute("DELETE FROM MeetingUser WHERE MeetingId = @id; DELETE FROM MeetingEthic WHERE MeetingId = @id; DELETE FROM EthicMeetingVote WHERE MeetingId = @id", new { id });
             return base.Delete(id);
         }
 
@@ -111,7 +112,7 @@ namespace Ixralia.BLL
         {
             if (ReportModes.TryGetValue(api ?? "", out int mode))
                 where += " AND e.Mode = " + mode;
-            var rows = Many<dynamic>("SELECT m.Name AS MeetingName, m.MeetingTime, e.EthicId, p.Name AS EthicName, s.Name AS StudyName, e.Mode, e.ReviewDecisions, " +
+            var rows = Query<dynamic>("SELECT m.Name AS MeetingName, m.MeetingTime, e.EthicId, p.Name AS EthicName, s.Name AS StudyName, e.Mode, e.ReviewDecisions, " +
                 "(SELECT COUNT(*) FROM EthicMeetingVote v WHERE v.MeetingId = e.MeetingId AND v.EthicId = e.EthicId) AS VoteCount FROM MeetingEthic e JOIN Meeting m ON m.Id = e.MeetingId " +
                 "LEFT JOIN EthicProgress p ON p.Id = e.EthicId LEFT JOIN Study s ON s.Id = p.StudyId WHERE " + where + " ORDER BY m.MeetingTime, e.rowid", args)
                 .Select(r => ((IDictionary<string, object>)r).ToDictionary(c => c.Key, c => c.Value is DateTime t ? t.ToString("yyyy-MM-dd HH:mm:ss") : c.Value?.ToString())).ToList();
@@ -121,16 +122,16 @@ namespace Ixralia.BLL
         /// <summary>有审查项目的会议，分页</summary>
         public List<EthicMeetingVO> GetEthicList(MeetingBO bo)
         {
-            return Many<EthicMeetingVO>("SELECT m.*, (SELECT COUNT(*) FROM MeetingEthic e WHERE e.MeetingId = m.Id) AS EthicCount FROM Meeting m WHERE EthicCount > 0 ORDER BY m.MeetingTime DESC").Page(bo.PageInfo);
+            return Query<EthicMeetingVO>("SELECT m.*, (SELECT COUNT(*) FROM MeetingEthic e WHERE e.MeetingId = m.Id) AS EthicCount FROM Meeting m WHERE EthicCount > 0 ORDER BY m.MeetingTime DESC").Page(bo.PageInfo);
         }
 
         /// <summary>专家 UserId 参加的会议</summary>
         public List<MeetingVO> GetListByUserId(MeetingSearchBO bo)
         {
-            return Many<MeetingVO>("SELECT * FROM Meeting WHERE Id IN (SELECT MeetingId FROM MeetingUser WHERE UserId = @UserId) ORDER BY MeetingTime DESC", new { bo.UserId }).Page(bo.PageInfo);
+            return Query<MeetingVO>("SELECT * FROM Meeting WHERE Id IN (SELECT MeetingId FROM MeetingUser WHERE UserId = @UserId) ORDER BY MeetingTime DESC", new { bo.UserId }).Page(bo.PageInfo);
         }
 
-        public List<EthicMeetingVoteVO> GetEthicVoteList(MeetingBO bo) => Many<EthicMeetingVoteVO>("SELECT * FROM EthicMeetingVote WHERE MeetingId = @Id ORDER BY EthicId, rowid", new { bo.Id });
+        public List<EthicMeetingVoteVO> GetEthicVoteList(MeetingBO bo) => Query<EthicMeetingVoteVO>("SELECT * FROM EthicMeetingVote WHERE MeetingId = @Id ORDER BY EthicId, rowid", new { bo.Id });
 
         /// <summary>参会人员本人对会议项目投票，再投覆盖</summary>
         public bool SaveVoteResult(MeetingEthicVoteBO bo) => System.Enum.IsDefined(typeof(VoteResult), bo.Result) && Vote(bo, "Result = @Result", "@Result, NULL");
@@ -141,15 +142,15 @@ namespace Ixralia.BLL
         private static bool Vote(MeetingEthicVoteBO bo, string set, string values)
         {
             var args = new { bo.MeetingId, bo.EthicId, bo.Online.UserId, bo.Result, bo.Comment, Id = Id(), now = DateTime.Now };
-            return One<int>("SELECT COUNT(*) FROM MeetingUser u JOIN MeetingEthic e ON e.MeetingId = u.MeetingId WHERE u.MeetingId = @MeetingId AND u.UserId = @UserId AND e.EthicId = @EthicId", args) > 0
-                && (Exec("UPDATE EthicMeetingVote SET " + set + ", CreateTime = @now WHERE MeetingId = @MeetingId AND EthicId = @EthicId AND UserId = @UserId", args) > 0
-                || Exec("INSERT INTO EthicMeetingVote (Id, MeetingId, EthicId, UserId, Result, Comment, CreateTime) VALUES (@Id, @MeetingId, @EthicId, @UserId, " + values + ", @now)", args) > 0);
+            return First<int>("SELECT COUNT(*) FROM MeetingUser u JOIN MeetingEthic e ON e.MeetingId = u.MeetingId WHERE u.MeetingId = @MeetingId AND u.UserId = @UserId AND e.EthicId = @EthicId", args) > 0
+                && (Execute("UPDATE EthicMeetingVote SET " + set + ", CreateTime = @now WHERE MeetingId = @MeetingId AND EthicId = @EthicId AND UserId = @UserId", args) > 0
+                || Execute("INSERT INTO EthicMeetingVote (Id, MeetingId, EthicId, UserId, Result, Comment, CreateTime) VALUES (@Id, @MeetingId, @EthicId, @UserId, " + values + ", @now)", args) > 0);
         }
 
         /// <summary>各结果票数；得票唯一最多者为结果</summary>
         public MeetingVoteStatisticsVO GetVoteStatistics(string meetingId, string ethicId)
         {
-            var counts = Many<(long Result, long Count)>("SELECT Result, COUNT(*) FROM EthicMeetingVote WHERE MeetingId = @meetingId AND EthicId = @ethicId AND Result > 0 GROUP BY Result ORDER BY COUNT(*) DESC", new { meetingId, ethicId });
+            var counts = Query<(long Result, long Count)>("SELECT Result, COUNT(*) FROM EthicMeetingVote WHERE MeetingId = @meetingId AND EthicId = @ethicId AND Result > 0 GROUP BY Result ORDER BY COUNT(*) DESC", new { meetingId, ethicId });
             int Of(VoteResult r) => (int)counts.FirstOrDefault(c => c.Result == (long)r).Count;
             return new MeetingVoteStatisticsVO
             {
@@ -161,7 +162,7 @@ namespace Ixralia.BLL
         /// <summary>人数、签到、投票、意见数与结果</summary>
         public VoteSummaryVO GetVoteSummary(string meetingId, string ethicId)
         {
-            var s = One<VoteSummaryVO>("SELECT (SELECT COUNT(*) FROM MeetingUser WHERE MeetingId = @meetingId) AS UserCount, (SELECT COUNT(*) FROM MeetingUser WHERE MeetingId = @meetingId AND IsSignin = 1) AS SigninCount, " +
+            var s = First<VoteSummaryVO>("SELECT (SELECT COUNT(*) FROM MeetingUser WHERE MeetingId = @meetingId) AS UserCount, (SELECT COUNT(*) FROM MeetingUser WHERE MeetingId = @meetingId AND IsSignin = 1) AS SigninCount, " +
                 "COUNT(NULLIF(Result, 0)) AS VoteCount, COUNT(NULLIF(Comment, '')) AS CommentCount FROM EthicMeetingVote WHERE MeetingId = @meetingId AND EthicId = @ethicId", new { meetingId, ethicId });
             s.Decision = GetVoteStatistics(meetingId, ethicId).Result;
             return s;
@@ -169,7 +170,7 @@ namespace Ixralia.BLL
 
         public string GetVoteComment(string userId, string meetingId, string ethicId)
         {
-            return One<string>("SELECT Comment FROM EthicMeetingVote WHERE UserId = @userId AND MeetingId = @meetingId AND EthicId = @ethicId", new { userId, meetingId, ethicId });
+            return First<string>("SELECT Comment FROM EthicMeetingVote WHERE UserId = @userId AND MeetingId = @meetingId AND EthicId = @ethicId", new { userId, meetingId, ethicId });
         }
 
         /// <summary>会议 Id 的人员（UserId 为空时本人）签到</summary>
@@ -179,14 +180,14 @@ namespace Ixralia.BLL
 
         private static int Signin(string meetingId, IEnumerable<string> userIds)
         {
-            return Exec("UPDATE MeetingUser SET IsSignin = 1, SigninTime = @now WHERE MeetingId = @meetingId AND UserId IN @userIds", new { now = DateTime.Now, meetingId, userIds });
+            return Execute("UPDATE MeetingUser SET IsSignin = 1, SigninTime = @now WHERE MeetingId = @meetingId AND UserId IN @userIds", new { now = DateTime.Now, meetingId, userIds });
         }
 
         /// <summary>定时：一天内开始的会议，给参会人员发提醒邮件；返回发出的邮件数</summary>
         public int RemindMeetingTask()
         {
-            return Many<MeetingVO>("SELECT * FROM Meeting WHERE MeetingTime BETWEEN @now AND @end", new { now = DateTime.Now, end = DateTime.Now.AddDays(1) })
-                .Count(m => RemindMail.Send("SendMeetingRemindEmail", Many<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id", m),
+            return Query<MeetingVO>("SELECT * FROM Meeting WHERE MeetingTime BETWEEN @now AND @end", new { now = DateTime.Now, end = DateTime.Now.AddDays(1) })
+                .Count(m => RemindMail.Send("SendMeetingRemindEmail", Query<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id", m),
                     new Dictionary<string, string> { ["MeetingName"] = m.Name, ["MeetingTime"] = m.MeetingTime?.ToString("yyyy-MM-dd HH:mm"), ["Address"] = m.Address }));
         }
     }

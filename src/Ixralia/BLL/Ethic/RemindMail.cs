@@ -43,24 +43,6 @@ namespace Ixralia.BLL
     /// <summary>伦理、会议、预约各表的查询</summary>
     internal static class EthicDb
     {
-        public static List<T> Many<T>(string sql, object args = null)
-        {
-            using (var db = SQLServerDAL.Open())
-                return db.Query<T>(sql, args).ToList();
-        }
-
-        public static T One<T>(string sql, object args = null)
-        {
-            using (var db = SQLServerDAL.Open())
-                return db.QueryFirstOrDefault<T>(sql, args);
-        }
-
-        public static int Exec(string sql, object args = null)
-        {
-            using (var db = SQLServerDAL.Open())
-                return db.Execute(sql, args);
-        }
-
         /// <summary>在一个事务中执行 work，其为 false 时回滚</summary>
         public static bool Tx(Func<IDbConnection, IDbTransaction, bool> work)
         {

@@ -4,6 +4,7 @@ using Ixralia.Model.BO.EntityExt;
 using Ixralia.Model.BO.Util;
 using Ixralia.Model.DO.Milepost;
 using Ixralia.Model.VO.Ethic;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL
 {
@@ -29,13 +30,13 @@ namespace Ixralia.BLL
 
         private List<MilepostEventVO> Paged(string where, MilepostEventBO bo, object args)
         {
-            return ProgressSql.Query<MilepostEventVO>("SELECT * FROM MilepostEvent WHERE " + where + " ORDER BY EventDate, rowid", args)
+            return SQLServerDAL.Query<MilepostEventVO>("SELECT * FROM MilepostEvent WHERE " + where + " ORDER BY EventDate, rowid", args)
                 .Where(e => (e.Name ?? "").Contains(bo.PageInfo.Keyword ?? "")).Page(bo.PageInfo);
         }
 
         public List<MilepostDateVO> GetEventDateList(List<string> studyIds)
         {
-            return ProgressSql.Query<MilepostDateVO>("SELECT StudyId, Id EventId, Name, EventDate, Status FROM MilepostEvent WHERE StudyId IN @ids ORDER BY StudyId, EventDate", new { ids = studyIds ?? new List<string>() });
+            return SQLServerDAL.Query<MilepostDateVO>("SELECT StudyId, Id EventId, Name, EventDate, Status FROM MilepostEvent WHERE StudyId IN @ids ORDER BY StudyId, EventDate", new { ids = studyIds ?? new List<string>() });
         }
     }
 }

@@ -6,6 +6,7 @@ using Ixralia.Model.BO;
 using Ixralia.Model.TO;
 using Ixralia.Model.VO.Progress;
 using Newtonsoft.Json.Linq;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL.Form.FormLogic
 {
@@ -24,12 +25,12 @@ namespace Ixralia.BLL.Form.FormLogic
         /// <summary>Makes the study's folders, keeping their node ids</summary>
         public static bool InitStudyFileCategory(BaseBO bo)
         {
-            string name = ProgressSql.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo);
+            string name = SQLServerDAL.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo);
             if (name == null)
                 return false;
             string root = Folder("-root-", name + " (" + bo.StudyId + ")");
             var dal = new BaseDAL<StudyFileCategoryVO>();
-            var old = ProgressSql.Query<StudyFileCategoryVO>("SELECT * FROM StudyFileCategory WHERE StudyId = @StudyId", bo);
+            var old = SQLServerDAL.Query<StudyFileCategoryVO>("SELECT * FROM StudyFileCategory WHERE StudyId = @StudyId", bo);
             foreach (var node in ProgressBLL.Nodes(bo.StudyId, "", 0, ""))
                 dal.Save(new StudyFileCategoryVO
                 {

@@ -10,6 +10,7 @@ using Ixralia.Model.DAO;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO.Progress;
 using Ixralia.Model.VO.Role;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL
 {
@@ -26,21 +27,21 @@ namespace Ixralia.BLL
 
         public override bool Delete(string id)
         {
-            ProgressSql.Execute("DELETE FROM ProgressRunning WHERE Id = @id", new { id });
+            SQLServerDAL.Execute("DELETE FROM ProgressRunning WHERE Id = @id", new { id });
             return base.Delete(id);
         }
 
         /// <summary>The flags set on nodes</summary>
         public List<DataEntryVO> GetFlagList()
         {
-            return ProgressSql.Query<string>("SELECT DISTINCT Flag FROM Progress WHERE IFNULL(Flag, '') <> '' ORDER BY Flag")
+            return SQLServerDAL.Query<string>("SELECT DISTINCT Flag FROM Progress WHERE IFNULL(Flag, '') <> '' ORDER BY Flag")
                 .Select(f => new DataEntryVO { Value = f, Text = f }).ToList();
         }
 
         /// <summary>The nodes of a study (of the template when studyId is empty), stage (0: all) and MainId</summary>
         internal static List<ProgressPavedVO> Nodes(string studyId, string templateId, ProgressStage stage, string mainId)
         {
-            return ProgressSql.Query<ProgressPavedVO>(
+            return SQLServerDAL.Query<ProgressPavedVO>(
                 "SELECT p.*, IFNULL(r.Status, 0) Status, r.DueDate FROM Progress p LEFT JOIN ProgressRunning r ON r.Id = p.Id " +
                 "WHERE p.StudyId = @studyId AND (@templateId = '' OR p.ProgressTemplateId = @templateId) AND (@stage = 0 OR p.Stage = @stage) " +
                 "AND IFNULL(p.MainId, '') = @mainId ORDER BY p.SortIndex, p.rowid",
@@ -62,7 +63,7 @@ namespace Ixralia.BLL
 
         public bool SaveProgressChartData(SaveProgressChartDataBO bo)
         {
-            return bo.NodeInfo.Sum(n => ProgressSql.Execute(
+            return bo.NodeInfo.Sum(n => SQLServerDAL.Execute(
                 "UPDATE Progress SET NodeType = @NodeType, ChildId = @ChildId, X = @X, Y = @Y, Width = @Width, Height = @Height WHERE Id = @NodeId", n)) > 0;
         }
 
@@ -96,15 +97,15 @@ namespace Ixralia.BLL
         public bool CalculateFlowChart(string studyId)
         {
             var nodes = Nodes(studyId, "", 0, "");
-            ProgressSql.Execute("DELETE FROM FlowChart WHERE StudyId = @studyId", new { studyId });
+            SQLServerDAL.Execute("DELETE FROM FlowChart WHERE StudyId = @studyId", new { studyId });
             var chart = nodes.GroupBy(n => n.Stage).SelectMany(g => Order(g.ToList())).ToList();
-            ProgressSql.Execute("INSERT INTO FlowChart (Id, StudyId, Stage, ProgressId, Name, Step, SortIndex, PrevIds, NextIds) VALUES (@Id, @StudyId, @Stage, @ProgressId, @Name, @Step, @SortIndex, @PrevIds, @NextIds)", chart);
+            SQLServerDAL.Execute("INSERT INTO FlowChart (Id, StudyId, Stage, ProgressId, Name, Step, SortIndex, PrevIds, NextIds) VALUES (@Id, @StudyId, @Stage, @ProgressId, @Name, @Step, @SortIndex, @PrevIds, @NextIds)", chart);
             return chart.Count > 0;
         }
 
         public List<FlowChartNodeVO> GetFlowChart(string studyId, ProgressStage stage)
         {
-            return ProgressSql.Query<FlowChartNodeVO>("SELECT * FROM FlowChart WHERE StudyId = @studyId AND Stage = @stage ORDER BY SortIndex", new { studyId, stage = (int)stage });
+            return SQLServerDAL.Query<FlowChartNodeVO>("SELECT * FROM FlowChart WHERE StudyId = @studyId AND Stage = @stage ORDER BY SortIndex", new { studyId, stage = (int)stage });
         }
 
         /// <summary>Saves the nodes a role is responsible for in a study</summary>
@@ -117,7 +118,7 @@ namespace Ixralia.BLL
 
         public ProgressRoleVO GetProgressRole(string roleId, string studyId)
         {
-            return ProgressSql.Query<ProgressRoleVO>("SELECT * FROM ProgressRole WHERE RoleId = @roleId AND StudyId = @studyId", new { roleId, studyId }).FirstOrDefault();
+            return SQLServerDAL.Query<ProgressRoleVO>("SELECT * FROM ProgressRole WHERE RoleId = @roleId AND StudyId = @studyId", new { roleId, studyId }).FirstOrDefault();
         }
 
         /// <summary>Copies nodes with new ids, links turned to the copies</summary>
@@ -150,7 +151,7 @@ namespace Ixralia.BLL
             foreach (var old in Nodes(bo.StudyId, "", stage, bo.MainId))
                 Delete(old.Id);
             CopyNodes(source, n => { n.StudyId = bo.StudyId; n.MainId = bo.MainId ?? ""; });
-            ProgressSql.Execute("UPDATE Study SET Stage = @stage WHERE Id = @StudyId", new { stage, bo.StudyId });
+            SQLServerDAL.Execute("UPDATE Study SET Stage = @stage WHERE Id = @StudyId", new { stage, bo.StudyId });
             return true;
         }
 
@@ -163,7 +164,7 @@ namespace Ixralia.BLL
                 msg = "progress not found";
                 return false;
             }
-            var all = ProgressSql.Query<ProgressVO>("SELECT * FROM Progress WHERE StudyId = @StudyId AND IFNULL(MainId, '') = @MainId", new { node.StudyId, MainId = node.MainId ?? "" });
+            var all = SQLServerDAL.Query<ProgressVO>("SELECT * FROM Progress WHERE StudyId = @StudyId AND IFNULL(MainId, '') = @MainId", new { node.StudyId, MainId = node.MainId ?? "" });
             var nodes = new List<ProgressVO> { node };
             for (int i = 0; withChildren && i < nodes.Count; i++)
                 nodes.AddRange(all.Where(n => n.ParentId == nodes[i].Id));
@@ -204,7 +205,7 @@ namespace Ixralia.BLL
                 return sub;
             sub = new SubProgressVO { Id = Guid.NewGuid().ToString(), StudyId = node.StudyId, DynamicId = node.Id, DataId = bo.DataId ?? "", Name = bo.Name ?? node.Name, CreateTime = DateTime.Now, IsNew = true };
             new DAL.Base.BaseDAL<DynamicProgressVO>().Save(sub);
-            var children = ProgressSql.Query<ProgressVO>("SELECT * FROM Progress WHERE ParentId = @Id AND IFNULL(MainId, '') = '' ORDER BY SortIndex, rowid", node);
+            var children = SQLServerDAL.Query<ProgressVO>("SELECT * FROM Progress WHERE ParentId = @Id AND IFNULL(MainId, '') = '' ORDER BY SortIndex, rowid", node);
             CopyNodes(children, n => { n.MainId = sub.Id; n.ParentId = ""; });
             new ProgressRunningBLL().InitRunning(new ProgressBO { StudyId = node.StudyId, MainId = sub.Id, Online = bo.Online });
             sub.Nodes = Nodes(node.StudyId, "", 0, sub.Id).Cast<ProgressVO>().ToList();
@@ -213,7 +214,7 @@ namespace Ixralia.BLL
 
         public SubProgressVO CheckAndGetSubProgress(CheckAndInitSubProgressBO bo)
         {
-            var sub = ProgressSql.Query<SubProgressVO>("SELECT * FROM DynamicProgress WHERE DynamicId = @ProgressId AND DataId = @DataId", new { bo.ProgressId, DataId = bo.DataId ?? "" }).FirstOrDefault();
+            var sub = SQLServerDAL.Query<SubProgressVO>("SELECT * FROM DynamicProgress WHERE DynamicId = @ProgressId AND DataId = @DataId", new { bo.ProgressId, DataId = bo.DataId ?? "" }).FirstOrDefault();
             if (sub != null)
                 sub.Nodes = Nodes(sub.StudyId, "", 0, sub.Id).Cast<ProgressVO>().ToList();
             return sub;
@@ -224,19 +225,19 @@ namespace Ixralia.BLL
         {
             const string gone = "StudyId <> '' AND StudyId NOT IN (SELECT Id FROM Study)";
             foreach (var table in new[] { "ProgressRunning", "ProgressRunningHistory", "ProgressRecord", "FlowChart", "ProgressEvent", "ProgressRemind", "ProgressRole", "DynamicProgress", "Progress" })
-                ProgressSql.Execute($"DELETE FROM {table} WHERE {gone}");
+                SQLServerDAL.Execute($"DELETE FROM {table} WHERE {gone}");
             return true;
         }
 
         /// <summary>Due reminders of running nodes become reminders of the responsible users</summary>
         public bool GetProgressInfos()
         {
-            var due = ProgressSql.Query<ProgressRemindVO>(
+            var due = SQLServerDAL.Query<ProgressRemindVO>(
                 "SELECT m.Id, p.StudyId, p.Id ProgressId, p.Name, m.Content, m.Days FROM ProgressRemind m JOIN Progress p ON p.Id = m.ProgressId JOIN ProgressRunning r ON r.Id = p.Id " +
                 "WHERE m.StudyId <> '' AND r.Status = 1 AND r.DueDate IS NOT NULL AND julianday(r.DueDate) - m.Days <= julianday(@now)", new { now = DateTime.Now });
             foreach (var remind in due)
                 foreach (string userId in ResponsibleUsers(remind.StudyId, remind.ProgressId))
-                    ProgressSql.Execute("INSERT INTO TaskRemind (Id, RemindId, StudyId, ProgressId, UserId, Title, Content, IsRead, CreateTime) " +
+                    SQLServerDAL.Execute("INSERT INTO TaskRemind (Id, RemindId, StudyId, ProgressId, UserId, Title, Content, IsRead, CreateTime) " +
                         "SELECT @Id, @RemindId, @StudyId, @ProgressId, @userId, @Name, @Content, 0, @now WHERE NOT EXISTS (SELECT 1 FROM TaskRemind WHERE RemindId = @RemindId AND UserId = @userId)",
                         new { Id = Guid.NewGuid().ToString(), RemindId = remind.Id, remind.StudyId, remind.ProgressId, userId, remind.Name, remind.Content, now = DateTime.Now });
             return true;
@@ -245,12 +246,12 @@ namespace Ixralia.BLL
         /// <summary>Due running nodes become tasks of their responsible roles</summary>
         public bool GetTaskInfos()
         {
-            var due = ProgressSql.Query<ProgressInfoVO>("SELECT p.*, r.DueDate FROM Progress p JOIN ProgressRunning r ON r.Id = p.Id WHERE r.Status = 1 AND julianday(r.DueDate) <= julianday(@now)", new { now = DateTime.Now });
+            var due = SQLServerDAL.Query<ProgressInfoVO>("SELECT p.*, r.DueDate FROM Progress p JOIN ProgressRunning r ON r.Id = p.Id WHERE r.Status = 1 AND julianday(r.DueDate) <= julianday(@now)", new { now = DateTime.Now });
             foreach (var node in due)
             {
-                var roles = ProgressSql.Query<string>("SELECT RoleId FROM ProgressRole WHERE StudyId = @StudyId AND ',' || ProgressIds || ',' LIKE '%,' || @Id || ',%'", node).DefaultIfEmpty("");
+                var roles = SQLServerDAL.Query<string>("SELECT RoleId FROM ProgressRole WHERE StudyId = @StudyId AND ',' || ProgressIds || ',' LIKE '%,' || @Id || ',%'", node).DefaultIfEmpty("");
                 foreach (string roleId in roles)
-                    ProgressSql.Execute("INSERT INTO Task (Id, StudyId, ProgressId, RoleId, Name, DueDate, Status, CreateTime) SELECT @Id, @StudyId, @ProgressId, @roleId, @Name, @DueDate, 0, @now " +
+                    SQLServerDAL.Execute("INSERT INTO Task (Id, StudyId, ProgressId, RoleId, Name, DueDate, Status, CreateTime) SELECT @Id, @StudyId, @ProgressId, @roleId, @Name, @DueDate, 0, @now " +
                         "WHERE NOT EXISTS (SELECT 1 FROM Task WHERE ProgressId = @ProgressId AND RoleId = @roleId AND DueDate = @DueDate)",
                         new { Id = Guid.NewGuid().ToString(), node.StudyId, ProgressId = node.Id, roleId, node.Name, node.DueDate, now = DateTime.Now });
             }
@@ -260,14 +261,14 @@ namespace Ixralia.BLL
         /// <summary>The users holding a role responsible for the node</summary>
         internal static List<string> ResponsibleUsers(string studyId, string progressId)
         {
-            return ProgressSql.Query<string>("SELECT DISTINCT ru.UserId FROM ProgressRole pr JOIN RoleUser ru ON ru.RoleId = pr.RoleId AND ru.StudyId = pr.StudyId " +
+            return SQLServerDAL.Query<string>("SELECT DISTINCT ru.UserId FROM ProgressRole pr JOIN RoleUser ru ON ru.RoleId = pr.RoleId AND ru.StudyId = pr.StudyId " +
                 "WHERE pr.StudyId = @studyId AND ',' || pr.ProgressIds || ',' LIKE '%,' || @progressId || ',%'", new { studyId, progressId });
         }
 
         /// <summary>The template nodes</summary>
         public List<M_Progress> GetTempList()
         {
-            return ProgressSql.Query<M_Progress>("SELECT Id, Name, Stage FROM Progress WHERE IFNULL(StudyId, '') = '' ORDER BY SortIndex, rowid");
+            return SQLServerDAL.Query<M_Progress>("SELECT Id, Name, Stage FROM Progress WHERE IFNULL(StudyId, '') = '' ORDER BY SortIndex, rowid");
         }
 
         /// <summary>Stores a GBase task as the template node of its id</summary>
@@ -279,7 +280,7 @@ namespace Ixralia.BLL
         /// <summary>The nodes of the study (of the template when StudyId is empty) other than bo.Id; only the roots when ParentId is empty</summary>
         public new List<ProgressDropVO> GetEntryList(ProgressBO bo)
         {
-            return ProgressSql.Query<ProgressDropVO>("SELECT Id Value, Name Text, NodeType, ParentId FROM Progress WHERE IFNULL(StudyId, '') = @StudyId AND (@tpl = '' OR ProgressTemplateId = @tpl) " +
+            return SQLServerDAL.Query<ProgressDropVO>("SELECT Id Value, Name Text, NodeType, ParentId FROM Progress WHERE IFNULL(StudyId, '') = @StudyId AND (@tpl = '' OR ProgressTemplateId = @tpl) " +
                 "AND Id <> @Id AND (@ParentId IS NULL OR IFNULL(ParentId, '') = @ParentId) ORDER BY SortIndex, rowid",
                 new { StudyId = bo.StudyId ?? "", tpl = bo.ProgressTemplateId ?? "", Id = bo.Id ?? "", bo.ParentId });
         }
@@ -287,7 +288,7 @@ namespace Ixralia.BLL
         /// <summary>The nodes booked in appointments</summary>
         public List<DataEntryVO> GetAppointProgressList()
         {
-            return ProgressSql.Query<DataEntryVO>("SELECT DISTINCT p.Id Value, p.Name Text FROM Progress p JOIN AppointmentItem i ON i.NodeId = p.Id WHERE i.Status <> 3 ORDER BY p.Name");
+            return SQLServerDAL.Query<DataEntryVO>("SELECT DISTINCT p.Id Value, p.Name Text FROM Progress p JOIN AppointmentItem i ON i.NodeId = p.Id WHERE i.Status <> 3 ORDER BY p.Name");
         }
     }
 }

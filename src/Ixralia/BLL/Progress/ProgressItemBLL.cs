@@ -8,6 +8,7 @@ using Ixralia.Model.BO.SysMgr;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO.Progress;
 using Ixralia.Model.VO.Role;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL
 {
@@ -23,7 +24,7 @@ namespace Ixralia.BLL
         /// <summary>Deletes the template with its nodes and reminders</summary>
         public override bool Delete(string id)
         {
-            ProgressSql.Execute("DELETE FROM Progress WHERE StudyId = '' AND ProgressTemplateId = @id; DELETE FROM ProgressRemind WHERE StudyId = '' AND ProgressTemplateId = @id", new { id });
+            SQLServerDAL.Execute("DELETE FROM Progress WHERE StudyId = '' AND ProgressTemplateId = @id; DELETE FROM ProgressRemind WHERE StudyId = '' AND ProgressTemplateId = @id", new { id });
             return base.Delete(id);
         }
 
@@ -51,7 +52,7 @@ namespace Ixralia.BLL
         /// <summary>Sets the study's status and logs it</summary>
         public bool SaveStudyStatus(StudyStatusBO bo)
         {
-            if (ProgressSql.Execute("UPDATE Study SET Status = @Status WHERE Id = @StudyId", new { Status = (int)bo.Status, bo.StudyId }) == 0)
+            if (SQLServerDAL.Execute("UPDATE Study SET Status = @Status WHERE Id = @StudyId", new { Status = (int)bo.Status, bo.StudyId }) == 0)
                 return false;
             return new StudyStatusLogBLL().GetStudyStatusLog(new StudyStatusLogBo { StudyId = bo.StudyId, Status = bo.Status, Remark = bo.Remark, Online = bo.Online });
         }
@@ -86,7 +87,7 @@ namespace Ixralia.BLL
         /// <summary>The study's reminders, or the template's when studyId is empty</summary>
         public List<ProgressRemindVO> GetList(string studyId, string templateId, ProgressStage stage)
         {
-            return ProgressSql.Query<ProgressRemindVO>("SELECT * FROM ProgressRemind WHERE StudyId = @studyId AND (@studyId <> '' OR ProgressTemplateId = @templateId) AND (@stage = 0 OR Stage = @stage) ORDER BY rowid",
+            return SQLServerDAL.Query<ProgressRemindVO>("SELECT * FROM ProgressRemind WHERE StudyId = @studyId AND (@studyId <> '' OR ProgressTemplateId = @templateId) AND (@stage = 0 OR Stage = @stage) ORDER BY rowid",
                 new { studyId = studyId ?? "", templateId = templateId ?? "", stage = (int)stage });
         }
     }
@@ -96,7 +97,7 @@ namespace Ixralia.BLL
     {
         public List<ProgressRecordVO> GetRecordList(string progressId)
         {
-            return ProgressSql.Query<ProgressRecordVO>("SELECT * FROM ProgressRecord WHERE ProgressId = @progressId ORDER BY rowid", new { progressId });
+            return SQLServerDAL.Query<ProgressRecordVO>("SELECT * FROM ProgressRecord WHERE ProgressId = @progressId ORDER BY rowid", new { progressId });
         }
     }
 
@@ -136,24 +137,24 @@ namespace Ixralia.BLL
 
         public List<ProgressFilterItemVO> GetProgressFilterItemList(string studyId)
         {
-            return ProgressSql.Query<ProgressFilterItemVO>("SELECT ProgressId, MAX(ProgressName) ProgressName, COUNT(*) Count FROM ProgressDebugLog WHERE StudyId = @studyId GROUP BY ProgressId ORDER BY MIN(rowid)", new { studyId });
+            return SQLServerDAL.Query<ProgressFilterItemVO>("SELECT ProgressId, MAX(ProgressName) ProgressName, COUNT(*) Count FROM ProgressDebugLog WHERE StudyId = @studyId GROUP BY ProgressId ORDER BY MIN(rowid)", new { studyId });
         }
 
         public List<UserVO> GetUserList(string studyId)
         {
-            return ProgressSql.Query<UserVO>("SELECT UserId, MAX(UserName) UserName FROM ProgressDebugLog WHERE StudyId = @studyId GROUP BY UserId ORDER BY MIN(rowid)", new { studyId });
+            return SQLServerDAL.Query<UserVO>("SELECT UserId, MAX(UserName) UserName FROM ProgressDebugLog WHERE StudyId = @studyId GROUP BY UserId ORDER BY MIN(rowid)", new { studyId });
         }
 
         public List<ProgressDebugLogItemVO> GetItemList(string itemIds)
         {
-            return ProgressSql.Query<ProgressDebugLogItemVO>("SELECT * FROM ProgressDebugLogItem WHERE Id IN @ids ORDER BY rowid", new { ids = ProgressSql.Ids(itemIds) });
+            return SQLServerDAL.Query<ProgressDebugLogItemVO>("SELECT * FROM ProgressDebugLogItem WHERE Id IN @ids ORDER BY rowid", new { ids = ProgressSql.Ids(itemIds) });
         }
 
         /// <summary>Deletes the study's logs and their items</summary>
         public override bool Delete(string studyId)
         {
-            ProgressSql.Execute("DELETE FROM ProgressDebugLogItem WHERE StudyId = @studyId", new { studyId });
-            return ProgressSql.Execute("DELETE FROM ProgressDebugLog WHERE StudyId = @studyId", new { studyId }) > 0;
+            SQLServerDAL.Execute("DELETE FROM ProgressDebugLogItem WHERE StudyId = @studyId", new { studyId });
+            return SQLServerDAL.Execute("DELETE FROM ProgressDebugLog WHERE StudyId = @studyId", new { studyId }) > 0;
         }
     }
 
@@ -163,7 +164,7 @@ namespace Ixralia.BLL
         /// <summary>The sub-progresses of the dynamic node</summary>
         public List<DynamicProgressVO> List(string dynamicId, bool withNodes)
         {
-            var list = ProgressSql.Query<SubProgressVO>("SELECT * FROM DynamicProgress WHERE DynamicId = @dynamicId ORDER BY rowid", new { dynamicId });
+            var list = SQLServerDAL.Query<SubProgressVO>("SELECT * FROM DynamicProgress WHERE DynamicId = @dynamicId ORDER BY rowid", new { dynamicId });
             if (withNodes)
                 list.ForEach(s => s.Nodes = ProgressBLL.Nodes(s.StudyId, "", 0, s.Id).Cast<ProgressVO>().ToList());
             return list.Cast<DynamicProgressVO>().ToList();

@@ -5,6 +5,7 @@ using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO.Progress;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL
 {
@@ -26,7 +27,7 @@ namespace Ixralia.BLL
                 dal.Delete(node.ProgressId);
                 Set(nodes.First(n => n.Id == node.ProgressId), node.PrevIds == "" ? ProgressStatus.Running : ProgressStatus.Waiting, "Init", bo);
             }
-            ProgressSql.Execute("UPDATE Study SET Status = 1 WHERE Id = @StudyId AND IFNULL(Status, 0) = 0", bo);
+            SQLServerDAL.Execute("UPDATE Study SET Status = 1 WHERE Id = @StudyId AND IFNULL(Status, 0) = 0", bo);
             return nodes.Count > 0;
         }
 
@@ -63,7 +64,7 @@ namespace Ixralia.BLL
 
         private Flow Load(string id)
         {
-            var node = ProgressSql.Query<ProgressVO>("SELECT * FROM Progress WHERE Id = @id", new { id }).FirstOrDefault();
+            var node = SQLServerDAL.Query<ProgressVO>("SELECT * FROM Progress WHERE Id = @id", new { id }).FirstOrDefault();
             return node == null ? null : new Flow { Node = node, Nodes = ProgressBLL.Nodes(node.StudyId, "", node.Stage, node.MainId) };
         }
 
@@ -111,7 +112,7 @@ namespace Ixralia.BLL
 
         public ProgressInfoVO GetProgressInfo(BaseBO bo)
         {
-            var info = ProgressSql.Query<ProgressInfoVO>("SELECT p.*, IFNULL(r.Status, 0) Status, r.StartTime, r.DueDate, r.FinishTime FROM Progress p LEFT JOIN ProgressRunning r ON r.Id = p.Id WHERE p.Id = @Id", bo).FirstOrDefault();
+            var info = SQLServerDAL.Query<ProgressInfoVO>("SELECT p.*, IFNULL(r.Status, 0) Status, r.StartTime, r.DueDate, r.FinishTime FROM Progress p LEFT JOIN ProgressRunning r ON r.Id = p.Id WHERE p.Id = @Id", bo).FirstOrDefault();
             if (info != null)
                 info.IsResponsible = Responsible(info.StudyId, bo.Online).Contains(info.Id);
             return info;
@@ -125,7 +126,7 @@ namespace Ixralia.BLL
 
         public List<ProgressRunningHistoryVO> GetHistoryList(BaseBO bo)
         {
-            return ProgressSql.Query<ProgressRunningHistoryVO>("SELECT * FROM ProgressRunningHistory WHERE ProgressId = @Id ORDER BY rowid DESC", bo);
+            return SQLServerDAL.Query<ProgressRunningHistoryVO>("SELECT * FROM ProgressRunningHistory WHERE ProgressId = @Id ORDER BY rowid DESC", bo);
         }
 
         /// <summary>The study with its nodes under it by ParentId, marked where the current role is responsible</summary>
@@ -134,7 +135,7 @@ namespace Ixralia.BLL
             var nodes = ProgressBLL.Nodes(bo.StudyId, "", bo.Stage, bo.MainId);
             var mine = Responsible(bo.StudyId, bo.Online);
             var tree = nodes.ToDictionary(n => n.Id, n => new ProgressRunningTreeVO { Id = n.Id, Name = n.Name, Status = n.Status, IsResponsible = mine.Contains(n.Id) });
-            var root = new ProgressRunningTreeVO { Id = bo.StudyId, Name = ProgressSql.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo) };
+            var root = new ProgressRunningTreeVO { Id = bo.StudyId, Name = SQLServerDAL.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo) };
             foreach (var n in nodes)
                 (n.ParentId != null && tree.ContainsKey(n.ParentId) ? tree[n.ParentId] : root).Children.Add(tree[n.Id]);
             return root;
@@ -143,7 +144,7 @@ namespace Ixralia.BLL
         /// <summary>Per study: nodes running, done and overdue</summary>
         public List<ProgessCountViewListVO> StatisticView()
         {
-            return ProgressSql.Query<ProgessCountViewListVO>(
+            return SQLServerDAL.Query<ProgessCountViewListVO>(
                 "SELECT s.Id StudyId, s.Name StudyName, COUNT(p.Id) Total, IFNULL(SUM(r.Status = 1), 0) Running, IFNULL(SUM(r.Status = 2), 0) Done, " +
                 "IFNULL(SUM(r.Status = 1 AND julianday(r.DueDate) < julianday(@now)), 0) Overdue " +
                 "FROM Study s LEFT JOIN Progress p ON p.StudyId = s.Id AND IFNULL(p.MainId, '') = '' LEFT JOIN ProgressRunning r ON r.Id = p.Id GROUP BY s.Id, s.Name ORDER BY s.rowid",

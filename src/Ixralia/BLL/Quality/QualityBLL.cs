@@ -3,6 +3,7 @@ using Ixralia.Model.BO;
 using Ixralia.Model.BO.Util;
 using Ixralia.Model.VO;
 using Ixralia.Model.VO.Quality;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL
 {
@@ -23,7 +24,7 @@ namespace Ixralia.BLL
         public List<IGCPQualityTaskVO> GetList(QualityQueryTaskBO bo)
         {
             bo.PageInfo = new PageInfo { Keyword = bo.Keyword, PageIndex = bo.PageIndex, PageSize = bo.PageSize };
-            return ProgressSql.Query<IGCPQualityTaskVO>("SELECT t.*, s.Name StudyName, h.Name HospitalName FROM QualityTask t LEFT JOIN Study s ON s.Id = t.StudyId LEFT JOIN Hospital h ON h.Id = t.HospitalId " +
+            return SQLServerDAL.Query<IGCPQualityTaskVO>("SELECT t.*, s.Name StudyName, h.Name HospitalName FROM QualityTask t LEFT JOIN Study s ON s.Id = t.StudyId LEFT JOIN Hospital h ON h.Id = t.HospitalId " +
                 "WHERE (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (IFNULL(@HospitalId, '') = '' OR t.HospitalId = @HospitalId) AND t.Name LIKE @keyword ORDER BY t.rowid DESC",
                 new { bo.StudyId, bo.HospitalId, keyword = "%" + bo.Keyword + "%" }).Page(bo.PageInfo);
         }

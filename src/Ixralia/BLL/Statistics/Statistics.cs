@@ -6,6 +6,7 @@ using Ixralia.Model.BO.Statistics;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO.Flow;
 using Ixralia.Model.VO.Statistics;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL.Statistics
 {
@@ -14,7 +15,7 @@ namespace Ixralia.BLL.Statistics
     {
         public static StudySumaryVO GetData(StudySumaryBO bo)
         {
-            return ProgressSql.Query<StudySumaryVO>(
+            return SQLServerDAL.Query<StudySumaryVO>(
                 "WITH s AS (SELECT * FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) AND (IFNULL(@Department, '') = '' OR Department = @Department)), " +
                 "p AS (SELECT p.Id, IFNULL(r.Status, 0) Status FROM Progress p LEFT JOIN ProgressRunning r ON r.Id = p.Id WHERE p.StudyId IN (SELECT Id FROM s) AND IFNULL(p.MainId, '') = '') " +
                 "SELECT COUNT(*) StudyCount, IFNULL(SUM(Status = 1), 0) RunningCount, IFNULL(SUM(Status = 2), 0) PausedCount, IFNULL(SUM(Status = 3), 0) FinishedCount, " +
@@ -28,7 +29,7 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<IdNameCommonVO> GetData()
         {
-            return ByCode<ProgressStage>(ProgressSql.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study GROUP BY IFNULL(Stage, 0)"));
+            return ByCode<ProgressStage>(SQLServerDAL.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study GROUP BY IFNULL(Stage, 0)"));
         }
 
         /// <summary>A count per value of the enum</summary>
@@ -46,7 +47,7 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<StudyDepartmentSumaryVO> GetData(StudySumaryBO bo)
         {
-            return ProgressSql.Query<StudyDepartmentSumaryVO>("SELECT IFNULL(Department, '') Department, COUNT(*) StudyCount, IFNULL(SUM(Status = 1), 0) RunningCount, IFNULL(SUM(Status = 3), 0) FinishedCount " +
+            return SQLServerDAL.Query<StudyDepartmentSumaryVO>("SELECT IFNULL(Department, '') Department, COUNT(*) StudyCount, IFNULL(SUM(Status = 1), 0) RunningCount, IFNULL(SUM(Status = 3), 0) FinishedCount " +
                 "FROM Study WHERE IFNULL(@Department, '') = '' OR Department = @Department GROUP BY IFNULL(Department, '') ORDER BY Department", new { bo.Department });
         }
     }
@@ -56,9 +57,9 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<ProgressRoleSumaryVO> GetData()
         {
-            var done = new HashSet<string>(ProgressSql.Query<string>("SELECT Id FROM ProgressRunning WHERE Status = 2"));
-            var roles = ProgressSql.Query<Model.VO.RoleVO>("SELECT * FROM Role").ToDictionary(r => r.Id, r => r.Name);
-            return ProgressSql.Query<Model.VO.Role.ProgressRoleVO>("SELECT pr.* FROM ProgressRole pr JOIN Study s ON s.Id = pr.StudyId")
+            var done = new HashSet<string>(SQLServerDAL.Query<string>("SELECT Id FROM ProgressRunning WHERE Status = 2"));
+            var roles = SQLServerDAL.Query<Model.VO.RoleVO>("SELECT * FROM Role").ToDictionary(r => r.Id, r => r.Name);
+            return SQLServerDAL.Query<Model.VO.Role.ProgressRoleVO>("SELECT pr.* FROM ProgressRole pr JOIN Study s ON s.Id = pr.StudyId")
                 .GroupBy(r => r.RoleId).Select(g =>
                 {
                     var ids = g.SelectMany(r => ProgressSql.Ids(r.ProgressIds)).Distinct().ToList();
@@ -72,7 +73,7 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<IdNameCommonVO> GetData(OnlineInfo online)
         {
-            return StudyProgressSumary.ByCode<StudyStatus>(ProgressSql.Query<IdNameCommonVO>(
+            return StudyProgressSumary.ByCode<StudyStatus>(SQLServerDAL.Query<IdNameCommonVO>(
                 "SELECT CAST(IFNULL(Status, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) GROUP BY IFNULL(Status, 0)", new { online.UserId }));
         }
     }

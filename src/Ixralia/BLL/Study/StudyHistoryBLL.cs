@@ -9,6 +9,7 @@ using Ixralia.Model.BO.Study;
 using Ixralia.Model.BO.Util;
 using Ixralia.Model.TO.Response.Role;
 using Ixralia.Model.VO.Study;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL
 {
@@ -17,7 +18,7 @@ namespace Ixralia.BLL
     {
         private List<StudyHistoryVO> Rows(BaseBO bo, string where)
         {
-            return ProgressSql.Query<StudyHistoryVO>($"SELECT * FROM StudyHistory WHERE {where} ORDER BY rowid LIMIT @size OFFSET @skip",
+            return SQLServerDAL.Query<StudyHistoryVO>($"SELECT * FROM StudyHistory WHERE {where} ORDER BY rowid LIMIT @size OFFSET @skip",
                 new { size = bo.PageInfo.PageSize > 0 ? bo.PageInfo.PageSize : -1, skip = bo.PageInfo.PageSize > 0 ? (Math.Max(bo.PageInfo.PageIndex, 1) - 1) * bo.PageInfo.PageSize : 0 });
         }
 
@@ -28,8 +29,8 @@ namespace Ixralia.BLL
             foreach (var row in Rows(bo, "IFNULL(StudyId, '') = ''"))
             {
                 row.StudyId = Guid.NewGuid().ToString();
-                ProgressSql.Execute("INSERT INTO Study (Id, Name, Code, Department, Status, Stage) VALUES (@StudyId, @Name, @Code, @Department, @Status, @Stage)", row);
-                count += ProgressSql.Execute("UPDATE StudyHistory SET StudyId = @StudyId WHERE Id = @Id", row);
+                SQLServerDAL.Execute("INSERT INTO Study (Id, Name, Code, Department, Status, Stage) VALUES (@StudyId, @Name, @Code, @Department, @Status, @Stage)", row);
+                count += SQLServerDAL.Execute("UPDATE StudyHistory SET StudyId = @StudyId WHERE Id = @Id", row);
             }
             return count;
         }
@@ -37,20 +38,20 @@ namespace Ixralia.BLL
         /// <summary>Copies the rows of the page onto their studies</summary>
         public int SynCtdms(FormDataBO bo)
         {
-            return Rows(bo, "IFNULL(StudyId, '') <> ''").Sum(row => ProgressSql.Execute(
+            return Rows(bo, "IFNULL(StudyId, '') <> ''").Sum(row => SQLServerDAL.Execute(
                 "UPDATE Study SET Name = @Name, Code = @Code, Department = @Department, Status = @Status, Stage = @Stage WHERE Id = @StudyId", row));
         }
 
         public StudyHistoryVO GetStudyHistoryById(string studyId)
         {
-            return ProgressSql.Query<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE StudyId = @studyId OR Id = @studyId", new { studyId }).FirstOrDefault();
+            return SQLServerDAL.Query<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE StudyId = @studyId OR Id = @studyId", new { studyId }).FirstOrDefault();
         }
 
         /// <summary>Gives the rows' accounts their roles; the count given</summary>
         public int MergeAccount()
         {
-            var roles = ProgressSql.Query<AccountRoleResponse>("SELECT DISTINCT UserId, StudyId, RoleId FROM StudyHistory WHERE IFNULL(UserId, '') <> '' AND IFNULL(RoleId, '') <> '' AND IFNULL(StudyId, '') <> ''");
-            return roles.Sum(r => ProgressSql.Execute("INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) SELECT @Id, @UserId, @StudyId, @RoleId WHERE NOT EXISTS (SELECT 1 FROM RoleUser WHERE UserId = @UserId AND StudyId = @StudyId)",
+            var roles = SQLServerDAL.Query<AccountRoleResponse>("SELECT DISTINCT UserId, StudyId, RoleId FROM StudyHistory WHERE IFNULL(UserId, '') <> '' AND IFNULL(RoleId, '') <> '' AND IFNULL(StudyId, '') <> ''");
+            return roles.Sum(r => SQLServerDAL.Execute("INSERT INTO RoleUser (Id, UserId, StudyId, RoleId) SELECT @Id, @UserId, @StudyId, @RoleId WHERE NOT EXISTS (SELECT 1 FROM RoleUser WHERE UserId = @UserId AND StudyId = @StudyId)",
                 new { Id = Guid.NewGuid().ToString(), r.UserId, r.StudyId, r.RoleId }));
         }
 
@@ -58,7 +59,7 @@ namespace Ixralia.BLL
         public int MergeStudyHistoryData()
         {
             int count = 0;
-            foreach (var group in ProgressSql.Query<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE IFNULL(Code, '') <> '' ORDER BY rowid").GroupBy(r => r.Code).Where(g => g.Count() > 1))
+            foreach (var group in SQLServerDAL.Query<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE IFNULL(Code, '') <> '' ORDER BY rowid").GroupBy(r => r.Code).Where(g => g.Count() > 1))
             {
                 var first = group.First();
                 foreach (var other in group.Skip(1))
@@ -74,7 +75,7 @@ namespace Ixralia.BLL
 
         private List<StudyOverViewVO> OverView(StudyExportQueryBO bo)
         {
-            return ProgressSql.Query<StudyOverViewVO>(
+            return SQLServerDAL.Query<StudyOverViewVO>(
                 "SELECT s.Id StudyId, s.Code, s.Name, s.Department, IFNULL(s.Status, 0) Status, IFNULL(s.Stage, 0) Stage, " +
                 "(SELECT COUNT(*) FROM Progress p WHERE p.StudyId = s.Id AND IFNULL(p.MainId, '') = '') ProgressCount, " +
                 "(SELECT COUNT(*) FROM Progress p JOIN ProgressRunning r ON r.Id = p.Id WHERE p.StudyId = s.Id AND IFNULL(p.MainId, '') = '' AND r.Status = 2) DoneCount, " +

@@ -7,6 +7,7 @@ using Ixralia.Model.BO.Task;
 using Ixralia.Model.BO.Util;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO.Task;
+using Ixralia.DAL;
 
 namespace Ixralia.BLL
 {
@@ -16,51 +17,51 @@ namespace Ixralia.BLL
         /// <summary>The study's tasks of the caller's role, paged</summary>
         public List<TaskVo> GetTaskList(TaskBo bo)
         {
-            return ProgressSql.Query<TaskVo>("SELECT * FROM Task WHERE StudyId = @StudyId AND (RoleId = '' OR RoleId = @RoleId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
+            return SQLServerDAL.Query<TaskVo>("SELECT * FROM Task WHERE StudyId = @StudyId AND (RoleId = '' OR RoleId = @RoleId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
                 new { bo.StudyId, RoleId = bo.Online?.Role?.CurrentRoleId ?? "", Status = (int?)bo.Status, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
 
         /// <summary>The caller's reminders of the study, newest first, paged</summary>
         public List<TaskRemindVo> GetTaskRemindList(TaskRemindBo bo)
         {
-            return ProgressSql.Query<TaskRemindVo>("SELECT * FROM TaskRemind WHERE UserId = @UserId AND StudyId = @StudyId AND (@IsRead IS NULL OR IsRead = @IsRead) AND Title LIKE @keyword ORDER BY rowid DESC",
+            return SQLServerDAL.Query<TaskRemindVo>("SELECT * FROM TaskRemind WHERE UserId = @UserId AND StudyId = @StudyId AND (@IsRead IS NULL OR IsRead = @IsRead) AND Title LIKE @keyword ORDER BY rowid DESC",
                 new { bo.Online.UserId, bo.StudyId, bo.IsRead, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
 
         public bool AdmitTask(BaseBO bo)
         {
-            return ProgressSql.Execute("UPDATE Task SET Status = 1, AdmitUserId = @UserId, AdmitTime = @now WHERE Id = @Id AND Status = 0", new { bo.Id, bo.Online.UserId, now = DateTime.Now }) > 0;
+            return SQLServerDAL.Execute("UPDATE Task SET Status = 1, AdmitUserId = @UserId, AdmitTime = @now WHERE Id = @Id AND Status = 0", new { bo.Id, bo.Online.UserId, now = DateTime.Now }) > 0;
         }
 
         public bool ReadTaskRemind(TaskRemindBo bo)
         {
-            return ProgressSql.Execute("UPDATE TaskRemind SET IsRead = 1 WHERE Id = @Id AND UserId = @UserId", new { bo.Id, bo.Online.UserId }) > 0;
+            return SQLServerDAL.Execute("UPDATE TaskRemind SET IsRead = 1 WHERE Id = @Id AND UserId = @UserId", new { bo.Id, bo.Online.UserId }) > 0;
         }
 
         /// <summary>Removes admitted tasks and read reminders</summary>
         public bool ClearData()
         {
-            ProgressSql.Execute("DELETE FROM Task WHERE Status = 1; DELETE FROM TaskRemind WHERE IsRead = 1");
+            SQLServerDAL.Execute("DELETE FROM Task WHERE Status = 1; DELETE FROM TaskRemind WHERE IsRead = 1");
             return true;
         }
 
         /// <summary>New tasks whose node is done are closed; returns their count</summary>
         public int CheckUpdateTask()
         {
-            return ProgressSql.Execute("UPDATE Task SET Status = 1, AdmitTime = @now WHERE Status = 0 AND ProgressId IN (SELECT Id FROM ProgressRunning WHERE Status = 2)", new { now = DateTime.Now });
+            return SQLServerDAL.Execute("UPDATE Task SET Status = 1, AdmitTime = @now WHERE Status = 0 AND ProgressId IN (SELECT Id FROM ProgressRunning WHERE Status = 2)", new { now = DateTime.Now });
         }
 
         /// <summary>The tasks of the study (all where none is given) in the status, paged</summary>
         public List<TaskVo> GetHumanApprovalsList(TaskQueryBO bo)
         {
-            return ProgressSql.Query<TaskVo>("SELECT * FROM Task WHERE (IFNULL(@StudyId, '') = '' OR StudyId = @StudyId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
+            return SQLServerDAL.Query<TaskVo>("SELECT * FROM Task WHERE (IFNULL(@StudyId, '') = '' OR StudyId = @StudyId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
                 new { bo.StudyId, bo.Status, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
 
         /// <summary>The tasks no role is responsible for (the one of bo.Id where given), paged</summary>
         public List<TaskUnKnowVO> GetGbaseTaskList(TaskQueryBO bo)
         {
-            return ProgressSql.Query<TaskUnKnowVO>("SELECT t.*, s.Name StudyName FROM Task t LEFT JOIN Study s ON s.Id = t.StudyId WHERE IFNULL(t.RoleId, '') = '' AND (IFNULL(@Id, '') = '' OR t.Id = @Id) " +
+            return SQLServerDAL.Query<TaskUnKnowVO>("SELECT t.*, s.Name StudyName FROM Task t LEFT JOIN Study s ON s.Id = t.StudyId WHERE IFNULL(t.RoleId, '') = '' AND (IFNULL(@Id, '') = '' OR t.Id = @Id) " +
                 "AND (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (@Status IS NULL OR t.Status = @Status) AND t.Name LIKE @keyword ORDER BY t.rowid DESC",
                 new { bo.Id, bo.StudyId, bo.Status, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
@@ -68,7 +69,7 @@ namespace Ixralia.BLL
         /// <summary>Task counts per study, stage and role (of the study and role where given)</summary>
         public Dictionary<string, Dictionary<string, Dictionary<string, TaskNumCount>>> GetTaskNum(TaskStatisticsBO bo)
         {
-            var rows = ProgressSql.Query<(string Study, int Stage, string Role, int Status)>("SELECT IFNULL(s.Name, t.StudyId), IFNULL(p.Stage, 0), IFNULL(r.Name, ''), t.Status FROM Task t " +
+            var rows = SQLServerDAL.Query<(string Study, int Stage, string Role, int Status)>("SELECT IFNULL(s.Name, t.StudyId), IFNULL(p.Stage, 0), IFNULL(r.Name, ''), t.Status FROM Task t " +
                 "LEFT JOIN Study s ON s.Id = t.StudyId LEFT JOIN Progress p ON p.Id = t.ProgressId LEFT JOIN Role r ON r.Id = t.RoleId " +
                 "WHERE (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (IFNULL(@RoleId, '') = '' OR t.RoleId = @RoleId)", new { bo.StudyId, bo.RoleId });
             return rows.GroupBy(r => r.Study).ToDictionary(s => s.Key, s => s.GroupBy(r => ((ProgressStage)r.Stage).ToString()).ToDictionary(g => g.Key, g => g.GroupBy(r => r.Role)
