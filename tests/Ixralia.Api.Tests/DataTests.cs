@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -65,7 +67,7 @@ namespace Ixralia.Api.Tests
         [Fact]
         public void GridRowsFollowKeywordFilterSortAndPage()
         {
-            string k = Form("Ann 34", "Bob 17", "Cid 52", "Dana 41", "Dave 70");
+            string k = Form("Ann 34", "Bob 17", "Cid 52", "Dana 41", "Dave 100");
             Assert.Equal(new[] { "NAME", "AGE" }, Ok("/api/Data/GetGridColumn?flag=" + k + "g", null)["Body"]["Entity"]["Columns"].Select(c => (string)c["Name"]));
             Ok("/api/Config/SaveFormFilter", new { Id = k + "f", NavId = k + "n", Name = "Adults" });
             Ok("/api/Config/SaveFormFilterCondition", new { FilterId = k + "f", ItemId = k + "age", Operator = ">=", Value = "18" });
@@ -120,11 +122,19 @@ namespace Ixralia.Api.Tests
             Assert.Equal(2, (int)Ok("/api/Data/GetReportRemarkList", new { ReportId = k })["Body"]["TotalCount"]);
         }
 
-        /// <summary>pdf, or for a zip package docx or xlsx by the main part it holds</summary>
+        /// <summary>pdf, or for a zip package docx or xlsx by the main part it holds, where the package is valid</summary>
         private static string Kind(byte[] data)
         {
             string text = Encoding.ASCII.GetString(data);
-            return text.StartsWith("%PDF") ? "pdf" : !text.StartsWith("PK") ? "?" : text.Contains("word/document.xml") ? "docx" : text.Contains("xl/workbook.xml") ? "xlsx" : "zip";
+            return text.StartsWith("%PDF") ? "pdf" : !text.StartsWith("PK") ? "?"
+                : text.Contains("word/document.xml") && Valid(WordprocessingDocument.Open(new MemoryStream(data), false)) ? "docx"
+                : text.Contains("xl/workbook.xml") && Valid(SpreadsheetDocument.Open(new MemoryStream(data), false)) ? "xlsx" : "zip";
+        }
+
+        private static bool Valid(OpenXmlPackage package)
+        {
+            using (package)
+                return !new OpenXmlValidator().Validate(package).Any();
         }
 
         private static string FileKind(string path) => Kind(File.ReadAllBytes(path));

@@ -63,7 +63,7 @@ namespace Ixralia.BLL
         /// <summary>
         /// The rows that fit the query, as column -> text: the study's (all when StudyId is empty),
         /// of the hospital, parent and id where given, the conditions, the keyword in any of the
-        /// keyword columns; sorted, one page when PageSize &gt; 0. rowCount is the count of all that fit.
+        /// keyword columns; sorted (numbers by value), one page when PageSize &gt; 0. rowCount is the count of all that fit.
         /// </summary>
         public List<Dictionary<string, string>> Rows(FormRowQuery query, out int rowCount)
         {
@@ -95,7 +95,7 @@ namespace Ixralia.BLL
                 }
                 string sql = $" FROM [{Name}] WHERE " + string.Join(" AND ", where);
                 string order = " ORDER BY " + string.Join("", query.Sorts.Where(s => columns.Contains(s.Key, StringComparer.OrdinalIgnoreCase))
-                    .Select(s => $"[{s.Key}]" + (s.Value ? " DESC" : "") + ", ")) + "CreateTime, rowid";
+                    .Select(s => $"CAST([{s.Key}] AS REAL){(s.Value ? " DESC" : "")}, [{s.Key}]{(s.Value ? " DESC" : "")}, ")) + "CreateTime, rowid";
                 if (query.PageSize > 0)
                 {
                     order += " LIMIT @pageSize OFFSET @offset";
