@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Dapper;
 using Ixralia.Common;
 using Ixralia.Common.Enum;
 using Ixralia.Common.Utility;
@@ -70,10 +69,7 @@ namespace Ixralia.BLL
         /// <summary>All rows of the form whose nav has the flag (or id) as Excel; null when there is none</summary>
         public ExportVO ExportFormData(string id)
         {
-            string navId;
-            using (var connection = SQLServerDAL.Open())
-                navId = connection.QueryFirstOrDefault<string>("SELECT Id FROM FormNav WHERE Flag = @id OR Id = @id ORDER BY rowid LIMIT 1", new { id });
-            var table = FormTable.Of(navId);
+            var table = FormTable.Of(SQLServerDAL.First<string>("SELECT Id FROM FormNav WHERE Flag = @id OR Id = @id ORDER BY rowid LIMIT 1", new { id }));
             if (table == null)
                 return null;
             var rows = new List<string[]> { table.Items.Select(i => i.Name ?? i.Flag).ToArray() };

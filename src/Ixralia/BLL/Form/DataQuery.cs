@@ -109,19 +109,13 @@ namespace Ixralia.BLL
         /// <summary>The rows of the form whose table is tableName (the study's where bo gives one), with the form's columns</summary>
         public DataTable GetData(string tableName, BaseBO bo)
         {
-            string navId;
-            using (var connection = SQLServerDAL.Open())
-                navId = connection.QueryFirstOrDefault<string>("SELECT Id FROM FormNav WHERE TableName = @tableName ORDER BY rowid", new { tableName });
-            return ToTable(FormTable.Of(navId), bo?.StudyId, null);
+            return ToTable(FormTable.Of(SQLServerDAL.First<string>("SELECT Id FROM FormNav WHERE TableName = @tableName ORDER BY rowid", new { tableName })), bo?.StudyId, null);
         }
 
         /// <summary>The study bo.Id's row of the form whose Flag is the flag; null when there is none</summary>
         public DataRow GetValue(BaseBO bo, ExtensionFlag flag)
         {
-            string navId;
-            using (var connection = SQLServerDAL.Open())
-                navId = connection.QueryFirstOrDefault<string>("SELECT Id FROM FormNav WHERE Flag = @flag ORDER BY rowid", new { flag = flag.ToString() });
-            var table = ToTable(FormTable.Of(navId), bo.Id, 1);
+            var table = ToTable(FormTable.Of(SQLServerDAL.First<string>("SELECT Id FROM FormNav WHERE Flag = @flag ORDER BY rowid", new { flag = flag.ToString() })), bo.Id, 1);
             return table.Rows.Count > 0 ? table.Rows[0] : null;
         }
 
@@ -182,9 +176,7 @@ namespace Ixralia.BLL
         /// <summary>The file of the template of the flag for the study: its report in its file type</summary>
         public ReportDownloadFileVO ReportDownload(string studyId, string templateFlag)
         {
-            ReportDownloadTemplateVO template;
-            using (var connection = SQLServerDAL.Open())
-                template = connection.QueryFirstOrDefault<ReportDownloadTemplateVO>("SELECT * FROM ReportDownloadTemplate WHERE Flag = @templateFlag", new { templateFlag });
+            var template = SQLServerDAL.First<ReportDownloadTemplateVO>("SELECT * FROM ReportDownloadTemplate WHERE Flag = @templateFlag", new { templateFlag });
             if (template == null)
                 return null;
             var report = Report(new FormDataBO { Id = template.ModuleId, StudyId = studyId }, template.Flag, template.FileType);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dapper;
 using Ixralia.BLL.Factory;
 using Ixralia.DAL;
 using Ixralia.Model.BO;
@@ -33,9 +32,7 @@ namespace Ixralia.BLL
         /// <summary>The study's rows of the data set whose id or name is bo.Flag: its form's rows that fit its conditions</summary>
         public FormDataSetQueryVO GetDataListByFlag(FormDataSetQueryBO bo)
         {
-            FormDataSetVO set;
-            using (var connection = SQLServerDAL.Open())
-                set = connection.QueryFirstOrDefault<FormDataSetVO>("SELECT * FROM FormDataSet WHERE Id = @Flag OR Name = @Flag ORDER BY rowid LIMIT 1", new { bo.Flag });
+            var set = SQLServerDAL.First<FormDataSetVO>("SELECT * FROM FormDataSet WHERE Id = @Flag OR Name = @Flag ORDER BY rowid LIMIT 1", new { bo.Flag });
             var table = set == null ? null : FormTable.Of(set.NavId);
             if (table == null)
                 return null;

@@ -142,10 +142,9 @@ namespace Ixralia.BLL
         /// <summary>The conditions of rows (ItemId, Operator, Value) of a designer table, on this form's columns</summary>
         public List<FormCondition> Conditions(string table, string parentColumn, string parentId)
         {
-            using (var connection = SQLServerDAL.Open())
-                return connection.Query<FormCondition>($"SELECT ItemId AS Column, Operator, Value FROM [{table}] WHERE [{parentColumn}] = @parentId", new { parentId })
-                    .Select(c => new FormCondition { Column = Item(c.Column)?.Flag, Operator = c.Operator, Value = c.Value })
-                    .Where(c => c.Column != null).ToList();
+            return SQLServerDAL.Query<FormCondition>($"SELECT ItemId AS Column, Operator, Value FROM [{table}] WHERE [{parentColumn}] = @parentId", new { parentId })
+                .Select(c => new FormCondition { Column = Item(c.Column)?.Flag, Operator = c.Operator, Value = c.Value })
+                .Where(c => c.Column != null).ToList();
         }
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dapper;
 using Ixralia.Common;
 using Ixralia.DAL;
 using Ixralia.Model.BO;
@@ -15,8 +14,7 @@ namespace Ixralia.BLL
         /// <summary>The navs of the module's last version, in order</summary>
         public static List<FormNavVO> Navs(string moduleId)
         {
-            using (var connection = SQLServerDAL.Open())
-                return connection.Query<FormNavVO>("SELECT * FROM FormNav WHERE VersionId = (SELECT Id FROM ModuleVersion WHERE ModuleId = @moduleId ORDER BY SortIndex DESC, rowid DESC LIMIT 1) ORDER BY Level, SortIndex, rowid", new { moduleId }).ToList();
+            return SQLServerDAL.Query<FormNavVO>("SELECT * FROM FormNav WHERE VersionId = (SELECT Id FROM ModuleVersion WHERE ModuleId = @moduleId ORDER BY SortIndex DESC, rowid DESC LIMIT 1) ORDER BY Level, SortIndex, rowid", new { moduleId });
         }
 
         /// <summary>The report bo.Id in the study: its forms, those with data, its remarks</summary>
@@ -74,12 +72,9 @@ namespace Ixralia.BLL
         /// <summary>The queries on the report bo.Id in the study</summary>
         public List<ReportQueryVO> QueryListByReport(ReportQueryBO bo)
         {
-            using (var connection = SQLServerDAL.Open())
-            {
-                var list = connection.Query<ReportQueryVO>("SELECT * FROM ReportRemark WHERE ReportId = @Id AND StudyId = @StudyId AND IsQuery = 1 ORDER BY CreateTime, rowid", bo).ToList();
-                bo.PageInfo.RowCount = list.Count;
-                return list;
-            }
+            var list = SQLServerDAL.Query<ReportQueryVO>("SELECT * FROM ReportRemark WHERE ReportId = @Id AND StudyId = @StudyId AND IsQuery = 1 ORDER BY CreateTime, rowid", bo);
+            bo.PageInfo.RowCount = list.Count;
+            return list;
         }
 
         /// <summary>The remarks and queries on the report bo.ReportId in the study</summary>

@@ -46,8 +46,7 @@ namespace Ixralia.BLL
 
         private List<string> SiblingIds(string parentId)
         {
-            using (var connection = SQLServerDAL.Open())
-                return connection.Query<string>($"SELECT Id FROM [{TableInfo.Of(typeof(TVO)).Name}] WHERE [{ParentColumn}] = @parentId ORDER BY SortIndex, rowid", new { parentId }).ToList();
+            return SQLServerDAL.Query<string>($"SELECT Id FROM [{TableInfo.Of(typeof(TVO)).Name}] WHERE [{ParentColumn}] = @parentId ORDER BY SortIndex, rowid", new { parentId });
         }
     }
 
