@@ -32,7 +32,7 @@ namespace Ixralia.Api.Tests
             return result;
         }
 
-        /// <summary>Through the designer: module k, its version, form k+"n" (table T+k) of items name, age, email, grid k+"g" of name and age; rows of the people</summary>
+        /// <summary>Through the designer: module k, its version, form k+"n" (table T+k) of items name, age, email, grid k+"g" (a name no sheet may bear) of name and age; rows of the people</summary>
         private string Form(params string[] people)
         {
             string k = "k" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -41,7 +41,7 @@ namespace Ixralia.Api.Tests
             Ok("/api/Config/SaveFormNav", new { Id = k + "n", VersionId = k + "v", Name = "Subjects", Flag = k, TableName = "T" + k, IsRepeat = true });
             foreach (var (flag, i) in new[] { "name", "age", "email" }.Select((f, i) => (f, i)))
                 Ok("/api/Config/SaveFormItem", new { Id = k + flag, NavId = k + "n", Name = flag.ToUpper(), Flag = flag, SortIndex = i });
-            Ok("/api/Config/SaveFormGrid", new { Id = k + "g", NavId = k + "n", Name = "Grid " + k, Flag = k + "g" });
+            Ok("/api/Config/SaveFormGrid", new { Id = k + "g", NavId = k + "n", Name = "Grid " + k + " / all subjects", Flag = k + "g" });
             Ok("/api/Config/AddFormGridItem", new { GridId = k + "g", ItemIdList = new[] { k + "name", k + "age" } });
             foreach (var p in people.Select(p => p.Split(' ')))
                 Ok("/api/Data/SaveFormData", new { NavId = k + "n", ItemList = new[] { new { ItemId = k + "name", Value = p[0] }, new { ItemId = k + "age", Value = p[1] } } });

@@ -22,7 +22,7 @@ namespace Ixralia.BLL
             if (type == "pdf")
                 DocumentHelper.Pdf(path, title, rows);
             else if (type == "excel")
-                File.WriteAllBytes(path, ExcelHelper.ToXlsx(title, rows[0], rows.Skip(1).Select(r => (IList<object>)r.Cast<object>().ToList())));
+                File.WriteAllBytes(path, ExcelHelper.ToXlsx(new string(title.Where(c => ":\\/?*[]".IndexOf(c) < 0).Take(31).ToArray()), rows[0], rows.Skip(1).Select(r => (IList<object>)r.Cast<object>().ToList())));
             else
                 DocumentHelper.Word(path, title, rows);
             string name = string.Concat(title.Split(Path.GetInvalidFileNameChars())) + extension;
