@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dapper;
 using Ixralia.BLL.Factory;
 using Ixralia.DAL;
 using Ixralia.DAL.Base;
@@ -54,11 +53,8 @@ namespace Ixralia.BLL
             string union = string.Join(" UNION ALL ", sources.Where(s => queryType == QueryType.All || s.Key == queryType).Select(s =>
                 $"SELECT Id, {(int)s.Key} AS Type, Name, Flag, {(s.Value == "FormItem" || s.Value == "FormGrid" ? "NavId" : "NULL")} AS NavId FROM [{s.Value}] WHERE [{column}] LIKE @key"));
             var args = new { key = "%" + key + "%", pageSize, offset = (Math.Max(pageIndex, 1) - 1) * pageSize };
-            using (var connection = SQLServerDAL.Open())
-            {
-                rowCount = connection.ExecuteScalar<int>($"SELECT COUNT(*) FROM ({union})", args);
-                return connection.Query<QueryVO>($"SELECT * FROM ({union}) ORDER BY Type, Name" + (pageSize > 0 ? " LIMIT @pageSize OFFSET @offset" : ""), args).ToList();
-            }
+            rowCount = SQLServerDAL.Scalar<int>($"SELECT COUNT(*) FROM ({union})", args);
+            return SQLServerDAL.Query<QueryVO>($"SELECT * FROM ({union}) ORDER BY Type, Name" + (pageSize > 0 ? " LIMIT @pageSize OFFSET @offset" : ""), args);
         }
 
         /// <summary>The root navs of bo.VersionId other than bo.Id</summary>
@@ -87,12 +83,9 @@ namespace Ixralia.BLL
             var nav = item == null ? null : SessionFactory.SessionService.FormNavBLL.Get(item.NavId);
             if (string.IsNullOrEmpty(nav?.TableName) || string.IsNullOrEmpty(item.Flag))
                 return item;
-            using (var connection = SQLServerDAL.Open())
-            {
-                var columns = connection.Query<string>("SELECT name FROM pragma_table_info(@TableName)", nav).ToList();
-                if (columns.Contains(item.Flag) && columns.Contains("StudyId"))
-                    item.Value = connection.ExecuteScalar<object>($"SELECT [{item.Flag}] FROM [{nav.TableName}] WHERE StudyId = @StudyId", bo)?.ToString();
-            }
+            var columns = SQLServerDAL.Query<string>("SELECT name FROM pragma_table_info(@TableName)", nav);
+            if (columns.Contains(item.Flag) && columns.Contains("StudyId"))
+                item.Value = SQLServerDAL.Scalar<object>($"SELECT [{item.Flag}] FROM [{nav.TableName}] WHERE StudyId = @StudyId", bo)?.ToString();
             return item;
         }
 
@@ -154,8 +147,7 @@ namespace Ixralia.BLL
                 return false;
             if (bo.List == null)
                 return true;
-            using (var connection = SQLServerDAL.Open())
-                connection.Execute("DELETE FROM FormSearchItemCondition WHERE SearchItemId = @Id", bo);
+            SQLServerDAL.Execute("DELETE FROM FormSearchItemCondition WHERE SearchItemId = @Id", bo);
             for (int i = 0; i < bo.List.Count; i++)
             {
                 bo.List[i].Id = Guid.NewGuid().ToString();
@@ -359,11 +351,8 @@ namespace Ixralia.BLL
             var page = bo.PageInfo ?? (bo.PageInfo = new PageInfo());
             string from = "FROM FormGrid g JOIN FormNav n ON n.Id = g.NavId WHERE n.VersionId = @VersionId AND IFNULL(g.Name, '') LIKE @keyword";
             var args = new { bo.VersionId, keyword = "%" + page.Keyword + "%", page.PageSize, offset = (Math.Max(page.PageIndex, 1) - 1) * page.PageSize };
-            using (var connection = SQLServerDAL.Open())
-            {
-                page.RowCount = connection.ExecuteScalar<int>("SELECT COUNT(*) " + from, args);
-                return connection.Query<FormGridVO>("SELECT g.* " + from + " ORDER BY g.SortIndex, g.rowid" + (page.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args).ToList();
-            }
+            page.RowCount = SQLServerDAL.Scalar<int>("SELECT COUNT(*) " + from, args);
+            return SQLServerDAL.Query<FormGridVO>("SELECT g.* " + from + " ORDER BY g.SortIndex, g.rowid" + (page.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args);
         }
 
         /// <summary>The grids of bo.NavId, or of the version where no nav is given, each with its items</summary>
@@ -413,8 +402,7 @@ namespace Ixralia.BLL
         {
             if (string.IsNullOrEmpty(bo.ItemButtonId))
                 return false;
-            using (var connection = SQLServerDAL.Open())
-                connection.Execute("DELETE FROM FormGridItemButtonMap WHERE ItemButtonId = @ItemButtonId", bo);
+            SQLServerDAL.Execute("DELETE FROM FormGridItemButtonMap WHERE ItemButtonId = @ItemButtonId", bo);
             foreach (var map in bo.List ?? new List<FormGridItemButtonMapVO>())
             {
                 map.Id = Guid.NewGuid().ToString();

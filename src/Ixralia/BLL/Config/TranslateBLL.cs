@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dapper;
 using Ixralia.Common;
 using Ixralia.DAL;
 using Ixralia.Model.BO;
@@ -24,31 +23,27 @@ namespace Ixralia.BLL
                 : !string.IsNullOrEmpty(bo.VersionId) ? "SELECT Id, Name FROM FormNav WHERE VersionId = @VersionId ORDER BY SortIndex"
                 : "SELECT Id, Name FROM Module ORDER BY SortIndex";
             var languages = string.IsNullOrEmpty(bo.Language) ? Config.Languages : new List<string> { bo.Language };
-            using (var connection = SQLServerDAL.Open())
-            {
-                var objects = connection.Query<TranslateVO>(sql, bo).ToList();
-                var stored = connection.Query<TranslateVO>("SELECT * FROM Translate WHERE ObjectId IN @ids", new { ids = objects.Select(o => o.Id).ToList() })
-                    .ToDictionary(t => t.ObjectId + "|" + t.Language);
-                return objects.SelectMany(o => languages.Select(l => stored.TryGetValue(o.Id + "|" + l, out var t)
-                    ? new TranslateVO { Id = t.Id, ObjectId = o.Id, Language = l, Name = t.Name, Text = o.Name }
-                    : new TranslateVO { ObjectId = o.Id, Language = l, Text = o.Name })).ToList();
-            }
+            var objects = SQLServerDAL.Query<TranslateVO>(sql, bo);
+            var stored = SQLServerDAL.Query<TranslateVO>("SELECT * FROM Translate WHERE ObjectId IN @ids", new { ids = objects.Select(o => o.Id).ToList() })
+                .ToDictionary(t => t.ObjectId + "|" + t.Language);
+            return objects.SelectMany(o => languages.Select(l => stored.TryGetValue(o.Id + "|" + l, out var t)
+                ? new TranslateVO { Id = t.Id, ObjectId = o.Id, Language = l, Name = t.Name, Text = o.Name }
+                : new TranslateVO { ObjectId = o.Id, Language = l, Text = o.Name })).ToList();
         }
 
         /// <summary>Stores each translation (ObjectId, Language, Name), replacing the one stored; an empty Name removes it</summary>
         public bool UpdateTransLateList(List<TranslateVO> list)
         {
             int count = 0;
-            using (var connection = SQLServerDAL.Open())
-                foreach (var t in (list ?? new List<TranslateVO>()).Where(t => !string.IsNullOrEmpty(t.ObjectId) && !string.IsNullOrEmpty(t.Language)))
-                {
-                    if (string.IsNullOrEmpty(t.Name))
-                        connection.Execute("DELETE FROM Translate WHERE ObjectId = @ObjectId AND Language = @Language", t);
-                    else
-                        connection.Execute("INSERT OR REPLACE INTO Translate (Id, ObjectId, Language, Name) VALUES (@Id, @ObjectId, @Language, @Name)",
-                            new { Id = System.Guid.NewGuid().ToString(), t.ObjectId, t.Language, t.Name });
-                    count++;
-                }
+            foreach (var t in (list ?? new List<TranslateVO>()).Where(t => !string.IsNullOrEmpty(t.ObjectId) && !string.IsNullOrEmpty(t.Language)))
+            {
+                if (string.IsNullOrEmpty(t.Name))
+                    SQLServerDAL.Execute("DELETE FROM Translate WHERE ObjectId = @ObjectId AND Language = @Language", t);
+                else
+                    SQLServerDAL.Execute("INSERT OR REPLACE INTO Translate (Id, ObjectId, Language, Name) VALUES (@Id, @ObjectId, @Language, @Name)",
+                        new { Id = System.Guid.NewGuid().ToString(), t.ObjectId, t.Language, t.Name });
+                count++;
+            }
             return count > 0;
         }
     }
