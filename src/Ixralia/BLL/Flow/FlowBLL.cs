@@ -27,9 +27,8 @@ namespace Ixralia.BLL
         /// <summary>The category and template settings of the data's latest flow (empty when it has none)</summary>
         public FlowConfigVO GetTemplateByDataId(string dataId)
         {
-            using (var c = SQLServerDAL.Open())
-                return c.QueryFirstOrDefault<FlowConfigVO>("SELECT c.Id, f.CategoryId, c.Name, IFNULL(c.IsAuto, 0) IsAuto, IFNULL(c.FlowDivide, 0) FlowDivide FROM Flow f LEFT JOIN FlowConfig c ON c.Id = f.TemplateId WHERE f.ReportId = @dataId ORDER BY f.rowid DESC LIMIT 1", new { dataId })
-                    ?? new FlowConfigVO();
+            return SQLServerDAL.First<FlowConfigVO>("SELECT c.Id, f.CategoryId, c.Name, IFNULL(c.IsAuto, 0) IsAuto, IFNULL(c.FlowDivide, 0) FlowDivide FROM Flow f LEFT JOIN FlowConfig c ON c.Id = f.TemplateId WHERE f.ReportId = @dataId ORDER BY f.rowid DESC LIMIT 1", new { dataId })
+                ?? new FlowConfigVO();
         }
     }
 
@@ -60,8 +59,7 @@ namespace Ixralia.BLL
         /// <summary>Deletes the node with its users</summary>
         public override bool Delete(string id)
         {
-            using (var c = SQLServerDAL.Open())
-                c.Execute("DELETE FROM FlowConfigNodeUser WHERE NodeId = @id", new { id });
+            SQLServerDAL.Execute("DELETE FROM FlowConfigNodeUser WHERE NodeId = @id", new { id });
             return base.Delete(id);
         }
 
@@ -80,8 +78,7 @@ namespace Ixralia.BLL
             string nodeId = bo.NodeId ?? bo.BoList.FirstOrDefault()?.NodeId;
             if (string.IsNullOrEmpty(nodeId))
                 return false;
-            using (var c = SQLServerDAL.Open())
-                c.Execute("DELETE FROM FlowConfigNodeUser WHERE NodeId = @nodeId", new { nodeId });
+            SQLServerDAL.Execute("DELETE FROM FlowConfigNodeUser WHERE NodeId = @nodeId", new { nodeId });
             foreach (var user in bo.BoList)
             {
                 user.Id = null;
@@ -262,8 +259,7 @@ namespace Ixralia.BLL
         /// <summary>The caller's latest step in the node</summary>
         public FlowCombinVO GetByUserId(string nodeId, OnlineInfo online)
         {
-            using (var c = SQLServerDAL.Open())
-                return c.QueryFirstOrDefault<FlowCombinVO>(FlowEngine.CombinSql + " AND nu.NodeId = @nodeId ORDER BY nu.rowid DESC LIMIT 1", new { online.UserId, nodeId });
+            return SQLServerDAL.First<FlowCombinVO>(FlowEngine.CombinSql + " AND nu.NodeId = @nodeId ORDER BY nu.rowid DESC LIMIT 1", new { online.UserId, nodeId });
         }
 
         /// <summary>The caller's steps of the status (newest first), with the category and keyword on the flow name; one page</summary>
@@ -272,24 +268,19 @@ namespace Ixralia.BLL
             string sql = FlowEngine.CombinSql + " AND nu.Status = @NodeStatus" + (string.IsNullOrEmpty(bo.CategoryId) ? "" : " AND f.CategoryId = @CategoryId") +
                 (string.IsNullOrEmpty(bo.PageInfo.Keyword) ? "" : " AND f.Name LIKE @keyword");
             var args = new { bo.Online.UserId, bo.NodeStatus, bo.CategoryId, keyword = "%" + bo.PageInfo.Keyword + "%", bo.PageInfo.PageSize, offset = (Math.Max(bo.PageInfo.PageIndex, 1) - 1) * bo.PageInfo.PageSize };
-            using (var c = SQLServerDAL.Open())
-            {
-                bo.PageInfo.RowCount = c.ExecuteScalar<int>("SELECT COUNT(*) FROM (" + sql + ")", args);
-                return c.Query<FlowCombinVO>(sql + " ORDER BY nu.rowid DESC" + (bo.PageInfo.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args).ToList();
-            }
+            bo.PageInfo.RowCount = SQLServerDAL.Scalar<int>("SELECT COUNT(*) FROM (" + sql + ")", args);
+            return SQLServerDAL.Query<FlowCombinVO>(sql + " ORDER BY nu.rowid DESC" + (bo.PageInfo.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args);
         }
 
         /// <summary>The log of all flows of the report, oldest first</summary>
         public List<FlowLogVO> GetFlowLogByReportId(FlowBO bo)
         {
-            using (var c = SQLServerDAL.Open())
-                return c.Query<FlowLogVO>("SELECT * FROM FlowLog WHERE ReportId = @ReportId ORDER BY rowid", bo).ToList();
+            return SQLServerDAL.Query<FlowLogVO>("SELECT * FROM FlowLog WHERE ReportId = @ReportId ORDER BY rowid", new { bo.ReportId });
         }
 
         public bool ClearFlowData()
         {
-            using (var c = SQLServerDAL.Open())
-                c.Execute("DELETE FROM FlowLog; DELETE FROM FlowNodeUser; DELETE FROM FlowNode; DELETE FROM Flow");
+            SQLServerDAL.Execute("DELETE FROM FlowLog; DELETE FROM FlowNodeUser; DELETE FROM FlowNode; DELETE FROM Flow");
             return true;
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common;
-using Dapper;
 using Ixralia.Common.Tools;
 using Ixralia.DAL;
 using Ixralia.DAL.Base;
@@ -27,8 +26,7 @@ namespace Ixralia.BLL
         /// <summary>Deletes the role with its users and grants</summary>
         public bool Delete(RoleUserListBO bo)
         {
-            using (var c = SQLServerDAL.Open())
-                c.Execute("DELETE FROM RoleUser WHERE RoleId = @RoleId; DELETE FROM RolePower WHERE RoleId = @RoleId; DELETE FROM RoleFileCatalog WHERE RoleId = @RoleId", bo);
+            SQLServerDAL.Execute("DELETE FROM RoleUser WHERE RoleId = @RoleId; DELETE FROM RolePower WHERE RoleId = @RoleId; DELETE FROM RoleFileCatalog WHERE RoleId = @RoleId", new { bo.RoleId });
             return Delete(bo.RoleId);
         }
 
@@ -51,20 +49,16 @@ namespace Ixralia.BLL
             string where = " FROM Role WHERE (TenantId = @TenantId OR TenantId IS NULL)" + (bo.SearchStudy ? " AND StudyId IN (SELECT Id FROM Study)" : "") +
                 (string.IsNullOrEmpty(page.Keyword) ? "" : " AND Name LIKE @keyword");
             var args = new { bo.Online.TenantId, keyword = "%" + page.Keyword + "%", page.PageSize, offset = (Math.Max(page.PageIndex, 1) - 1) * page.PageSize };
-            using (var c = SQLServerDAL.Open())
-            {
-                page.RowCount = c.ExecuteScalar<int>("SELECT COUNT(*)" + where, args);
-                var roles = c.Query<RoleVO>("SELECT *" + where + " ORDER BY rowid" + (page.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args).ToList();
-                var users = RoleUsers(roles.Select(r => r.Id));
-                roles.ForEach(r => r.UserList = users.Where(u => u.RoleId == r.Id).ToList());
-                return roles;
-            }
+            page.RowCount = SQLServerDAL.Scalar<int>("SELECT COUNT(*)" + where, args);
+            var roles = SQLServerDAL.Query<RoleVO>("SELECT *" + where + " ORDER BY rowid" + (page.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args);
+            var users = RoleUsers(roles.Select(r => r.Id));
+            roles.ForEach(r => r.UserList = users.Where(u => u.RoleId == r.Id).ToList());
+            return roles;
         }
 
         private static List<RoleUserVO> RoleUsers(IEnumerable<string> roleIds)
         {
-            using (var c = SQLServerDAL.Open())
-                return c.Query<RoleUserVO>("SELECT * FROM RoleUser WHERE RoleId IN @roleIds ORDER BY rowid", new { roleIds }).ToList();
+            return SQLServerDAL.Query<RoleUserVO>("SELECT * FROM RoleUser WHERE RoleId IN @roleIds ORDER BY rowid", new { roleIds });
         }
 
         /// <summary>Stores the roles of the IGCP site key as roles of that tenant; false when it has none</summary>
@@ -126,18 +120,14 @@ namespace Ixralia.BLL
         /// <summary>The navigation of the caller: the powers of their roles in the current study, as a tree</summary>
         public List<PowerNodeVO> GetListByUserIdLogin(OnlineInfo online)
         {
-            using (var c = SQLServerDAL.Open())
-            {
-                var powers = c.Query<PowerNodeVO>("SELECT * FROM PowerNode WHERE Id IN (SELECT rp.PowerId FROM RolePower rp JOIN RoleUser ru ON ru.RoleId = rp.RoleId " +
-                    "WHERE ru.UserId = @UserId AND (ru.StudyId = @StudyId OR @StudyId IS NULL)) ORDER BY SortIndex, rowid", new { online.UserId, online.StudyId }).ToList();
-                return PowerBLL.Tree(powers, null);
-            }
+            var powers = SQLServerDAL.Query<PowerNodeVO>("SELECT * FROM PowerNode WHERE Id IN (SELECT rp.PowerId FROM RolePower rp JOIN RoleUser ru ON ru.RoleId = rp.RoleId " +
+                "WHERE ru.UserId = @UserId AND (ru.StudyId = @StudyId OR @StudyId IS NULL)) ORDER BY SortIndex, rowid", new { online.UserId, online.StudyId });
+            return PowerBLL.Tree(powers, null);
         }
 
         private static void Clear(string table, string roleId)
         {
-            using (var c = SQLServerDAL.Open())
-                c.Execute($"DELETE FROM {table} WHERE RoleId = @roleId", new { roleId });
+            SQLServerDAL.Execute($"DELETE FROM {table} WHERE RoleId = @roleId", new { roleId });
         }
     }
 
@@ -189,8 +179,7 @@ namespace Ixralia.BLL
             void Collect(List<PowerNodeVO> nodes) => nodes.ForEach(n => { ids.Add(n.Id); Collect(n.Children); });
             Collect(Tree(All(), id));
             CacheHelper.Memcached.Set(CacheKey, null);
-            using (var c = SQLServerDAL.Open())
-                c.Execute("DELETE FROM RolePower WHERE PowerId IN @ids", new { ids });
+            SQLServerDAL.Execute("DELETE FROM RolePower WHERE PowerId IN @ids", new { ids });
             return Delete(ids.ToArray());
         }
     }
@@ -210,14 +199,12 @@ namespace Ixralia.BLL
         /// <summary>The entry with the name of its study</summary>
         public ActionHistoryDetailVO Get(ActionHistoryBO bo)
         {
-            using (var c = SQLServerDAL.Open())
-                return c.QueryFirstOrDefault<ActionHistoryDetailVO>("SELECT h.*, s.Name StudyName FROM ActionHistory h LEFT JOIN Study s ON s.Id = h.StudyId WHERE h.Id = @Id", bo);
+            return SQLServerDAL.First<ActionHistoryDetailVO>("SELECT h.*, s.Name StudyName FROM ActionHistory h LEFT JOIN Study s ON s.Id = h.StudyId WHERE h.Id = @Id", new { bo.Id });
         }
 
         public bool ClearData()
         {
-            using (var c = SQLServerDAL.Open())
-                c.Execute("DELETE FROM ActionHistory");
+            SQLServerDAL.Execute("DELETE FROM ActionHistory");
             return true;
         }
     }

@@ -135,7 +135,7 @@ namespace Ixralia.Model.VO.Flow
         public string NodeId { get; set; }
         public string UserId { get; set; }
         public string UserName { get; set; }
-        /// <summary>Submit, Pass, PassNode, End, Reject, Cancel, Transfer, AddNode, PassFlow</summary>
+        /// <summary>Submit, Pass, PassNode, End, Reject, Cancel, Transfer, AddNode, FlowPass</summary>
         public string Action { get; set; }
         public string Describe { get; set; }
         public string File { get; set; }
