@@ -58,7 +58,7 @@ namespace Ixralia.Api.Tests
             {
                 Assert.Equal(1, (int)c.Get("/api/StudyHistory/MergeStudyHistoryData")["Body"]["Count"]);
                 Assert.Equal(1, (int)c.Post("/api/StudyHistory/CreateStudies", new { PageIndex = 1, PageSize = 1 })["Body"]["Count"]);
-                Assert.Equal(1, (int)c.Post("/api/StudyHistory/CreateStudies", new { PageIndex = 1, PageSize = 1 })["Body"]["Count"]);
+                Assert.Equal(1, (int)c.Post("/api/StudyHistory/CreateStudies", new { PageIndex = 2, PageSize = 1 })["Body"]["Count"]);
                 Assert.Equal("Failure", c.Post("/api/StudyHistory/CreateStudies", new { PageIndex = 1, PageSize = 1 }).SubCode());
                 var history = c.Get("/api/StudyHistory/GetStudy?StudyId=57d00000-0000-4000-8000-000000000002")["Body"]["Entity"];
                 var view = c.Post("/api/StudyHistory/StudyOverView", new { Keyword = "HIS-", PageIndex = 2, PageSize = 1 })["Body"];

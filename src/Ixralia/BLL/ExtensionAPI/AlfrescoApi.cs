@@ -13,7 +13,7 @@ namespace Ixralia.BLL.ExtensionAPI
     /// <summary>Client of the Alfresco document library (setting AlfrescoUrl)</summary>
     public static class AlfrescoApi
     {
-        private static JObject Send(string method, string parentId, object body = null)
+        internal static JObject Send(string method, string parentId, object body = null)
         {
             var result = ServiceClient.Send<JObject>(method, Config.Setting("AlfrescoUrl") + "/nodes/children?parentId=" + Uri.EscapeDataString(parentId), null, body);
             if (result.SubCode != SubCode.Success)

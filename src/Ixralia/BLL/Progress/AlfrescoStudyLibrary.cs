@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
-using Ixralia.Common;
 using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
-using Ixralia.Model.TO;
 using Ixralia.Model.VO.Progress;
-using Newtonsoft.Json.Linq;
 using Ixralia.DAL;
 
 namespace Ixralia.BLL.Form.FormLogic
@@ -16,10 +13,7 @@ namespace Ixralia.BLL.Form.FormLogic
         /// <summary>The folder under the parent, made when missing</summary>
         private static string Folder(string parentId, string name)
         {
-            var result = ServiceClient.Send<JObject>("POST", Config.Setting("AlfrescoUrl") + "/nodes/children?parentId=" + Uri.EscapeDataString(parentId), null, new { name, nodeType = "cm:folder" });
-            if (result.SubCode != SubCode.Success)
-                throw new InvalidOperationException("Alfresco: " + result.Message);
-            return (string)result.Body["entry"]["id"];
+            return (string)ExtensionAPI.AlfrescoApi.Send("POST", parentId, new { name, nodeType = "cm:folder" })["entry"]["id"];
         }
 
         /// <summary>Makes the study's folders, keeping their node ids</summary>

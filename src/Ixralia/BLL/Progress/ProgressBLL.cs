@@ -224,7 +224,7 @@ namespace Ixralia.BLL
         public bool ClearStudyData()
         {
             const string gone = "StudyId <> '' AND StudyId NOT IN (SELECT Id FROM Study)";
-            foreach (var table in new[] { "ProgressRunning", "ProgressRunningHistory", "ProgressRecord", "FlowChart", "ProgressEvent", "ProgressRemind", "ProgressRole", "DynamicProgress", "Progress" })
+            foreach (var table in new[] { "ProgressRunning", "ProgressRunningHistory", "ProgressRecord", "FlowChart", "ProgressEvent", "ProgressRemind", "ProgressRole", "ProgressConfig", "ProgressSwitch", "ProgressDebugLog", "ProgressDebugLogItem", "StudyFileCategory", "DynamicProgress", "Progress" })
                 SQLServerDAL.Execute($"DELETE FROM {table} WHERE {gone}");
             return true;
         }

@@ -5,6 +5,7 @@ using Ixralia.DAL.Base;
 using Ixralia.Model.BO;
 using Ixralia.Model.BO.Progress;
 using Ixralia.Model.BO.SysMgr;
+using Ixralia.Model.BO.Util;
 using Ixralia.Model.Enum;
 using Ixralia.Model.VO.Progress;
 using Ixralia.Model.VO.Role;
@@ -133,6 +134,13 @@ namespace Ixralia.BLL
             vo.CreateTime = DateTime.Now;
             bo.Id = vo.Id;
             return dal.Save(vo) > 0;
+        }
+
+        /// <summary>The study's logs, of the progress and user where given, Keyword in the content, paged</summary>
+        public override List<ProgressDebugLogVO> GetList(ProgressDebugLogBO bo)
+        {
+            return SQLServerDAL.Query<ProgressDebugLogVO>("SELECT * FROM ProgressDebugLog WHERE StudyId = @StudyId AND (IFNULL(@ProgressId, '') = '' OR ProgressId = @ProgressId) " +
+                "AND (IFNULL(@UserId, '') = '' OR UserId = @UserId) AND IFNULL(Content, '') LIKE @keyword ORDER BY rowid", new { bo.StudyId, bo.ProgressId, bo.UserId, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
 
         public List<ProgressFilterItemVO> GetProgressFilterItemList(string studyId)

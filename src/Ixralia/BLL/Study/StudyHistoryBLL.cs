@@ -16,17 +16,17 @@ namespace Ixralia.BLL
     /// <summary>历史项目与项目概况</summary>
     public class StudyHistoryBLL : BaseBLL<StudyHistoryVO, BaseBO>, IStudyHistoryBLL
     {
-        private List<StudyHistoryVO> Rows(BaseBO bo, string where)
+        /// <summary>The page of all history rows, those with a study or without</summary>
+        private List<StudyHistoryVO> Rows(BaseBO bo, bool withStudy)
         {
-            return SQLServerDAL.Query<StudyHistoryVO>($"SELECT * FROM StudyHistory WHERE {where} ORDER BY rowid LIMIT @size OFFSET @skip",
-                new { size = bo.PageInfo.PageSize > 0 ? bo.PageInfo.PageSize : -1, skip = bo.PageInfo.PageSize > 0 ? (Math.Max(bo.PageInfo.PageIndex, 1) - 1) * bo.PageInfo.PageSize : 0 });
+            return SQLServerDAL.Query<StudyHistoryVO>("SELECT * FROM StudyHistory ORDER BY rowid").Page(bo.PageInfo).Where(r => string.IsNullOrEmpty(r.StudyId) != withStudy).ToList();
         }
 
         /// <summary>A study per row of the page that has none</summary>
         public int CreateStudies(FormDataBO bo)
         {
             int count = 0;
-            foreach (var row in Rows(bo, "IFNULL(StudyId, '') = ''"))
+            foreach (var row in Rows(bo, false))
             {
                 row.StudyId = Guid.NewGuid().ToString();
                 SQLServerDAL.Execute("INSERT INTO Study (Id, Name, Code, Department, Status, Stage) VALUES (@StudyId, @Name, @Code, @Department, @Status, @Stage)", row);
@@ -38,7 +38,7 @@ namespace Ixralia.BLL
         /// <summary>Copies the rows of the page onto their studies</summary>
         public int SynCtdms(FormDataBO bo)
         {
-            return Rows(bo, "IFNULL(StudyId, '') <> ''").Sum(row => SQLServerDAL.Execute(
+            return Rows(bo, true).Sum(row => SQLServerDAL.Execute(
                 "UPDATE Study SET Name = @Name, Code = @Code, Department = @Department, Status = @Status, Stage = @Stage WHERE Id = @StudyId", row));
         }
 
