@@ -67,6 +67,8 @@ namespace Ixralia.Api.Tests
                 var file = c.Post("/api/StudyHistory/ExportStudyOverView", new { Keyword = "HIS-" })["Body"];
                 Assert.EndsWith(".xlsx", (string)file["Name"]);
                 Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String((string)file["Data"]), 0, 2));
+                c.Get("/api/IGCP/DeleteStudy?id=" + history["StudyId"]);
+                Assert.Equal(1, (int)c.Post("/api/StudyHistory/StudyOverView", new { Keyword = "HIS-" })["Body"]["TotalCount"]);
             }
         }
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dapper;
 using Ixralia.DAL;
 using Ixralia.Model.BO;
 using Ixralia.Model.BO.Progress;
@@ -17,25 +16,22 @@ namespace Ixralia.BLL
         /// <summary>The studies the user holds a role in, each with its centres</summary>
         public List<StudyVO> GetListByUser(string userId)
         {
-            using (var connection = SQLServerDAL.Open())
-            {
-                var studies = connection.Query<StudyVO>("SELECT s.* FROM Study s WHERE s.Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @userId) ORDER BY s.rowid", new { userId }).ToList();
-                var hospitals = connection.Query<HospitalVO>("SELECT * FROM Hospital WHERE StudyId IN @ids ORDER BY rowid", new { ids = studies.Select(s => s.Id) }).ToList();
-                studies.ForEach(s => s.HospitalList = hospitals.Where(h => h.StudyId == s.Id).ToList());
-                return studies;
-            }
+            var studies = SQLServerDAL.Query<StudyVO>("SELECT s.* FROM Study s WHERE s.Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @userId) ORDER BY s.rowid", new { userId });
+            var hospitals = SQLServerDAL.Query<HospitalVO>("SELECT * FROM Hospital WHERE StudyId IN @ids ORDER BY rowid", new { ids = studies.Select(s => s.Id) });
+            studies.ForEach(s => s.HospitalList = hospitals.Where(h => h.StudyId == s.Id).ToList());
+            return studies;
         }
         /// <summary>When the study's status, progress and tasks last changed</summary>
         public FTimeStampVO GetFTimeStamp(string studyId)
         {
-            return SQLServerDAL.Query<FTimeStampVO>("SELECT @studyId StudyId, (SELECT MAX(CreateTime) FROM StudyStatusLog WHERE StudyId = @studyId) StatusTime, " +
-                "(SELECT MAX(CreateTime) FROM ProgressRunningHistory WHERE StudyId = @studyId) ProgressTime, (SELECT MAX(CreateTime) FROM Task WHERE StudyId = @studyId) TaskTime", new { studyId }).First();
+            return SQLServerDAL.First<FTimeStampVO>("SELECT @studyId StudyId, (SELECT MAX(CreateTime) FROM StudyStatusLog WHERE StudyId = @studyId) StatusTime, " +
+                "(SELECT MAX(CreateTime) FROM ProgressRunningHistory WHERE StudyId = @studyId) ProgressTime, (SELECT MAX(CreateTime) FROM Task WHERE StudyId = @studyId) TaskTime", new { studyId });
         }
 
         /// <summary>Pauses a running study, else starts it; the change is logged</summary>
         public bool FlipStudyStatus(StudyStatusFlipBO bo)
         {
-            var status = SQLServerDAL.Query<StudyStatus?>("SELECT IFNULL(Status, 0) FROM Study WHERE Id = @StudyId", bo).FirstOrDefault();
+            var status = SQLServerDAL.First<StudyStatus?>("SELECT IFNULL(Status, 0) FROM Study WHERE Id = @StudyId", bo);
             if (status == null)
                 return false;
             var to = status == StudyStatus.Running ? StudyStatus.Paused : StudyStatus.Running;
@@ -67,11 +63,8 @@ namespace Ixralia.BLL
         /// <summary>The role the user holds in the study (empty when none)</summary>
         public LoginRoleBO GetByUserId(string userId, string studyId)
         {
-            using (var connection = SQLServerDAL.Open())
-            {
-                var role = connection.QueryFirstOrDefault<RoleVO>("SELECT r.* FROM RoleUser ru JOIN Role r ON r.Id = ru.RoleId WHERE ru.UserId = @userId AND ru.StudyId = @studyId", new { userId, studyId });
-                return new LoginRoleBO { StudyId = studyId, CurrentRoleId = role?.Id, CurrentRoleName = role?.Name, CurrentRole = role };
-            }
+            var role = SQLServerDAL.First<RoleVO>("SELECT r.* FROM RoleUser ru JOIN Role r ON r.Id = ru.RoleId WHERE ru.UserId = @userId AND ru.StudyId = @studyId", new { userId, studyId });
+            return new LoginRoleBO { StudyId = studyId, CurrentRoleId = role?.Id, CurrentRoleName = role?.Name, CurrentRole = role };
         }
     }
 }

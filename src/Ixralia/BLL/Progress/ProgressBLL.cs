@@ -118,7 +118,7 @@ namespace Ixralia.BLL
 
         public ProgressRoleVO GetProgressRole(string roleId, string studyId)
         {
-            return SQLServerDAL.Query<ProgressRoleVO>("SELECT * FROM ProgressRole WHERE RoleId = @roleId AND StudyId = @studyId", new { roleId, studyId }).FirstOrDefault();
+            return SQLServerDAL.First<ProgressRoleVO>("SELECT * FROM ProgressRole WHERE RoleId = @roleId AND StudyId = @studyId", new { roleId, studyId });
         }
 
         /// <summary>Copies nodes with new ids, links turned to the copies</summary>
@@ -214,7 +214,7 @@ namespace Ixralia.BLL
 
         public SubProgressVO CheckAndGetSubProgress(CheckAndInitSubProgressBO bo)
         {
-            var sub = SQLServerDAL.Query<SubProgressVO>("SELECT * FROM DynamicProgress WHERE DynamicId = @ProgressId AND DataId = @DataId", new { bo.ProgressId, DataId = bo.DataId ?? "" }).FirstOrDefault();
+            var sub = SQLServerDAL.First<SubProgressVO>("SELECT * FROM DynamicProgress WHERE DynamicId = @ProgressId AND DataId = @DataId", new { bo.ProgressId, DataId = bo.DataId ?? "" });
             if (sub != null)
                 sub.Nodes = Nodes(sub.StudyId, "", 0, sub.Id).Cast<ProgressVO>().ToList();
             return sub;

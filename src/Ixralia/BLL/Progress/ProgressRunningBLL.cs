@@ -64,7 +64,7 @@ namespace Ixralia.BLL
 
         private Flow Load(string id)
         {
-            var node = SQLServerDAL.Query<ProgressVO>("SELECT * FROM Progress WHERE Id = @id", new { id }).FirstOrDefault();
+            var node = SQLServerDAL.First<ProgressVO>("SELECT * FROM Progress WHERE Id = @id", new { id });
             return node == null ? null : new Flow { Node = node, Nodes = ProgressBLL.Nodes(node.StudyId, "", node.Stage, node.MainId) };
         }
 
@@ -112,7 +112,7 @@ namespace Ixralia.BLL
 
         public ProgressInfoVO GetProgressInfo(BaseBO bo)
         {
-            var info = SQLServerDAL.Query<ProgressInfoVO>("SELECT p.*, IFNULL(r.Status, 0) Status, r.StartTime, r.DueDate, r.FinishTime FROM Progress p LEFT JOIN ProgressRunning r ON r.Id = p.Id WHERE p.Id = @Id", bo).FirstOrDefault();
+            var info = SQLServerDAL.First<ProgressInfoVO>("SELECT p.*, IFNULL(r.Status, 0) Status, r.StartTime, r.DueDate, r.FinishTime FROM Progress p LEFT JOIN ProgressRunning r ON r.Id = p.Id WHERE p.Id = @Id", bo);
             if (info != null)
                 info.IsResponsible = Responsible(info.StudyId, bo.Online).Contains(info.Id);
             return info;
@@ -147,7 +147,7 @@ namespace Ixralia.BLL
             return SQLServerDAL.Query<ProgessCountViewListVO>(
                 "SELECT s.Id StudyId, s.Name StudyName, COUNT(p.Id) Total, IFNULL(SUM(r.Status = 1), 0) Running, IFNULL(SUM(r.Status = 2), 0) Done, " +
                 "IFNULL(SUM(r.Status = 1 AND julianday(r.DueDate) < julianday(@now)), 0) Overdue " +
-                "FROM Study s LEFT JOIN Progress p ON p.StudyId = s.Id AND IFNULL(p.MainId, '') = '' LEFT JOIN ProgressRunning r ON r.Id = p.Id GROUP BY s.Id, s.Name ORDER BY s.rowid",
+                "FROM Study s LEFT JOIN Progress p ON p.StudyId = s.Id AND IFNULL(p.MainId, '') = '' LEFT JOIN ProgressRunning r ON r.Id = p.Id WHERE IFNULL(s.IsDeleted, 0) = 0 GROUP BY s.Id, s.Name ORDER BY s.rowid",
                 new { now = DateTime.Now });
         }
 

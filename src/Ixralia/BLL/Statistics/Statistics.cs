@@ -15,12 +15,12 @@ namespace Ixralia.BLL.Statistics
     {
         public static StudySumaryVO GetData(StudySumaryBO bo)
         {
-            return SQLServerDAL.Query<StudySumaryVO>(
-                "WITH s AS (SELECT * FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) AND (IFNULL(@Department, '') = '' OR Department = @Department)), " +
+            return SQLServerDAL.First<StudySumaryVO>(
+                "WITH s AS (SELECT * FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) AND IFNULL(IsDeleted, 0) = 0 AND (IFNULL(@Department, '') = '' OR Department = @Department)), " +
                 "p AS (SELECT p.Id, IFNULL(r.Status, 0) Status FROM Progress p LEFT JOIN ProgressRunning r ON r.Id = p.Id WHERE p.StudyId IN (SELECT Id FROM s) AND IFNULL(p.MainId, '') = '') " +
                 "SELECT COUNT(*) StudyCount, IFNULL(SUM(Status = 1), 0) RunningCount, IFNULL(SUM(Status = 2), 0) PausedCount, IFNULL(SUM(Status = 3), 0) FinishedCount, " +
                 "(SELECT COUNT(*) FROM p) ProgressCount, (SELECT COUNT(*) FROM p WHERE Status = 2) DoneProgressCount FROM s",
-                new { bo.Online.UserId, bo.Department }).First();
+                new { bo.Online.UserId, bo.Department });
         }
     }
 
@@ -29,7 +29,7 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<IdNameCommonVO> GetData()
         {
-            return ByCode<ProgressStage>(SQLServerDAL.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study GROUP BY IFNULL(Stage, 0)"));
+            return ByCode<ProgressStage>(SQLServerDAL.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE IFNULL(IsDeleted, 0) = 0 GROUP BY IFNULL(Stage, 0)"));
         }
 
         /// <summary>A count per value of the enum</summary>
@@ -48,7 +48,7 @@ namespace Ixralia.BLL.Statistics
         public static List<StudyDepartmentSumaryVO> GetData(StudySumaryBO bo)
         {
             return SQLServerDAL.Query<StudyDepartmentSumaryVO>("SELECT IFNULL(Department, '') Department, COUNT(*) StudyCount, IFNULL(SUM(Status = 1), 0) RunningCount, IFNULL(SUM(Status = 3), 0) FinishedCount " +
-                "FROM Study WHERE IFNULL(@Department, '') = '' OR Department = @Department GROUP BY IFNULL(Department, '') ORDER BY Department", new { bo.Department });
+                "FROM Study WHERE IFNULL(IsDeleted, 0) = 0 AND (IFNULL(@Department, '') = '' OR Department = @Department) GROUP BY IFNULL(Department, '') ORDER BY Department", new { bo.Department });
         }
     }
 
@@ -59,7 +59,7 @@ namespace Ixralia.BLL.Statistics
         {
             var done = new HashSet<string>(SQLServerDAL.Query<string>("SELECT Id FROM ProgressRunning WHERE Status = 2"));
             var roles = SQLServerDAL.Query<Model.VO.RoleVO>("SELECT * FROM Role").ToDictionary(r => r.Id, r => r.Name);
-            return SQLServerDAL.Query<Model.VO.Role.ProgressRoleVO>("SELECT pr.* FROM ProgressRole pr JOIN Study s ON s.Id = pr.StudyId")
+            return SQLServerDAL.Query<Model.VO.Role.ProgressRoleVO>("SELECT pr.* FROM ProgressRole pr JOIN Study s ON s.Id = pr.StudyId AND IFNULL(s.IsDeleted, 0) = 0")
                 .GroupBy(r => r.RoleId).Select(g =>
                 {
                     var ids = g.SelectMany(r => ProgressSql.Ids(r.ProgressIds)).Distinct().ToList();
@@ -74,7 +74,7 @@ namespace Ixralia.BLL.Statistics
         public static List<IdNameCommonVO> GetData(OnlineInfo online)
         {
             return StudyProgressSumary.ByCode<StudyStatus>(SQLServerDAL.Query<IdNameCommonVO>(
-                "SELECT CAST(IFNULL(Status, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) GROUP BY IFNULL(Status, 0)", new { online.UserId }));
+                "SELECT CAST(IFNULL(Status, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) AND IFNULL(IsDeleted, 0) = 0 GROUP BY IFNULL(Status, 0)", new { online.UserId }));
         }
     }
 }

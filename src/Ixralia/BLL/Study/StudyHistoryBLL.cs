@@ -44,7 +44,7 @@ namespace Ixralia.BLL
 
         public StudyHistoryVO GetStudyHistoryById(string studyId)
         {
-            return SQLServerDAL.Query<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE StudyId = @studyId OR Id = @studyId", new { studyId }).FirstOrDefault();
+            return SQLServerDAL.First<StudyHistoryVO>("SELECT * FROM StudyHistory WHERE StudyId = @studyId OR Id = @studyId", new { studyId });
         }
 
         /// <summary>Gives the rows' accounts their roles; the count given</summary>
@@ -80,7 +80,7 @@ namespace Ixralia.BLL
                 "(SELECT COUNT(*) FROM Progress p WHERE p.StudyId = s.Id AND IFNULL(p.MainId, '') = '') ProgressCount, " +
                 "(SELECT COUNT(*) FROM Progress p JOIN ProgressRunning r ON r.Id = p.Id WHERE p.StudyId = s.Id AND IFNULL(p.MainId, '') = '' AND r.Status = 2) DoneCount, " +
                 "(SELECT COUNT(*) FROM MilepostEvent m WHERE m.StudyId = s.Id) MilepostCount FROM Study s " +
-                "WHERE (s.Name LIKE @keyword OR s.Code LIKE @keyword) AND (IFNULL(@Department, '') = '' OR s.Department = @Department) AND (@Status IS NULL OR s.Status = @Status) ORDER BY s.rowid",
+                "WHERE IFNULL(s.IsDeleted, 0) = 0 AND (s.Name LIKE @keyword OR s.Code LIKE @keyword) AND (IFNULL(@Department, '') = '' OR s.Department = @Department) AND (@Status IS NULL OR s.Status = @Status) ORDER BY s.rowid",
                 new { keyword = "%" + bo.Keyword + "%", bo.Department, Status = (int?)bo.Status });
         }
 
