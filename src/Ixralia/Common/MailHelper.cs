@@ -15,13 +15,13 @@ namespace Ixralia.Common
     public static class MailHelper
     {
         /// <summary>Sends one mail to the addresses (empty ones skipped); false when there is none or sending fails</summary>
-        public static bool Send(IEnumerable<string> to, string subject, string body, bool isHtml = true)
+        public static bool Send(IEnumerable<string> to, string subject, string body)
         {
             var addresses = (to ?? new string[0]).Where(a => !string.IsNullOrWhiteSpace(a)).Distinct().ToList();
             var smtp = (SmtpSection)WebConfigurationManager.GetSection("system.net/mailSettings/smtp");
             try
             {
-                using (var message = new MailMessage { From = new MailAddress(smtp.From), Subject = subject ?? "", Body = body ?? "", IsBodyHtml = isHtml, BodyEncoding = System.Text.Encoding.UTF8, SubjectEncoding = System.Text.Encoding.UTF8 })
+                using (var message = new MailMessage { From = new MailAddress(smtp.From), Subject = subject ?? "", Body = body ?? "", IsBodyHtml = true, BodyEncoding = System.Text.Encoding.UTF8, SubjectEncoding = System.Text.Encoding.UTF8 })
                 using (var client = new SmtpClient())
                 {
                     addresses.ForEach(message.To.Add);

@@ -179,6 +179,7 @@ namespace Ixralia.BLL
                 bo.StartDate = bo.StartDate ?? old.StartDate;
                 bo.PassDate = bo.PassDate ?? old.PassDate;
                 bo.SuperviseDate = bo.SuperviseDate ?? old.SuperviseDate;
+                bo.Remark = bo.Remark ?? old.Remark;
                 bo.StudyId = old.StudyId;
             }
             return Save(bo);

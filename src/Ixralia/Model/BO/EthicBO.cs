@@ -150,6 +150,9 @@ namespace Ixralia.Model.QO.Sys
     public class MeetingSearchBO : BO.BaseBO
     {
         public string UserId { get; set; }
+        /// <summary>The request's paging, kept in PageInfo</summary>
+        public int PageIndex { get => PageInfo.PageIndex; set => PageInfo.PageIndex = value; }
+        public int PageSize { get => PageInfo.PageSize; set => PageInfo.PageSize = value; }
     }
 }
 
