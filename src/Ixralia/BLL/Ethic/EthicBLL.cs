@@ -57,10 +57,10 @@ namespace Ixralia.BLL
 
         public List<DataEntryVO> GetAllNodes() => GetEntryList(new EthicConfigNodeBO());
 
-        /// <summary>The nodes of bo.EthicConfigId other than bo.Id</summary>
+        /// <summary>The nodes of bo.EthicConfigId (else of node bo.Id's template) other than bo.Id</summary>
         public List<EthicConfigNodeVO> GetOtherNodeList(EthicConfigNodeBO bo)
         {
-            return GetList(new EthicConfigNodeBO { EthicConfigId = bo.EthicConfigId ?? "" }).Where(n => n.Id != bo.Id).ToList();
+            return GetList(new EthicConfigNodeBO { EthicConfigId = bo.EthicConfigId ?? Get(bo.Id ?? "")?.EthicConfigId }).Where(n => n.Id != bo.Id).ToList();
         }
     }
 
