@@ -33,9 +33,12 @@ namespace Ixralia.Api.Tests
                 Ok(c, "/api/Config/SaveFormLayout", new { Id = k + "l", NavId = nav, Name = "Layout", Flag = k + "l" });
                 Ok(c, "/api/Config/AddFormLayoutItem", new { LayoutId = k + "l", ItemIdList = new[] { k + "Name" } });
                 Assert.Equal(new[] { "Sex" }, Names(c, "FormLayoutItemUnselected?layoutId=" + k + "l"));
-                Ok(c, "/api/Config/SaveFormDataSet", new { NavId = nav, Name = "SponsorDataSet" });
                 using (var anonymous = server.Client())
+                {
+                    Assert.Empty(Names(anonymous, "Sponsor"));
+                    Ok(c, "/api/Config/SaveFormDataSet", new { NavId = nav, Name = "SponsorDataSet" });
                     Assert.Contains("Ann", Names(anonymous, "Sponsor"));
+                }
             }
         }
 

@@ -26,14 +26,7 @@ namespace Ixralia.Common
         public static List<string> Languages => (Setting("Languages") ?? "zh-CN,en-US").Split(',').Select(l => l.Trim()).Where(l => l != "").ToList();
 
         /// <summary>The stored system configs (table SystemConfig)</summary>
-        public static List<SystemConfig> ConfigList
-        {
-            get
-            {
-                using (var connection = Ixralia.DAL.SQLServerDAL.Open())
-                    return Dapper.SqlMapper.Query<SystemConfig>(connection, "SELECT * FROM SystemConfig").ToList();
-            }
-        }
+        public static List<SystemConfig> ConfigList => Ixralia.DAL.SQLServerDAL.Query<SystemConfig>("SELECT * FROM SystemConfig");
 
         /// <summary>The enabled system config</summary>
         public static SystemConfig CurrentConfig => ConfigList.OrderBy(c => c.Id).FirstOrDefault(c => c.IsEnabled);

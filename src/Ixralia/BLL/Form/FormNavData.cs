@@ -30,7 +30,7 @@ namespace Ixralia.BLL
 
     public partial class FormDataSetBLL
     {
-        /// <summary>The study's rows of the data set whose id or name is bo.Flag: its form's rows that fit its conditions</summary>
+        /// <summary>The study's rows of the data set whose id or name is bo.Flag: its form's rows that fit its conditions; none when there is no such set</summary>
         public FormDataSetQueryVO GetDataListByFlag(FormDataSetQueryBO bo)
         {
             FormDataSetVO set;
@@ -38,7 +38,7 @@ namespace Ixralia.BLL
                 set = connection.QueryFirstOrDefault<FormDataSetVO>("SELECT * FROM FormDataSet WHERE Id = @Flag OR Name = @Flag ORDER BY rowid LIMIT 1", new { bo.Flag });
             var table = set == null ? null : FormTable.Of(set.NavId);
             if (table == null)
-                return null;
+                return new FormDataSetQueryVO();
             var rows = table.Rows(new FormRowQuery { StudyId = bo.StudyId, Conditions = table.Conditions("FormDataSetFilter", "DataSetId", set.Id) }, out int count);
             return new FormDataSetQueryVO { DataSetId = set.Id, Name = set.Name, Rows = rows, TotalCount = count };
         }

@@ -31,6 +31,5 @@ namespace Ixralia.Model.Alfresco
     {
         public string Id { get; set; }
         public string Name { get; set; }
-        public string ParentId { get; set; }
     }
 }
