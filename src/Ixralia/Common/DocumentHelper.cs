@@ -17,7 +17,7 @@ namespace Ixralia.Common
     public static class DocumentHelper
     {
         /// <summary>The font of PDF text, one the machine has</summary>
-        public static string PdfFont = "DejaVu Sans";
+        public static string PdfFont = "AR PL SungtiL GB";
 
         /// <summary>A new file path with the extension under the temp folder</summary>
         public static string TempFile(string extension)
