@@ -90,8 +90,8 @@ CREATE TABLE DynamicProgress (Id TEXT PRIMARY KEY, StudyId TEXT, DynamicId TEXT,
 CREATE TABLE StudyStatusLog (Id TEXT PRIMARY KEY, StudyId TEXT, Status INTEGER, Remark TEXT, UserId TEXT, CreateTime DATETIME);
 CREATE TABLE StudyFileCategory (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, Name TEXT, NodeId TEXT);
 CREATE TABLE MilepostEvent (Id TEXT PRIMARY KEY, StudyId TEXT, Name TEXT, EventDate DATETIME, Status INTEGER, Remark TEXT);
-CREATE TABLE Task (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, RoleId TEXT, Name TEXT, DueDate DATETIME, Status INTEGER, AdmitUserId TEXT, AdmitTime DATETIME, CreateTime DATETIME);
-CREATE TABLE TaskRemind (Id TEXT PRIMARY KEY, RemindId TEXT, StudyId TEXT, ProgressId TEXT, UserId TEXT, Title TEXT, Content TEXT, IsRead INTEGER, CreateTime DATETIME);
+CREATE TABLE Task (Id TEXT PRIMARY KEY, StudyId TEXT, ProgressId TEXT, RoleId TEXT, Name TEXT, DueDate DATETIME, Status INTEGER, AdmitUserId TEXT, AdmitTime DATETIME, CreateTime DATETIME, IsDeleted INTEGER);
+CREATE TABLE TaskRemind (Id TEXT PRIMARY KEY, RemindId TEXT, StudyId TEXT, ProgressId TEXT, UserId TEXT, Title TEXT, Content TEXT, IsRead INTEGER, CreateTime DATETIME, IsDeleted INTEGER);
 CREATE TABLE StudyHistory (Id TEXT PRIMARY KEY, StudyId TEXT, Code TEXT, Name TEXT, Department TEXT, Status INTEGER, Stage INTEGER, UserName TEXT, UserId TEXT, RoleId TEXT, StartDate DATETIME);
 UPDATE Study SET Code = 'DSA-001', Department = 'Oncology', Status = 1, Stage = 20 WHERE Id = '5a1c0000-0000-4000-8000-000000000001';
 UPDATE Study SET Code = 'DSB-002', Department = 'Cardiology', Status = 0, Stage = 10 WHERE Id = '5a1c0000-0000-4000-8000-000000000002';

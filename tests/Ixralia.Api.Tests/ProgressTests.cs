@@ -10,7 +10,7 @@ namespace Ixralia.Api.Tests
     public class ProgressTests
     {
         private const string StudyA = "5a1c0000-0000-4000-8000-000000000001", StudyB = "5a1c0000-0000-4000-8000-000000000002";
-        private const string PM = "20100000-0000-4000-8000-000000000001";
+        private const string PM = "20100000-0000-4000-8000-000000000001", RoleB = "20100000-0000-4000-8000-000000000002";
         private readonly ServerFixture server;
 
         public ProgressTests(ServerFixture server)
@@ -77,10 +77,12 @@ namespace Ixralia.Api.Tests
             {
                 c.Post("/api/Progress/SaveTemplate", new { Name = "Run template", Stage = 10 });
                 string tpl = (string)c.Get("/api/Progress/GetTemplateList")["Body"]["List"].Single(t => (string)t["Name"] == "Run template")["Id"];
-                Chart(c, new { IsTemplate = true, ProgressTemplateId = tpl, Stage = 10 }, new[] { "Start", "Next" }, "Start:Next");
+                var template = Chart(c, new { IsTemplate = true, ProgressTemplateId = tpl, Stage = 10 }, new[] { "Start", "Next" }, "Start:Next");
+                c.Post("/api/Progress/SaveProgressRemind", new { ProgressTemplateId = tpl, ProgressId = Id(template, "Start"), Stage = 10, Name = "RT", Days = 1 });
                 Assert.Equal("Success", c.Get($"/api/Progress/InitRunning?studyId={StudyB}&progressTemplateId={tpl}&stage=10").SubCode());
                 var nodes = Nodes(c, new { StudyId = StudyB, Stage = 10 });
                 string a = Id(nodes, "Start"), b = Id(nodes, "Next");
+                Assert.Equal("RT:" + a, string.Join(",", c.Post("/api/Progress/GetProgressRemindList", new { StudyId = StudyB, Stage = 10 })["Body"]["List"].Select(r => r["Name"] + ":" + r["ProgressId"])));
                 Assert.Equal(new[] { 1, 0 }, new[] { Status(c, a), Status(c, b) });
 
                 Assert.Equal("Success", c.Post("/api/Progress/NextProgress", new { Id = a, Remark = "ready" }).SubCode());
@@ -110,6 +112,11 @@ namespace Ixralia.Api.Tests
                 c.Get($"/api/Progress/InitRunning?studyId={StudyA}&progressTemplateId=&stage=20");
                 c.Post("/api/Progress/SaveProgressRole", new { RoleId = PM, StudyId = StudyA, ProgressIds = node });
                 c.Post("/api/Progress/SaveProgressRemind", new { ProgressId = node, Stage = 20, Name = "Due now", Days = 2, Content = "act" });
+                c.Post("/api/Progress/SaveProgressSwitch", new { StudyId = StudyB, IsTask = false, IsRemind = false });
+                string off = Id(Chart(c, new { StudyId = StudyB, Stage = 20 }, new[] { "Switched off" }, "Switched off:"), "Switched off");
+                c.Get($"/api/Progress/InitRunning?studyId={StudyB}&progressTemplateId=&stage=20");
+                c.Post("/api/Progress/SaveProgressRole", new { RoleId = RoleB, StudyId = StudyB, ProgressIds = off });
+                c.Post("/api/Progress/SaveProgressRemind", new { StudyId = StudyB, ProgressId = off, Stage = 20, Name = "Switched off", Days = 2 });
                 Assert.Equal("Success", c.Get("/api/Progress/GetTaskInfo").SubCode());
                 c.Get("/api/Progress/GetTaskInfo");
                 var tasks = c.Post("/api/Task/GetTaskRow", new { Keyword = "Due now", PageIndex = 1, PageSize = 10 })["Body"];
@@ -123,6 +130,12 @@ namespace Ixralia.Api.Tests
                 Assert.Equal("Success", c.Get("/api/Task/ReadTaskRemind?id=" + remind["Id"]).SubCode());
                 c.Get("/api/Task/ClearTaskData");
                 Assert.Empty(c.Post("/api/Task/GetTaskRemindRow", new { Keyword = "Due now" })["Body"]["List"]);
+                c.Get("/api/Progress/GetTaskInfo");
+                c.Get("/api/Progress/GetProgressInfo");
+                Assert.Empty(c.Post("/api/Task/GetTaskRow", new { Keyword = "Due now" })["Body"]["List"]);
+                Assert.Empty(c.Post("/api/Task/GetTaskRemindRow", new { Keyword = "Due now" })["Body"]["List"]);
+                Assert.Empty(c.Post("/api/IGCP/GetTaskList", new { StudyId = StudyB, Keyword = "Switched off" })["Body"]["List"]);
+                Assert.Empty(c.Post("/api/Task/GetTaskRemindRow", new { StudyId = StudyB, Keyword = "Switched off" })["Body"]["List"]);
             }
         }
 

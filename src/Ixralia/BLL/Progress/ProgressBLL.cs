@@ -138,7 +138,7 @@ namespace Ixralia.BLL
             return map;
         }
 
-        /// <summary>Gives the study the template's nodes of the stage</summary>
+        /// <summary>Gives the study the template's nodes of the stage, with the template's reminders of the stage on the copies</summary>
         public bool InitProgress(ProgressBO bo)
         {
             var template = new ProgressTemplateBLL().Get(bo.ProgressTemplateId);
@@ -149,8 +149,18 @@ namespace Ixralia.BLL
             if (source.Count == 0)
                 return false;
             foreach (var old in Nodes(bo.StudyId, "", stage, bo.MainId))
+            {
+                SQLServerDAL.Execute("DELETE FROM ProgressRemind WHERE ProgressId = @Id", old);
                 Delete(old.Id);
-            CopyNodes(source, n => { n.StudyId = bo.StudyId; n.MainId = bo.MainId ?? ""; });
+            }
+            var map = CopyNodes(source, n => { n.StudyId = bo.StudyId; n.MainId = bo.MainId ?? ""; });
+            foreach (var remind in new ProgressRemindBLL().GetList("", template.Id, stage).Where(r => map.ContainsKey(r.ProgressId ?? "")))
+            {
+                remind.Id = Guid.NewGuid().ToString();
+                remind.StudyId = bo.StudyId;
+                remind.ProgressId = map[remind.ProgressId];
+                new DAL.Base.BaseDAL<ProgressRemindVO>().Save(remind);
+            }
             SQLServerDAL.Execute("UPDATE Study SET Stage = @stage WHERE Id = @StudyId", new { stage, bo.StudyId });
             return true;
         }
@@ -229,12 +239,13 @@ namespace Ixralia.BLL
             return true;
         }
 
-        /// <summary>Due reminders of running nodes become reminders of the responsible users</summary>
+        /// <summary>Due reminders of running nodes become reminders of the responsible users, except in studies whose IsRemind switch is off</summary>
         public bool GetProgressInfos()
         {
             var due = SQLServerDAL.Query<ProgressRemindVO>(
                 "SELECT m.Id, p.StudyId, p.Id ProgressId, p.Name, m.Content, m.Days FROM ProgressRemind m JOIN Progress p ON p.Id = m.ProgressId JOIN ProgressRunning r ON r.Id = p.Id " +
-                "WHERE m.StudyId <> '' AND r.Status = 1 AND r.DueDate IS NOT NULL AND julianday(r.DueDate) - m.Days <= julianday(@now)", new { now = DateTime.Now });
+                "WHERE m.StudyId <> '' AND r.Status = 1 AND r.DueDate IS NOT NULL AND julianday(r.DueDate) - m.Days <= julianday(@now) " +
+                "AND NOT EXISTS (SELECT 1 FROM ProgressSwitch s WHERE s.StudyId = p.StudyId AND IFNULL(s.IsRemind, 1) = 0)", new { now = DateTime.Now });
             foreach (var remind in due)
                 foreach (string userId in ResponsibleUsers(remind.StudyId, remind.ProgressId))
                     SQLServerDAL.Execute("INSERT INTO TaskRemind (Id, RemindId, StudyId, ProgressId, UserId, Title, Content, IsRead, CreateTime) " +
@@ -243,10 +254,11 @@ namespace Ixralia.BLL
             return true;
         }
 
-        /// <summary>Due running nodes become tasks of their responsible roles</summary>
+        /// <summary>Due running nodes become tasks of their responsible roles, except in studies whose IsTask switch is off</summary>
         public bool GetTaskInfos()
         {
-            var due = SQLServerDAL.Query<ProgressInfoVO>("SELECT p.*, r.DueDate FROM Progress p JOIN ProgressRunning r ON r.Id = p.Id WHERE r.Status = 1 AND julianday(r.DueDate) <= julianday(@now)", new { now = DateTime.Now });
+            var due = SQLServerDAL.Query<ProgressInfoVO>("SELECT p.*, r.DueDate FROM Progress p JOIN ProgressRunning r ON r.Id = p.Id WHERE r.Status = 1 AND julianday(r.DueDate) <= julianday(@now) " +
+                "AND NOT EXISTS (SELECT 1 FROM ProgressSwitch s WHERE s.StudyId = p.StudyId AND IFNULL(s.IsTask, 1) = 0)", new { now = DateTime.Now });
             foreach (var node in due)
             {
                 var roles = SQLServerDAL.Query<string>("SELECT RoleId FROM ProgressRole WHERE StudyId = @StudyId AND ',' || ProgressIds || ',' LIKE '%,' || @Id || ',%'", node).DefaultIfEmpty("");

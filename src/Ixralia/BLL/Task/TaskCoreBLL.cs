@@ -17,14 +17,14 @@ namespace Ixralia.BLL
         /// <summary>The study's tasks of the caller's role, paged</summary>
         public List<TaskVo> GetTaskList(TaskBo bo)
         {
-            return SQLServerDAL.Query<TaskVo>("SELECT * FROM Task WHERE StudyId = @StudyId AND (RoleId = '' OR RoleId = @RoleId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
+            return SQLServerDAL.Query<TaskVo>("SELECT * FROM Task WHERE StudyId = @StudyId AND IFNULL(IsDeleted, 0) = 0 AND (RoleId = '' OR RoleId = @RoleId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
                 new { bo.StudyId, RoleId = bo.Online?.Role?.CurrentRoleId ?? "", Status = (int?)bo.Status, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
 
         /// <summary>The caller's reminders of the study, newest first, paged</summary>
         public List<TaskRemindVo> GetTaskRemindList(TaskRemindBo bo)
         {
-            return SQLServerDAL.Query<TaskRemindVo>("SELECT * FROM TaskRemind WHERE UserId = @UserId AND StudyId = @StudyId AND (@IsRead IS NULL OR IsRead = @IsRead) AND Title LIKE @keyword ORDER BY rowid DESC",
+            return SQLServerDAL.Query<TaskRemindVo>("SELECT * FROM TaskRemind WHERE UserId = @UserId AND IFNULL(IsDeleted, 0) = 0 AND StudyId = @StudyId AND (@IsRead IS NULL OR IsRead = @IsRead) AND Title LIKE @keyword ORDER BY rowid DESC",
                 new { bo.Online.UserId, bo.StudyId, bo.IsRead, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
 
@@ -38,10 +38,10 @@ namespace Ixralia.BLL
             return SQLServerDAL.Execute("UPDATE TaskRemind SET IsRead = 1 WHERE Id = @Id AND UserId = @UserId", new { bo.Id, bo.Online.UserId }) > 0;
         }
 
-        /// <summary>Removes admitted tasks and read reminders</summary>
+        /// <summary>Removes admitted tasks and read reminders from the lists; the rows stay, so the scheduler doesn't make them again</summary>
         public bool ClearData()
         {
-            SQLServerDAL.Execute("DELETE FROM Task WHERE Status = 1; DELETE FROM TaskRemind WHERE IsRead = 1");
+            SQLServerDAL.Execute("UPDATE Task SET IsDeleted = 1 WHERE Status = 1; UPDATE TaskRemind SET IsDeleted = 1 WHERE IsRead = 1");
             return true;
         }
 
@@ -54,14 +54,14 @@ namespace Ixralia.BLL
         /// <summary>The tasks of the study (all where none is given) in the status, paged</summary>
         public List<TaskVo> GetHumanApprovalsList(TaskQueryBO bo)
         {
-            return SQLServerDAL.Query<TaskVo>("SELECT * FROM Task WHERE (IFNULL(@StudyId, '') = '' OR StudyId = @StudyId) AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
+            return SQLServerDAL.Query<TaskVo>("SELECT * FROM Task WHERE (IFNULL(@StudyId, '') = '' OR StudyId = @StudyId) AND IFNULL(IsDeleted, 0) = 0 AND (@Status IS NULL OR Status = @Status) AND Name LIKE @keyword ORDER BY rowid DESC",
                 new { bo.StudyId, bo.Status, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
 
         /// <summary>The tasks no role is responsible for (the one of bo.Id where given), paged</summary>
         public List<TaskUnKnowVO> GetGbaseTaskList(TaskQueryBO bo)
         {
-            return SQLServerDAL.Query<TaskUnKnowVO>("SELECT t.*, s.Name StudyName FROM Task t LEFT JOIN Study s ON s.Id = t.StudyId WHERE IFNULL(t.RoleId, '') = '' AND (IFNULL(@Id, '') = '' OR t.Id = @Id) " +
+            return SQLServerDAL.Query<TaskUnKnowVO>("SELECT t.*, s.Name StudyName FROM Task t LEFT JOIN Study s ON s.Id = t.StudyId WHERE IFNULL(t.RoleId, '') = '' AND IFNULL(t.IsDeleted, 0) = 0 AND (IFNULL(@Id, '') = '' OR t.Id = @Id) " +
                 "AND (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (@Status IS NULL OR t.Status = @Status) AND t.Name LIKE @keyword ORDER BY t.rowid DESC",
                 new { bo.Id, bo.StudyId, bo.Status, keyword = "%" + bo.PageInfo.Keyword + "%" }).Page(bo.PageInfo);
         }
@@ -71,7 +71,7 @@ namespace Ixralia.BLL
         {
             var rows = SQLServerDAL.Query<(string Study, int Stage, string Role, int Status)>("SELECT IFNULL(s.Name, t.StudyId), IFNULL(p.Stage, 0), IFNULL(r.Name, ''), t.Status FROM Task t " +
                 "LEFT JOIN Study s ON s.Id = t.StudyId LEFT JOIN Progress p ON p.Id = t.ProgressId LEFT JOIN Role r ON r.Id = t.RoleId " +
-                "WHERE (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (IFNULL(@RoleId, '') = '' OR t.RoleId = @RoleId)", new { bo.StudyId, bo.RoleId });
+                "WHERE IFNULL(t.IsDeleted, 0) = 0 AND (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (IFNULL(@RoleId, '') = '' OR t.RoleId = @RoleId)", new { bo.StudyId, bo.RoleId });
             return rows.GroupBy(r => r.Study).ToDictionary(s => s.Key, s => s.GroupBy(r => ((ProgressStage)r.Stage).ToString()).ToDictionary(g => g.Key, g => g.GroupBy(r => r.Role)
                 .ToDictionary(x => x.Key, x => new TaskNumCount { Total = x.Count(), New = x.Count(r => r.Status == 0), Admitted = x.Count(r => r.Status == 1) })));
         }
