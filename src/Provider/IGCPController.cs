@@ -452,7 +452,7 @@ namespace Ixralia.Api.Controllers.Provider
                         smoBo.Id = node.Id;
                         smoBo.AgreementFile = node.AgreementFile;
                         smoBo.IsExcellent = node.IsExcellent;
-                        smoBo.IsExcellent = node.HasProtocol;
+                        smoBo.HasProtocol = node.HasProtocol;
                         bo.sdata = smoBo;
                         bo.stype = "smo";
                     }

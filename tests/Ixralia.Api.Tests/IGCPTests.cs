@@ -77,7 +77,9 @@ namespace Ixralia.Api.Tests
                 Ok(c, "/api/IGCP/SaveTask", new { other_id = "gb-1", taskname = "GBase review", taskstep = 10 });
                 Ok(c, "/api/Config/SaveItemDictionary", new { Id = "igcp-dict", Name = "Sex", Flag = "igcpSex" });
                 Ok(c, "/api/Config/SaveItemDictionaryEntry", new { Id = "igcp-male", DictionaryId = "igcp-dict", Name = "Male" });
-                Row(c, Form(c, "Companies", "Company", "Name", "CompanyCategory", "AgreementFile", "QualificationsFile"), null, "CompanyCategory=6c6a3f21-546d-478d-9cdd-4d35f5bf5f42", "AgreementFile=f-9");
+                string companies = Form(c, "Companies", "Company", "Name", "CompanyCategory", "AgreementFile", "QualificationsFile", "IsExcellent", "HasProtocol");
+                Row(c, companies, null, "CompanyCategory=6c6a3f21-546d-478d-9cdd-4d35f5bf5f42", "AgreementFile=f-9");
+                Row(c, companies, "5a1c0000-0000-4000-8000-000000000002", "CompanyCategory=67ba37b8-634b-43e2-89f4-a5d4f7b211e6", "IsExcellent=no", "HasProtocol=yes");
                 Row(c, Form(c, "Departments", "Department", "Name", "Code"), null, "Code=CAR");
                 foreach (string job in new[] { "TaskData", "DictionaryData", "ItemDictionaryData", "CompanyData", "DeportData" })
                     Ok(c, "/api/IGCP/SyncIGCP" + job + "?key=k");
@@ -85,6 +87,7 @@ namespace Ixralia.Api.Tests
                 Assert.Equal("GBase review", (string)stored["task"]["gb-1"]["taskname"]);
                 Assert.Equal("igcpSex|Male", stored["datamain"]["igcp-dict"]["Flag"] + "|" + stored["datachild"]["igcp-male"]["Name"]);
                 Assert.Equal("f-9|CAR", stored["cro"].Single().First["AgreementFile"] + "|" + stored["department"].Single().First["Code"]);
+                Assert.Equal("no|yes", stored["smo"].Single().First["IsExcellent"] + "|" + stored["smo"].Single().First["HasProtocol"]);
 
                 Stub("/igcp/site/roles", "{\"Id\":\"igcp-role\",\"Name\":\"Site PI\",\"SiteId\":\"site-z\"}");
                 Ok(c, "/api/IGCP/SyncRole?key=site-z");

@@ -189,5 +189,6 @@ namespace Ixralia.Model.BO
     {
         public string AgreementFile { get; set; }
         public string IsExcellent { get; set; }
+        public string HasProtocol { get; set; }
     }
 }
