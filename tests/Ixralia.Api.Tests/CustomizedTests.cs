@@ -49,6 +49,8 @@ namespace Ixralia.Api.Tests
                 var mail = client.Get($"/api/Customized/GetEthicsEmail?studyId={StudyA}&dataId={progress}")["Body"]["Entity"];
                 Assert.Equal("Demo Study A：Seal data", (string)mail["Title"]);
                 Assert.Contains("Approved", (string)mail["Content"]);
+                var seal = client.Get($"/api/Customized/GetStudySignFor?studyId={StudyA}&key=EthicApproval&nodeid=")["Body"]["Entity"]["Data"];
+                Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d$", (string)seal["DecisionDate"]);
                 string meeting = (string)client.Post("/api/Meeting/SaveMeeting", new { Name = "Kick-off", MeetingTime = "2030-01-02T09:30:00", Address = "Hall" })["Body"]["Value"];
                 var start = client.Get($"/api/Customized/GetEthicsCRAEmail?studyId={StudyA}&dataId={meeting}&emailFlag=SendEthicsStartingEmail")["Body"]["Entity"];
                 Assert.Contains("2030-01-02 09:30 在 Hall", (string)start["Content"]);

@@ -141,7 +141,7 @@ namespace Ixralia.BLL
             foreach (var field in new[] { "Name", "StartDate", "NodeName", "Decision", "DecisionDate", "MeetingTime" })
                 {
                 object v = ((IDictionary<string, object>)p)?[field];
-                data[field == "Name" ? "EthicName" : field] = v is DateTime t ? t.ToString("yyyy-MM-dd HH:mm") : v?.ToString();
+                data[field == "Name" ? "EthicName" : field] = v is DateTime t || (field.EndsWith("Date") || field.EndsWith("Time")) && DateTime.TryParse(v?.ToString(), out t) ? t.ToString("yyyy-MM-dd HH:mm") : v?.ToString();
             }
             return new StudySignForVO { Key = key, StudyId = bo.StudyId, StudyName = study, NodeId = nodeId, Data = data };
         }
