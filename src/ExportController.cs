@@ -86,6 +86,7 @@ namespace Ixralia.Api.Controllers
 
             var baseBo = MappingBaseBO<BaseBO>();
             baseBo.Id = id;
+            baseBo.StudyId = studyId;
 
             var exportVo = mSession.DataExport.ExportReport(baseBo, reportExportType);
 

@@ -238,7 +238,9 @@ namespace Ixralia.Api.Tests
             Assert.Equal(new[] { "zh-CN", "en-US" }, texts["Languages"].Select(l => (string)l));
             Assert.Equal(8, texts["List"].Count());
             Assert.Equal(new[] { "Section", "Vitals" }, Names(client.Get("/api/Translate/GetFormNavName?VersionId=" + version)["Body"]["List"]));
-            Ok("/api/Translate/UpTranslate", new { List = new[] { new { ObjectId = items[0], Language = "en-US", Name = "Pulse" }, new { ObjectId = nav, Language = "en-US", Name = "Vital signs" } } });
+            Ok("/api/Config/SaveItemDictionary", new { Id = "tr-dict", Name = "Yes/No", Flag = "trYesNo" });
+            Ok("/api/Config/SaveItemDictionaryEntry", new { Id = "tr-yes", DictionaryId = "tr-dict", Name = "是", Value = "Y" });
+            Ok("/api/Translate/UpTranslate", new { List = new[] { new { ObjectId = items[0], Language = "en-US", Name = "Pulse" }, new { ObjectId = nav, Language = "en-US", Name = "Vital signs" }, new { ObjectId = "tr-yes", Language = "en-US", Name = "Yes" } } });
             var english = client.Post("/api/Translate/QueryTranslateList", new { NavId = nav, Language = "en-US" })["Body"]["List"];
             Assert.Equal("Pulse", (string)english.Single(t => (string)t["ObjectId"] == items[0])["Name"]);
             using (var en = server.Client("admin", "Admin@123"))
@@ -247,8 +249,12 @@ namespace Ixralia.Api.Tests
                 Assert.Equal("Pulse", (string)Entity("/api/Config/GetFormItem?id=" + items[0], en)["Name"]);
                 var tree = en.Post("/api/Config/GetFormNavTree", new { VersionId = version })["Body"]["Tree"];
                 Assert.Equal("Vital signs", (string)tree.Single()["Children"].Single()["Name"]);
+                Assert.Equal("Pulse", Names(en.Post("/api/Config/GetFormItemList", new { NavId = nav })["Body"]["List"])[0]);
+                Assert.Contains("Vital signs", Names(en.Get("/api/DropDownList/FormNav")["Body"]["List"]));
+                Assert.Equal(new[] { "Yes" }, Names(en.Get("/api/DropDownList/ItemDictionaryData?flag=trYesNo")["Body"]["List"]));
             }
             Assert.Equal("Item 1", (string)Entity("/api/Config/GetFormItem?id=" + items[0])["Name"]);
+            Assert.Equal("Item 1", Names(List("/api/Config/GetFormItemList", new { NavId = nav }))[0]);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Ixralia.Api.Tests
     [Collection("server")]
     public class DataTests : IDisposable
     {
-        private const string StudyA = "5a1c0000-0000-4000-8000-000000000001";
+        private const string StudyA = "5a1c0000-0000-4000-8000-000000000001", StudyB = "5a1c0000-0000-4000-8000-000000000002";
         private readonly ServerFixture server;
         private readonly HttpClient client;
 
@@ -54,6 +54,16 @@ namespace Ixralia.Api.Tests
         public void FormDataIsSavedUpdatedInPlaceReadAndDeleted()
         {
             string k = Form("Ann 34", "Bob 17");
+            using (var pi = server.Client("pi", "Pi@123"))
+            {
+                JToken PiRows() => pi.Post("/api/Data/GetGridRow", new { Flag = k + "g" })["Body"];
+                Assert.Equal(0, (int)PiRows()["TotalCount"]);
+                Assert.Equal("Success", pi.Post("/api/Data/SaveFormData", new { NavId = k + "n", ItemList = new[] { new { Flag = "name", Value = "Pia" } } }).SubCode());
+                string mine = (string)PiRows()["List"].Single()["Id"];
+                Assert.Equal("Success", pi.Post("/api/Data/SaveFormData", new { Id = mine, NavId = k + "n", ItemList = new[] { new { Flag = "age", Value = "50" } } }).SubCode());
+                Assert.Equal("50", (string)PiRows()["List"].Single()["Data"]["age"]);
+                Assert.Equal("Success", pi.Post("/api/Data/DeleteFormData", new { Id = mine, NavId = k + "n" }).SubCode());
+            }
             string id = (string)Rows(k)["List"][0]["Id"];
             Ok("/api/Data/SaveFormData", new { Id = id, NavId = k + "n", ItemList = new[] { new { Flag = "age", Value = "35" } } });
             var items = Ok("/api/Data/GetFormData", new { Id = id, NavId = k + "n" })["Body"]["Entity"]["ItemList"];
@@ -167,6 +177,9 @@ namespace Ixralia.Api.Tests
             Assert.Equal("docx", Kind(Data($"/api/Export/FormData?studyId={StudyA}&id={k}n&fileType=word")));
             Assert.Equal("xlsx", Kind(Data($"/api/Export/FormGrid?studyId={StudyA}&navId={k}n&exportGridId={k}g&dataId=")));
             Assert.Equal("pdf", Kind(Data($"/api/Export/Report?studyId={StudyA}&id={k}&fileType=pdf")));
+            Ok("/api/Data/SaveFormData", new { NavId = k + "n", StudyId = StudyB, ItemList = new[] { new { ItemId = k + "name", Value = "Zed" } } });
+            using (var word = WordprocessingDocument.Open(new MemoryStream(Data($"/api/Export/Report?studyId={StudyB}&id={k}&fileType=word")), false))
+                Assert.Equal((true, false), (word.MainDocumentPart.Document.InnerText.Contains("Zed"), word.MainDocumentPart.Document.InnerText.Contains("Ann")));
             using (var anonymous = server.Client())
             {
                 var response = anonymous.GetAsync("/api/Export/FormData/" + k).Result;

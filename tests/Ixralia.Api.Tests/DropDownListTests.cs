@@ -37,7 +37,9 @@ namespace Ixralia.Api.Tests
                 {
                     Assert.Empty(Names(anonymous, "Sponsor"));
                     Ok(c, "/api/Config/SaveFormDataSet", new { NavId = nav, Name = "SponsorDataSet" });
-                    Assert.Contains("Ann", Names(anonymous, "Sponsor"));
+                    using (var pi = server.Client("pi", "Pi@123"))
+                        Row(pi, nav, null, "Name=Acme");
+                    Assert.Equal(new[] { "Acme" }, Names(anonymous, "Sponsor"));
                 }
             }
         }

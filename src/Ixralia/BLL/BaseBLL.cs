@@ -34,7 +34,7 @@ namespace Ixralia.BLL
 
         /// <summary>
         /// The entities whose columns equal the BO's non-empty ...Id properties, with the
-        /// BO's PageInfo keyword and paging; the full count goes to bo.PageInfo.RowCount
+        /// BO's PageInfo keyword and paging, named in bo.Online.Language; the full count goes to bo.PageInfo.RowCount
         /// </summary>
         public virtual List<TVO> GetList(TBO bo)
         {
@@ -44,7 +44,7 @@ namespace Ixralia.BLL
             var page = bo.PageInfo ?? (bo.PageInfo = new PageInfo());
             var list = dal.GetList(filters, page.Keyword, page.PageIndex, page.PageSize, out int rowCount, SortColumn);
             page.RowCount = rowCount;
-            return list;
+            return dal.Translate(list, bo.Online?.Language);
         }
 
         /// <summary>Inserts the entity when bo.Id is empty, filling bo.Id; else updates it</summary>

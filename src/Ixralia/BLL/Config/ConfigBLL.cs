@@ -85,14 +85,14 @@ namespace Ixralia.BLL
                 return item;
             var columns = SQLServerDAL.Query<string>("SELECT name FROM pragma_table_info(@TableName)", nav);
             if (columns.Contains(item.Flag) && columns.Contains("StudyId"))
-                item.Value = SQLServerDAL.Scalar<object>($"SELECT [{item.Flag}] FROM [{nav.TableName}] WHERE StudyId = @StudyId", bo)?.ToString();
+                item.Value = SQLServerDAL.Scalar<object>($"SELECT [{item.Flag}] FROM [{nav.TableName}] WHERE IFNULL(StudyId, '') = IFNULL(@StudyId, '')", bo)?.ToString();
             return item;
         }
 
         /// <summary>The entries of the dictionary bo.DictionaryId: Value the id, Other the code</summary>
         public List<DataEntryVO> GetDataSource(DefaultDataSourceBO bo)
         {
-            return SessionFactory.SessionService.ItemDictionaryEntryBLL.GetList(new ItemDictionaryEntryBO { DictionaryId = bo.DictionaryId ?? "" })
+            return SessionFactory.SessionService.ItemDictionaryEntryBLL.GetList(new ItemDictionaryEntryBO { DictionaryId = bo.DictionaryId ?? "", Online = bo.Online })
                 .Select(e => new DataEntryVO { Value = e.Id, Text = e.Name, Other = e.Value }).ToList();
         }
 
@@ -345,14 +345,14 @@ namespace Ixralia.BLL
     /// <summary>表单报表</summary>
     public class FormGridBLL : BaseBLL<FormGridVO, FormGridBO>
     {
-        /// <summary>The grids of the navs of bo.VersionId, with the BO's keyword and paging</summary>
+        /// <summary>The grids of the navs of bo.VersionId, with the BO's keyword and paging, named in bo.Online.Language</summary>
         public List<FormGridVO> GetListByVersionId(FormGridBO bo)
         {
             var page = bo.PageInfo ?? (bo.PageInfo = new PageInfo());
             string from = "FROM FormGrid g JOIN FormNav n ON n.Id = g.NavId WHERE n.VersionId = @VersionId AND IFNULL(g.Name, '') LIKE @keyword";
             var args = new { bo.VersionId, keyword = "%" + page.Keyword + "%", page.PageSize, offset = (Math.Max(page.PageIndex, 1) - 1) * page.PageSize };
             page.RowCount = SQLServerDAL.Scalar<int>("SELECT COUNT(*) " + from, args);
-            return SQLServerDAL.Query<FormGridVO>("SELECT g.* " + from + " ORDER BY g.SortIndex, g.rowid" + (page.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args);
+            return dal.Translate(SQLServerDAL.Query<FormGridVO>("SELECT g.* " + from + " ORDER BY g.SortIndex, g.rowid" + (page.PageSize > 0 ? " LIMIT @PageSize OFFSET @offset" : ""), args), bo.Online?.Language);
         }
 
         /// <summary>The grids of bo.NavId, or of the version where no nav is given, each with its items</summary>
@@ -425,7 +425,7 @@ namespace Ixralia.BLL
         public List<DataEntryVO> GetEntryListByFlag(ItemDictionaryBO bo)
         {
             var dictionary = GetList(new ItemDictionaryBO()).FirstOrDefault(d => d.Flag == bo.Flag);
-            return dictionary == null ? new List<DataEntryVO>() : SessionFactory.SessionService.ItemDictionaryEntryBLL.GetList(new ItemDictionaryEntryBO { DictionaryId = dictionary.Id })
+            return dictionary == null ? new List<DataEntryVO>() : SessionFactory.SessionService.ItemDictionaryEntryBLL.GetList(new ItemDictionaryEntryBO { DictionaryId = dictionary.Id, Online = bo.Online })
                 .Select(e => new DataEntryVO { Value = e.Value ?? e.Id, Text = e.Name, Other = e.Id }).ToList();
         }
     }

@@ -73,7 +73,7 @@ namespace Ixralia.BLL
             if (table == null)
                 return null;
             var rows = new List<string[]> { table.Items.Select(i => i.Name ?? i.Flag).ToArray() };
-            rows.AddRange(table.Rows(new FormRowQuery(), out _).Select(r => table.Items.Select(i => r.TryGetValue(i.Flag, out string v) ? v ?? "" : "").ToArray()));
+            rows.AddRange(table.Rows(new FormRowQuery { AllStudies = true }, out _).Select(r => table.Items.Select(i => r.TryGetValue(i.Flag, out string v) ? v ?? "" : "").ToArray()));
             return DataExport.Write(table.Nav.Name, "excel", rows);
         }
     }

@@ -41,11 +41,11 @@ namespace Ixralia.BLL
                 table.Ensure(connection);
                 string id = string.IsNullOrEmpty(bo.Id) ? null : bo.Id;
                 if (id == null && !table.Nav.IsRepeat)
-                    id = connection.QueryFirstOrDefault<string>($"SELECT Id FROM [{table.Name}] WHERE StudyId = @StudyId AND IFNULL(ParentId, '') = IFNULL(@ParentId, '') ORDER BY rowid LIMIT 1", args);
+                    id = connection.QueryFirstOrDefault<string>($"SELECT Id FROM [{table.Name}] WHERE IFNULL(StudyId, '') = IFNULL(@StudyId, '') AND IFNULL(ParentId, '') = IFNULL(@ParentId, '') ORDER BY rowid LIMIT 1", args);
                 string newId = id ?? Guid.NewGuid().ToString();
                 args.Add("Id", newId);
                 int count = id == null ? 0 : connection.Execute($"UPDATE [{table.Name}] SET " + string.Join("", columns.Select(c => $"[{c.Key}] = {c.Value}, "))
-                    + "UpdateUserId = @UserId, UpdateTime = @Now WHERE Id = @Id AND StudyId = @StudyId", args);
+                    + "UpdateUserId = @UserId, UpdateTime = @Now WHERE Id = @Id AND IFNULL(StudyId, '') = IFNULL(@StudyId, '')", args);
                 if (count == 0)
                 {
                     if (id != null && connection.ExecuteScalar<int>($"SELECT COUNT(*) FROM [{table.Name}] WHERE Id = @Id", args) > 0)
@@ -63,7 +63,7 @@ namespace Ixralia.BLL
         {
             var table = FormTable.Of(bo.NavId);
             using (var connection = SQLServerDAL.Open())
-                return table != null && table.Exists(connection) && connection.Execute($"DELETE FROM [{table.Name}] WHERE Id = @Id AND StudyId = @StudyId", bo) > 0;
+                return table != null && table.Exists(connection) && connection.Execute($"DELETE FROM [{table.Name}] WHERE Id = @Id AND IFNULL(StudyId, '') = IFNULL(@StudyId, '')", bo) > 0;
         }
 
         /// <summary>Deletes all the study's rows of the form bo.Id</summary>
@@ -75,7 +75,7 @@ namespace Ixralia.BLL
             var result = new FormDeleteVO { NavId = bo.Id, TableName = table.Name };
             using (var connection = SQLServerDAL.Open())
                 if (table.Exists(connection))
-                    result.Count = connection.Execute($"DELETE FROM [{table.Name}] WHERE StudyId = @StudyId", bo);
+                    result.Count = connection.Execute($"DELETE FROM [{table.Name}] WHERE IFNULL(StudyId, '') = IFNULL(@StudyId, '')", bo);
             return result;
         }
 

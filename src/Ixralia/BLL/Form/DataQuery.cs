@@ -106,10 +106,10 @@ namespace Ixralia.BLL
             return new BaseDAL<ItemDictionaryEntryVO>().Translate(entries, language).Select(e => new DataEntryVO { Value = e.Value ?? e.Id, Text = e.Name }).ToList();
         }
 
-        /// <summary>The rows of the form whose table is tableName (the study's where bo gives one), with the form's columns</summary>
+        /// <summary>The rows of the form whose table is tableName (the study's where bo gives one, all without bo), with the form's columns</summary>
         public DataTable GetData(string tableName, BaseBO bo)
         {
-            return ToTable(FormTable.Of(SQLServerDAL.First<string>("SELECT Id FROM FormNav WHERE TableName = @tableName ORDER BY rowid", new { tableName })), bo?.StudyId, null);
+            return ToTable(FormTable.Of(SQLServerDAL.First<string>("SELECT Id FROM FormNav WHERE TableName = @tableName ORDER BY rowid", new { tableName })), bo?.StudyId, null, bo == null);
         }
 
         /// <summary>The study bo.Id's row of the form whose Flag is the flag; null when there is none</summary>
@@ -119,14 +119,14 @@ namespace Ixralia.BLL
             return table.Rows.Count > 0 ? table.Rows[0] : null;
         }
 
-        private static DataTable ToTable(FormTable form, string studyId, int? pageSize)
+        private static DataTable ToTable(FormTable form, string studyId, int? pageSize, bool allStudies = false)
         {
             var table = new DataTable();
             if (form == null)
                 return table;
             foreach (string column in FormTable.SystemColumns.Concat(form.Items.Select(i => i.Flag)))
                 table.Columns.Add(column);
-            foreach (var row in form.Rows(new FormRowQuery { StudyId = studyId, PageSize = pageSize ?? 0 }, out _))
+            foreach (var row in form.Rows(new FormRowQuery { StudyId = studyId, AllStudies = allStudies, PageSize = pageSize ?? 0 }, out _))
                 table.Rows.Add(table.Columns.Cast<DataColumn>().Select(c => row.TryGetValue(c.ColumnName, out string v) ? (object)v : DBNull.Value).ToArray());
             return table;
         }

@@ -61,7 +61,7 @@ namespace Ixralia.BLL
         }
 
         /// <summary>
-        /// The rows that fit the query, as column -> text: the study's (all when StudyId is empty),
+        /// The rows that fit the query, as column -> text: the study's (those without one when StudyId is empty, all for AllStudies),
         /// of the hospital, parent and id where given, the conditions, the keyword in any of the
         /// keyword columns; sorted (numbers by value), one page when PageSize &gt; 0. rowCount is the count of all that fit.
         /// </summary>
@@ -75,7 +75,12 @@ namespace Ixralia.BLL
                 var columns = connection.Query<string>("SELECT name FROM pragma_table_info(@Name)", new { Name }).ToList();
                 var where = new List<string> { "1 = 1" };
                 var args = new DynamicParameters();
-                foreach (var key in new[] { "StudyId", "HospitalId", "ParentId", "Id" })
+                if (!query.AllStudies)
+                {
+                    where.Add("IFNULL(StudyId, '') = IFNULL(@StudyId, '')");
+                    args.Add("StudyId", query.StudyId);
+                }
+                foreach (var key in new[] { "HospitalId", "ParentId", "Id" })
                 {
                     string value = (string)typeof(FormRowQuery).GetProperty(key).GetValue(query);
                     if (!string.IsNullOrEmpty(value))
@@ -160,6 +165,8 @@ namespace Ixralia.BLL
     public class FormRowQuery
     {
         public string StudyId { get; set; }
+        /// <summary>The rows of every study, whatever StudyId is</summary>
+        public bool AllStudies { get; set; }
         public string HospitalId { get; set; }
         public string ParentId { get; set; }
         public string Id { get; set; }
