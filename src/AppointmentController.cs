@@ -315,8 +315,9 @@ namespace Ixralia.Api.Controllers
         {
             EntityResponse<AppointmentUserInfoVO> response = new EntityResponse<AppointmentUserInfoVO>();
             var entity = mSession.AppointmentItemBLL.GetUserInfo(id);
-            // The user name is looked up by entity.Id; a null entity from GetUserInfo throws here.
-            entity.UserName = ExtensionData.GetUserList(new[] { entity.Id },false)
+            // entity.Id is the appointee's user id; an id that matches no appointment gives no entity.
+            if (entity != null)
+                entity.UserName = ExtensionData.GetUserList(new[] { entity.Id },false)
                 .FirstOrDefault()?.Name;
             response.Entity = entity;
             return CallbackData(response);

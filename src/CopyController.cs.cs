@@ -40,12 +40,13 @@ namespace Ixralia.Api.Controllers
                     var ModuleVO = json.ModuleVO;
                     // Copies every public property by name, so each property of the source must
                     // also exist on ModuleRequest, otherwise GetProperty returns null and SetValue
-                    // throws.
+                    // throws. The source id is then cleared so the copy gets its own id.
                     foreach (System.Reflection.PropertyInfo p in ModuleVO.GetType().GetProperties())
                     {
                         var _value = ModuleVO.GetType().GetProperty(p.Name).GetValue(ModuleVO);
                         request.GetType().GetProperty(p.Name).SetValue(request, _value);
                     }
+                    request.Id = null;
                     var result = MappingBaseBO<Ixralia.Model.BO.ModuleBO>(request);
                     mSession.ModuleBLL.Save(result);
                     Pid2 = result.Id;
@@ -119,7 +120,7 @@ namespace Ixralia.Api.Controllers
                     requestFI.NavId = Pid;
                     var resultFI = MappingBaseBO<Ixralia.Model.BO.FormItemBO>(requestFI);
                     mSession.FormItemBLL.Save(resultFI);
-                    Pid2 = formItemVO.Id;
+                    Pid2 = resultFI.Id;
                     break;
                 default:
                     Console.WriteLine("Default case default");
@@ -148,10 +149,15 @@ namespace Ixralia.Api.Controllers
             // Only the first line is read, so the whole tree must be serialized on a single line.
             System.IO.StreamReader file =
           System.IO.File.OpenText(@"C:\1\config.json");
-  
-          Ixralia.Model.TO.Response.Config.ModuleCopy c2 = JsonConvert.DeserializeObject<Ixralia.Model.TO.Response.Config.ModuleCopy>(file.ReadLine());
-
-            file.Close();
+            Ixralia.Model.TO.Response.Config.ModuleCopy c2;
+            try
+            {
+                c2 = JsonConvert.DeserializeObject<Ixralia.Model.TO.Response.Config.ModuleCopy>(file.ReadLine());
+            }
+            finally
+            {
+                file.Close();
+            }
             // The stream is closed before the copy starts, so the file is not held open during the
             // saves.
             insterModule(c2);

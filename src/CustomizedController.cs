@@ -315,8 +315,8 @@ namespace Ixralia.Api.Controllers
                 throw new Exception("未接收到flag参数");
             }
             bo.SignForKey = key;
-            // TemplateFlag takes flag directly. _flag above serves only as the presence check.
-            bo.TemplateFlag = flag;
+            // TemplateFlag takes the flag chosen above: navflag, else flag.
+            bo.TemplateFlag = _flag;
             bo.IsWatermark = iswatermark;
             bo.StudyId = studyId;
             // An empty or missing fileName falls back to "默认".

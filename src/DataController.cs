@@ -45,6 +45,11 @@ namespace Ixralia.Api.Controllers
             };
             if (!string.IsNullOrEmpty(request.HospitalId))
             {
+                //只能查看当前用户所属项目的中心
+                if (!mContext.User.StudyList.SelectMany(p => p.HospitalList).Any(p => p.Id == request.HospitalId))
+                {
+                    return Error<ListResponse<FormGridRowVO>>(SubCode.Failure);
+                }
                 bo.Online.HospitalId = request.HospitalId;
             }
             ListResponse<FormGridRowVO> response = new ListResponse<FormGridRowVO>

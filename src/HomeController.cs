@@ -46,9 +46,7 @@ namespace Ixralia.Api.Controllers
                 // in Log are skipped. Each entry is name, formatted size, and the path relative to
                 // Log.
                 var allFile = dir.GetDirectories().SelectMany(d => d.GetFiles().Select(f => {
-                    // Convert.ToInt32 throws OverflowException for files of 2 GB or more, which
-                    // fails the whole page.
-                    var size = FileHelper.FormatBytesStr(Convert.ToInt32(f.Length));
+                    var size = FileHelper.FormatBytesStr(Convert.ToInt64(f.Length));
                     return new string[] { f.Name, size, d.Name + "/" + f.Name };
                 })).ToList();
                 ViewBag.Title = "CTMS Log";
@@ -69,7 +67,7 @@ namespace Ixralia.Api.Controllers
             // each file appears once.
             foreach (FileInfo fi in theFolder.GetFiles())
             {
-                var size = FileHelper.FormatBytesStr(Convert.ToInt32(fi.Length));
+                var size = FileHelper.FormatBytesStr(Convert.ToInt64(fi.Length));
                 fileList.Add(fi.Name, size);
             }
 

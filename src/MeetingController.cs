@@ -191,12 +191,12 @@ namespace Ixralia.Api.Controllers
 
             _param.Id = id;
             var _response = new EntityResponse<MeetingVO>();
-            // IsCreator is set on the returned entity, so the lookup has to return a value for
-            // this line to run.
+            // A missing or deleted meeting gives an empty entity.
             _response.Entity = mSession.MeetingBLL.Get(_param);
 
             //计算是否为会议创建人
-            _response.Entity.IsCreator = _response.Entity.CreateUserId == mContext.Online.UserId;
+            if (_response.Entity != null)
+                _response.Entity.IsCreator = _response.Entity.CreateUserId == mContext.Online.UserId;
 
             return CallbackData(_response);
         }

@@ -182,7 +182,7 @@ namespace Ixralia.Api.Controllers
 
 
         [HttpGet]
-        [IxraliaActionFilter(IsNeedLogin = false, IsNeedAppKey = false)]
+        [IxraliaActionFilter]
         public string test()
         {
             var newUsr = "";

@@ -288,6 +288,8 @@ namespace Ixralia.Api.Controllers
         {
             GetContactDetailResponse response = new GetContactDetailResponse();
             var user = ExtensionData.GetUserList(new[] { Utils.ConvertToGuid(body.Id).ToString("d") }, false).FirstOrDefault();
+            if (user == null)
+                return Error<GetContactDetailResponse>(SubCode.Failure);
             var body_file = CloudApi.GetFile(user.Image).Body;
             this.AutoMapping(user, response);
             response.Image = body_file.PreviewUrl;

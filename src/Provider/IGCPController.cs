@@ -155,7 +155,7 @@ namespace Ixralia.Api.Controllers.Provider
         /// <summary>
         /// 恢复CTMS数据库演示（外部方法请不要暴露该方法）
         /// </summary>
-        /// <param name="cur_time"></param>
+        /// <param name="cur_time">签名时间，Unix 秒</param>
         /// <param name="sign"></param>
         /// <returns></returns>
         [HttpGet]
@@ -167,7 +167,9 @@ namespace Ixralia.Api.Controllers.Provider
 
             var str = $"{cur_time}<RESTORE_SIGN_SECRET>";
 
-            if (str.Md5By32() == sign)
+            //签名时间须在 5 分钟内，旧的时间与签名不能重放
+            long.TryParse(cur_time, out long time);
+            if (Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - time) <= 300 && str.Md5By32() == sign)
             {
                 Log.Callback("执行数据库还原", System.DateTime.Now.ToString());
                 var resultCode = SQLServerDAL.RestoreDB();
@@ -295,7 +297,7 @@ namespace Ixralia.Api.Controllers.Provider
         /// 同步IGCP现有正在运营中的任务到GBase
         /// </summary>
         [HttpGet]
-        [IxraliaActionFilter(IsNeedLogin = false, IsNeedAppKey = false)]
+        [IxraliaActionFilter]
         public ApiResult<CommonResponse> SyncIGCPTaskData(string key)
         {
             var m_progress = mSession.ProgressBLL.GetTempList();
@@ -322,7 +324,7 @@ namespace Ixralia.Api.Controllers.Provider
         /// 同步IGCP字典数据到GBase
         /// </summary>
         [HttpGet]
-        [IxraliaActionFilter(IsNeedLogin = false, IsNeedAppKey = false)]
+        [IxraliaActionFilter]
         public ApiResult<CommonResponse> SyncIGCPDictionaryData(string key)
         {
             var list = mSession.ItemDictionaryBLL.GetAllList();
@@ -352,7 +354,7 @@ namespace Ixralia.Api.Controllers.Provider
         /// 同步IGCP字典数据到GBase
         /// </summary>
         [HttpGet]
-        [IxraliaActionFilter(IsNeedLogin = false, IsNeedAppKey = false)]
+        [IxraliaActionFilter]
         public ApiResult<CommonResponse> SyncIGCPItemDictionaryData(string key)
         {
             var list = mSession.ItemDictionaryBLL.GetAllList();
@@ -384,7 +386,7 @@ namespace Ixralia.Api.Controllers.Provider
         /// </summary>
         /// <returns></returns>
         [HttpGet]
-        [IxraliaActionFilter(IsNeedLogin = false, IsNeedAppKey = false)]
+        [IxraliaActionFilter]
         public ApiResult<CommonResponse> SyncIGCPCompanyData(string key)
         {
             var data = Ixralia.BLL.Factory.SessionFactory.SessionService.DataQuery.GetData("Company", null).AsEnumerable().Select(p => new IGCPSyncCompanyInfoBO
@@ -406,6 +408,7 @@ namespace Ixralia.Api.Controllers.Provider
             var saveBo = new IGCPSyncSaveDataBO();
             foreach (var node in data)
             {
+                bo = new IGCPSyncSaveDataInfoBO();
                 if (!(node.Id == "ff42e36f-0939-489b-868e-7e9f8c7cdb8e" || node.Id == "00bbe6d6-0be4-476c-a266-68352ba093fe"))
                 {
 
@@ -457,6 +460,10 @@ namespace Ixralia.Api.Controllers.Provider
                         bo.stype = "smo";
                     }
 
+                    if (bo.sdata == null)
+                    {
+                        continue;
+                    }
                     saveBo.mjson = bo;
                     var rr = IGCPApi.SynchronizationIGCP(
             new TranferIGCPBO
@@ -475,7 +482,7 @@ namespace Ixralia.Api.Controllers.Provider
         /// 同步IGCP部门信息到GBase中
         /// </summary>
         [HttpGet]
-        [IxraliaActionFilter(IsNeedLogin = false, IsNeedAppKey = false)]
+        [IxraliaActionFilter]
         public ApiResult<CommonResponse> SyncIGCPDeportData(string key)
         {
             var data = Ixralia.BLL.Factory.SessionFactory.SessionService.DataQuery.GetData("Department", null).AsEnumerable();

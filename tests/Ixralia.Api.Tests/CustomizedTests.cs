@@ -61,6 +61,8 @@ namespace Ixralia.Api.Tests
                 param = JsonConvert.SerializeObject(new { flag = "approval_word", key = "EthicApproval", fileName = "approval", iswatermark = "false" });
                 var word = client.Get($"/api/Customized/ExportByFlag?studyId={StudyA}&param=" + Uri.EscapeDataString(param))["Body"];
                 Assert.Equal("approval.docx", (string)word["Name"]);
+                param = JsonConvert.SerializeObject(new { navflag = "approval_pdf", key = "EthicApproval", fileName = "nav" });
+                Assert.Equal("nav.pdf", (string)client.Get($"/api/Customized/ExportByFlag?studyId={StudyA}&param=" + Uri.EscapeDataString(param))["Body"]["Name"]);
                 Assert.StartsWith("ETH-" + DateTime.Now.Year + "-", (string)client.Post("/api/Customized/GetStudyBizNumber", new { StudyId = StudyA, Prefix = "ETH" })["Body"]["BizNumber"]);
             }
         }

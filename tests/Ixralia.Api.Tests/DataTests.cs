@@ -58,6 +58,7 @@ namespace Ixralia.Api.Tests
             {
                 JToken PiRows() => pi.Post("/api/Data/GetGridRow", new { Flag = k + "g" })["Body"];
                 Assert.Equal(0, (int)PiRows()["TotalCount"]);
+                Assert.Equal("Failure", pi.Post("/api/Data/GetGridRow", new { Flag = k + "g", StudyId = StudyA, HospitalId = "40500000-0000-4000-8000-000000000001" }).SubCode());
                 Assert.Equal("Success", pi.Post("/api/Data/SaveFormData", new { NavId = k + "n", ItemList = new[] { new { Flag = "name", Value = "Pia" } } }).SubCode());
                 string mine = (string)PiRows()["List"].Single()["Id"];
                 Assert.Equal("Success", pi.Post("/api/Data/SaveFormData", new { Id = mine, NavId = k + "n", ItemList = new[] { new { Flag = "age", Value = "50" } } }).SubCode());
@@ -207,6 +208,7 @@ namespace Ixralia.Api.Tests
         public void CopyRunSavesTheTreeWithNewIdsUnderNewParents()
         {
             string k = "c" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Ok("/api/Config/SaveModule", new { Id = k, Name = "Original " + k });
             var tree = new JObject
             {
                 ["type"] = "ModuleVO", ["ModuleVO"] = new JObject { ["Id"] = k, ["Name"] = "Copied " + k },
@@ -216,7 +218,8 @@ namespace Ixralia.Api.Tests
                     ["Children"] = new JArray(new JObject
                     {
                         ["type"] = "FormNavVO", ["FormNavVO"] = new JObject { ["Id"] = "old-n", ["Name"] = "Nav " + k, ["Flag"] = k },
-                        ["Children"] = new JArray(new JObject { ["type"] = "FormItemVO", ["FormItemVO"] = new JObject { ["Id"] = "old-i", ["Name"] = "Weight", ["Flag"] = "weight" }, ["Children"] = new JArray() })
+                        ["Children"] = new JArray(new JObject { ["type"] = "FormItemVO", ["FormItemVO"] = new JObject { ["Id"] = "old-i", ["Name"] = "Weight", ["Flag"] = "weight" },
+                            ["Children"] = new JArray(new JObject { ["type"] = "FormItemVO", ["FormItemVO"] = new JObject { ["Name"] = "Unit" }, ["Children"] = new JArray() }) })
                     })
                 })
             };
@@ -231,10 +234,14 @@ namespace Ixralia.Api.Tests
             {
                 Directory.Delete(dir, true);
             }
-            var version = (string)Ok("/api/Config/GetVersionList", new { ModuleId = k })["Body"]["List"].Single()["Id"];
+            Assert.Equal("Original " + k, (string)Ok("/api/Config/GetModuleList", new { Keyword = k })["Body"]["List"].Single(m => (string)m["Id"] == k)["Name"]);
+            string module = (string)Ok("/api/Config/GetModuleList", new { Keyword = "Copied " + k })["Body"]["List"].Single()["Id"];
+            var version = (string)Ok("/api/Config/GetVersionList", new { ModuleId = module })["Body"]["List"].Single()["Id"];
             var nav = (string)Ok("/api/Config/GetFormNavList", new { VersionId = version })["Body"]["List"].Single()["Id"];
             Assert.NotEqual("old-n", nav);
-            Assert.Equal("Weight", (string)Ok("/api/Config/GetFormItemList", new { NavId = nav })["Body"]["List"].Single()["Name"]);
+            var item = Ok("/api/Config/GetFormItemList", new { NavId = nav })["Body"]["List"].Single();
+            Assert.Equal("Weight", (string)item["Name"]);
+            Assert.Equal("Unit", (string)Ok("/api/Config/GetFormItemList", new { NavId = (string)item["Id"] })["Body"]["List"].Single()["Name"]);
         }
     }
 }

@@ -94,6 +94,7 @@ namespace Ixralia.Api.Tests
                 admin.Post("/api/Meeting/SaveMeetingEthic", new { Id = id, EthicList = new[] { new { EthicId = "item-2", Mode = 2 } } });
                 var meeting = admin.Get("/api/Meeting/GetMeeting?id=" + id)["Body"]["Entity"];
                 Assert.True((bool)meeting["IsCreator"]);
+                Assert.Equal("Success", admin.Get("/api/Meeting/GetMeeting?id=none").SubCode());
                 Assert.Equal(2, meeting["UserList"].Count());
                 Assert.Equal("Success", admin.Post("/api/Meeting/SigninMeetingMultiple", new { Id = id, UserIds = new[] { users[0].UserId, Cra } }).SubCode());
                 admin.Post("/api/Meeting/SaveVoteResult", new { MeetingId = id, EthicId = "item-1", Result = 1 });

@@ -82,7 +82,11 @@ namespace Ixralia.Api.Tests
                 Row(c, companies, "5a1c0000-0000-4000-8000-000000000002", "CompanyCategory=67ba37b8-634b-43e2-89f4-a5d4f7b211e6", "IsExcellent=no", "HasProtocol=yes");
                 Row(c, Form(c, "Departments", "Department", "Name", "Code"), null, "Code=CAR");
                 foreach (string job in new[] { "TaskData", "DictionaryData", "ItemDictionaryData", "CompanyData", "DeportData" })
+                {
+                    using (var anonymous = server.Client())
+                        Assert.Equal("NotLogin", anonymous.Get("/api/IGCP/SyncIGCP" + job + "?key=k").SubCode());
                     Ok(c, "/api/IGCP/SyncIGCP" + job + "?key=k");
+                }
                 var stored = JObject.Parse(File.ReadAllText(Path.Combine(server.StubState, "igcp.json")));
                 Assert.Equal("GBase review", (string)stored["task"]["gb-1"]["taskname"]);
                 Assert.Equal("igcpSex|Male", stored["datamain"]["igcp-dict"]["Flag"] + "|" + stored["datachild"]["igcp-male"]["Name"]);
@@ -96,10 +100,15 @@ namespace Ixralia.Api.Tests
         }
 
         [Fact]
-        public void RestoreRefusesAWrongSignature()
+        public void RestoreRefusesAWrongOrStaleSignature()
         {
+            string yesterday = DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds().ToString();
+            string sign = string.Concat(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(yesterday + "<RESTORE_SIGN_SECRET>")).Select(b => b.ToString("x2")));
             using (var c = server.Client(appKey: false))
-                Assert.Equal("AccessTokenError", c.Get("/api/IGCP/RestoreDatabaseDemo?cur_time=" + DateTime.Now.Ticks + "&sign=0123456789abcdef0123456789abcdef").SubCode());
+            {
+                Assert.Equal("AccessTokenError", c.Get("/api/IGCP/RestoreDatabaseDemo?cur_time=" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "&sign=0123456789abcdef0123456789abcdef").SubCode());
+                Assert.Equal("AccessTokenError", c.Get("/api/IGCP/RestoreDatabaseDemo?cur_time=" + yesterday + "&sign=" + sign).SubCode());
+            }
         }
     }
 }

@@ -72,6 +72,8 @@ namespace Ixralia.Api.Tests
                 Assert.Equal(HttpStatusCode.Forbidden, c.GetAsync(log).Result.StatusCode);
                 Assert.Equal(HttpStatusCode.Forbidden, c.GetAsync("/api/System/DownloadLogFile?password=ixralia-log&relativePath=../Web.config").Result.StatusCode);
 
+                using (var anonymous = server.Client())
+                    Assert.Equal("NotLogin", anonymous.Get("/api/System/test").SubCode());
                 c.GetStringAsync("/api/System/test").Wait();
                 Assert.Equal("示例患者2", (string)JObject.Parse(File.ReadAllText(Path.Combine(server.StubState, "gtrial.json")))["00000001"]["name"]);
             }
