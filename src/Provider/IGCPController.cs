@@ -401,14 +401,13 @@ namespace Ixralia.Api.Controllers.Provider
                 QualificationsFile = p.Get("QualificationsFile"),
                 SponsorCategory = p.GetValue("SponsorCategory")
             });
-            var bo = new IGCPSyncSaveDataInfoBO();
             var dictionaryBo = new IGCPSyncBaseBO();
             dictionaryBo.CreateTime = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             dictionaryBo.CreateUserId = "181312ed-e1a5-4ca9-8c5b-6d6582a1e955";
             var saveBo = new IGCPSyncSaveDataBO();
             foreach (var node in data)
             {
-                bo = new IGCPSyncSaveDataInfoBO();
+                var bo = new IGCPSyncSaveDataInfoBO();
                 if (!(node.Id == "ff42e36f-0939-489b-868e-7e9f8c7cdb8e" || node.Id == "00bbe6d6-0be4-476c-a266-68352ba093fe"))
                 {
 
