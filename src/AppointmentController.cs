@@ -248,20 +248,20 @@ namespace Ixralia.Api.Controllers
             // PointTime 1 fills the morning list (ListM) and any other value fills the afternoon
             // list (ListA). If several entries share a half day, the last one read replaces the
             // earlier ones.
-            foreach (var am in appointmentMainInfo)
+            foreach (var slot in appointmentMainInfo)
             {
-                if (am.PointTime == 1)
+                if (slot.PointTime == 1)
                 {
                     // The same item BO is reused, so AppointmentMainId must be set before each
                     // List call to narrow it to this entry.
-                    appointmentItemBO.AppointmentMainId = am.Id;
+                    appointmentItemBO.AppointmentMainId = slot.Id;
                     var list = mSession.AppointmentItemBLL.List(appointmentItemBO);
                     SetUserName(list);
                     response.ListM = list;
                 }
                 else
                 {
-                    appointmentItemBO.AppointmentMainId = am.Id;
+                    appointmentItemBO.AppointmentMainId = slot.Id;
                     var list = mSession.AppointmentItemBLL.List(appointmentItemBO);
                     SetUserName(list);
                     response.ListA = list;
@@ -276,10 +276,10 @@ namespace Ixralia.Api.Controllers
             // One batched user lookup for all rows instead of one per booking. The false argument
             // is passed as it stands.
             var userList = ExtensionData.GetUserList(list.Select(p => p.UserId).ToArray(),false);
-            foreach (var userItem in list)
+            foreach (var booking in list)
             {
                 // A user not found in the lookup leaves UserName null rather than throwing.
-                userItem.UserName = userList.FirstOrDefault(p => p.Id == userItem.UserId)?.Name;
+                booking.UserName = userList.FirstOrDefault(p => p.Id == booking.UserId)?.Name;
             }
         }
 
@@ -328,10 +328,10 @@ namespace Ixralia.Api.Controllers
         public ApiResult<EntityResponse<AppointmentOkVO>> CheckAppointment(string nodeId)
         {
             EntityResponse<AppointmentOkVO> response = new EntityResponse<AppointmentOkVO>();
-            var appointRe = mSession.AppointmentItemBLL.UserAppointmentInfo(mContext.Online.UserId, nodeId);
+            var appointmentDay = mSession.AppointmentItemBLL.UserAppointmentInfo(mContext.Online.UserId, nodeId);
             // An empty or null Id on the returned record means the user has no booking for this
             // node.
-            response.Entity = new AppointmentOkVO() { IsAppointment = !string.IsNullOrEmpty(appointRe.Id) };
+            response.Entity = new AppointmentOkVO() { IsAppointment = !string.IsNullOrEmpty(appointmentDay.Id) };
             return CallbackData(response);
         }
 
@@ -341,11 +341,7 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<AppointmentSignForResponse> GetNodeUserInfo(string nodeId)
         {
-            // The mapped BO and the data response are built but never used; only the node lookup
-            // fills the response.
-            var appointmentMainBO = MappingBaseBO<BaseBO>();
             AppointmentSignForResponse response = new AppointmentSignForResponse();
-            EntityResponse<Ixralia.Model.VO.Customized.StudySignForVO> data = new EntityResponse<Ixralia.Model.VO.Customized.StudySignForVO>();
             response.Entity = mSession.AppointmentItemBLL.GetUserInfoByNodeId(nodeId);
             return CallbackData(response);
         }

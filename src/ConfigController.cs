@@ -78,7 +78,7 @@ namespace Ixralia.Api.Controllers
             // Keyword decide which nodes can appear. A parent that falls on another page leaves
             // its children unplaced.
             var boList = mSession.ModuleBLL.GetList(bo);
-            var dic = new Dictionary<string, ModuleNode>();
+            var nodesById = new Dictionary<string, ModuleNode>();
             foreach (var m in boList)
             {
                 var vo = new ModuleNode();
@@ -92,27 +92,27 @@ namespace Ixralia.Api.Controllers
 
                 // Dictionary.Add throws ArgumentException if two rows share an Id, and a null Id
                 // throws ArgumentNullException. Ids in the list must be unique and non-null.
-                dic.Add(m.Id, vo);
+                nodesById.Add(m.Id, vo);
             }
 
             // This loop runs only after every node has been created in the first loop, so the
             // order of boList does not matter. A child listed before its parent still finds the
-            // parent in dic. For example, rows C(parent A), A(no parent), B(parent A) give one
+            // parent in nodesById. For example, rows C(parent A), A(no parent), B(parent A) give one
             // root A with children C and B.
-            foreach (var node in dic)
+            foreach (var node in nodesById)
             {
                 var model = node.Value;
                 var parentId = model.ParentId;
-                // A node whose ParentId is set but is not a key in dic is never added anywhere.
+                // A node whose ParentId is set but is not a key in nodesById is never added anywhere.
                 // Its whole subtree drops out of the response, which happens when paging or a
                 // keyword filter leaves out the parent row.
                 if (!string.IsNullOrEmpty(parentId))
                 {
-                    if (dic.ContainsKey(parentId))
+                    if (nodesById.ContainsKey(parentId))
                     {
-                        // Children are appended in the order dic yields them, not by SortIndex.
+                        // Children are appended in the order nodesById yields them, not by SortIndex.
                         // Any ordering by SortIndex is left to the caller.
-                        dic[parentId].Children.Add(model);
+                        nodesById[parentId].Children.Add(model);
                     }
                 }
                 else
@@ -134,8 +134,8 @@ namespace Ixralia.Api.Controllers
             // MappingBaseBO copies the request fields and adds the caller's base context before
             // saving.
             var bo = MappingBaseBO<ModuleBO>(request);
-            var entity = mSession.ModuleBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.ModuleBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -144,8 +144,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteModule(string id)
         {
-            var entity = mSession.ModuleBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.ModuleBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -193,8 +193,8 @@ namespace Ixralia.Api.Controllers
         {
             var bo = MappingBaseBO<ModuleVersionBO>(request);
 
-            var entity = mSession.VersionBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.VersionBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -203,8 +203,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteVersion(string id)
         {
-            var entity = mSession.VersionBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.VersionBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -257,7 +257,7 @@ namespace Ixralia.Api.Controllers
             // Unlike GetModuleTree, this list is not paged. It is scoped by VersionId and
             // ModuleFlag, so the whole navigation tree for that version and flag is assembled.
             var boList = mSession.FormNavBLL.GetTree(bo);
-            var dic = new Dictionary<string, NavNode>();
+            var nodesById = new Dictionary<string, NavNode>();
             foreach (var m in boList)
             {
                 var vo = new NavNode();
@@ -274,22 +274,22 @@ namespace Ixralia.Api.Controllers
 
                 // Add throws if GetTree returns the same Id twice or a null Id. Ids must be
                 // unique.
-                dic.Add(m.Id, vo);
+                nodesById.Add(m.Id, vo);
             }
 
             // This runs only after every NavNode has been created, so children attach correctly
             // whatever order GetTree returns. A node whose ParentId is missing from the list is
             // neither a root nor a child and is left out.
-            foreach (var node in dic)
+            foreach (var node in nodesById)
             {
                 var model = node.Value;
                 var parentId = model.ParentId;
                 // An empty ParentId makes the node a root, the same as a null one.
                 if (!string.IsNullOrEmpty(parentId))
                 {
-                    if (dic.ContainsKey(parentId))
+                    if (nodesById.ContainsKey(parentId))
                     {
-                        dic[parentId].Children.Add(model);
+                        nodesById[parentId].Children.Add(model);
                     }
                 }
                 else
@@ -311,8 +311,8 @@ namespace Ixralia.Api.Controllers
             // for any save that relies on it.
             ValidateFlag(request.Flag);
             var bo = MappingBaseBO<FormNavBO>(request);
-            var entity = mSession.FormNavBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormNavBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -323,8 +323,8 @@ namespace Ixralia.Api.Controllers
         {
             // The copy is made for the current online user context, not for anything supplied in
             // the request body.
-            var entity = mSession.FormNavBLL.CopyFormNav(request.NavId, mContext.Online);
-            return CallbackData(entity);
+            var result = mSession.FormNavBLL.CopyFormNav(request.NavId, mContext.Online);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -335,8 +335,8 @@ namespace Ixralia.Api.Controllers
         {
             // Only the filter id comes from the body. The online context of the caller goes with
             // the copy.
-            var entity = mSession.FormFilterBLL.FilterCopyById(request.FilterId, mContext.Online);
-            return CallbackData(entity);
+            var result = mSession.FormFilterBLL.FilterCopyById(request.FilterId, mContext.Online);
+            return CallbackData(result);
         }
         /// <summary>
         /// 复制报表
@@ -346,8 +346,8 @@ namespace Ixralia.Api.Controllers
         {
             // Only the grid id comes from the body. The online context of the caller goes with the
             // copy.
-            var entity = mSession.FormGridBLL.GridCopyById(request.GridId,mContext.Online);
-            return CallbackData(entity);
+            var result = mSession.FormGridBLL.GridCopyById(request.GridId,mContext.Online);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -356,8 +356,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormNav(string id)
         {
-            var entity = mSession.FormNavBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormNavBLL.Delete(id);
+            return CallbackData(result);
         }
 
         #endregion
@@ -433,7 +433,7 @@ namespace Ixralia.Api.Controllers
             // form.
             var boSystem = MappingBaseBO<FormItemSystemBO>(null);
 
-            var ItemList = new List<FormOrSystemFieldVO>();
+            var fields = new List<FormOrSystemFieldVO>();
             var list = mSession.FormItemBLL.GetList(bo);
             var systemList = mSession.FormItemSystemBLL.GetEntryList(boSystem);
           
@@ -442,19 +442,19 @@ namespace Ixralia.Api.Controllers
             // different sources.
             foreach (var p in list)
             {
-                ItemList.Add(new FormOrSystemFieldVO { Id = p.Id, Name = p.Name, IsSystem = false });
+                fields.Add(new FormOrSystemFieldVO { Id = p.Id, Name = p.Name, IsSystem = false });
             }
             foreach (var t in systemList)
             {
                 // System entries are Value/Text pairs, so Value becomes the Id and Text the Name.
                 // Nothing here stops a system Value from equalling a form item Id.
-                ItemList.Add(new FormOrSystemFieldVO { Id = t.Value, Name = t.Text, IsSystem = true});
+                fields.Add(new FormOrSystemFieldVO { Id = t.Value, Name = t.Text, IsSystem = true});
             }
             var response = new ListResponse<FormOrSystemFieldVO>();
-            response.List = ItemList;
+            response.List = fields;
             // The total is the length of the merged list. For example, 12 form fields plus 5
             // system fields give 17, not a database row count.
-            response.TotalCount = ItemList.Count;
+            response.TotalCount = fields.Count;
             return CallbackData(response);
         }
 
@@ -465,8 +465,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormItem([FromBody]FormItemRequest request)
         {
             var bo = MappingBaseBO<FormItemBO>(request);
-            var entity = mSession.FormItemBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormItemBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -475,8 +475,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormItem(string id)
         {
-            var entity = mSession.FormItemBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormItemBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -488,8 +488,8 @@ namespace Ixralia.Api.Controllers
             // The sort-order body is mapped field for field. It does not pass through
             // MappingBaseBO, so no base context is added.
             var bo = AutoMapping<UpdateSortIndexBO>(body);
-            var entity = mSession.FormItemBLL.UpdateSortIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.FormItemBLL.UpdateSortIndex(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -535,9 +535,9 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormType([FromBody]FormItemTypeRequest request)
         {
             var bo = MappingBaseBO<FormItemTypeBO>(request);
-            var entity = mSession.FormItemTypeBLL.Save(bo);
+            var result = mSession.FormItemTypeBLL.Save(bo);
 
-            return CallbackData(entity);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -546,8 +546,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormType(string id)
         {
-            var entity = mSession.FormItemTypeBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormItemTypeBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -600,8 +600,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormSearch([FromBody]FormSearchRequest request)
         {
             var bo = MappingBaseBO<FormSearchBO>(request);
-            var entity = mSession.FormSearchBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormSearchBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -610,8 +610,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormSearch(string id)
         {
-            var entity = mSession.FormSearchBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormSearchBLL.Delete(id);
+            return CallbackData(result);
         }
 
         #endregion
@@ -659,8 +659,8 @@ namespace Ixralia.Api.Controllers
                 // type in the request namespaces.
                 return AutoMapping<Ixralia.Model.BO.FormSearchItemCondition>(p);
             }).ToList();
-            var entity = mSession.FormSearchItemBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormSearchItemBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -669,8 +669,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormSearchItem(string id)
         {
-            var entity = mSession.FormSearchItemBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormSearchItemBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -680,8 +680,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> UpdateFormSearchItemSortIndex([FromBody]UpdateSortIndexRequset body)
         {
             var bo = AutoMapping<UpdateSortIndexBO>(body);
-            var entity = mSession.FormSearchItemBLL.UpdateSortIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.FormSearchItemBLL.UpdateSortIndex(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -735,8 +735,8 @@ namespace Ixralia.Api.Controllers
         {
             // A filter scheme is saved from the same request type that search schemes use.
             var bo = MappingBaseBO<FormFilterBO>(request);
-            var entity = mSession.FormFilterBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormFilterBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -745,8 +745,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormFilter(string id)
         {
-            var entity = mSession.FormFilterBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormFilterBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -785,8 +785,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormFilterCondition([FromBody]FormFilterConditionRequest request)
         {
             var bo = MappingBaseBO<FormFilterConditionBO>(request);
-            var entity = mSession.FormFilterConditionBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormFilterConditionBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -795,8 +795,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormFilterCondition(string id)
         {
-            var entity = mSession.FormFilterConditionBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormFilterConditionBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -848,8 +848,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormSort([FromBody]FormSortRequest request)
         {
             var bo = MappingBaseBO<FormSortBO>(request);
-            var entity = mSession.FormSortBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormSortBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -858,8 +858,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormSort(string id)
         {
-            var entity = mSession.FormSortBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormSortBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -897,8 +897,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormSortItem([FromBody]FormSortItemRequest request)
         {
             var bo = MappingBaseBO<FormSortItemBO>(request);
-            var entity = mSession.FormSortItemBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormSortItemBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -907,8 +907,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormSortItem(string id)
         {
-            var entity = mSession.FormSortItemBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormSortItemBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -918,8 +918,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> UpdateFormSortItemSortIndex([FromBody]UpdateSortIndexRequset body)
         {
             var bo = AutoMapping<UpdateSortIndexBO>(body);
-            var entity = mSession.FormSortItemBLL.UpdateSortIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.FormSortItemBLL.UpdateSortIndex(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -973,8 +973,8 @@ namespace Ixralia.Api.Controllers
             // The flag is validated before mapping, as for the other scheme saves.
             ValidateFlag(request.Flag);
             var bo = MappingBaseBO<FormLayoutBO>(request);
-            var entity = mSession.FormLayoutBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormLayoutBLL.Save(bo);
+            return CallbackData(result);
         }
 
 
@@ -984,8 +984,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormLayout(string id)
         {
-            var entity = mSession.FormLayoutBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormLayoutBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1023,8 +1023,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormLayoutItem([FromBody]FormLayoutItemRequest request)
         {
             var bo = MappingBaseBO<FormLayoutItemBO>(request);
-            var entity = mSession.FormLayoutItemBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormLayoutItemBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1036,8 +1036,8 @@ namespace Ixralia.Api.Controllers
             // A batch add goes through the layout BLL, not the layout-item BLL, because it works
             // on the parent layout.
             var bo = MappingBaseBO<FormLayoutItemAddBO>(request);
-            var entity = mSession.FormLayoutBLL.AddItemList(bo);
-            return CallbackData(entity);
+            var result = mSession.FormLayoutBLL.AddItemList(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1048,8 +1048,8 @@ namespace Ixralia.Api.Controllers
         {
             // The id list is turned into an array for a single batch delete. An empty list passes
             // an empty array, and a null IdList throws ArgumentNullException from ToArray.
-            var entity = mSession.FormLayoutItemBLL.Delete(request.IdList.ToArray());
-            return CallbackData(entity);
+            var result = mSession.FormLayoutItemBLL.Delete(request.IdList.ToArray());
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1060,8 +1060,8 @@ namespace Ixralia.Api.Controllers
         {
             var bo = AutoMapping<UpdateSortIndexBO>(body);
             // Layout items keep their own layout index, updated separately from sort order.
-            var entity = mSession.FormLayoutItemBLL.UpdateLayoutIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.FormLayoutItemBLL.UpdateLayoutIndex(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1116,8 +1116,8 @@ namespace Ixralia.Api.Controllers
             // The flag is validated before the page scheme is mapped and saved.
             ValidateFlag(request.Flag);
             var bo = MappingBaseBO<FormPageBO>(request);
-            var entity = mSession.FormPageBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormPageBLL.Save(bo);
+            return CallbackData(result);
         }
 
 
@@ -1127,8 +1127,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormPage(string id)
         {
-            var entity = mSession.FormPageBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormPageBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1166,8 +1166,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormPageItem([FromBody]FormPageItemRequest request)
         {
             var bo = MappingBaseBO<FormPageItemBO>(request);
-            var entity = mSession.FormPageItemBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormPageItemBLL.Save(bo);
+            return CallbackData(result);
         }
 
 
@@ -1177,8 +1177,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormPageItem(string id)
         {
-            var entity = mSession.FormPageItemBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormPageItemBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1189,8 +1189,8 @@ namespace Ixralia.Api.Controllers
         {
             var bo = AutoMapping<UpdateSortIndexBO>(body);
             // Page items are reordered by page index, not sort index.
-            var entity = mSession.FormPageItemBLL.UpdatePageIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.FormPageItemBLL.UpdatePageIndex(bo);
+            return CallbackData(result);
         }
 
         #endregion
@@ -1249,8 +1249,8 @@ namespace Ixralia.Api.Controllers
             // The flag is validated before the view scheme is mapped and saved.
             ValidateFlag(request.Flag);
             var bo = MappingBaseBO<FormViewBO>(request);
-            var entity = mSession.FormViewBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormViewBLL.Save(bo);
+            return CallbackData(result);
         }
 
 
@@ -1260,8 +1260,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormView(string id)
         {
-            var entity = mSession.FormViewBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormViewBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1303,8 +1303,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormViewItem([FromBody]FormViewItemRequest request)
         {
             var bo = MappingBaseBO<FormViewItemBO>(request);
-            var entity = mSession.FormViewBLL.SaveItem(bo);
-            return CallbackData(entity);
+            var result = mSession.FormViewBLL.SaveItem(bo);
+            return CallbackData(result);
         }
 
 
@@ -1314,8 +1314,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormViewItem(string id)
         {
-            var entity = mSession.FormViewBLL.DeleteItem(id);
-            return CallbackData(entity);
+            var result = mSession.FormViewBLL.DeleteItem(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1325,8 +1325,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> UpdateFormViewItemIndex([FromBody]UpdateSortIndexRequset body)
         {
             var bo = AutoMapping<UpdateSortIndexBO>(body);
-            var entity = mSession.FormViewBLL.UpdateViewIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.FormViewBLL.UpdateViewIndex(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1370,8 +1370,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormDataSet([FromBody]FormDataSetRequest request)
         {
             var bo = MappingBaseBO<FormDataSetBO>(request);
-            var entity = mSession.FormDataSetBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormDataSetBLL.Save(bo);
+            return CallbackData(result);
         }
         /// <summary>
         /// 删除FormDataSet
@@ -1379,8 +1379,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormDataSet(string id)
         {
-            var entity = mSession.FormDataSetBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormDataSetBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1407,8 +1407,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormDataSetFilter([FromBody]FormDataSetFilterRequest request)
         {
             var bo = MappingBaseBO<FormDataSetFilterBO>(request);
-            var entity = mSession.FormDataSetFilterBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormDataSetFilterBLL.Save(bo);
+            return CallbackData(result);
         }
 
         #endregion
@@ -1492,8 +1492,8 @@ namespace Ixralia.Api.Controllers
             // The flag is validated before the grid is mapped and saved.
             ValidateFlag(request.Flag);
             var bo = MappingBaseBO<FormGridBO>(request);
-            var entity = mSession.FormGridBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormGridBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1502,8 +1502,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormGrid(string id)
         {
-            var entity = mSession.FormGridBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormGridBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1548,8 +1548,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormGridItem([FromBody]FormGridItemRequest request)
         {
             var bo = MappingBaseBO<FormGridItemBO>(request);
-            var entity = mSession.FormGridItemBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormGridItemBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1561,8 +1561,8 @@ namespace Ixralia.Api.Controllers
             // A batch add of grid items goes through the grid BLL, because it works on the parent
             // grid.
             var bo = MappingBaseBO<FormGridItemAddBO>(request);
-            var entity = mSession.FormGridBLL.AddItemList(bo);
-            return CallbackData(entity);
+            var result = mSession.FormGridBLL.AddItemList(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1572,8 +1572,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> DeleteFormGridItem([FromBody]StringListRequest request)
         {
             // Batch delete by id array. An empty list sends an empty array.
-            var entity = mSession.FormGridItemBLL.Delete(request.IdList.ToArray());
-            return CallbackData(entity);
+            var result = mSession.FormGridItemBLL.Delete(request.IdList.ToArray());
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1583,8 +1583,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> UpdateFormGridItemSortIndex([FromBody]UpdateSortIndexRequset body)
         {
             var bo = AutoMapping<UpdateSortIndexBO>(body);
-            var entity = mSession.FormGridItemBLL.UpdateSortIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.FormGridItemBLL.UpdateSortIndex(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1624,8 +1624,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveFormGridItemButton([FromBody]FormGridItemButtonRequest request)
         {
             var bo = MappingBaseBO<FormGridItemButtonBO>(request);
-            var entity = mSession.FormGridItemButtonBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormGridItemButtonBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1634,8 +1634,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteFormGridItemButton(string id)
         {
-            var entity = mSession.FormGridItemButtonBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.FormGridItemButtonBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1645,8 +1645,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> UpdateFormGridItemButtonSortIndex([FromBody]UpdateSortIndexRequset body)
         {
             var bo = AutoMapping<UpdateSortIndexBO>(body);
-            var entity = mSession.FormGridItemButtonBLL.UpdateSortIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.FormGridItemButtonBLL.UpdateSortIndex(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1687,8 +1687,8 @@ namespace Ixralia.Api.Controllers
         {
             // Saving uses a dedicated save BO, separate from the list BO.
             var bo = MappingBaseBO<FormGridItemButtonMapSaveBO>(request);
-            var entity = mSession.FormGridItemButtonMapBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.FormGridItemButtonMapBLL.Save(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1732,8 +1732,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveButton([FromBody]ButtonRequest request)
         {
             var bo = MappingBaseBO<ButtonBO>(request);
-            var entity = mSession.ButtonBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.ButtonBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1742,8 +1742,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteButton(string id)
         {
-            var entity = mSession.ButtonBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.ButtonBLL.Delete(id);
+            return CallbackData(result);
         }
 
         #endregion
@@ -1788,9 +1788,9 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveItemDictionary([FromBody]ItemDictionaryRequest request)
         {
             var bo = MappingBaseBO<ItemDictionaryBO>(request);
-            var entity = mSession.ItemDictionaryBLL.Save(bo);
+            var result = mSession.ItemDictionaryBLL.Save(bo);
 
-            return CallbackData(entity);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1799,8 +1799,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteItemDictionary(string id)
         {
-            var entity = mSession.ItemDictionaryBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.ItemDictionaryBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1845,8 +1845,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveItemDictionaryEntry([FromBody]ItemDictionaryEntryRequest request)
         {
             var bo = MappingBaseBO<ItemDictionaryEntryBO>(request);
-            var entity = mSession.ItemDictionaryEntryBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.ItemDictionaryEntryBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1855,8 +1855,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteItemDictionaryEntry(string id)
         {
-            var entity = mSession.ItemDictionaryEntryBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.ItemDictionaryEntryBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1867,8 +1867,8 @@ namespace Ixralia.Api.Controllers
         {
             var bo = AutoMapping<UpdateSortIndexBO>(body);
             // Dictionary entries are reordered through the shared sort-index body.
-            var entity = mSession.ItemDictionaryEntryBLL.UpdateSortIndex(bo);
-            return CallbackData(entity);
+            var result = mSession.ItemDictionaryEntryBLL.UpdateSortIndex(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -1913,8 +1913,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveAutocode([FromBody]AutocodeRequest request)
         {
             var bo = MappingBaseBO<AutocodeBO>(request);
-            var entity = mSession.AutocodeBLL.Save(bo);
-            return CallbackData(entity);
+            var result = mSession.AutocodeBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -1923,8 +1923,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteAutocode(string id)
         {
-            var entity = mSession.AutocodeBLL.Delete(id);
-            return CallbackData(entity);
+            var result = mSession.AutocodeBLL.Delete(id);
+            return CallbackData(result);
         }
         #endregion
 

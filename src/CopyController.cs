@@ -18,9 +18,7 @@ namespace Ixralia.Api.Controllers
         {
             System.Reflection.Assembly assembly = System.Reflection.Assembly.Load("Ixralia.Model");
 
-            object obj = assembly.CreateInstance("Ixralia.Model.TO.Request.ModuleRequest",false);
-
-            return obj;
+            return assembly.CreateInstance("Ixralia.Model.TO.Request.ModuleRequest",false);
         }
         /// <summary>
         /// Recursive copy of one node and its subtree. Pid is the storage id of the already saved
@@ -31,30 +29,29 @@ namespace Ixralia.Api.Controllers
         {
             // Becomes the parent id for this node's children. For an unrecognised type nothing is
             // saved and it stays null, so the children are saved with a null parent link.
-            string Pid2 = null;
-            string type = json.type;
-           switch (type)
+            string savedId = null;
+           switch (json.type)
             {
                 case "ModuleVO":
                     Ixralia.Model.TO.Request.ModuleRequest request = new Ixralia.Model.TO.Request.ModuleRequest();
-                    var ModuleVO = json.ModuleVO;
+                    var moduleVO = json.ModuleVO;
                     // Copies every public property by name, so each property of the source must
                     // also exist on ModuleRequest, otherwise GetProperty returns null and SetValue
                     // throws. The source id is then cleared so the copy gets its own id.
-                    foreach (System.Reflection.PropertyInfo p in ModuleVO.GetType().GetProperties())
+                    foreach (System.Reflection.PropertyInfo p in moduleVO.GetType().GetProperties())
                     {
-                        var _value = ModuleVO.GetType().GetProperty(p.Name).GetValue(ModuleVO);
-                        request.GetType().GetProperty(p.Name).SetValue(request, _value);
+                        var value = moduleVO.GetType().GetProperty(p.Name).GetValue(moduleVO);
+                        request.GetType().GetProperty(p.Name).SetValue(request, value);
                     }
                     request.Id = null;
-                    var result = MappingBaseBO<Ixralia.Model.BO.ModuleBO>(request);
-                    mSession.ModuleBLL.Save(result);
-                    Pid2 = result.Id;
+                    var moduleBO = MappingBaseBO<Ixralia.Model.BO.ModuleBO>(request);
+                    mSession.ModuleBLL.Save(moduleBO);
+                    savedId = moduleBO.Id;
                     break;
                 case "ModuleVersionBO":
-                    Ixralia.Model.TO.Request.ModuleVersionRequest requestMV = new Ixralia.Model.TO.Request.ModuleVersionRequest();
-                    var ModuleVerionBO = json.ModuleVersionBO;
-                    foreach (System.Reflection.PropertyInfo p in ModuleVerionBO.GetType().GetProperties())
+                    Ixralia.Model.TO.Request.ModuleVersionRequest versionRequest = new Ixralia.Model.TO.Request.ModuleVersionRequest();
+                    var moduleVersionBO = json.ModuleVersionBO;
+                    foreach (System.Reflection.PropertyInfo p in moduleVersionBO.GetType().GetProperties())
                     {
                         // The source id and parent link are skipped so the copy gets its own id
                         // and hangs under the new module instead of the original one.
@@ -65,42 +62,42 @@ namespace Ixralia.Api.Controllers
                        
                         // Only properties present on both types are copied; extras on the source
                         // are ignored.
-                        if (requestMV.GetType().GetProperty(p.Name) != null)
+                        if (versionRequest.GetType().GetProperty(p.Name) != null)
                         {
-                            var _value = ModuleVerionBO.GetType().GetProperty(p.Name).GetValue(ModuleVerionBO);
-                            requestMV.GetType().GetProperty(p.Name).SetValue(requestMV, _value);
+                            var value = moduleVersionBO.GetType().GetProperty(p.Name).GetValue(moduleVersionBO);
+                            versionRequest.GetType().GetProperty(p.Name).SetValue(versionRequest, value);
                         }
                     }
                     // Set after the copy loop so a copied value cannot overwrite the link to the
                     // new parent.
-                    requestMV.ModuleId = Pid;
-                    var resultMV = MappingBaseBO<Ixralia.Model.BO.ModuleVersionBO>(requestMV);
-                    mSession.VersionBLL.Save(resultMV);
-                    Pid2 = resultMV.Id;
+                    versionRequest.ModuleId = Pid;
+                    var versionBO = MappingBaseBO<Ixralia.Model.BO.ModuleVersionBO>(versionRequest);
+                    mSession.VersionBLL.Save(versionBO);
+                    savedId = versionBO.Id;
                     break;
                 case "FormNavVO":
-                    Ixralia.Model.TO.Request.FormNavRequest requestFN = new Ixralia.Model.TO.Request.FormNavRequest();
-                    var FormNavVO = json.FormNavVO;
-                    foreach (System.Reflection.PropertyInfo p in FormNavVO.GetType().GetProperties())
+                    Ixralia.Model.TO.Request.FormNavRequest navRequest = new Ixralia.Model.TO.Request.FormNavRequest();
+                    var formNavVO = json.FormNavVO;
+                    foreach (System.Reflection.PropertyInfo p in formNavVO.GetType().GetProperties())
                     {
                         if (p.Name == "Id")
                         {
                             continue;
                         }
-                        if (requestFN.GetType().GetProperty(p.Name) != null)
+                        if (navRequest.GetType().GetProperty(p.Name) != null)
                         {
-                            var _value = FormNavVO.GetType().GetProperty(p.Name).GetValue(FormNavVO);
-                            requestFN.GetType().GetProperty(p.Name).SetValue(requestFN, _value);
+                            var value = formNavVO.GetType().GetProperty(p.Name).GetValue(formNavVO);
+                            navRequest.GetType().GetProperty(p.Name).SetValue(navRequest, value);
                         }
                     }
                     // Links the section to the version copy saved one level up.
-                    requestFN.VersionId = Pid;
-                    var resultFN = MappingBaseBO<Ixralia.Model.BO.FormNavBO>(requestFN);
-                    mSession.FormNavBLL.Save(resultFN);
-                    Pid2 = resultFN.Id;
+                    navRequest.VersionId = Pid;
+                    var navBO = MappingBaseBO<Ixralia.Model.BO.FormNavBO>(navRequest);
+                    mSession.FormNavBLL.Save(navBO);
+                    savedId = navBO.Id;
                     break;
                 case "FormItemVO":
-                    Ixralia.Model.TO.Request.FormItemRequest requestFI = new Ixralia.Model.TO.Request.FormItemRequest();
+                    Ixralia.Model.TO.Request.FormItemRequest itemRequest = new Ixralia.Model.TO.Request.FormItemRequest();
                     var formItemVO = json.FormItemVO;
                     foreach (System.Reflection.PropertyInfo p in formItemVO.GetType().GetProperties())
                     {
@@ -110,28 +107,28 @@ namespace Ixralia.Api.Controllers
                         {
                             continue;
                         }
-                        if (requestFI.GetType().GetProperty(p.Name) != null)
+                        if (itemRequest.GetType().GetProperty(p.Name) != null)
                         {
-                            var _value = formItemVO.GetType().GetProperty(p.Name).GetValue(formItemVO);
-                            requestFI.GetType().GetProperty(p.Name).SetValue(requestFI, _value);
+                            var value = formItemVO.GetType().GetProperty(p.Name).GetValue(formItemVO);
+                            itemRequest.GetType().GetProperty(p.Name).SetValue(itemRequest, value);
                         }
                     }
                     // Links the field to the section copy saved one level up.
-                    requestFI.NavId = Pid;
-                    var resultFI = MappingBaseBO<Ixralia.Model.BO.FormItemBO>(requestFI);
-                    mSession.FormItemBLL.Save(resultFI);
-                    Pid2 = resultFI.Id;
+                    itemRequest.NavId = Pid;
+                    var itemBO = MappingBaseBO<Ixralia.Model.BO.FormItemBO>(itemRequest);
+                    mSession.FormItemBLL.Save(itemBO);
+                    savedId = itemBO.Id;
                     break;
                 default:
                     Console.WriteLine("Default case default");
                     break;
             }
             // Depth first: each child subtree is fully copied before its next sibling.
-            if (json.Children.ToArray().Length > 0)
+            if (json.Children.Count > 0)
             {
                 foreach (Ixralia.Model.TO.Response.Config.ModuleCopy  item in json.Children)
                 {
-                    insterModule(item, Pid2);
+                    insterModule(item, savedId);
                 }
             }
         }
@@ -149,10 +146,10 @@ namespace Ixralia.Api.Controllers
             // Only the first line is read, so the whole tree must be serialized on a single line.
             System.IO.StreamReader file =
           System.IO.File.OpenText(@"C:\1\config.json");
-            Ixralia.Model.TO.Response.Config.ModuleCopy c2;
+            Ixralia.Model.TO.Response.Config.ModuleCopy root;
             try
             {
-                c2 = JsonConvert.DeserializeObject<Ixralia.Model.TO.Response.Config.ModuleCopy>(file.ReadLine());
+                root = JsonConvert.DeserializeObject<Ixralia.Model.TO.Response.Config.ModuleCopy>(file.ReadLine());
             }
             finally
             {
@@ -160,7 +157,7 @@ namespace Ixralia.Api.Controllers
             }
             // The stream is closed before the copy starts, so the file is not held open during the
             // saves.
-            insterModule(c2);
+            insterModule(root);
         }
         /// <summary>
         /// 新增

@@ -290,33 +290,33 @@ namespace Ixralia.Api.Controllers
             }
             var bo = MappingBaseBO<ExportWordBO>();
             // param carries navflag, flag, key, fileName and iswatermark as JSON fields.
-            var obj = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JToken>(param);
-            var navflag = obj.nodeVal("navflag");
-            var flag = obj.nodeVal("flag");
-            var key = obj.nodeVal("key");
-            var fileName = obj.nodeVal("fileName");
+            var args = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JToken>(param);
+            var navflag = args.nodeVal("navflag");
+            var flag = args.nodeVal("flag");
+            var key = args.nodeVal("key");
+            var fileName = args.nodeVal("fileName");
             // Watermarking is on only when iswatermark reads "true" in any letter case. Every
             // other value turns it off.
-            var iswatermark = obj.nodeVal("iswatermark").ToLower() == "true" ? true : false;
-            string _flag = null;
+            var iswatermark = args.nodeVal("iswatermark").ToLower() == "true";
+            string templateFlag = null;
             // navflag is checked before flag. At least one of them must pass istrue, or the export
             // stops with an exception.
             if (navflag.istrue())
             {
-                _flag = navflag;
+                templateFlag = navflag;
             }
             else if (flag.istrue())
             {
-                _flag = flag;
+                templateFlag = flag;
             }
 
-            if (_flag.isNullOrEmpty())
+            if (templateFlag.isNullOrEmpty())
             {
                 throw new Exception("未接收到flag参数");
             }
             bo.SignForKey = key;
             // TemplateFlag takes the flag chosen above: navflag, else flag.
-            bo.TemplateFlag = _flag;
+            bo.TemplateFlag = templateFlag;
             bo.IsWatermark = iswatermark;
             bo.StudyId = studyId;
             // An empty or missing fileName falls back to "默认".

@@ -26,8 +26,8 @@ namespace Ixralia.Api.Controllers
         {
             // One endpoint serves both add and edit; which one happens is left to
             // DirTemplateBLL.Save.
-            var temp = MappingBaseBO<DirTemplateBO>(request);
-            var result = mSession.DirTemplateBLL.Save(temp);
+            var bo = MappingBaseBO<DirTemplateBO>(request);
+            var result = mSession.DirTemplateBLL.Save(bo);
             return CallbackData(result);
         }
         /// <summary>
@@ -41,11 +41,11 @@ namespace Ixralia.Api.Controllers
             // The BLL fills RowCount on this same PageInfo instance, so it must be kept in a
             // variable and read after GetList runs.
             var pageInfo = new PageInfo() { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
-            var list = new ListResponse<DirTemplateVO>();
-            list.List = mSession.DirTemplateBLL.GetList(new DirTemplateBO() { PageInfo = pageInfo });
+            var response = new ListResponse<DirTemplateVO>();
+            response.List = mSession.DirTemplateBLL.GetList(new DirTemplateBO() { PageInfo = pageInfo });
             // Read only after GetList, because RowCount is set while the list is fetched.
-            list.TotalCount = pageInfo.RowCount;
-            return CallbackData(list);
+            response.TotalCount = pageInfo.RowCount;
+            return CallbackData(response);
         }
         /// <summary>
         /// 删除目录模板
@@ -54,10 +54,10 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<CommonResponse> Delete([FromBody] DirTemplateRequest request)
         {
-            var temp = MappingBaseBO<DirTemplateBO>(request);
+            var bo = MappingBaseBO<DirTemplateBO>(request);
             // Only the Id from the mapped request is used; the other fields are ignored and the
             // row is soft deleted, not removed.
-            var result = mSession.DirTemplateBLL.SoftDelete(temp.Id);
+            var result = mSession.DirTemplateBLL.SoftDelete(bo.Id);
             return CallbackData(result);
         }
         /// <summary>
@@ -68,8 +68,8 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<CommonResponse> SaveDir([FromBody] DirTemplateEntryRequest request)
         {
-            var temp = MappingBaseBO<DirTemplateEntryBO>(request);
-            var result = mSession.DirTemplateEntryBLL.Save(temp);
+            var bo = MappingBaseBO<DirTemplateEntryBO>(request);
+            var result = mSession.DirTemplateEntryBLL.Save(bo);
             return CallbackData(result);
         }
         /// <summary>
@@ -79,11 +79,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<DirTreeResponse> DirList(string id)
         {
-            var list = new DirTreeResponse();
-            // The DirTreeResponse created on the line above is replaced at once by the one the BLL
-            // returns.
-            list = mSession.DirTemplateEntryBLL.GetList(id);
-            return CallbackData(list);
+            var response = mSession.DirTemplateEntryBLL.GetList(id);
+            return CallbackData(response);
         }
         /// <summary>
         /// 删除目录
@@ -92,8 +89,8 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<CommonResponse> DeleteDir([FromBody] DirTemplateEntryRequest request)
         {
-            var temp = MappingBaseBO<DirTemplateEntryBO>(request);
-            var result = mSession.DirTemplateEntryBLL.SoftDelete(temp.Id);
+            var bo = MappingBaseBO<DirTemplateEntryBO>(request);
+            var result = mSession.DirTemplateEntryBLL.SoftDelete(bo.Id);
             return CallbackData(result);
         }
         /// <summary>
@@ -104,8 +101,8 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<CommonResponse> SaveDirRule([FromBody] DirTemplateEntryRuleRequest request)
         {
-            var temp = MappingBaseBO<DirTemplateEntryRuleBO>(request);
-            var result = mSession.DirTemplateEntryRuleBLL.Save(temp);
+            var bo = MappingBaseBO<DirTemplateEntryRuleBO>(request);
+            var result = mSession.DirTemplateEntryRuleBLL.Save(bo);
             return CallbackData(result);
         }
         /// <summary>
@@ -115,9 +112,9 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<ListResponse<DirTemplateEntryRuleVO>> DirRuleList(string id)
         {
-            var list = new ListResponse<DirTemplateEntryRuleVO>();
-            list.List = mSession.DirTemplateEntryRuleBLL.GetList(id);
-            return CallbackData(list);
+            var response = new ListResponse<DirTemplateEntryRuleVO>();
+            response.List = mSession.DirTemplateEntryRuleBLL.GetList(id);
+            return CallbackData(response);
         }
         /// <summary>
         /// 删除目录规则
@@ -126,8 +123,8 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<CommonResponse> DeleteDirRule([FromBody] DirTemplateEntryRuleRequest request)
         {
-            var temp = MappingBaseBO<DirTemplateEntryRuleBO>(request);
-            var result = mSession.DirTemplateEntryRuleBLL.SoftDelete(temp.Id);
+            var bo = MappingBaseBO<DirTemplateEntryRuleBO>(request);
+            var result = mSession.DirTemplateEntryRuleBLL.SoftDelete(bo.Id);
             return CallbackData(result);
         }
         #region 模板关联设置
@@ -139,8 +136,8 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<CommonResponse> SaveTplRef([FromBody] DirTemplateRefRequest request)
         {
-            var temp = MappingBaseBO<DirTemplateRefBO>(request);
-            var result = mSession.DirTemplateRefBLL.Save(temp);
+            var bo = MappingBaseBO<DirTemplateRefBO>(request);
+            var result = mSession.DirTemplateRefBLL.Save(bo);
             return CallbackData(result);
         }
         /// <summary>
@@ -153,11 +150,11 @@ namespace Ixralia.Api.Controllers
             // The tplId list has no paging input, so the page arguments are fixed here; how
             // PageIndex 0 and PageSize 1 are read is up to DirTemplateRefBLL.
             var pageInfo = new PageInfo() { Keyword = "", PageIndex = 0, PageSize = 1 };
-            var list = new ListResponse<DirTemplateRefVO>();
+            var response = new ListResponse<DirTemplateRefVO>();
             // The Keyword is empty, so the result is narrowed only by TplId.
-            list.List = mSession.DirTemplateRefBLL.GetList(new DirTemplateRefBO { TplId = tplId, PageInfo = pageInfo });
-            list.TotalCount = pageInfo.RowCount;
-            return CallbackData(list);
+            response.List = mSession.DirTemplateRefBLL.GetList(new DirTemplateRefBO { TplId = tplId, PageInfo = pageInfo });
+            response.TotalCount = pageInfo.RowCount;
+            return CallbackData(response);
         }
         /// <summary>
         /// 分页获取目录关联列表
@@ -168,12 +165,12 @@ namespace Ixralia.Api.Controllers
         public ApiResult<ListResponse<DirTemplateRefVO>> RefList([FromBody] ListRequest request)
         {
             var pageInfo = new PageInfo() { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
-            var list = new ListResponse<DirTemplateRefVO>();
+            var response = new ListResponse<DirTemplateRefVO>();
             // Unlike RefListByTplId, no TplId is set, so links are filtered only by keyword and
             // page.
-            list.List = mSession.DirTemplateRefBLL.GetList(new DirTemplateRefBO() { PageInfo = pageInfo });
-            list.TotalCount = pageInfo.RowCount;
-            return CallbackData(list);
+            response.List = mSession.DirTemplateRefBLL.GetList(new DirTemplateRefBO() { PageInfo = pageInfo });
+            response.TotalCount = pageInfo.RowCount;
+            return CallbackData(response);
         }
         /// <summary>
         /// 删除模板关联
@@ -182,10 +179,10 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<CommonResponse> DeletTplRef([FromBody] DirTemplateRefRequest request)
         {
-            var temp = MappingBaseBO<DirTemplateRefBO>(request);
+            var bo = MappingBaseBO<DirTemplateRefBO>(request);
             // Soft deletes the template link by Id alone, like the other delete actions in this
             // controller.
-            var result = mSession.DirTemplateRefBLL.SoftDelete(temp.Id);
+            var result = mSession.DirTemplateRefBLL.SoftDelete(bo.Id);
             return CallbackData(result);
         }
         #endregion

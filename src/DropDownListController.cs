@@ -27,7 +27,7 @@ namespace Ixralia.Api.Controllers
         /// <summary>
         /// 系统默认参数
         /// </summary>
-        private const int MAXNUM = 100000;
+        private const int RemindListPageSize = 100000;
 
 
         #endregion
@@ -294,9 +294,9 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<DropDownListResponse> GetGridList(string navid)
         {
-            var param = MappingBaseBO<FormGridBO>();
-            param.NavId = navid;
-            var list = mSession.FormGridBLL.GetGridList(param);
+            var localBO = MappingBaseBO<FormGridBO>();
+            localBO.NavId = navid;
+            var list = mSession.FormGridBLL.GetGridList(localBO);
             return ToDropDownList(list);
         }
         #endregion
@@ -372,9 +372,9 @@ namespace Ixralia.Api.Controllers
             FormLayoutBO localBO = new FormLayoutBO();
             localBO.Online.Language = mContext.Language;
             localBO.Id = layoutId;
-            var json = new ListResponse<FormLayoutItemUnselectedVO>();
-            json.List = mSession.FormLayoutBLL.GetUnselectedItems(localBO);
-            return CallbackData(json);
+            var response = new ListResponse<FormLayoutItemUnselectedVO>();
+            response.List = mSession.FormLayoutBLL.GetUnselectedItems(localBO);
+            return CallbackData(response);
         }
         #endregion
 
@@ -449,8 +449,6 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<DropDownListResponse> RemindConfig()
         {
-            var localBO = MappingBaseBO<RemindConfigBO>();
-
             var list = mSession.RemindConfigBLL.GetEntryList();
             return ToDropDownList(list);
         }
@@ -462,15 +460,15 @@ namespace Ixralia.Api.Controllers
         public ApiResult<DropDownListResponse> DropDownListLanguage()
         {
             // CreateObject is used here because the list is filled item by item.
-            DropDownListResponse json = CreateObject<DropDownListResponse>();
+            DropDownListResponse response = CreateObject<DropDownListResponse>();
             foreach (var item in Config.Languages)
             {
                 // Each configured language is used as both Id and Name, so the option value and
                 // the label are the same string. Items are added in the order Config.Languages
                 // yields them.
-                json.List.Add(new DropDownListItemVO() { Id = item.ToString(), Name = item.ToString() });
+                response.List.Add(new DropDownListItemVO() { Id = item, Name = item });
             }
-            return CallbackData(json);
+            return CallbackData(response);
         }
 
         /// <summary>
@@ -524,15 +522,15 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<ListResponse<ProgressDropVO>> ProgressWithType(string id, bool isTemplate, string ProgressTemplateId, string studyId)
         {
-            ListResponse<ProgressDropVO> json = new ListResponse<ProgressDropVO>();
+            ListResponse<ProgressDropVO> response = new ListResponse<ProgressDropVO>();
             var localBO = MappingBaseBO<ProgressBO>();
             localBO.Id = id;
             // Same template rule as Progress, but the full ProgressDropVO list is returned without
             // the dropdown mapping.
             localBO.StudyId = isTemplate ? "" : studyId;
             localBO.ProgressTemplateId = ProgressTemplateId;
-            json.List = mSession.ProgressBLL.GetEntryList(localBO);
-            return CallbackData(json);
+            response.List = mSession.ProgressBLL.GetEntryList(localBO);
+            return CallbackData(response);
         }
 
         /// <summary>
@@ -564,7 +562,6 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<DropDownListResponse> ProgressAppointList()
         {
-            MappingBaseBO<ProgressBO>();
             var list = mSession.ProgressBLL.GetAppointProgressList();
             return ToDropDownList(list);
         }
@@ -575,10 +572,10 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<ListResponse<NodeVO>> GetAreaTree()
         {
-            ListResponse<NodeVO> json = new ListResponse<NodeVO>();
+            ListResponse<NodeVO> response = new ListResponse<NodeVO>();
             // An empty string is passed as the starting id for the whole area tree.
-            json.List = mSession.AreaBLL.GetTree("");
-            return CallbackData(json);
+            response.List = mSession.AreaBLL.GetTree("");
+            return CallbackData(response);
         }
 
         #region 弃用 实际使用 visitversion.api
@@ -641,9 +638,9 @@ namespace Ixralia.Api.Controllers
         public ApiResult<DropDownListResponse> Nav()
         {
             // Options come from the cached power tree, not from the navigation table.
-            var listNav = mSession.PowerBLL.GetCache();
+            var powerTree = mSession.PowerBLL.GetCache();
             var list = new List<DataEntryVO>();
-            MakeNavList(listNav, list);
+            MakeNavList(powerTree, list);
             return ToDropDownList(list);
         }
 
@@ -653,13 +650,13 @@ namespace Ixralia.Api.Controllers
         /// D, in tree order. ItemList must not be null on any node, because its Count is read
         /// before recursing.
         /// </summary>
-        private void MakeNavList(List<Model.VO.Role.PowerNodeVO> list1, List<DataEntryVO> list2)
+        private void MakeNavList(List<Model.VO.Role.PowerNodeVO> nodes, List<DataEntryVO> entries)
         {
-            foreach (var nav in list1)
+            foreach (var nav in nodes)
             {
                 if (nav.ItemList.Count > 0)
                 {
-                    MakeNavList(nav.ItemList, list2);
+                    MakeNavList(nav.ItemList, entries);
                 }
                 else
                 {
@@ -668,7 +665,7 @@ namespace Ixralia.Api.Controllers
                         Text = nav.Name,
                         Value = nav.Id
                     };
-                    list2.Add(item);
+                    entries.Add(item);
                 }
             }
         }
@@ -728,11 +725,11 @@ namespace Ixralia.Api.Controllers
             // Reachable without login (IsNeedLogin = false). The BO is created directly instead of
             // through MappingBaseBO, so only Flag is set. The fixed flag selects the data set
             // whose rows become the options.
-            var param = new FormDataSetQueryBO()
+            var query = new FormDataSetQueryBO()
             {
                 Flag = "SponsorDataSet"
             };
-            var result = mSession.FormDataSetBLL.GetDataListByFlag(param);
+            var result = mSession.FormDataSetBLL.GetDataListByFlag(query);
             // Only the List part of the query result is used; any other fields on the result are
             // dropped.
             return ToDropDownList(result.List);
@@ -745,14 +742,14 @@ namespace Ixralia.Api.Controllers
         /// </summary>
         private ApiResult<DropDownListResponse> ToDropDownList(List<DataEntryVO> list)
         {
-            var json = CreateObject<DropDownListResponse>();
-            json.List = list.Select(p => new DropDownListItemVO()
+            var response = CreateObject<DropDownListResponse>();
+            response.List = list.Select(p => new DropDownListItemVO()
             {
                 Id = p.Value,
                 Name = p.Text,
                 Value = p.Other
             }).ToList();
-            return CallbackData(json);
+            return CallbackData(response);
         }
         /// <summary>
         /// Overload for progress nodes: only Value and Text are carried over as Id and Name, so the
@@ -760,13 +757,13 @@ namespace Ixralia.Api.Controllers
         /// </summary>
         private ApiResult<DropDownListResponse> ToDropDownList(List<ProgressDropVO> list)
         {
-            var json = CreateObject<DropDownListResponse>();
-            json.List = list.Select(p => new DropDownListItemVO()
+            var response = CreateObject<DropDownListResponse>();
+            response.List = list.Select(p => new DropDownListItemVO()
             {
                 Id = p.Value,
                 Name = p.Text
             }).ToList();
-            return CallbackData(json);
+            return CallbackData(response);
         }
 
         /// <summary>
@@ -775,14 +772,14 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<ListResponse<DropDownListItemVO>> GetRemindDropDownList()
         {
-            var json = new ListResponse<DropDownListItemVO>();
-            // Asks for page 1 with a page size of MAXNUM, so at most 100000 reminders come back in
+            var response = new ListResponse<DropDownListItemVO>();
+            // Asks for page 1 with a page size of RemindListPageSize, so at most 100000 reminders come back in
             // one call. TotalCount is copied as well, so a caller can compare it with List.Count
             // to tell whether rows were cut off.
-            var res = IGCPApi.GetRemindList(1, MAXNUM);
-            json.List = res.List;
-            json.TotalCount = res.TotalCount;
-            return CallbackData(json);
+            var remindList = IGCPApi.GetRemindList(1, RemindListPageSize);
+            response.List = remindList.List;
+            response.TotalCount = remindList.TotalCount;
+            return CallbackData(response);
         }
     }
 }

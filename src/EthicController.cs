@@ -30,8 +30,8 @@ namespace Ixralia.Api.Controllers
         {
             var bo = MappingBaseBO<EthicConfigBO>(request);
             // Save is used for both create and update; the BLL decides which from the mapped BO.
-            var flag = mSession.EthicConfigBLL.Save(bo);
-            return CallbackData(flag);
+            var result = mSession.EthicConfigBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -42,8 +42,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteConfig(string id)
         {
-            var flag = mSession.EthicConfigBLL.Delete(id);
-            return CallbackData(flag);
+            var result = mSession.EthicConfigBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -116,8 +116,8 @@ namespace Ixralia.Api.Controllers
         {
             var bo = MappingBaseBO<EthicConfigNodeBO>(request);
             // Nodes are saved through the same create-or-update Save call as templates.
-            var flag = mSession.EthicConfigNodeBLL.Save(bo);
-            return CallbackData(flag);
+            var result = mSession.EthicConfigNodeBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -128,8 +128,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteConfigNode(string id)
         {
-            var flag = mSession.EthicConfigNodeBLL.Delete(id);
-            return CallbackData(flag);
+            var result = mSession.EthicConfigNodeBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -184,8 +184,8 @@ namespace Ixralia.Api.Controllers
         {
             var bo = MappingBaseBO<EthicConfigOperateBO>(request);
             // Step actions follow the same Save pattern as templates and nodes.
-            var flag = mSession.EthicConfigOperateBLL.Save(bo);
-            return CallbackData(flag);
+            var result = mSession.EthicConfigOperateBLL.Save(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -196,8 +196,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> DeleteConfigOperate(string id)
         {
-            var flag = mSession.EthicConfigOperateBLL.Delete(id);
-            return CallbackData(flag);
+            var result = mSession.EthicConfigOperateBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -255,8 +255,8 @@ namespace Ixralia.Api.Controllers
             var bo = MappingBaseBO<EthicConfigBO>(null);
             bo.Id = id;
             bo.StudyId = studyId;
-            var flag = mSession.EthicCoreBLL.NewFlow(bo);
-            return CallbackData(flag);
+            var result = mSession.EthicCoreBLL.NewFlow(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -321,8 +321,8 @@ namespace Ixralia.Api.Controllers
             // The request is mapped into a previous-node BO so GoPrev receives both the request
             // fields and the session fields set by MappingBaseBO.
             var bo = MappingBaseBO<EthicFlowPrevNodeBO>(request);
-            var flag = mSession.EthicCoreBLL.GoPrev(bo);
-            return CallbackData(flag);
+            var result = mSession.EthicCoreBLL.GoPrev(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -335,8 +335,8 @@ namespace Ixralia.Api.Controllers
         {
             // Copying works on the config id alone and takes no session BO, so no caller context
             // is passed to CopyConfigFlow from here.
-            var flag = mSession.EthicConfigBLL.CopyConfigFlow(configid);
-            return CallbackData(flag);
+            var result = mSession.EthicConfigBLL.CopyConfigFlow(configid);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -351,8 +351,8 @@ namespace Ixralia.Api.Controllers
             // The node id is passed separately from the BO; only the caller's Online context is
             // taken from the mapped BO, so revoking relies on MappingBaseBO filling Online even
             // with a null request.
-            var flag = mSession.EthicCoreBLL.RevokeFlow(nodeid, bo.Online);
-            return CallbackData(flag);
+            var result = mSession.EthicCoreBLL.RevokeFlow(nodeid, bo.Online);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -366,8 +366,8 @@ namespace Ixralia.Api.Controllers
             var bo = MappingBaseBO<BaseBO>(null);
             // Closing a flow follows the same pattern as revoking: the node id comes from the
             // query string and the acting user comes from the mapped BO's Online value.
-            var flag = mSession.EthicCoreBLL.CloseFlow(nodeid, bo.Online);
-            return CallbackData(flag);
+            var result = mSession.EthicCoreBLL.CloseFlow(nodeid, bo.Online);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -381,8 +381,8 @@ namespace Ixralia.Api.Controllers
             // GoNext receives the mapped request plus session fields; the next-node choice comes
             // from the request body, not from this controller.
             var bo = MappingBaseBO <EthicFlowNextNodeBO >(request);
-            var flag = mSession.EthicCoreBLL.GoNext(bo);
-            return CallbackData(flag);
+            var result = mSession.EthicCoreBLL.GoNext(bo);
+            return CallbackData(result);
         }
         #endregion
 
@@ -400,9 +400,9 @@ namespace Ixralia.Api.Controllers
 
             // The progress record holds the main table id and review dates; saving goes through
             // the mapped BO so session fields are attached.
-            var flag = mSession.EthicProgressListBLL.saveEthicProgress(bo);
+            var result = mSession.EthicProgressListBLL.saveEthicProgress(bo);
 
-            return CallbackData(flag);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -435,9 +435,9 @@ namespace Ixralia.Api.Controllers
 
             // Deletion takes the whole request body rather than a single id, so the BLL decides
             // which progress records match.
-            var flag = mSession.EthicProgressListBLL.DelEthicProgressList(bo);
+            var result = mSession.EthicProgressListBLL.DelEthicProgressList(bo);
 
-            return CallbackData(flag);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -466,9 +466,9 @@ namespace Ixralia.Api.Controllers
         {
             // This action uses mContext.Online directly rather than a mapped BO, so the wait list
             // is filtered only by the current login context and takes no request parameters.
-            var bo = mContext.Online;
+            var online = mContext.Online;
             ListResponse<EthicMeetingWaitListVO> response = new ListResponse<EthicMeetingWaitListVO>();
-            response.List = mSession.EthicProgressListBLL.getEthicMeetingWaitList(bo);
+            response.List = mSession.EthicProgressListBLL.getEthicMeetingWaitList(online);
 
             return CallbackData(response);
         }
@@ -500,9 +500,9 @@ namespace Ixralia.Api.Controllers
 
             // Both saving a meeting and setting its type use the same request type; which fields
             // matter is decided by the BLL method that is called.
-            var flag = mSession.EthicProgressListBLL.saveEthicMeeting(bo);
+            var result = mSession.EthicProgressListBLL.saveEthicMeeting(bo);
 
-            return CallbackData(flag);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -517,9 +517,9 @@ namespace Ixralia.Api.Controllers
 
             // Shares EthicMeetingSaveReques with saveEthicMeeting but calls SaveEthicMeetingType,
             // so only the type setting is stored here.
-            var flag = mSession.EthicProgressListBLL.SaveEthicMeetingType(bo);
+            var result = mSession.EthicProgressListBLL.SaveEthicMeetingType(bo);
 
-            return CallbackData(flag);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -582,9 +582,9 @@ namespace Ixralia.Api.Controllers
 
             // The review decision is saved through the progress BLL, so decisions are recorded
             // against the progress records of the study.
-            var flag = mSession.EthicProgressListBLL.EthicFinish(bo);
+            var result = mSession.EthicProgressListBLL.EthicFinish(bo);
 
-            return CallbackData(flag);
+            return CallbackData(result);
         }
 
         /// <summary>

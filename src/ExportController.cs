@@ -101,7 +101,7 @@ namespace Ixralia.Api.Controllers
         /// <summary>
         /// 特殊通路获取录入界面excel
         /// </summary>
-        /// <param name="id">录入界面ID（XMAL配置文件内的Value）</param>
+        /// <param name="id">录入界面ID（XML配置文件内的Value）</param>
         /// <returns></returns>
         [HttpGet]
         [IxraliaActionFilter(IsNeedLogin = false)]

@@ -258,13 +258,13 @@ namespace Ixralia.Api.Controllers
         public ApiResult<EntityResponse<FlowConfigVO>> GetFlowInfo(string id)
         {
 
-            var vos = new EntityResponse<FlowConfigVO>();
-            vos.Entity = new FlowConfigVO();
-            var entity = SessionFactory.SessionService.FlowCategoryBLL.GetTemplateByDataId(id);
-            vos.Entity.IsAuto = entity.IsAuto;
-            vos.Entity.CategoryId = entity.CategoryId;
-            vos.Entity.FlowDivide = entity.FlowDivide;
-            return CallbackData(vos);
+            var response = new EntityResponse<FlowConfigVO>();
+            response.Entity = new FlowConfigVO();
+            var template = SessionFactory.SessionService.FlowCategoryBLL.GetTemplateByDataId(id);
+            response.Entity.IsAuto = template.IsAuto;
+            response.Entity.CategoryId = template.CategoryId;
+            response.Entity.FlowDivide = template.FlowDivide;
+            return CallbackData(response);
         }
 
         /// <summary>
@@ -283,9 +283,9 @@ namespace Ixralia.Api.Controllers
                 bo.FlowNodeUserList = new List<FlowNodeUserBO>();
                 foreach (var item in request.FlowNodeUserList)
                 {
-                    var m = MappingBaseBO<FlowNodeUserBO>(item);
-                    m.Status = FlowNodeStatus.BeginFlow.GetHashCode();
-                    bo.FlowNodeUserList.Add(m);
+                    var nodeUser = MappingBaseBO<FlowNodeUserBO>(item);
+                    nodeUser.Status = FlowNodeUserStatus.None.GetHashCode();
+                    bo.FlowNodeUserList.Add(nodeUser);
                 }
             }
             var result = mSession.FlowBLL.SaveNew(bo);
@@ -392,9 +392,9 @@ namespace Ixralia.Api.Controllers
             {
                 foreach (var item in request.FlowNodeUserList)
                 {
-                    var m = MappingBaseBO<FlowNodeUserBO>(item);
-                    m.Status = FlowNodeUserStatus.None.GetHashCode();
-                    flowNodeUserList.Add(m);
+                    var nodeUser = MappingBaseBO<FlowNodeUserBO>(item);
+                    nodeUser.Status = FlowNodeUserStatus.None.GetHashCode();
+                    flowNodeUserList.Add(nodeUser);
                 }
             }
             
@@ -560,11 +560,11 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<ListResponse<FlowLogVO>> GetFlowLog(string id)
         {
-            var res = new ListResponse<FlowLogVO>();
+            var response = new ListResponse<FlowLogVO>();
             var bo = MappingBaseBO<FlowBO>();
             bo.ReportId = id;
-            res.List = mSession.FlowBLL.GetFlowLogByReportId(bo);
-            return CallbackData(res);
+            response.List = mSession.FlowBLL.GetFlowLogByReportId(bo);
+            return CallbackData(response);
         }
 
         /// <summary>
@@ -576,8 +576,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> FlowTransfer([FromBody]FlowTransferRequest request)
         {
             var bo = MappingBaseBO<FlowTransferBO>(request);
-            var res = mSession.FlowNodeUserBLL.TransferUser(bo);
-            return CallbackData(res);
+            var result = mSession.FlowNodeUserBLL.TransferUser(bo);
+            return CallbackData(result);
 
         }
         /// <summary>
@@ -587,8 +587,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<CommonResponse> ClearFlowData()
         {
-            var res = mSession.FlowBLL.ClearFlowData();
-            return CallbackData(res);
+            var result = mSession.FlowBLL.ClearFlowData();
+            return CallbackData(result);
         }
     }
 }

@@ -41,16 +41,16 @@ namespace Ixralia.Api.Controllers
             var isLogin = ApiIdentityVerification.CheckPassword(password);
             if (isLogin)
             {
-                DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.ToString() + @"/Log/");
+                DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory + @"/Log/");
                 // Only files one level down, inside subfolders of Log, are listed; files directly
                 // in Log are skipped. Each entry is name, formatted size, and the path relative to
                 // Log.
-                var allFile = dir.GetDirectories().SelectMany(d => d.GetFiles().Select(f => {
-                    var size = FileHelper.FormatBytesStr(Convert.ToInt64(f.Length));
+                var logFiles = dir.GetDirectories().SelectMany(d => d.GetFiles().Select(f => {
+                    var size = FileHelper.FormatBytesStr(f.Length);
                     return new string[] { f.Name, size, d.Name + "/" + f.Name };
                 })).ToList();
                 ViewBag.Title = "CTMS Log";
-                ViewBag.Files = allFile;
+                ViewBag.Files = logFiles;
             }
             ViewBag.Login = isLogin;
             return View();
@@ -61,13 +61,12 @@ namespace Ixralia.Api.Controllers
         public static Dictionary<string, string> GetFileList(string path)
         {
             DirectoryInfo theFolder = new DirectoryInfo(path);
-            theFolder.GetFiles();//文件  
             Dictionary<string, string> fileList = new Dictionary<string, string>();
             // Dictionary.Add throws on a duplicate key, but names within one folder are unique, so
             // each file appears once.
             foreach (FileInfo fi in theFolder.GetFiles())
             {
-                var size = FileHelper.FormatBytesStr(Convert.ToInt64(fi.Length));
+                var size = FileHelper.FormatBytesStr(fi.Length);
                 fileList.Add(fi.Name, size);
             }
 

@@ -255,10 +255,10 @@ namespace Ixralia.Api.Controllers
             _param.PageInfo = new PageInfo() { Keyword = request.Keyword, PageIndex = 0, PageSize = 0 };
             // Only the ids of the matching projects are kept. They are passed straight into the
             // report call along with the session.
-            var _list = mSession.EthicProgressListBLL.GetStudyEthicList(_param).Select(p => p.Id).ToList();
+            var studyEthicIds = mSession.EthicProgressListBLL.GetStudyEthicList(_param).Select(p => p.Id).ToList();
 
             EntityResponse<ReportProgressVO> _response = new EntityResponse<ReportProgressVO>();
-            _response.Entity = mSession.MeetingBLL.GetMeetingReport(_list, _param.Online, "EthicMeeting_EthicFast");
+            _response.Entity = mSession.MeetingBLL.GetMeetingReport(studyEthicIds, _param.Online, "EthicMeeting_EthicFast");
 
             return CallbackData(_response);
         }

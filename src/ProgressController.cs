@@ -147,8 +147,6 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<EntityResponse<ProgressVO>> Get(string id)
         {
-            var bo = MappingBaseBO<FormDataBO>(null);
-            bo.Id = id;
             EntityResponse<ProgressVO> response = new EntityResponse<ProgressVO>();
             response.Entity = mSession.ProgressBLL.Get(id);
             return this.CallbackData(response); ;
@@ -189,7 +187,6 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public ApiResult<ListResponse<DataEntryVO>> GetFlagList()
         {
-            var progress = MappingBaseBO<BaseBO>(null);
             ListResponse<DataEntryVO> response = new ListResponse<DataEntryVO>();
             response.List = mSession.ProgressBLL.GetFlagList();
             return this.CallbackData(response);
@@ -341,16 +338,15 @@ namespace Ixralia.Api.Controllers
 
         public ApiResult<CommonResponse> SaveProgressStatus([FromBody]ProgressStatusSaveRequest request)
         {
-            List<ProgressStatusItemBO> bo = new List<ProgressStatusItemBO>();
+            List<ProgressStatusItemBO> statusItems = new List<ProgressStatusItemBO>();
             foreach (ProgressStatusItem item in request.StatusList)
             {
                 ProgressStatusItemBO statusItem = new ProgressStatusItemBO();
                 statusItem.Id = item.ProgressId;
-                statusItem.Status = item.Status.GetHashCode();
-                bo.Add(statusItem);
+                statusItem.Status = (int)item.Status;
+                statusItems.Add(statusItem);
             }
-            bool result = false;
-            return CallbackData(result);
+            return CallbackData(false);
         }
 
         #endregion
@@ -758,8 +754,7 @@ namespace Ixralia.Api.Controllers
         public ApiResult<ListResponse<DynamicProgressVO>> DynamicProgressList(string dy_Id)
         {
             ListResponse<DynamicProgressVO> response = new ListResponse<DynamicProgressVO>();
-            var list = mSession.DynamicProgressBLL.List(dy_Id,false);
-            response.List = list;
+            response.List = mSession.DynamicProgressBLL.List(dy_Id,false);
             return this.CallbackData(response);
         }
         #endregion

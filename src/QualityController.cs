@@ -94,11 +94,11 @@ namespace Ixralia.Api.Controllers
             // filter values come only from the PageInfo below.
             QualityTaskBO bo = MappingBaseBO<QualityTaskBO>(null);
             bo.PageInfo = new PageInfo() { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
-            ListResponse<QualityTaskVO> list = new ListResponse<QualityTaskVO>();
-            list.List = mSession.QualityTaskBLL.GetList(bo);
+            ListResponse<QualityTaskVO> response = new ListResponse<QualityTaskVO>();
+            response.List = mSession.QualityTaskBLL.GetList(bo);
             // RowCount is filled by GetList on bo.PageInfo, so it has to be read after that call.
-            list.TotalCount = bo.PageInfo.RowCount;
-            return CallbackData(list);
+            response.TotalCount = bo.PageInfo.RowCount;
+            return CallbackData(response);
         }
 
 
@@ -152,11 +152,11 @@ namespace Ixralia.Api.Controllers
             // other field of it is passed on.
             QualityMonitorBO bo = MappingBaseBO<QualityMonitorBO>(null);
             bo.PageInfo = new PageInfo() { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
-            ListResponse<QualityMonitorVO> list = new ListResponse<QualityMonitorVO>();
-            list.List = mSession.QualityMonitorBLL.GetList(bo);
+            ListResponse<QualityMonitorVO> response = new ListResponse<QualityMonitorVO>();
+            response.List = mSession.QualityMonitorBLL.GetList(bo);
             // The total count comes from the same PageInfo the BLL filled while listing.
-            list.TotalCount = bo.PageInfo.RowCount;
-            return CallbackData(list);
+            response.TotalCount = bo.PageInfo.RowCount;
+            return CallbackData(response);
         }
 
     }

@@ -27,9 +27,9 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<EntityResponse<RoleVO>> CreateOrUpdateRole([FromBody]RoleRequest request)
         {
-            RoleBO temp = MappingBaseBO<RoleBO>(request);
+            RoleBO role = MappingBaseBO<RoleBO>(request);
             EntityResponse<RoleVO> result = new EntityResponse<RoleVO>();
-            result.Entity = mSession.RoleBLL.Save(temp);
+            result.Entity = mSession.RoleBLL.Save(role);
             return CallbackData(result);
         }
 
@@ -59,10 +59,10 @@ namespace Ixralia.Api.Controllers
             //这里用于判断是否要判断为真正项目
             bo.SearchStudy = true;
             bo.PageInfo = new PageInfo() { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
-            ListResponse<RoleVO> list = new ListResponse<RoleVO>();
-            list.List = mSession.RoleBLL.GetListUserNew(bo);
-            list.TotalCount = bo.PageInfo.RowCount;
-            return CallbackData(list);
+            ListResponse<RoleVO> response = new ListResponse<RoleVO>();
+            response.List = mSession.RoleBLL.GetListUserNew(bo);
+            response.TotalCount = bo.PageInfo.RowCount;
+            return CallbackData(response);
         }
 
         [HttpPost]
@@ -70,9 +70,9 @@ namespace Ixralia.Api.Controllers
         {
             // The body is the same as CreateOrUpdateRole; any tenant-specific behavior has to come
             // from RoleBLL.
-            RoleBO temp = MappingBaseBO<RoleBO>(request);
+            RoleBO role = MappingBaseBO<RoleBO>(request);
             EntityResponse<RoleVO> result = new EntityResponse<RoleVO>();
-            result.Entity = mSession.RoleBLL.Save(temp);
+            result.Entity = mSession.RoleBLL.Save(role);
             return CallbackData(result);
         }
 
@@ -102,10 +102,10 @@ namespace Ixralia.Api.Controllers
         {
             RoleUserListBO bo = MappingBaseBO<RoleUserListBO>(null);
             bo.PageInfo = new PageInfo() { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
-            ListResponse<RoleVO> list = new ListResponse<RoleVO>();
-            list.List = mSession.RoleBLL.GetListUserNew(bo);
-            list.TotalCount = bo.PageInfo.RowCount;
-            return CallbackData(list);
+            ListResponse<RoleVO> response = new ListResponse<RoleVO>();
+            response.List = mSession.RoleBLL.GetListUserNew(bo);
+            response.TotalCount = bo.PageInfo.RowCount;
+            return CallbackData(response);
         }
 
         #endregion
@@ -127,8 +127,8 @@ namespace Ixralia.Api.Controllers
         {
             // Uses AutoMapping rather than MappingBaseBO, so the BO may lack the base context the
             // other saves carry.
-            RolePowerListBO rower = AutoMapping<RolePowerListBO>(request);
-            bool result = mSession.RolePowerBLL.Save(rower);
+            RolePowerListBO rolePowers = AutoMapping<RolePowerListBO>(request);
+            bool result = mSession.RolePowerBLL.Save(rolePowers);
             return CallbackData(result);
         }
 

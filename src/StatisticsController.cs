@@ -29,11 +29,11 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<EntityResponse<StudySumaryVO>> GetStudySumary([FromBody] StudySumaryRequest request)
         {
-            StudySumaryBO temp = MappingBaseBO<StudySumaryBO>(request);
+            StudySumaryBO bo = MappingBaseBO<StudySumaryBO>(request);
             var result = new EntityResponse<StudySumaryVO>();
             // Only this endpoint and the department one pass request data on; the others take no
             // input.
-            result.Entity = StudySumary.GetData(temp);
+            result.Entity = StudySumary.GetData(bo);
             return CallbackData(result);
         }
         /// <summary>
@@ -55,9 +55,9 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<ListResponse<StudyDepartmentSumaryVO>> GetStudyDepartmentSumary([FromBody] StudyDepartmentSumaryRequest request)
         {
-            StudySumaryBO temp = MappingBaseBO<StudySumaryBO>(request);
+            StudySumaryBO bo = MappingBaseBO<StudySumaryBO>(request);
             ListResponse<StudyDepartmentSumaryVO> result = new ListResponse<StudyDepartmentSumaryVO>();
-            result.List = StudyDepartmentSumary.GetData(temp);
+            result.List = StudyDepartmentSumary.GetData(bo);
             return CallbackData(result);
         }
         /// <summary>

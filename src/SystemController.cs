@@ -121,7 +121,6 @@ namespace Ixralia.Api.Controllers
         [IxraliaActionFilter(IsNeedLogin = false)]
         public ApiResult<EntityResponse<SystemConfig>> EnableConfig(string id)
         {
-            var res = new EntityResponse<SystemConfig>();
             throw new Exception("不允许该操作");
         }
 
@@ -185,7 +184,7 @@ namespace Ixralia.Api.Controllers
         [IxraliaActionFilter]
         public string test()
         {
-            var newUsr = "";
+            string responseText;
             string json = "{\"datas\":[{\"group_code\":\"1111111111111\",\"accept_number\":\"YW2020114\",\"original_patient_id\":\"00000001\",\"name\":\"示例患者2\",\"gender\":\"0\",\"born_date\":\"1990-01-01\",\"nation\":\"\",\"cert_id\":\"000000199001010000\",\"cost_type\":\"55\",\"contact_addr\":\"示例地址-\",\"phone\":\"-\",\"contact_name\":\"示例联系人\",\"contact_telephone\":\"13800000000\",\"medical_record_no\":\"00000000\",\"in_hospital_department\":\"25001\",\"in_hospital_date\":\"2020-01-06 08:38:09\",\"zyxh\":\"000001\",\"diagnose\":\"\"}]}";
             string url = Config.Setting("GtrialUrl") + "/recruit/sync_subject";
             byte[] dataBytes = System.Text.Encoding.UTF8.GetBytes(json);
@@ -201,10 +200,10 @@ namespace Ixralia.Api.Controllers
             stream.Flush();
             stream.Close();
             //定义response对象，接收从服务器返回的数据包
-            System.IO.StreamReader stmReader = new System.IO.StreamReader(req.GetResponse().GetResponseStream(), System.Text.Encoding.UTF8);
-            newUsr = stmReader.ReadToEnd();
-            stmReader.Close();
-            return newUsr;
+            System.IO.StreamReader reader = new System.IO.StreamReader(req.GetResponse().GetResponseStream(), System.Text.Encoding.UTF8);
+            responseText = reader.ReadToEnd();
+            reader.Close();
+            return responseText;
         }
     }
 }

@@ -16,8 +16,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<TranslateListResponse> QueryTranslateList([FromBody] TranslateRequest modelRequest)
         {
             TranslateListResponse response = this.CreateObject<TranslateListResponse>();
-            TranslateBo tTranslanteBo = this.AutoMapping<TranslateBo>(modelRequest);
-            response.List = this.mSession.TranslateBLL.GetTransLateList(tTranslanteBo);
+            TranslateBo translateBo = this.AutoMapping<TranslateBo>(modelRequest);
+            response.List = this.mSession.TranslateBLL.GetTransLateList(translateBo);
             response.Languages = Config.Languages;
             return this.CallbackData(response);
         }
@@ -35,12 +35,12 @@ namespace Ixralia.Api.Controllers
             };
             var formNavList = this.mSession.FormNavBLL.GetList(formNavBo);
             TranslateFromNavResponse response = this.CreateObject<TranslateFromNavResponse>();
-            List<KeyValue> kl = new List<KeyValue>();
+            List<KeyValue> navItems = new List<KeyValue>();
             foreach (var item in formNavList)
             {
-                kl.Add(new KeyValue { Id = item.Id, Name = item.Name });
+                navItems.Add(new KeyValue { Id = item.Id, Name = item.Name });
             }
-            response.List = kl;
+            response.List = navItems;
             return this.CallbackData(response);
         }
         #endregion

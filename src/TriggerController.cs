@@ -27,13 +27,12 @@ namespace Ixralia.Api.Controllers
         {
             // CreateOrUpdate returns an int, which goes to CallbackData unchanged. The business
             // layer decides between insert and update.
-            int results = 0;
             var paramBody= new TriggerBO();
             // The request is copied onto a fresh TriggerBO. The list queries below use
             // MappingBaseBO instead.
             AutoMapping<TriggerRequset, TriggerBO>(body, paramBody);
-            results = mSession.FormTriggerBLL.CreateOrUpdate(paramBody);
-            return CallbackData(results);
+            int result = mSession.FormTriggerBLL.CreateOrUpdate(paramBody);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -44,10 +43,9 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public Model.TO.ApiResult<CommonResponse> DeleteTrigger(string id)
         {
-            int results = 0;
             // Deletion is exposed through GET with only the id. The int result is returned as is.
-            results = mSession.FormTriggerBLL.Delete(id);
-            return CallbackData(results);
+            int result = mSession.FormTriggerBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -101,13 +99,12 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public Model.TO.ApiResult<CommonResponse> CreateOrUpdateTriggerStep([FromBody] TriggerStepRequset body)
         {
-            int results = 0;
             var paramBody = new TriggerStepBO();
             // Steps use the same create-or-update pattern as triggers: a fresh BO filled by
             // AutoMapping.
             AutoMapping<TriggerStepRequset, TriggerStepBO>(body, paramBody);
-            results = mSession.FormTriggerStepBLL.CreateOrUpdate(paramBody);
-            return CallbackData(results);
+            int result = mSession.FormTriggerStepBLL.CreateOrUpdate(paramBody);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -118,9 +115,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public Model.TO.ApiResult<CommonResponse> DeleteTriggerStep(string id)
         {
-            int results = 0;
-            results = mSession.FormTriggerStepBLL.Delete(id);
-            return CallbackData(results);
+            int result = mSession.FormTriggerStepBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -166,11 +162,10 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public Model.TO.ApiResult<CommonResponse> UpdateTriggerStepSortIndex([FromBody] UpdateSortIndexRequset body)
         {
-            int results = 0;
             // FromId, ShiftType, ToId and ParentId are passed unchanged to the step business
             // layer. Any checks on them happen there.
-            results = mSession.FormTriggerStepBLL.UpdateSortIndex(body.FromId, body.ShiftType, body.ToId, body.ParentId);
-            return CallbackData(results);
+            int result = mSession.FormTriggerStepBLL.UpdateSortIndex(body.FromId, body.ShiftType, body.ToId, body.ParentId);
+            return CallbackData(result);
         }
 
         #region 触发器执行动作
@@ -183,12 +178,11 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public Model.TO.ApiResult<CommonResponse> CreateOrUpdateTriggerAction([FromBody] TriggerActionRequset body)
         {
-            int results = 0;
             var paramBody = new TriggerActionBO();
             // Actions follow the same mapping and create-or-update flow as triggers and steps.
             AutoMapping<TriggerActionRequset, TriggerActionBO>(body, paramBody);
-            results = mSession.FormTriggerActionBLL.CreateOrUpdate(paramBody);
-            return CallbackData(results);
+            int result = mSession.FormTriggerActionBLL.CreateOrUpdate(paramBody);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -199,9 +193,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public Model.TO.ApiResult<CommonResponse> DeleteTriggerAction(string id)
         {
-            int results = 0;
-            results = mSession.FormTriggerActionBLL.Delete(id);
-            return CallbackData(results);
+            int result = mSession.FormTriggerActionBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -246,10 +239,9 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public Model.TO.ApiResult<CommonResponse> UpdateTriggerActionSortIndex([FromBody] UpdateSortIndexRequset body)
         {
-            int results = 0;
             // Same four sort arguments as for steps, sent to the action business layer.
-            results = mSession.FormTriggerActionBLL.UpdateSortIndex(body.FromId, body.ShiftType, body.ToId, body.ParentId);
-            return CallbackData(results);
+            int result = mSession.FormTriggerActionBLL.UpdateSortIndex(body.FromId, body.ShiftType, body.ToId, body.ParentId);
+            return CallbackData(result);
         }
 
         #region 触发器动作参数
@@ -262,13 +254,12 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public Model.TO.ApiResult<CommonResponse> CreateOrUpdateTriggerActionParam([FromBody] TriggerActionParamRequset body)
         {
-            int results = 0;
             var paramBody = new TriggerActionParamBO();
             // Action parameters follow the same mapping and create-or-update flow as the other
             // trigger levels.
             AutoMapping<TriggerActionParamRequset, TriggerActionParamBO>(body, paramBody);
-            results = mSession.FormTriggerActionParamBLL.CreateOrUpdate(paramBody);
-            return CallbackData(results);
+            int result = mSession.FormTriggerActionParamBLL.CreateOrUpdate(paramBody);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -279,9 +270,8 @@ namespace Ixralia.Api.Controllers
         [HttpGet]
         public Model.TO.ApiResult<CommonResponse> DeleteTriggerActionParam(string id)
         {
-            int results = 0;
-            results = mSession.FormTriggerActionParamBLL.Delete(id);
-            return CallbackData(results);
+            int result = mSession.FormTriggerActionParamBLL.Delete(id);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -325,11 +315,10 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public Model.TO.ApiResult<CommonResponse> UpdateTriggerActionParamSortIndex([FromBody] UpdateSortIndexRequset body)
         {
-            int results = 0;
             // Same four sort arguments as for steps and actions, sent to the parameter business
             // layer.
-            results = mSession.FormTriggerActionParamBLL.UpdateSortIndex(body.FromId, body.ShiftType, body.ToId, body.ParentId);
-            return CallbackData(results);
+            int result = mSession.FormTriggerActionParamBLL.UpdateSortIndex(body.FromId, body.ShiftType, body.ToId, body.ParentId);
+            return CallbackData(result);
         }
     }
 }

@@ -290,9 +290,9 @@ namespace Ixralia.Api.Controllers
             var user = ExtensionData.GetUserList(new[] { Utils.ConvertToGuid(body.Id).ToString("d") }, false).FirstOrDefault();
             if (user == null)
                 return Error<GetContactDetailResponse>(SubCode.Failure);
-            var body_file = CloudApi.GetFile(user.Image).Body;
+            var imageFile = CloudApi.GetFile(user.Image).Body;
             this.AutoMapping(user, response);
-            response.Image = body_file.PreviewUrl;
+            response.Image = imageFile.PreviewUrl;
             return CallbackData(response);
         }
 
@@ -304,10 +304,10 @@ namespace Ixralia.Api.Controllers
         [HttpPost]
         public ApiResult<CommonResponse> SaveImHistory([FromBody] Model.App.Request.Contact.SaveImHistoryRequest body)
         {
-            SaveImHistoryBO parseModel = new SaveImHistoryBO();
-            this.AutoMapping(body, parseModel);
-            parseModel.FromUserId = mContext.User.UserId;
-            var saveResult = mSession.ImHistoryBLL.SaveImHistory(parseModel);
+            SaveImHistoryBO bo = new SaveImHistoryBO();
+            this.AutoMapping(body, bo);
+            bo.FromUserId = mContext.User.UserId;
+            var saveResult = mSession.ImHistoryBLL.SaveImHistory(bo);
             return CallbackData(saveResult);
         }
 
@@ -321,11 +321,10 @@ namespace Ixralia.Api.Controllers
         {
             GetImHistoryResponse response = new GetImHistoryResponse();
 
-            GetImHistoryBO parseModel = new GetImHistoryBO();
-            this.AutoMapping(body, parseModel);
-            parseModel.UserId = mContext.User.UserId;
-            var imHistroyList = mSession.ImHistoryBLL.GetImHistory(parseModel);
-            response.List = imHistroyList;
+            GetImHistoryBO bo = new GetImHistoryBO();
+            this.AutoMapping(body, bo);
+            bo.UserId = mContext.User.UserId;
+            response.List = mSession.ImHistoryBLL.GetImHistory(bo);
 
             return CallbackData(response);
         }

@@ -20,8 +20,8 @@ namespace Ixralia.Api.Controllers
         public ApiResult<CommonResponse> SaveGCPSubjectVisit([FromBody] GCPSubjectVisitRequest request)
         {
             GCPSubjectVisitBO bo = MappingBaseBO<GCPSubjectVisitBO>(request);
-            var response = mSession.VisitBLL.SaveGCPSubjectVisit(bo);
-            return CallbackData(response);
+            var result = mSession.VisitBLL.SaveGCPSubjectVisit(bo);
+            return CallbackData(result);
         }
 
         /// <summary>
@@ -33,8 +33,7 @@ namespace Ixralia.Api.Controllers
         public ApiResult<EntityResponse<GCPSubjectVisitVO>> GetGCPSubjectVisit(string id)
         {
             EntityResponse<GCPSubjectVisitVO> response = new EntityResponse<GCPSubjectVisitVO>();
-            var result = mSession.VisitBLL.GetGCPSubjectVisit(new BaseBO() { Id = id, Online = mContext.Online });
-            response.Entity = result;
+            response.Entity = mSession.VisitBLL.GetGCPSubjectVisit(new BaseBO() { Id = id, Online = mContext.Online });
             return CallbackData(response);
         }
     }

@@ -142,11 +142,11 @@ namespace Ixralia.Api.Controllers.Provider
         [HttpGet]
         public ApiResult<StringResponse> GetGCPFolder()
         {
-            var node = AlfrescoApi.GetLogin(this.mContext.Online).rootNodeId;
-            var pName = "机构立项相关资料";
-            var result = AlfrescoApi.GetNodeByName(node, pName);
+            var rootNodeId = AlfrescoApi.GetLogin(this.mContext.Online).rootNodeId;
+            var folderName = "机构立项相关资料";
+            var folder = AlfrescoApi.GetNodeByName(rootNodeId, folderName);
             StringResponse response = new StringResponse();
-            response.Value = result?.Id;
+            response.Value = folder?.Id;
             return CallbackData(response);
         }
 
@@ -165,11 +165,11 @@ namespace Ixralia.Api.Controllers.Provider
             var log = new { cur_time }.ToJson();
             Log.Callback("RestoreDatabaseDemo", log);
 
-            var str = $"{cur_time}<RESTORE_SIGN_SECRET>";
+            var signSource = $"{cur_time}<RESTORE_SIGN_SECRET>";
 
             //签名时间须在 5 分钟内，旧的时间与签名不能重放
-            long.TryParse(cur_time, out long time);
-            if (Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - time) <= 300 && str.Md5By32() == sign)
+            long.TryParse(cur_time, out long signedAt);
+            if (Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - signedAt) <= 300 && signSource.Md5By32() == sign)
             {
                 Log.Callback("执行数据库还原", System.DateTime.Now.ToString());
                 var resultCode = SQLServerDAL.RestoreDB();
@@ -206,12 +206,12 @@ namespace Ixralia.Api.Controllers.Provider
         [HttpPost]
         public ApiResult<ListResponse<TaskVo>> GetTaskList(IGCPTaskRequest request)
         {
-            var p = this.MappingBaseBO<TaskQueryBO>(request);
-            p.PageInfo = new PageInfo { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
-            p.Status = request.TaskStatus;
+            var query = this.MappingBaseBO<TaskQueryBO>(request);
+            query.PageInfo = new PageInfo { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
+            query.Status = request.TaskStatus;
 
             ListResponse<TaskVo> result = new ListResponse<TaskVo>();
-            result.List = mSession.TaskCoreBLL.GetHumanApprovalsList(p);
+            result.List = mSession.TaskCoreBLL.GetHumanApprovalsList(query);
             return CallbackData(result);
         }
 
@@ -239,17 +239,17 @@ namespace Ixralia.Api.Controllers.Provider
         [HttpPost]
         public ApiResult<ListResponse<TaskUnKnowVO>> GetUnKonwTaskList(IGCPUnKnowTaskRequest request)
         {
-            var p = this.MappingBaseBO<TaskQueryBO>(request);
+            var query = this.MappingBaseBO<TaskQueryBO>(request);
             ListResponse<TaskUnKnowVO> result = new ListResponse<TaskUnKnowVO>();
-            p.PageInfo = new PageInfo { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
-            p.Id = request.Id;
+            query.PageInfo = new PageInfo { Keyword = request.Keyword, PageIndex = request.PageIndex, PageSize = request.PageSize };
+            query.Id = request.Id;
             if (!string.IsNullOrEmpty(request.Status))
             {
-                p.Status = int.Parse(request.Status);
+                query.Status = int.Parse(request.Status);
             }
-            result.List = mSession.TaskCoreBLL.GetGbaseTaskList(p);
+            result.List = mSession.TaskCoreBLL.GetGbaseTaskList(query);
 
-            result.TotalCount = p.PageInfo.RowCount;
+            result.TotalCount = query.PageInfo.RowCount;
             return CallbackData(result);
         }
 
@@ -289,7 +289,7 @@ namespace Ixralia.Api.Controllers.Provider
         [IxraliaActionFilter(IsNeedLogin = false, IsNeedAppKey = false)]
         public ApiResult<CommonResponse> SyncIGCPRoleList(string key)
         {
-            var response = IGCPApi.GetUserListBySiteId(new IGCPRsidBO { SiteId = key });
+            IGCPApi.GetUserListBySiteId(new IGCPRsidBO { SiteId = key });
             return CallbackData(true);
         }
 
@@ -300,10 +300,10 @@ namespace Ixralia.Api.Controllers.Provider
         [IxraliaActionFilter]
         public ApiResult<CommonResponse> SyncIGCPTaskData(string key)
         {
-            var m_progress = mSession.ProgressBLL.GetTempList();
-            foreach (M_Progress node in m_progress)
+            var templateNodes = mSession.ProgressBLL.GetTempList();
+            foreach (M_Progress node in templateNodes)
             {
-                var result = IGCPApi.SynchronizationIGCP(
+                IGCPApi.SynchronizationIGCP(
                     new TranferIGCPBO
                     {
                         JsonData = new IGCPSyncTaskBO
@@ -331,7 +331,6 @@ namespace Ixralia.Api.Controllers.Provider
             var bo = new IGCPSyncSaveDataInfoBO();
             var dictionaryBo = new IGCPSyncItemDictionaryBO();
             var saveBo = new IGCPSyncSaveDataBO();
-            var entryBo = new IGCPSyncItemDictionaryEntryBO();
             foreach (var node in list)
             {
                 dictionaryBo = new IGCPSyncItemDictionaryBO();
@@ -357,9 +356,7 @@ namespace Ixralia.Api.Controllers.Provider
         [IxraliaActionFilter]
         public ApiResult<CommonResponse> SyncIGCPItemDictionaryData(string key)
         {
-            var list = mSession.ItemDictionaryBLL.GetAllList();
             var bo = new IGCPSyncSaveDataInfoBO();
-            var dictionaryBo = new IGCPSyncItemDictionaryBO();
             var saveBo = new IGCPSyncSaveDataBO();
             var entryBo = new IGCPSyncItemDictionaryEntryBO();
             var entryList = mSession.ItemDictionaryEntryBLL.GetAllList();
@@ -401,9 +398,6 @@ namespace Ixralia.Api.Controllers.Provider
                 QualificationsFile = p.Get("QualificationsFile"),
                 SponsorCategory = p.GetValue("SponsorCategory")
             });
-            var dictionaryBo = new IGCPSyncBaseBO();
-            dictionaryBo.CreateTime = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            dictionaryBo.CreateUserId = "181312ed-e1a5-4ca9-8c5b-6d6582a1e955";
             var saveBo = new IGCPSyncSaveDataBO();
             foreach (var node in data)
             {
@@ -464,7 +458,7 @@ namespace Ixralia.Api.Controllers.Provider
                         continue;
                     }
                     saveBo.mjson = bo;
-                    var rr = IGCPApi.SynchronizationIGCP(
+                    IGCPApi.SynchronizationIGCP(
             new TranferIGCPBO
             {
                 JsonData = saveBo.ToJson(),
@@ -488,7 +482,7 @@ namespace Ixralia.Api.Controllers.Provider
 
             foreach (var row in data)
             {
-                var Data = new IGCPSyncDepartmentBO()
+                var department = new IGCPSyncDepartmentBO()
                 {
                     CreateTime = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                     CreateUserId = "181312ed-e1a5-4ca9-8c5b-6d6582a1e955",
@@ -503,10 +497,10 @@ namespace Ixralia.Api.Controllers.Provider
                     mjson = new IGCPSyncSaveDataInfoBO
                     {
                         stype = "department",
-                        sdata = Data
+                        sdata = department
                     }
                 };
-                var rr = IGCPApi.SynchronizationIGCP(
+                IGCPApi.SynchronizationIGCP(
                new TranferIGCPBO
                {
                    JsonData = bo.ToJson(),
