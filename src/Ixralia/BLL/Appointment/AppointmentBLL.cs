@@ -24,7 +24,7 @@ namespace Ixralia.BLL
     /// <summary>医师排班：每天上下午的名额</summary>
     public class AppointmentMainBLL
     {
-        internal const string Booked = "(SELECT COUNT(*) FROM AppointmentItem i WHERE i.AppointmentMainId = m.Id AND i.Status <> 3)";
+        internal const string BookedCountSql = "(SELECT COUNT(*) FROM AppointmentItem i WHERE i.AppointmentMainId = m.Id AND i.Status <> 3)";
 
         /// <summary>排班，按配置、年、月、日筛选；Status 2 时只取今天起有名额的</summary>
         public List<AppointmentMainVO> List(AppointmentMainBO bo)
@@ -33,11 +33,11 @@ namespace Ixralia.BLL
         }
 
         /// <summary>同月其他配置中已有预约的排班</summary>
-        public List<AppointmentMainVO> ListOther(AppointmentMainBO bo) => Query("m.AppointmentConfigId <> IFNULL(@AppointmentConfigId, '') AND " + Booked + " > 0", bo);
+        public List<AppointmentMainVO> ListOther(AppointmentMainBO bo) => Query("m.AppointmentConfigId <> IFNULL(@AppointmentConfigId, '') AND " + BookedCountSql + " > 0", bo);
 
         private static List<AppointmentMainVO> Query(string where, AppointmentMainBO bo)
         {
-            var list = Query<AppointmentMainVO>("SELECT m.*, " + Booked + " AS BookedNum, m.LimitNum - " + Booked + " AS SurplusNum FROM AppointmentMain m WHERE @Year IN (0, m.Year) AND @Month IN (0, m.Month) AND " + where + " ORDER BY m.AppointDate, m.PointTime",
+            var list = Query<AppointmentMainVO>("SELECT m.*, " + BookedCountSql + " AS BookedNum, m.LimitNum - " + BookedCountSql + " AS SurplusNum FROM AppointmentMain m WHERE @Year IN (0, m.Year) AND @Month IN (0, m.Month) AND " + where + " ORDER BY m.AppointDate, m.PointTime",
                 new { AppointmentConfigId = string.IsNullOrEmpty(bo.AppointmentConfigId) ? null : bo.AppointmentConfigId, bo.Year, bo.Month, bo.Day, today = DateTime.Today });
             bo.PageInfo.RowCount = list.Count;
             return list;
@@ -99,9 +99,9 @@ namespace Ixralia.BLL
     public class AppointmentItemBLL
     {
         private static readonly object bookLock = new object();
-        private const string Select = "SELECT i.*, m.AppointDate, m.PointTime FROM AppointmentItem i JOIN AppointmentMain m ON m.Id = i.AppointmentMainId WHERE ";
+        private const string SelectSql = "SELECT i.*, m.AppointDate, m.PointTime FROM AppointmentItem i JOIN AppointmentMain m ON m.Id = i.AppointmentMainId WHERE ";
 
-        public int GetSurplusNum(string id) => First<int?>("SELECT m.LimitNum - " + AppointmentMainBLL.Booked + " FROM AppointmentMain m WHERE m.Id = @id", new { id }) ?? 0;
+        public int GetSurplusNum(string id) => First<int?>("SELECT m.LimitNum - " + AppointmentMainBLL.BookedCountSql + " FROM AppointmentMain m WHERE m.Id = @id", new { id }) ?? 0;
 
         /// <summary>Status 为 Cancel 时取消预约 Id；否则在有余额且本人未约时新建预约</summary>
         public bool Save(AppointmentItemBO bo)
@@ -125,19 +125,19 @@ namespace Ixralia.BLL
         /// <summary>排班 AppointmentMainId 的，或用户（默认本人）的有效预约</summary>
         public List<AppointmentItemVO> List(AppointmentItemBO bo)
         {
-            return Query<AppointmentItemVO>(Select + "i.Status <> 3 AND " + (string.IsNullOrEmpty(bo.AppointmentMainId) ? "i.UserId = @UserId" : "i.AppointmentMainId = @AppointmentMainId") + " ORDER BY m.AppointDate, m.PointTime, i.rowid",
+            return Query<AppointmentItemVO>(SelectSql + "i.Status <> 3 AND " + (string.IsNullOrEmpty(bo.AppointmentMainId) ? "i.UserId = @UserId" : "i.AppointmentMainId = @AppointmentMainId") + " ORDER BY m.AppointDate, m.PointTime, i.rowid",
                 new { bo.AppointmentMainId, UserId = string.IsNullOrEmpty(bo.UserId) ? bo.Online.UserId : bo.UserId });
         }
 
         public List<AppointmentItemVO> UserAppointmentInfoList(string userId, string nodeId)
         {
-            return Query<AppointmentItemVO>(Select + "i.UserId = @userId AND (@nodeId IS NULL OR i.NodeId = @nodeId) ORDER BY i.rowid DESC", new { userId, nodeId });
+            return Query<AppointmentItemVO>(SelectSql + "i.UserId = @userId AND (@nodeId IS NULL OR i.NodeId = @nodeId) ORDER BY i.rowid DESC", new { userId, nodeId });
         }
 
         /// <summary>用户在节点的有效预约；无则为空对象</summary>
         public UserAppointmentDayVO UserAppointmentInfo(string userId, string nodeId)
         {
-            return First<UserAppointmentDayVO>(Select + "i.UserId = @userId AND (@nodeId IS NULL OR i.NodeId = @nodeId) AND i.Status <> 3 ORDER BY i.rowid DESC", new { userId, nodeId }) ?? new UserAppointmentDayVO();
+            return First<UserAppointmentDayVO>(SelectSql + "i.UserId = @userId AND (@nodeId IS NULL OR i.NodeId = @nodeId) AND i.Status <> 3 ORDER BY i.rowid DESC", new { userId, nodeId }) ?? new UserAppointmentDayVO();
         }
 
         /// <summary>预约 id 的预约人（Id）及时间</summary>
@@ -149,7 +149,7 @@ namespace Ixralia.BLL
         /// <summary>节点的有效预约：项目、预约人、日期与上下午</summary>
         public StudySignForVO GetUserInfoByNodeId(string nodeId)
         {
-            var item = First<AppointmentItemVO>(Select + "i.NodeId = @nodeId AND i.Status <> 3 ORDER BY i.rowid DESC", new { nodeId });
+            var item = First<AppointmentItemVO>(SelectSql + "i.NodeId = @nodeId AND i.Status <> 3 ORDER BY i.rowid DESC", new { nodeId });
             var user = item == null ? null : ExtensionData.GetUserList(new[] { item.UserId }, false).FirstOrDefault();
             return item == null ? null : new StudySignForVO
             {
@@ -161,7 +161,7 @@ namespace Ixralia.BLL
         /// <summary>定时：明天的有效预约给预约人发提醒邮件，每条一次；返回发出数</summary>
         public int AutoSendEmail()
         {
-            return Query<AppointmentItemVO>(Select + "i.Status <> 3 AND i.RemindTime IS NULL AND m.AppointDate = @day", new { day = DateTime.Today.AddDays(1) })
+            return Query<AppointmentItemVO>(SelectSql + "i.Status <> 3 AND i.RemindTime IS NULL AND m.AppointDate = @day", new { day = DateTime.Today.AddDays(1) })
                 .Count(i => RemindMail.Send("SendAppointmentRemindEmail", new[] { i.UserId }, new Dictionary<string, string> { ["AppointDate"] = i.AppointDate?.ToString("yyyy-MM-dd"), ["PointTime"] = i.PointTime == 1 ? "上午" : "下午" })
                     && Execute("UPDATE AppointmentItem SET RemindTime = @now WHERE Id = @Id", new { now = DateTime.Now, i.Id }) > 0);
         }

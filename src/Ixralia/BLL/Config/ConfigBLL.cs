@@ -209,9 +209,9 @@ namespace Ixralia.BLL
             var items = SessionFactory.SessionService.FormLayoutItemBLL;
             if (Get(bo.LayoutId) == null)
                 return 0;
-            var have = items.GetList(new FormLayoutItemBO { LayoutId = bo.LayoutId });
-            int index = have.Select(i => i.LayoutIndex).DefaultIfEmpty().Max();
-            return FormItems(bo.ItemIdList).Where(f => have.All(h => h.ItemId != f.Id))
+            var existing = items.GetList(new FormLayoutItemBO { LayoutId = bo.LayoutId });
+            int index = existing.Select(i => i.LayoutIndex).DefaultIfEmpty().Max();
+            return FormItems(bo.ItemIdList).Where(f => existing.All(h => h.ItemId != f.Id))
                 .Count(f => items.Save(new FormLayoutItemBO { LayoutId = bo.LayoutId, ItemId = f.Id, Name = f.Name, LayoutIndex = ++index }));
         }
 
@@ -375,9 +375,9 @@ namespace Ixralia.BLL
             var items = SessionFactory.SessionService.FormGridItemBLL;
             if (Get(bo.GridId) == null)
                 return 0;
-            var have = items.GetList(new FormGridItemBO { GridId = bo.GridId });
-            int index = have.Select(i => i.SortIndex).DefaultIfEmpty().Max();
-            return FormLayoutBLL.FormItems(bo.ItemIdList).Where(f => have.All(h => h.ItemId != f.Id))
+            var existing = items.GetList(new FormGridItemBO { GridId = bo.GridId });
+            int index = existing.Select(i => i.SortIndex).DefaultIfEmpty().Max();
+            return FormLayoutBLL.FormItems(bo.ItemIdList).Where(f => existing.All(h => h.ItemId != f.Id))
                 .Count(f => items.Save(new FormGridItemBO { GridId = bo.GridId, ItemId = f.Id, Name = f.Name, SortIndex = ++index }));
         }
 

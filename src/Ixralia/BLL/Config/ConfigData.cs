@@ -50,8 +50,8 @@ namespace Ixralia.BLL
             using (var connection = SQLServerDAL.Open())
             {
                 var rows = new List<KeyValuePair<string, IDictionary<string, object>>>();
-                var ids = new Dictionary<string, string>();
-                Collect(connection, table, id, rows, ids);
+                var newIds = new Dictionary<string, string>();
+                Collect(connection, table, id, rows, newIds);
                 if (rows.Count == 0)
                     return 0;
                 var root = rows[0].Value;
@@ -67,7 +67,7 @@ namespace Ixralia.BLL
                     {
                         var args = new DynamicParameters();
                         foreach (var column in row.Value)
-                            args.Add(column.Key, column.Value is string text && ids.TryGetValue(text, out string copy) ? copy : column.Value);
+                            args.Add(column.Key, column.Value is string text && newIds.TryGetValue(text, out string copy) ? copy : column.Value);
                         connection.Execute($"INSERT INTO [{row.Key}] (" + string.Join(", ", row.Value.Keys.Select(k => $"[{k}]"))
                             + ") VALUES (" + string.Join(", ", row.Value.Keys.Select(k => "@" + k)) + ")", args, transaction);
                     }
@@ -77,16 +77,16 @@ namespace Ixralia.BLL
             }
         }
 
-        private static void Collect(IDbConnection connection, string table, string id, List<KeyValuePair<string, IDictionary<string, object>>> rows, Dictionary<string, string> ids)
+        private static void Collect(IDbConnection connection, string table, string id, List<KeyValuePair<string, IDictionary<string, object>>> rows, Dictionary<string, string> newIds)
         {
             var row = (IDictionary<string, object>)connection.QueryFirstOrDefault($"SELECT * FROM [{table}] WHERE Id = @id", new { id });
-            if (row == null || ids.ContainsKey(id))
+            if (row == null || newIds.ContainsKey(id))
                 return;
-            ids[id] = Guid.NewGuid().ToString();
+            newIds[id] = Guid.NewGuid().ToString();
             rows.Add(new KeyValuePair<string, IDictionary<string, object>>(table, row));
             foreach (var child in ChildTables(table).Append(new[] { "Translate", "ObjectId" }))
                 foreach (string childId in connection.Query<string>($"SELECT Id FROM [{child[0]}] WHERE [{child[1]}] = @id", new { id }).ToList())
-                    Collect(connection, child[0], childId, rows, ids);
+                    Collect(connection, child[0], childId, rows, newIds);
         }
     }
 }

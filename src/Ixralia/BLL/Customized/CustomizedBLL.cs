@@ -30,17 +30,17 @@ namespace Ixralia.BLL
         /// <summary>伦理过程 Id 的通知：当前节点、最新审查决定，发给项目人员</summary>
         public EthicsEmailVO GetEthicsEmail(BaseBO bo)
         {
-            var p = First<dynamic>("SELECT p.Name, p.StudyId, (SELECT Name FROM EthicFlowNode WHERE EthicFlowId = p.EthicFlowId AND Status = 0) AS NodeName, " +
+            var ethic = First<dynamic>("SELECT p.Name, p.StudyId, (SELECT Name FROM EthicFlowNode WHERE EthicFlowId = p.EthicFlowId AND Status = 0) AS NodeName, " +
                 "(SELECT Decision FROM EthicFinish WHERE EthicProgressId = p.Id ORDER BY CreateTime DESC, rowid DESC) AS Decision FROM EthicProgress p WHERE p.Id = @Id", new { bo.Id });
-            return p == null ? null : Email("SendEthicsEmail", StudyUsers(p.StudyId), new Dictionary<string, string> { ["StudyName"] = StudyName(p.StudyId), ["EthicName"] = p.Name, ["NodeName"] = p.NodeName, ["Decision"] = p.Decision });
+            return ethic == null ? null : Email("SendEthicsEmail", StudyUsers(ethic.StudyId), new Dictionary<string, string> { ["StudyName"] = StudyName(ethic.StudyId), ["EthicName"] = ethic.Name, ["NodeName"] = ethic.NodeName, ["Decision"] = ethic.Decision });
         }
 
         private static Dictionary<string, string> MeetingValues(CustomizedEmailBO bo)
         {
-            var m = First<MeetingVO>("SELECT * FROM Meeting WHERE Id = @Id", new { bo.Id });
-            return m == null ? null : new Dictionary<string, string>
+            var meeting = First<MeetingVO>("SELECT * FROM Meeting WHERE Id = @Id", new { bo.Id });
+            return meeting == null ? null : new Dictionary<string, string>
             {
-                ["StudyName"] = StudyName(bo.StudyId), ["MeetingName"] = m.Name, ["MeetingTime"] = m.MeetingTime?.ToString("yyyy-MM-dd HH:mm"), ["Address"] = m.Address,
+                ["StudyName"] = StudyName(bo.StudyId), ["MeetingName"] = meeting.Name, ["MeetingTime"] = meeting.MeetingTime?.ToString("yyyy-MM-dd HH:mm"), ["Address"] = meeting.Address,
                 ["UserName"] = bo.ReceiveEmailFlag == "DefaultName" ? "各位老师" : bo.Online.UserName
             };
         }
@@ -54,8 +54,8 @@ namespace Ixralia.BLL
         /// <summary>流程节点 Id 的通知，发给流程发起人</summary>
         public StudyEmailVO GetStudyEmail(BaseBO bo)
         {
-            var f = First<dynamic>("SELECT f.StudyId, f.Name AS FlowName, f.CreateUserId, n.Name AS NodeName FROM EthicFlowNode n JOIN EthicFlow f ON f.Id = n.EthicFlowId WHERE n.Id = @Id", new { bo.Id });
-            var mail = f == null ? null : Email("SendStudyEmail", new string[] { f.CreateUserId }, new Dictionary<string, string> { ["StudyName"] = StudyName(f.StudyId), ["FlowName"] = f.FlowName, ["NodeName"] = f.NodeName });
+            var flow = First<dynamic>("SELECT f.StudyId, f.Name AS FlowName, f.CreateUserId, n.Name AS NodeName FROM EthicFlowNode n JOIN EthicFlow f ON f.Id = n.EthicFlowId WHERE n.Id = @Id", new { bo.Id });
+            var mail = flow == null ? null : Email("SendStudyEmail", new string[] { flow.CreateUserId }, new Dictionary<string, string> { ["StudyName"] = StudyName(flow.StudyId), ["FlowName"] = flow.FlowName, ["NodeName"] = flow.NodeName });
             return mail == null ? null : ObjectHelper.AutoMapping<StudyEmailVO>(mail);
         }
 
@@ -87,8 +87,8 @@ namespace Ixralia.BLL
 
         public SelectedRefereeUserVO SelectedRefereeUserList(BaseBO bo, string nodeId)
         {
-            var s = Selected(bo.StudyId, nodeId);
-            return new SelectedRefereeUserVO { NodeId = nodeId, SendTime = s?.SendTime, UserList = Users(Split(s?.UserIds)) };
+            var selected = Selected(bo.StudyId, nodeId);
+            return new SelectedRefereeUserVO { NodeId = nodeId, SendTime = selected?.SendTime, UserList = Users(Split(selected?.UserIds)) };
         }
 
         /// <summary>节点已存的评审通知，未存时按模板 SendStudyRefereeEmail 填写</summary>
@@ -129,21 +129,21 @@ namespace Ixralia.BLL
         /// <summary>签章 key 的数据：项目、最新伦理过程（节点 nodeId 所在的，有时）及节点、审查决定、会议</summary>
         public StudySignForVO GetStudySignFor(BaseBO bo, string key, string nodeId)
         {
-            string study = StudyName(bo.StudyId);
-            if (First<string>("SELECT Id FROM StudySignConfig WHERE Id = @key", new { key }) == null || study == null)
+            string studyName = StudyName(bo.StudyId);
+            if (First<string>("SELECT Id FROM StudySignConfig WHERE Id = @key", new { key }) == null || studyName == null)
                 return null;
             nodeId = string.IsNullOrEmpty(nodeId) ? null : nodeId;
-            var p = First<dynamic>("SELECT p.Id, p.Name, p.StartDate, (SELECT Name FROM EthicFlowNode WHERE Id = @nodeId OR (@nodeId IS NULL AND EthicFlowId = p.EthicFlowId AND Status = 0)) AS NodeName, " +
+            var ethic = First<dynamic>("SELECT p.Id, p.Name, p.StartDate, (SELECT Name FROM EthicFlowNode WHERE Id = @nodeId OR (@nodeId IS NULL AND EthicFlowId = p.EthicFlowId AND Status = 0)) AS NodeName, " +
                 "(SELECT Decision FROM EthicFinish WHERE EthicProgressId = p.Id ORDER BY CreateTime DESC, rowid DESC) AS Decision, (SELECT MAX(CreateTime) FROM EthicFinish WHERE EthicProgressId = p.Id) AS DecisionDate, " +
                 "(SELECT MAX(m.MeetingTime) FROM MeetingEthic e JOIN Meeting m ON m.Id = e.MeetingId WHERE e.EthicId = p.Id) AS MeetingTime FROM EthicProgress p WHERE p.StudyId = @StudyId " +
                 "AND (@nodeId IS NULL OR p.EthicFlowId = (SELECT EthicFlowId FROM EthicFlowNode WHERE Id = @nodeId)) ORDER BY p.rowid DESC", new { bo.StudyId, nodeId });
-            var data = new Dictionary<string, string> { ["StudyName"] = study };
+            var data = new Dictionary<string, string> { ["StudyName"] = studyName };
             foreach (var field in new[] { "Name", "StartDate", "NodeName", "Decision", "DecisionDate", "MeetingTime" })
                 {
-                object v = ((IDictionary<string, object>)p)?[field];
+                object v = ((IDictionary<string, object>)ethic)?[field];
                 data[field == "Name" ? "EthicName" : field] = v is DateTime t || (field.EndsWith("Date") || field.EndsWith("Time")) && DateTime.TryParse(v?.ToString(), out t) ? t.ToString("yyyy-MM-dd HH:mm") : v?.ToString();
             }
-            return new StudySignForVO { Key = key, StudyId = bo.StudyId, StudyName = study, NodeId = nodeId, Data = data };
+            return new StudySignForVO { Key = key, StudyId = bo.StudyId, StudyName = studyName, NodeId = nodeId, Data = data };
         }
 
         /// <summary>签章数据的上报：各项及已有值的项数</summary>

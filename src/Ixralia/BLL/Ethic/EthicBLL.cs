@@ -235,9 +235,9 @@ namespace Ixralia.BLL
         /// <summary>伦理过程（项目 StudyId 的，有时），关键字查项目名与过程名，分页</summary>
         public List<EthicProgressListVO> GetStudyEthicList(StudyEthicListBO bo)
         {
-            string kw = string.IsNullOrEmpty(bo.PageInfo.Keyword) ? null : "%" + bo.PageInfo.Keyword + "%";
-            return Query<EthicProgressListVO>(ListSql + "WHERE IFNULL(@StudyId, p.StudyId) = p.StudyId AND (@kw IS NULL OR s.Name LIKE @kw OR p.Name LIKE @kw) ORDER BY p.rowid",
-                new { StudyId = string.IsNullOrEmpty(bo.StudyId) ? null : bo.StudyId, kw }).Page(bo.PageInfo);
+            string keyword = string.IsNullOrEmpty(bo.PageInfo.Keyword) ? null : "%" + bo.PageInfo.Keyword + "%";
+            return Query<EthicProgressListVO>(ListSql + "WHERE IFNULL(@StudyId, p.StudyId) = p.StudyId AND (@keyword IS NULL OR s.Name LIKE @keyword OR p.Name LIKE @keyword) ORDER BY p.rowid",
+                new { StudyId = string.IsNullOrEmpty(bo.StudyId) ? null : bo.StudyId, keyword }).Page(bo.PageInfo);
         }
 
         /// <summary>记一条审查决定</summary>

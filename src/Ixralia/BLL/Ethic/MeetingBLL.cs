@@ -63,20 +63,20 @@ namespace Ixralia.BLL
         /// <summary>添加会议中还没有的人员</summary>
         public bool SaveUser(SaveMeetingUserBO bo)
         {
-            var have = Query<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id", new { bo.Id });
+            var existing = Query<string>("SELECT UserId FROM MeetingUser WHERE MeetingId = @Id", new { bo.Id });
             if (Get(bo.Id) == null)
                 return false;
-            AddUsers(bo.Id, bo.UserList.Where(u => !have.Contains(u.UserId)));
+            AddUsers(bo.Id, bo.UserList.Where(u => !existing.Contains(u.UserId)));
             return true;
         }
 
         /// <summary>添加会议中还没有的审查项目</summary>
         public bool SaveEthic(SaveMeetingEthicBO bo)
         {
-            var have = Query<string>("SELECT EthicId FROM MeetingEthic WHERE MeetingId = @Id", new { bo.Id });
+            var existing = Query<string>("SELECT EthicId FROM MeetingEthic WHERE MeetingId = @Id", new { bo.Id });
             if (Get(bo.Id) == null || bo.EthicList == null)
                 return false;
-            AddEthics(bo.Id, bo.EthicList.Where(e => !have.Contains(e.EthicId)));
+            AddEthics(bo.Id, bo.EthicList.Where(e => !existing.Contains(e.EthicId)));
             return true;
         }
 
@@ -162,10 +162,10 @@ namespace Ixralia.BLL
         /// <summary>人数、签到、投票、意见数与结果</summary>
         public VoteSummaryVO GetVoteSummary(string meetingId, string ethicId)
         {
-            var s = First<VoteSummaryVO>("SELECT (SELECT COUNT(*) FROM MeetingUser WHERE MeetingId = @meetingId) AS UserCount, (SELECT COUNT(*) FROM MeetingUser WHERE MeetingId = @meetingId AND IsSignin = 1) AS SigninCount, " +
+            var summary = First<VoteSummaryVO>("SELECT (SELECT COUNT(*) FROM MeetingUser WHERE MeetingId = @meetingId) AS UserCount, (SELECT COUNT(*) FROM MeetingUser WHERE MeetingId = @meetingId AND IsSignin = 1) AS SigninCount, " +
                 "COUNT(NULLIF(Result, 0)) AS VoteCount, COUNT(NULLIF(Comment, '')) AS CommentCount FROM EthicMeetingVote WHERE MeetingId = @meetingId AND EthicId = @ethicId", new { meetingId, ethicId });
-            s.Decision = GetVoteStatistics(meetingId, ethicId).Result;
-            return s;
+            summary.Decision = GetVoteStatistics(meetingId, ethicId).Result;
+            return summary;
         }
 
         public string GetVoteComment(string userId, string meetingId, string ethicId)

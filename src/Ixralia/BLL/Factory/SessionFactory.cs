@@ -59,7 +59,7 @@ namespace Ixralia.BLL.Factory
         public AutocodeBLL AutocodeBLL => Get<AutocodeBLL>();
         public TranslateBLL TranslateBLL => Get<TranslateBLL>();
 
-        // progress, milestones, statistics, tasks, study history (issue 8)
+        // progress, milestones, statistics, tasks, study history
         public ProgressBLL ProgressBLL => Get<ProgressBLL>();
         public ProgressRunningBLL ProgressRunningBLL => Get<ProgressRunningBLL>();
         public ProgressTemplateBLL ProgressTemplateBLL => Get<ProgressTemplateBLL>();

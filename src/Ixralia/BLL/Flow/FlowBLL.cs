@@ -109,34 +109,34 @@ namespace Ixralia.BLL
         /// <summary>The arguments and the status values the SQL names</summary>
         public static DynamicParameters Args(object args)
         {
-            var p = new DynamicParameters(new
+            var parameters = new DynamicParameters(new
             {
                 none = (int)FlowNodeUserStatus.None, pending = (int)FlowNodeUserStatus.Pending, pass = (int)FlowNodeUserStatus.Pass, transfer = (int)FlowNodeUserStatus.Transfer,
                 begin = (int)FlowNodeStatus.BeginFlow, processing = (int)FlowNodeStatus.Processing, nodePass = (int)FlowNodeStatus.Pass,
                 running = (int)FlowStatus.Running, flowPass = (int)FlowStatus.Pass, flowReject = (int)FlowStatus.Reject, cancel = (int)FlowStatus.Cancel
             });
-            p.AddDynamicParams(args);
-            return p;
+            parameters.AddDynamicParams(args);
+            return parameters;
         }
 
         /// <summary>The report's latest flow</summary>
-        public static FlowVO FlowOf(IDbConnection c, string reportId)
+        public static FlowVO FlowOf(IDbConnection connection, string reportId)
         {
-            return c.QueryFirstOrDefault<FlowVO>("SELECT * FROM Flow WHERE ReportId = @reportId ORDER BY rowid DESC LIMIT 1", new { reportId });
+            return connection.QueryFirstOrDefault<FlowVO>("SELECT * FROM Flow WHERE ReportId = @reportId ORDER BY rowid DESC LIMIT 1", new { reportId });
         }
 
         /// <summary>The user's pending step in the node, or in the report's running flow</summary>
-        public static FlowStepDO PendingStep(IDbConnection c, string reportId, string nodeId, string userId)
+        public static FlowStepDO PendingStep(IDbConnection connection, string reportId, string nodeId, string userId)
         {
-            return c.QueryFirstOrDefault<FlowStepDO>(
+            return connection.QueryFirstOrDefault<FlowStepDO>(
                 "SELECT nu.Id, nu.FlowId, nu.NodeId, nu.UserId, nu.UserName, f.ReportId, n.SortIndex FROM FlowNodeUser nu JOIN FlowNode n ON n.Id = nu.NodeId JOIN Flow f ON f.Id = nu.FlowId " +
                 "WHERE nu.UserId = @userId AND nu.Status = @pending AND f.Status = @running AND (nu.NodeId = @nodeId OR f.ReportId = @reportId) ORDER BY nu.rowid DESC LIMIT 1",
                 Args(new { reportId, nodeId, userId }));
         }
 
-        public static void SetStep(IDbConnection c, string id, FlowNodeUserStatus status, string describe, string file)
+        public static void SetStep(IDbConnection connection, string id, FlowNodeUserStatus status, string describe, string file)
         {
-            c.Execute("UPDATE FlowNodeUser SET Status = @status, Describe = @describe, File = @file, UpdateTime = @now WHERE Id = @id",
+            connection.Execute("UPDATE FlowNodeUser SET Status = @status, Describe = @describe, File = @file, UpdateTime = @now WHERE Id = @id",
                 new { id, status = (int)status, describe, file, now = DateTime.Now });
         }
 
@@ -155,27 +155,27 @@ namespace Ixralia.BLL
         }
 
         /// <summary>Makes the node the current one: processing, its users pending</summary>
-        public static void StartNode(IDbConnection c, FlowNodeVO node)
+        public static void StartNode(IDbConnection connection, FlowNodeVO node)
         {
-            c.Execute("UPDATE FlowNode SET Status = @processing WHERE Id = @Id; UPDATE FlowNodeUser SET Status = @pending WHERE NodeId = @Id AND Status <> @transfer; " +
+            connection.Execute("UPDATE FlowNode SET Status = @processing WHERE Id = @Id; UPDATE FlowNodeUser SET Status = @pending WHERE NodeId = @Id AND Status <> @transfer; " +
                 "UPDATE Flow SET CurrentNodeId = @Id, Status = @running WHERE Id = @FlowId",
                 Args(new { node.Id, node.FlowId }));
         }
 
         /// <summary>Passes the step's node when no user of it is left to pass; then starts the next node or ends the flow</summary>
-        public static void Advance(IDbConnection c, FlowStepDO step, OnlineInfo online)
+        public static void Advance(IDbConnection connection, FlowStepDO step, OnlineInfo online)
         {
-            if (c.ExecuteScalar<int>("SELECT COUNT(*) FROM FlowNodeUser WHERE NodeId = @NodeId AND Status IN (@none, @pending)",
+            if (connection.ExecuteScalar<int>("SELECT COUNT(*) FROM FlowNodeUser WHERE NodeId = @NodeId AND Status IN (@none, @pending)",
                 Args(new { step.NodeId })) > 0)
                 return;
-            c.Execute("UPDATE FlowNode SET Status = @nodePass WHERE Id = @NodeId", Args(new { step.NodeId }));
-            var next = c.QueryFirstOrDefault<FlowNodeVO>("SELECT * FROM FlowNode WHERE FlowId = @FlowId AND SortIndex > @SortIndex ORDER BY SortIndex LIMIT 1", step);
+            connection.Execute("UPDATE FlowNode SET Status = @nodePass WHERE Id = @NodeId", Args(new { step.NodeId }));
+            var next = connection.QueryFirstOrDefault<FlowNodeVO>("SELECT * FROM FlowNode WHERE FlowId = @FlowId AND SortIndex > @SortIndex ORDER BY SortIndex LIMIT 1", step);
             if (next != null)
             {
-                StartNode(c, next);
+                StartNode(connection, next);
                 return;
             }
-            c.Execute("UPDATE Flow SET Status = @flowPass, CurrentNodeId = NULL WHERE Id = @FlowId", Args(new { step.FlowId }));
+            connection.Execute("UPDATE Flow SET Status = @flowPass, CurrentNodeId = NULL WHERE Id = @FlowId", Args(new { step.FlowId }));
             Log(step, online, "End");
         }
 
@@ -192,13 +192,13 @@ namespace Ixralia.BLL
         /// </summary>
         public bool SaveNew(FlowSaveBO bo)
         {
-            using (var c = SQLServerDAL.Open())
+            using (var connection = SQLServerDAL.Open())
             {
-                if (string.IsNullOrEmpty(bo.ReportId) || FlowEngine.FlowOf(c, bo.ReportId)?.Status == (int)FlowStatus.Running)
+                if (string.IsNullOrEmpty(bo.ReportId) || FlowEngine.FlowOf(connection, bo.ReportId)?.Status == (int)FlowStatus.Running)
                     return false;
                 var users = bo.FlowNodeUserList;
                 if ((users == null || users.Count == 0) && !string.IsNullOrEmpty(bo.TemplateId))
-                    users = c.Query<FlowNodeUserBO>("SELECT n.Name NodeName, n.SortIndex, u.UserId, u.UserName FROM FlowConfigNode n JOIN FlowConfigNodeUser u ON u.NodeId = n.Id WHERE n.TemplateId = @TemplateId ORDER BY n.SortIndex, u.SortIndex, u.rowid", bo).ToList();
+                    users = connection.Query<FlowNodeUserBO>("SELECT n.Name NodeName, n.SortIndex, u.UserId, u.UserName FROM FlowConfigNode n JOIN FlowConfigNodeUser u ON u.NodeId = n.Id WHERE n.TemplateId = @TemplateId ORDER BY n.SortIndex, u.SortIndex, u.rowid", bo).ToList();
                 if (users == null || users.Count == 0)
                     return false;
                 var template = new BaseDAL<FlowConfigVO>().Get(bo.TemplateId ?? "");
@@ -218,7 +218,7 @@ namespace Ixralia.BLL
                     foreach (var user in group)
                         FlowEngine.Users.Save(new FlowNodeUserVO { Id = Guid.NewGuid().ToString(), FlowId = flow.Id, NodeId = node.Id, UserId = user.UserId, UserName = user.UserName, Status = user.Status });
                 }
-                FlowEngine.StartNode(c, first);
+                FlowEngine.StartNode(connection, first);
                 FlowEngine.Log(flow.Id, flow.ReportId, null, bo.Online, "Submit");
                 return true;
             }
@@ -227,12 +227,12 @@ namespace Ixralia.BLL
         /// <summary>Withdraws the report's running flow</summary>
         public bool CancelFlow(FlowCancelBO bo)
         {
-            using (var c = SQLServerDAL.Open())
+            using (var connection = SQLServerDAL.Open())
             {
-                var flow = FlowEngine.FlowOf(c, bo.ReportId);
+                var flow = FlowEngine.FlowOf(connection, bo.ReportId);
                 if (flow?.Status != (int)FlowStatus.Running)
                     return false;
-                c.Execute("UPDATE Flow SET Status = @cancel, CurrentNodeId = NULL WHERE Id = @Id; UPDATE FlowNodeUser SET Status = @none WHERE FlowId = @Id AND Status = @pending",
+                connection.Execute("UPDATE Flow SET Status = @cancel, CurrentNodeId = NULL WHERE Id = @Id; UPDATE FlowNodeUser SET Status = @none WHERE FlowId = @Id AND Status = @pending",
                     FlowEngine.Args(new { flow.Id }));
                 FlowEngine.Log(flow.Id, flow.ReportId, flow.CurrentNodeId, bo.Online, "Cancel", bo.Describe);
                 return true;
@@ -242,14 +242,14 @@ namespace Ixralia.BLL
         /// <summary>Sets the status of the report's running flow; a pass passes all its nodes and steps left</summary>
         public bool UpdateStatus(UpdateFlowStatusBO bo)
         {
-            using (var c = SQLServerDAL.Open())
+            using (var connection = SQLServerDAL.Open())
             {
-                var flow = FlowEngine.FlowOf(c, bo.ReportId);
+                var flow = FlowEngine.FlowOf(connection, bo.ReportId);
                 if (flow?.Status != (int)FlowStatus.Running)
                     return false;
-                c.Execute("UPDATE Flow SET Status = @status, CurrentNodeId = NULL WHERE Id = @Id", new { flow.Id, status = (int)bo.Status });
+                connection.Execute("UPDATE Flow SET Status = @status, CurrentNodeId = NULL WHERE Id = @Id", new { flow.Id, status = (int)bo.Status });
                 if (bo.Status == FlowStatus.Pass)
-                    c.Execute("UPDATE FlowNodeUser SET Status = @pass, UpdateTime = @now WHERE FlowId = @Id AND Status IN (@none, @pending); UPDATE FlowNode SET Status = @nodePass WHERE FlowId = @Id",
+                    connection.Execute("UPDATE FlowNodeUser SET Status = @pass, UpdateTime = @now WHERE FlowId = @Id AND Status IN (@none, @pending); UPDATE FlowNode SET Status = @nodePass WHERE FlowId = @Id",
                         FlowEngine.Args(new { flow.Id, now = DateTime.Now }));
                 FlowEngine.Log(flow.Id, flow.ReportId, flow.CurrentNodeId, bo.Online, "Flow" + bo.Status, bo.Describe, bo.File);
                 return true;
@@ -291,13 +291,13 @@ namespace Ixralia.BLL
         /// <summary>Adds a node with its users right after the current node of the report's running flow</summary>
         public override bool Save(FlowNodeBO bo)
         {
-            using (var c = SQLServerDAL.Open())
+            using (var connection = SQLServerDAL.Open())
             {
-                var flow = FlowEngine.FlowOf(c, bo.ReportId);
+                var flow = FlowEngine.FlowOf(connection, bo.ReportId);
                 var current = flow?.Status == (int)FlowStatus.Running ? FlowEngine.Nodes.Get(flow.CurrentNodeId) : null;
                 if (current == null || bo.FlowNodeUserList == null || bo.FlowNodeUserList.Count == 0)
                     return false;
-                c.Execute("UPDATE FlowNode SET SortIndex = SortIndex + 1 WHERE FlowId = @FlowId AND SortIndex > @SortIndex", current);
+                connection.Execute("UPDATE FlowNode SET SortIndex = SortIndex + 1 WHERE FlowId = @FlowId AND SortIndex > @SortIndex", current);
                 var node = new FlowNodeVO { Id = Guid.NewGuid().ToString(), FlowId = flow.Id, Name = bo.Name, SortIndex = current.SortIndex + 1, Status = (int)FlowNodeStatus.BeginFlow };
                 FlowEngine.Nodes.Save(node);
                 foreach (var user in bo.FlowNodeUserList)
@@ -341,24 +341,24 @@ namespace Ixralia.BLL
         /// <summary>The caller's pending step passes; the node passes when all its users did</summary>
         public bool Pass(FlowNodeUserBO bo)
         {
-            return Act(bo, (c, step) =>
+            return Act(bo, (connection, step) =>
             {
-                FlowEngine.SetStep(c, step.Id, FlowNodeUserStatus.Pass, bo.Describe, bo.File);
+                FlowEngine.SetStep(connection, step.Id, FlowNodeUserStatus.Pass, bo.Describe, bo.File);
                 FlowEngine.Log(step, bo.Online, "Pass", bo.Describe, bo.File);
-                FlowEngine.Advance(c, step, bo.Online);
+                FlowEngine.Advance(connection, step, bo.Online);
             });
         }
 
         /// <summary>The caller passes the whole node of their pending step</summary>
         public bool PassAll(FlowNodeUserBO bo)
         {
-            return Act(bo, (c, step) =>
+            return Act(bo, (connection, step) =>
             {
-                FlowEngine.SetStep(c, step.Id, FlowNodeUserStatus.Pass, bo.Describe, bo.File);
-                c.Execute("UPDATE FlowNodeUser SET Status = @pass, UpdateTime = @now WHERE NodeId = @NodeId AND Status IN (@none, @pending)",
+                FlowEngine.SetStep(connection, step.Id, FlowNodeUserStatus.Pass, bo.Describe, bo.File);
+                connection.Execute("UPDATE FlowNodeUser SET Status = @pass, UpdateTime = @now WHERE NodeId = @NodeId AND Status IN (@none, @pending)",
                     FlowEngine.Args(new { step.NodeId, now = DateTime.Now }));
                 FlowEngine.Log(step, bo.Online, "PassNode", bo.Describe, bo.File);
-                FlowEngine.Advance(c, step, bo.Online);
+                FlowEngine.Advance(connection, step, bo.Online);
             });
         }
 
@@ -368,24 +368,24 @@ namespace Ixralia.BLL
         /// </summary>
         public bool Reject(FlowNodeUserRejectBO bo)
         {
-            using (var c = SQLServerDAL.Open())
+            using (var connection = SQLServerDAL.Open())
             {
-                var step = FlowEngine.PendingStep(c, bo.ReportId, bo.NodeId, bo.FlowUserId);
+                var step = FlowEngine.PendingStep(connection, bo.ReportId, bo.NodeId, bo.FlowUserId);
                 var target = string.IsNullOrEmpty(bo.RejectNodeId) ? null : FlowEngine.Nodes.Get(bo.RejectNodeId);
                 if (step == null || target != null && (target.FlowId != step.FlowId || target.SortIndex > step.SortIndex))
                     return false;
-                FlowEngine.SetStep(c, step.Id, (FlowNodeUserStatus)bo.Status, bo.Describe, bo.File);
+                FlowEngine.SetStep(connection, step.Id, (FlowNodeUserStatus)bo.Status, bo.Describe, bo.File);
                 FlowEngine.Log(step, bo.Online, "Reject", bo.Describe, bo.File);
                 if (target == null)
                 {
-                    c.Execute("UPDATE Flow SET Status = @flowReject, CurrentNodeId = NULL WHERE Id = @FlowId; UPDATE FlowNodeUser SET Status = @none WHERE FlowId = @FlowId AND Status = @pending",
+                    connection.Execute("UPDATE Flow SET Status = @flowReject, CurrentNodeId = NULL WHERE Id = @FlowId; UPDATE FlowNodeUser SET Status = @none WHERE FlowId = @FlowId AND Status = @pending",
                         FlowEngine.Args(new { step.FlowId }));
                     return true;
                 }
-                c.Execute("UPDATE FlowNodeUser SET Status = @none WHERE Status <> @transfer AND NodeId IN (SELECT Id FROM FlowNode WHERE FlowId = @FlowId AND SortIndex >= @SortIndex); " +
+                connection.Execute("UPDATE FlowNodeUser SET Status = @none WHERE Status <> @transfer AND NodeId IN (SELECT Id FROM FlowNode WHERE FlowId = @FlowId AND SortIndex >= @SortIndex); " +
                     "UPDATE FlowNode SET Status = @begin WHERE FlowId = @FlowId AND SortIndex >= @SortIndex",
                     FlowEngine.Args(new { target.FlowId, target.SortIndex }));
-                FlowEngine.StartNode(c, target);
+                FlowEngine.StartNode(connection, target);
                 return true;
             }
         }
@@ -393,14 +393,14 @@ namespace Ixralia.BLL
         /// <summary>Moves a pending step (the given one, or the caller's in the report) to another user</summary>
         public bool TransferUser(FlowTransferBO bo)
         {
-            using (var c = SQLServerDAL.Open())
+            using (var connection = SQLServerDAL.Open())
             {
-                var step = string.IsNullOrEmpty(bo.NodeUserId) ? FlowEngine.PendingStep(c, bo.ReportId, null, bo.Online.UserId)
-                    : c.QueryFirstOrDefault<FlowStepDO>("SELECT nu.Id, nu.FlowId, nu.NodeId, nu.UserId, f.ReportId FROM FlowNodeUser nu JOIN Flow f ON f.Id = nu.FlowId WHERE nu.Id = @NodeUserId AND nu.Status = @pending",
+                var step = string.IsNullOrEmpty(bo.NodeUserId) ? FlowEngine.PendingStep(connection, bo.ReportId, null, bo.Online.UserId)
+                    : connection.QueryFirstOrDefault<FlowStepDO>("SELECT nu.Id, nu.FlowId, nu.NodeId, nu.UserId, f.ReportId FROM FlowNodeUser nu JOIN Flow f ON f.Id = nu.FlowId WHERE nu.Id = @NodeUserId AND nu.Status = @pending",
                         FlowEngine.Args(new { bo.NodeUserId }));
                 if (step == null || string.IsNullOrEmpty(bo.ToUserId) || bo.ToUserId == step.UserId)
                     return false;
-                FlowEngine.SetStep(c, step.Id, FlowNodeUserStatus.Transfer, bo.Describe, null);
+                FlowEngine.SetStep(connection, step.Id, FlowNodeUserStatus.Transfer, bo.Describe, null);
                 dal.Save(new FlowNodeUserVO { Id = Guid.NewGuid().ToString(), FlowId = step.FlowId, NodeId = step.NodeId, UserId = bo.ToUserId, UserName = bo.ToUserName, Status = (int)FlowNodeUserStatus.Pending });
                 FlowEngine.Log(step, bo.Online, "Transfer", bo.ToUserName ?? bo.ToUserId);
                 return true;
@@ -409,13 +409,13 @@ namespace Ixralia.BLL
 
         private static bool Act(FlowNodeUserBO bo, Action<IDbConnection, FlowStepDO> action)
         {
-            using (var c = SQLServerDAL.Open())
+            using (var connection = SQLServerDAL.Open())
             {
-                var step = FlowEngine.PendingStep(c, bo.ReportId, bo.NodeId, bo.FlowUserId);
+                var step = FlowEngine.PendingStep(connection, bo.ReportId, bo.NodeId, bo.FlowUserId);
                 if (step == null)
                     return false;
                 bo.Online.UserName = bo.Online.UserName ?? step.UserName;
-                action(c, step);
+                action(connection, step);
                 return true;
             }
         }

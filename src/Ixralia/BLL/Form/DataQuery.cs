@@ -18,7 +18,7 @@ namespace Ixralia.BLL
     /// <summary>Queries on the forms' data, read through the designer's configuration</summary>
     public class DataQuery
     {
-        private readonly BaseDAL<ReportDownloadProgressVO> progress = new BaseDAL<ReportDownloadProgressVO>();
+        private readonly BaseDAL<ReportDownloadProgressVO> reportDownloads = new BaseDAL<ReportDownloadProgressVO>();
 
         /// <summary>The columns of the grid of bo.Flag: its items in order with their column names</summary>
         public FormGridColumnVO GetGridColumn(FormGridBO bo)
@@ -158,7 +158,7 @@ namespace Ixralia.BLL
         /// <summary>The documents made for the study, in the order they were made</summary>
         public List<ReportDownloadProgressVO> GeReportNode(BaseBO bo)
         {
-            var list = progress.GetList(new Dictionary<string, object> { ["StudyId"] = bo.StudyId }, bo.PageInfo.Keyword, bo.PageInfo.PageIndex, bo.PageInfo.PageSize, out int rowCount, "CreateTime");
+            var list = reportDownloads.GetList(new Dictionary<string, object> { ["StudyId"] = bo.StudyId }, bo.PageInfo.Keyword, bo.PageInfo.PageIndex, bo.PageInfo.PageSize, out int rowCount, "CreateTime");
             bo.PageInfo.RowCount = rowCount;
             return list;
         }
@@ -201,7 +201,7 @@ namespace Ixralia.BLL
                     rows.AddRange(cells.Select(c => new[] { table.Nav.Name, c.Key, c.Value }));
                 }
             }
-            return Made(result, bo.StudyId, (module?.Name ?? "Report") + " " + api, fileType, rows);
+            return WriteAndRecord(result, bo.StudyId, (module?.Name ?? "Report") + " " + api, fileType, rows);
         }
 
         private ReportProgressVO TableRow(FormDataBO bo, string api, string gridFlag, string parentId)
@@ -218,17 +218,17 @@ namespace Ixralia.BLL
             result.Rows = data.Select(r => columns.ToDictionary(c => c.Name ?? c.Flag, c => r.TryGetValue(c.Flag, out string v) ? v : "")).ToList();
             var rows = new List<string[]> { columns.Select(c => c.Name ?? c.Flag).ToArray() };
             rows.AddRange(result.Rows.Select(r => r.Values.ToArray()));
-            return Made(result, bo.StudyId, table.Nav.Name + " " + api, "excel", rows);
+            return WriteAndRecord(result, bo.StudyId, table.Nav.Name + " " + api, "excel", rows);
         }
 
         /// <summary>Writes the document, records it as a node of the study and puts its state and file on the result</summary>
-        private ReportProgressVO Made(ReportProgressVO result, string studyId, string title, string fileType, List<string[]> rows)
+        private ReportProgressVO WriteAndRecord(ReportProgressVO result, string studyId, string title, string fileType, List<string[]> rows)
         {
             var file = DataExport.Write(title, fileType, rows);
             result.State = "Finished";
             result.FileName = file.FileName;
             result.FilePath = file.FilePath;
-            progress.Save(new ReportDownloadProgressVO
+            reportDownloads.Save(new ReportDownloadProgressVO
             {
                 Id = Guid.NewGuid().ToString(), StudyId = studyId, Name = title, Api = result.Api, State = result.State,
                 FileName = file.FileName, FilePath = file.FilePath, CreateTime = DateTime.Now

@@ -55,8 +55,8 @@ namespace Ixralia.BLL
         public void Ensure(IDbConnection connection)
         {
             connection.Execute($"CREATE TABLE IF NOT EXISTS [{Name}] (Id TEXT PRIMARY KEY, StudyId TEXT, HospitalId TEXT, ParentId TEXT, CreateUserId TEXT, CreateTime DATETIME, UpdateUserId TEXT, UpdateTime DATETIME)");
-            var have = connection.Query<string>("SELECT name FROM pragma_table_info(@Name)", new { Name }).ToList();
-            foreach (var item in Items.Where(i => !have.Contains(i.Flag, StringComparer.OrdinalIgnoreCase)))
+            var existingColumns = connection.Query<string>("SELECT name FROM pragma_table_info(@Name)", new { Name }).ToList();
+            foreach (var item in Items.Where(i => !existingColumns.Contains(i.Flag, StringComparer.OrdinalIgnoreCase)))
                 connection.Execute($"ALTER TABLE [{Name}] ADD COLUMN [{item.Flag}] TEXT");
         }
 

@@ -11,7 +11,7 @@ namespace Ixralia.BLL.Form.FormLogic
     public static class AlfrescoStudyLibrary
     {
         /// <summary>The folder under the parent, made when missing</summary>
-        private static string Folder(string parentId, string name)
+        private static string EnsureFolder(string parentId, string name)
         {
             return (string)ExtensionAPI.AlfrescoApi.Send("POST", parentId, new { name, nodeType = "cm:folder" })["entry"]["id"];
         }
@@ -22,14 +22,14 @@ namespace Ixralia.BLL.Form.FormLogic
             string name = SQLServerDAL.Scalar<string>("SELECT Name FROM Study WHERE Id = @StudyId", bo);
             if (name == null)
                 return false;
-            string root = Folder("-root-", name + " (" + bo.StudyId + ")");
+            string root = EnsureFolder("-root-", name + " (" + bo.StudyId + ")");
             var dal = new BaseDAL<StudyFileCategoryVO>();
             var old = SQLServerDAL.Query<StudyFileCategoryVO>("SELECT * FROM StudyFileCategory WHERE StudyId = @StudyId", bo);
             foreach (var node in ProgressBLL.Nodes(bo.StudyId, "", 0, ""))
                 dal.Save(new StudyFileCategoryVO
                 {
                     Id = old.FirstOrDefault(c => c.ProgressId == node.Id)?.Id ?? Guid.NewGuid().ToString(),
-                    StudyId = bo.StudyId, ProgressId = node.Id, Name = node.Name, NodeId = Folder(root, node.Name)
+                    StudyId = bo.StudyId, ProgressId = node.Id, Name = node.Name, NodeId = EnsureFolder(root, node.Name)
                 });
             return true;
         }

@@ -4,11 +4,11 @@ using System.Linq;
 
 namespace Ixralia.BLL
 {
-    /// <summary>Helpers of the progress area</summary>
-    internal static class ProgressSql
+    /// <summary>Comma separated id lists</summary>
+    internal static class IdList
     {
         /// <summary>The ids of a comma separated list</summary>
-        public static List<string> Ids(string ids)
+        public static List<string> Parse(string ids)
         {
             return (ids ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s != "").ToList();
         }

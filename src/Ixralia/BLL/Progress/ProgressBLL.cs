@@ -71,7 +71,7 @@ namespace Ixralia.BLL
         internal static List<FlowChartNodeVO> Order(List<ProgressPavedVO> nodes)
         {
             var ids = new HashSet<string>(nodes.Select(n => n.Id));
-            var next = nodes.ToDictionary(n => n.Id, n => ProgressSql.Ids(n.ChildId).Where(ids.Contains).ToList());
+            var next = nodes.ToDictionary(n => n.Id, n => IdList.Parse(n.ChildId).Where(ids.Contains).ToList());
             var prev = nodes.ToDictionary(n => n.Id, n => nodes.Where(p => next[p.Id].Contains(n.Id)).Select(p => p.Id).ToList());
             var step = new Dictionary<string, int>();
             var result = new List<FlowChartNodeVO>();
@@ -131,7 +131,7 @@ namespace Ixralia.BLL
                 var copy = ObjectHelper.AutoMapping<ProgressVO>(node);
                 copy.Id = map[node.Id];
                 copy.ParentId = node.ParentId != null && map.ContainsKey(node.ParentId) ? map[node.ParentId] : node.ParentId ?? "";
-                copy.ChildId = string.Join(",", ProgressSql.Ids(node.ChildId).Where(map.ContainsKey).Select(c => map[c]));
+                copy.ChildId = string.Join(",", IdList.Parse(node.ChildId).Where(map.ContainsKey).Select(c => map[c]));
                 adjust(copy);
                 dal.Save(copy);
             }

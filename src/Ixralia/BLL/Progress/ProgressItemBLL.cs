@@ -155,7 +155,7 @@ namespace Ixralia.BLL
 
         public List<ProgressDebugLogItemVO> GetItemList(string itemIds)
         {
-            return SQLServerDAL.Query<ProgressDebugLogItemVO>("SELECT * FROM ProgressDebugLogItem WHERE Id IN @ids ORDER BY rowid", new { ids = ProgressSql.Ids(itemIds) });
+            return SQLServerDAL.Query<ProgressDebugLogItemVO>("SELECT * FROM ProgressDebugLogItem WHERE Id IN @ids ORDER BY rowid", new { ids = IdList.Parse(itemIds) });
         }
 
         /// <summary>Deletes the study's logs and their items</summary>

@@ -58,8 +58,8 @@ namespace Ixralia.BLL
             public ProgressVO Node;
             public List<ProgressPavedVO> Nodes;
             public ProgressStatus Status(ProgressVO n) => Nodes.First(x => x.Id == n.Id).Status;
-            public List<ProgressPavedVO> Next(ProgressVO n) => Nodes.Where(x => ProgressSql.Ids(n.ChildId).Contains(x.Id)).ToList();
-            public List<ProgressPavedVO> Prev(ProgressVO n) => Nodes.Where(x => ProgressSql.Ids(x.ChildId).Contains(n.Id)).ToList();
+            public List<ProgressPavedVO> Next(ProgressVO n) => Nodes.Where(x => IdList.Parse(n.ChildId).Contains(x.Id)).ToList();
+            public List<ProgressPavedVO> Prev(ProgressVO n) => Nodes.Where(x => IdList.Parse(x.ChildId).Contains(n.Id)).ToList();
         }
 
         private Flow Load(string id)
@@ -121,7 +121,7 @@ namespace Ixralia.BLL
         /// <summary>The nodes the caller's role is responsible for</summary>
         private static List<string> Responsible(string studyId, OnlineInfo online)
         {
-            return ProgressSql.Ids(new ProgressBLL().GetProgressRole(online?.Role?.CurrentRoleId, studyId)?.ProgressIds);
+            return IdList.Parse(new ProgressBLL().GetProgressRole(online?.Role?.CurrentRoleId, studyId)?.ProgressIds);
         }
 
         public List<ProgressRunningHistoryVO> GetHistoryList(BaseBO bo)

@@ -29,11 +29,11 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<IdNameCommonVO> GetData()
         {
-            return ByCode<ProgressStage>(SQLServerDAL.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE IFNULL(IsDeleted, 0) = 0 GROUP BY IFNULL(Stage, 0)"));
+            return CountPerValue<ProgressStage>(SQLServerDAL.Query<IdNameCommonVO>("SELECT CAST(IFNULL(Stage, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE IFNULL(IsDeleted, 0) = 0 GROUP BY IFNULL(Stage, 0)"));
         }
 
         /// <summary>A count per value of the enum</summary>
-        internal static List<IdNameCommonVO> ByCode<T>(List<IdNameCommonVO> counts)
+        internal static List<IdNameCommonVO> CountPerValue<T>(List<IdNameCommonVO> counts)
         {
             return Enum.GetValues(typeof(T)).Cast<object>().Select(v => new IdNameCommonVO
             {
@@ -62,7 +62,7 @@ namespace Ixralia.BLL.Statistics
             return SQLServerDAL.Query<Model.VO.Role.ProgressRoleVO>("SELECT pr.* FROM ProgressRole pr JOIN Study s ON s.Id = pr.StudyId AND IFNULL(s.IsDeleted, 0) = 0")
                 .GroupBy(r => r.RoleId).Select(g =>
                 {
-                    var ids = g.SelectMany(r => ProgressSql.Ids(r.ProgressIds)).Distinct().ToList();
+                    var ids = g.SelectMany(r => IdList.Parse(r.ProgressIds)).Distinct().ToList();
                     return new ProgressRoleSumaryVO { RoleId = g.Key, RoleName = roles.TryGetValue(g.Key ?? "", out var n) ? n : null, Total = ids.Count, Done = ids.Count(done.Contains) };
                 }).OrderBy(r => r.RoleName).ToList();
         }
@@ -73,7 +73,7 @@ namespace Ixralia.BLL.Statistics
     {
         public static List<IdNameCommonVO> GetData(OnlineInfo online)
         {
-            return StudyProgressSumary.ByCode<StudyStatus>(SQLServerDAL.Query<IdNameCommonVO>(
+            return StudyProgressSumary.CountPerValue<StudyStatus>(SQLServerDAL.Query<IdNameCommonVO>(
                 "SELECT CAST(IFNULL(Status, 0) AS TEXT) Id, COUNT(*) Count FROM Study WHERE Id IN (SELECT StudyId FROM RoleUser WHERE UserId = @UserId) AND IFNULL(IsDeleted, 0) = 0 GROUP BY IFNULL(Status, 0)", new { online.UserId }));
         }
     }

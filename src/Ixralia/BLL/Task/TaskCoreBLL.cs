@@ -6,6 +6,7 @@ using Ixralia.Model.BO;
 using Ixralia.Model.BO.Task;
 using Ixralia.Model.BO.Util;
 using Ixralia.Model.Enum;
+using Ixralia.Model.Lab;
 using Ixralia.Model.VO.Task;
 using Ixralia.DAL;
 
@@ -73,7 +74,7 @@ namespace Ixralia.BLL
                 "LEFT JOIN Study s ON s.Id = t.StudyId LEFT JOIN Progress p ON p.Id = t.ProgressId LEFT JOIN Role r ON r.Id = t.RoleId " +
                 "WHERE IFNULL(t.IsDeleted, 0) = 0 AND (IFNULL(@StudyId, '') = '' OR t.StudyId = @StudyId) AND (IFNULL(@RoleId, '') = '' OR t.RoleId = @RoleId)", new { bo.StudyId, bo.RoleId });
             return rows.GroupBy(r => r.Study).ToDictionary(s => s.Key, s => s.GroupBy(r => ((ProgressStage)r.Stage).ToString()).ToDictionary(g => g.Key, g => g.GroupBy(r => r.Role)
-                .ToDictionary(x => x.Key, x => new TaskNumCount { Total = x.Count(), New = x.Count(r => r.Status == 0), Admitted = x.Count(r => r.Status == 1) })));
+                .ToDictionary(x => x.Key, x => new TaskNumCount { Total = x.Count(), New = x.Count(r => r.Status == (int)TaskStatus.New), Admitted = x.Count(r => r.Status == (int)TaskStatus.Admitted) })));
         }
     }
 }

@@ -85,8 +85,8 @@ namespace Ixralia.BLL
         {
             value = value ?? "";
             expected = expected ?? "";
-            bool numbers = decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal a) & decimal.TryParse(expected, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal b);
-            int compare = numbers ? a.CompareTo(b) : string.CompareOrdinal(value, expected);
+            bool bothNumbers = decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal valueNumber) & decimal.TryParse(expected, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal expectedNumber);
+            int compare = bothNumbers ? valueNumber.CompareTo(expectedNumber) : string.CompareOrdinal(value, expected);
             switch ((op ?? "==").ToLowerInvariant())
             {
                 case "==": return compare == 0;
