@@ -214,18 +214,18 @@ def igcp_site_users(req):
 def igcp_store(kind, rec, key='Id'):
     with LOCK:
         data = load('igcp.json', {})
-        box = data.setdefault(kind, {})
-        rec_id = str(rec.get(key) or len(box) + 1)
-        box[rec_id] = rec
+        records = data.setdefault(kind, {})
+        rec_id = str(rec.get(key) or len(records) + 1)
+        records[rec_id] = rec
         save('igcp.json', data)
     return {'code': 0, 'id': rec_id}
 
 
 def igcp_sync_data(req):
-    m = req.json().get('mjson') or {}
-    if not m.get('stype') or not isinstance(m.get('sdata'), dict):
+    mjson = req.json().get('mjson') or {}
+    if not mjson.get('stype') or not isinstance(mjson.get('sdata'), dict):
         raise Reply(400, 'mjson needs stype and sdata')
-    return igcp_store(m['stype'], m['sdata'])
+    return igcp_store(mjson['stype'], mjson['sdata'])
 
 
 def igcp_add(kind):

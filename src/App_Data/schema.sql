@@ -68,7 +68,7 @@ INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000003', '修�
 INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000004', '修改时间', 'UpdateTime', 4);
 INSERT INTO FormItemSystem VALUES ('f5150000-0000-4000-8000-000000000005', '研究中心', 'HospitalId', 5);
 
--- progress, milestones, tasks, study history (issue 8)
+-- progress, milestones, tasks, study history
 ALTER TABLE Study ADD COLUMN Code TEXT;
 ALTER TABLE Study ADD COLUMN Department TEXT;
 ALTER TABLE Study ADD COLUMN Status INTEGER DEFAULT 0;

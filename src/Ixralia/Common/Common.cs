@@ -80,24 +80,24 @@ namespace Ixralia.Common
         {
             if (src == null || dst == null)
                 return;
-            foreach (PropertyInfo sp in src.GetType().GetProperties())
+            foreach (PropertyInfo srcProperty in src.GetType().GetProperties())
             {
-                PropertyInfo dp = dst.GetType().GetProperty(sp.Name);
-                if (dp == null || !dp.CanWrite || !sp.CanRead || sp.GetIndexParameters().Length > 0)
+                PropertyInfo dstProperty = dst.GetType().GetProperty(srcProperty.Name);
+                if (dstProperty == null || !dstProperty.CanWrite || !srcProperty.CanRead || srcProperty.GetIndexParameters().Length > 0)
                     continue;
-                object value = sp.GetValue(src);
-                if (value == null || dp.PropertyType.IsInstanceOfType(value))
+                object value = srcProperty.GetValue(src);
+                if (value == null || dstProperty.PropertyType.IsInstanceOfType(value))
                 {
-                    if (value != null || !dp.PropertyType.IsValueType)
-                        dp.SetValue(dst, value);
+                    if (value != null || !dstProperty.PropertyType.IsValueType)
+                        dstProperty.SetValue(dst, value);
                 }
                 else
                 {
-                    Type target = Nullable.GetUnderlyingType(dp.PropertyType) ?? dp.PropertyType;
+                    Type target = Nullable.GetUnderlyingType(dstProperty.PropertyType) ?? dstProperty.PropertyType;
                     if (target.IsEnum && (value is string || value.GetType().IsPrimitive))
-                        dp.SetValue(dst, value is string s ? System.Enum.Parse(target, s) : System.Enum.ToObject(target, value));
+                        dstProperty.SetValue(dst, value is string s ? System.Enum.Parse(target, s) : System.Enum.ToObject(target, value));
                     else if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(target))
-                        dp.SetValue(dst, Convert.ChangeType(value is System.Enum ? (object)Convert.ToInt32(value) : value, target));
+                        dstProperty.SetValue(dst, Convert.ChangeType(value is System.Enum ? (object)Convert.ToInt32(value) : value, target));
                 }
             }
         }

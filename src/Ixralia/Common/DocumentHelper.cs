@@ -35,11 +35,11 @@ namespace Ixralia.Common
                 var main = doc.AddMainDocumentPart();
                 var body = new Body(new Paragraph(new ParagraphProperties(new Justification { Val = JustificationValues.Center }),
                     new Run(new RunProperties(new Bold(), new FontSize { Val = "32" }), new Text(title ?? ""))));
-                var line = new TableBorders(new InsideHorizontalBorder { Val = BorderValues.Single, Size = 4 }, new InsideVerticalBorder { Val = BorderValues.Single, Size = 4 });
-                var list = rows.ToList();
-                var table = new Table(new TableProperties(new TableWidth { Type = TableWidthUnitValues.Pct, Width = "5000" }, line),
-                    new TableGrid(Enumerable.Range(0, list.Select(r => r.Length).DefaultIfEmpty(1).Max()).Select(i => new GridColumn())));
-                foreach (var row in list)
+                var borders = new TableBorders(new InsideHorizontalBorder { Val = BorderValues.Single, Size = 4 }, new InsideVerticalBorder { Val = BorderValues.Single, Size = 4 });
+                var rowList = rows.ToList();
+                var table = new Table(new TableProperties(new TableWidth { Type = TableWidthUnitValues.Pct, Width = "5000" }, borders),
+                    new TableGrid(Enumerable.Range(0, rowList.Select(r => r.Length).DefaultIfEmpty(1).Max()).Select(i => new GridColumn())));
+                foreach (var row in rowList)
                     table.Append(new TableRow(row.Select(c => new TableCell(new Paragraph(new Run(new Text(c ?? "") { Space = SpaceProcessingModeValues.Preserve }))))));
                 body.Append(table);
                 var section = new SectionProperties();

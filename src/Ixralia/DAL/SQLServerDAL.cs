@@ -23,8 +23,8 @@ namespace Ixralia.DAL
             get
             {
                 string dir = Config.Setting("DataDirectory") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data");
-                string conn = ConfigurationManager.ConnectionStrings["Ixralia"].ConnectionString;
-                return conn.Substring(conn.IndexOf('=') + 1).Replace("|DataDirectory|", dir + Path.DirectorySeparatorChar);
+                string connectionString = ConfigurationManager.ConnectionStrings["Ixralia"].ConnectionString;
+                return connectionString.Substring(connectionString.IndexOf('=') + 1).Replace("|DataDirectory|", dir + Path.DirectorySeparatorChar);
             }
         }
 
@@ -83,9 +83,9 @@ namespace Ixralia.DAL
         private static void Create(string file)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            string temp = file + ".new";
-            File.Delete(temp);
-            using (var connection = new SqliteConnection("Data Source=" + temp))
+            string tempFile = file + ".new";
+            File.Delete(tempFile);
+            using (var connection = new SqliteConnection("Data Source=" + tempFile))
             {
                 connection.Open();
                 using (var command = connection.CreateCommand())
@@ -94,7 +94,7 @@ namespace Ixralia.DAL
                     command.ExecuteNonQuery();
                 }
             }
-            File.Move(temp, file);
+            File.Move(tempFile, file);
         }
     }
 }

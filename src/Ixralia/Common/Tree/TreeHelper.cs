@@ -16,10 +16,10 @@ namespace Common
             var ids = new HashSet<string>(items.Select(id));
             List<T> Under(string parent, int depth)
             {
-                var list = items.Where(i => parent == null ? !ids.Contains(parentId(i) ?? "") : parentId(i) == parent).ToList();
-                foreach (var item in list)
+                var children = items.Where(i => parent == null ? !ids.Contains(parentId(i) ?? "") : parentId(i) == parent).ToList();
+                foreach (var item in children)
                     setChildren(item, depth < 32 ? Under(id(item), depth + 1) : new List<T>());
-                return list;
+                return children;
             }
             return Under(string.IsNullOrEmpty(root) ? null : root, 0);
         }

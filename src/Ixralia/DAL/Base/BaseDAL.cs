@@ -43,17 +43,17 @@ namespace Ixralia.DAL.Base
             }
             string sql = $"FROM [{Table.Name}] WHERE " + string.Join(" AND ", where);
             string order = Table.Has(sortColumn) ? $" ORDER BY [{sortColumn}], rowid" : " ORDER BY rowid";
-            string page = "";
+            string limitClause = "";
             if (pageSize > 0)
             {
-                page = " LIMIT @pageSize OFFSET @offset";
+                limitClause = " LIMIT @pageSize OFFSET @offset";
                 args.Add("pageSize", pageSize);
                 args.Add("offset", (Math.Max(pageIndex, 1) - 1) * pageSize);
             }
             using (var connection = SQLServerDAL.Open())
             {
                 rowCount = connection.ExecuteScalar<int>("SELECT COUNT(*) " + sql, args);
-                return connection.Query<TVO>("SELECT * " + sql + order + page, args).ToList();
+                return connection.Query<TVO>("SELECT * " + sql + order + limitClause, args).ToList();
             }
         }
 
@@ -91,18 +91,18 @@ namespace Ixralia.DAL.Base
         {
             using (var connection = SQLServerDAL.Open())
             {
-                var from = (IDictionary<string, object>)connection.QueryFirstOrDefault($"SELECT * FROM [{Table.Name}] WHERE Id = @fromId", new { fromId });
-                if (from == null || !Table.Has(sortColumn))
+                var fromRow = (IDictionary<string, object>)connection.QueryFirstOrDefault($"SELECT * FROM [{Table.Name}] WHERE Id = @fromId", new { fromId });
+                if (fromRow == null || !Table.Has(sortColumn))
                     return 0;
-                string parent = string.IsNullOrEmpty(parentId) ? null
-                    : from.Keys.FirstOrDefault(k => k != "Id" && k.EndsWith("Id") && Table.Has(k) && Equals(from[k], parentId));
-                if (!string.IsNullOrEmpty(parentId) && parent == null)
+                string parentColumn = string.IsNullOrEmpty(parentId) ? null
+                    : fromRow.Keys.FirstOrDefault(k => k != "Id" && k.EndsWith("Id") && Table.Has(k) && Equals(fromRow[k], parentId));
+                if (!string.IsNullOrEmpty(parentId) && parentColumn == null)
                     return 0;
-                var ids = connection.Query<string>($"SELECT Id FROM [{Table.Name}] WHERE " + (parent == null ? "1 = 1" : $"[{parent}] = @parentId")
+                var ids = connection.Query<string>($"SELECT Id FROM [{Table.Name}] WHERE " + (parentColumn == null ? "1 = 1" : $"[{parentColumn}] = @parentId")
                     + NotDeleted + $" ORDER BY [{sortColumn}], rowid", new { parentId }).ToList();
                 ids.Remove(fromId);
-                int at = ids.IndexOf(toId);
-                ids.Insert(at < 0 ? (after ? ids.Count : 0) : (after ? at + 1 : at), fromId);
+                int toIndex = ids.IndexOf(toId);
+                ids.Insert(toIndex < 0 ? (after ? ids.Count : 0) : (after ? toIndex + 1 : toIndex), fromId);
                 using (var transaction = connection.BeginTransaction())
                 {
                     int count = ids.Select((id, i) => connection.Execute($"UPDATE [{Table.Name}] SET [{sortColumn}] = @sortIndex WHERE Id = @id", new { id, sortIndex = i + 1 }, transaction)).Sum();
@@ -115,18 +115,18 @@ namespace Ixralia.DAL.Base
         /// <summary>Sets the Name of each entity to its stored translation into the language, where there is one</summary>
         public List<TVO> Translate(List<TVO> list, string language)
         {
-            var id = typeof(TVO).GetProperty("Id");
-            var name = typeof(TVO).GetProperty("Name");
-            if (name == null || string.IsNullOrEmpty(language) || list.Count == 0)
+            var idProperty = typeof(TVO).GetProperty("Id");
+            var nameProperty = typeof(TVO).GetProperty("Name");
+            if (nameProperty == null || string.IsNullOrEmpty(language) || list.Count == 0)
                 return list;
             Dictionary<string, string> names;
             using (var connection = SQLServerDAL.Open())
                 names = connection.Query("SELECT ObjectId, Name FROM Translate WHERE Language = @language AND ObjectId IN @ids",
-                    new { language, ids = list.Select(vo => (string)id.GetValue(vo)).ToList() })
+                    new { language, ids = list.Select(vo => (string)idProperty.GetValue(vo)).ToList() })
                     .ToDictionary(r => (string)r.ObjectId, r => (string)r.Name);
             foreach (var vo in list)
-                if (names.TryGetValue((string)id.GetValue(vo), out string text))
-                    name.SetValue(vo, text);
+                if (names.TryGetValue((string)idProperty.GetValue(vo), out string text))
+                    nameProperty.SetValue(vo, text);
             return list;
         }
     }

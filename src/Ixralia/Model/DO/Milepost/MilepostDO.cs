@@ -35,7 +35,7 @@ namespace Ixralia.Model.VO.Ethic
         public string EventId { get; set; }
         public string Name { get; set; }
         public DateTime? EventDate { get; set; }
-        public Ixralia.Model.DO.MilepostStatus Status { get; set; }
+        public MilepostStatus Status { get; set; }
     }
 }
 
