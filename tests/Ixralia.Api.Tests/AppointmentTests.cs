@@ -35,8 +35,8 @@ namespace Ixralia.Api.Tests
                 Assert.Equal(1, (int)mine["PointTime"]);
                 Assert.Equal("Administrator", (string)admin.Get("/api/Appointment/GetUserInfo?id=" + (string)mine["Id"])["Body"]["Entity"]["UserName"]);
                 Assert.Equal("Success", admin.Get("/api/Appointment/GetUserInfo?id=none").SubCode());
-                var day1 = admin.Post("/api/Appointment/ListItemOne", new { day.Year, day.Month, day.Day })["Body"];
-                Assert.Equal("Administrator", (string)day1["ListM"].Single()["UserName"]);
+                var dayItems = admin.Post("/api/Appointment/ListItemOne", new { day.Year, day.Month, day.Day })["Body"];
+                Assert.Equal("Administrator", (string)dayItems["ListM"].Single()["UserName"]);
                 Assert.Equal("Success", admin.Post("/api/Appointment/AppoinmentItemAdjust", new { Id = (string)mine["Id"], AppointmentMainId = pm }).SubCode());
                 Assert.Equal(1, (int)admin.Get("/api/Appointment/GetSurplusNum?id=" + am)["Body"]["Num"]);
                 Assert.Equal("Success", cra.Post("/api/Appointment/SaveItem", new { AppointmentMainId = am }).SubCode());

@@ -49,11 +49,11 @@ namespace Ixralia.Api.Tests
         {
             using (var c = server.Client("admin", "Admin@123"))
             {
-                string q = "&isTemplate=false&ProgressTemplateId=&studyId=" + StudyA;
+                string progressQuery = "&isTemplate=false&ProgressTemplateId=&studyId=" + StudyA;
                 c.Post("/api/Progress/Save", new { StudyId = StudyA, Name = "dd root" });
-                string root = (string)Ok(c, "/api/DropDownList/ProgressByRoot?id=" + q)["Body"]["List"].Single(n => (string)n["Name"] == "dd root")["Id"];
+                string root = (string)Ok(c, "/api/DropDownList/ProgressByRoot?id=" + progressQuery)["Body"]["List"].Single(n => (string)n["Name"] == "dd root")["Id"];
                 c.Post("/api/Progress/Save", new { StudyId = StudyA, Name = "dd child", ParentId = root });
-                Assert.Equal(new[] { "dd child" }, Names(c, "Progress?id=" + root + q).Where(n => n.StartsWith("dd")));
+                Assert.Equal(new[] { "dd child" }, Names(c, "Progress?id=" + root + progressQuery).Where(n => n.StartsWith("dd")));
 
                 var (config, nodes) = EthicTests.Template(c, "dd ethic");
                 Assert.Equal(new[] { "Meeting", "Decision" }, Names(c, "GetOtherEthicNodes", new { Id = (string)nodes[0]["Id"], EthicConfigId = config }));

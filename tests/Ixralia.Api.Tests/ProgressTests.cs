@@ -81,22 +81,22 @@ namespace Ixralia.Api.Tests
                 c.Post("/api/Progress/SaveProgressRemind", new { ProgressTemplateId = tpl, ProgressId = Id(template, "Start"), Stage = 10, Name = "RT", Days = 1 });
                 Assert.Equal("Success", c.Get($"/api/Progress/InitRunning?studyId={StudyB}&progressTemplateId={tpl}&stage=10").SubCode());
                 var nodes = Nodes(c, new { StudyId = StudyB, Stage = 10 });
-                string a = Id(nodes, "Start"), b = Id(nodes, "Next");
-                Assert.Equal("RT:" + a, string.Join(",", c.Post("/api/Progress/GetProgressRemindList", new { StudyId = StudyB, Stage = 10 })["Body"]["List"].Select(r => r["Name"] + ":" + r["ProgressId"])));
-                Assert.Equal(new[] { 1, 0 }, new[] { Status(c, a), Status(c, b) });
+                string start = Id(nodes, "Start"), next = Id(nodes, "Next");
+                Assert.Equal("RT:" + start, string.Join(",", c.Post("/api/Progress/GetProgressRemindList", new { StudyId = StudyB, Stage = 10 })["Body"]["List"].Select(r => r["Name"] + ":" + r["ProgressId"])));
+                Assert.Equal(new[] { 1, 0 }, new[] { Status(c, start), Status(c, next) });
 
-                Assert.Equal("Success", c.Post("/api/Progress/NextProgress", new { Id = a, Remark = "ready" }).SubCode());
-                Assert.Equal(new[] { 2, 1 }, new[] { Status(c, a), Status(c, b) });
-                Assert.Equal("Failure", c.Post("/api/Progress/NextProgress", new { Id = a }).SubCode());
-                Assert.Equal("Success", c.Post("/api/Progress/PrevProgress", new { Id = b }).SubCode());
-                Assert.Equal(new[] { 1, 0 }, new[] { Status(c, a), Status(c, b) });
+                Assert.Equal("Success", c.Post("/api/Progress/NextProgress", new { Id = start, Remark = "ready" }).SubCode());
+                Assert.Equal(new[] { 2, 1 }, new[] { Status(c, start), Status(c, next) });
+                Assert.Equal("Failure", c.Post("/api/Progress/NextProgress", new { Id = start }).SubCode());
+                Assert.Equal("Success", c.Post("/api/Progress/PrevProgress", new { Id = next }).SubCode());
+                Assert.Equal(new[] { 1, 0 }, new[] { Status(c, start), Status(c, next) });
 
-                c.Post("/api/Progress/NextProgress", new { Id = a });
-                Assert.Equal("Success", c.Post("/api/Progress/RevokeProgress", new { Id = a }).SubCode());
-                Assert.Equal(new[] { 1, 0 }, new[] { Status(c, a), Status(c, b) });
-                var history = c.Get("/api/Progress/GetHistoryList?id=" + a)["Body"]["List"];
+                c.Post("/api/Progress/NextProgress", new { Id = start });
+                Assert.Equal("Success", c.Post("/api/Progress/RevokeProgress", new { Id = start }).SubCode());
+                Assert.Equal(new[] { 1, 0 }, new[] { Status(c, start), Status(c, next) });
+                var history = c.Get("/api/Progress/GetHistoryList?id=" + start)["Body"]["List"];
                 Assert.Equal(new[] { "Revoke", "Next", "Prev", "Next", "Init" }, history.Select(h => (string)h["Action"]));
-                Assert.Equal("ready", (string)c.Post("/api/Progress/GetRecord", new { ProgressId = a })["Body"]["List"][0]["Content"]);
+                Assert.Equal("ready", (string)c.Post("/api/Progress/GetRecord", new { ProgressId = start })["Body"]["List"][0]["Content"]);
                 var tree = c.Post("/api/Progress/GetNavList", new { StudyId = StudyB, Stage = 10 })["Body"]["Entity"];
                 Assert.Equal(new[] { "Start", "Next" }, tree["Children"].Select(n => (string)n["Name"]));
             }
@@ -145,14 +145,14 @@ namespace Ixralia.Api.Tests
             using (var c = server.Client("admin", "Admin@123"))
             {
                 c.Post("/api/Progress/Save", new { StudyId = StudyA, Stage = 30, Name = "Per site", IsDynamic = true });
-                string dyn = Id(Nodes(c, new { StudyId = StudyA, Stage = 30 }), "Per site");
-                c.Post("/api/Progress/Save", new { StudyId = StudyA, Stage = 30, Name = "Site visit", ParentId = dyn });
-                Assert.Equal(JTokenType.Null, c.Post("/api/Progress/CheckAndGetSubProgress", new { ProgressId = dyn, DataId = "s1" })["Body"]["Entity"].Type);
-                var sub = c.Post("/api/Progress/CheckAndInitSubProgress", new { ProgressId = dyn, DataId = "s1", Name = "Site 1" })["Body"]["Entity"];
+                string dynamicNode = Id(Nodes(c, new { StudyId = StudyA, Stage = 30 }), "Per site");
+                c.Post("/api/Progress/Save", new { StudyId = StudyA, Stage = 30, Name = "Site visit", ParentId = dynamicNode });
+                Assert.Equal(JTokenType.Null, c.Post("/api/Progress/CheckAndGetSubProgress", new { ProgressId = dynamicNode, DataId = "s1" })["Body"]["Entity"].Type);
+                var sub = c.Post("/api/Progress/CheckAndInitSubProgress", new { ProgressId = dynamicNode, DataId = "s1", Name = "Site 1" })["Body"]["Entity"];
                 Assert.Equal("Site visit", (string)sub["Nodes"].Single()["Name"]);
                 Assert.Equal(1, (int)sub["Nodes"][0]["Status"]);
-                Assert.Equal((string)sub["Id"], (string)c.Get("/api/Progress/DynamicProgressList?dy_Id=" + dyn)["Body"]["List"].Single()["Id"]);
-                Assert.Equal("Success", c.Post("/api/Progress/ProgressCopy", new { ProgressId = dyn }).SubCode());
+                Assert.Equal((string)sub["Id"], (string)c.Get("/api/Progress/DynamicProgressList?dy_Id=" + dynamicNode)["Body"]["List"].Single()["Id"]);
+                Assert.Equal("Success", c.Post("/api/Progress/ProgressCopy", new { ProgressId = dynamicNode }).SubCode());
                 var nodes = Nodes(c, new { StudyId = StudyA, Stage = 30 });
                 Assert.Equal(Id(nodes, "Per site-copy"), (string)nodes.Last()["ParentId"]);
             }

@@ -31,7 +31,7 @@ namespace Ixralia.Api.Tests
             Root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(Root, "start.sh")))
                 Root = Path.GetDirectoryName(Root.TrimEnd('/'));
-            string temp = Path.Combine(Path.GetTempPath(), "ixralia-test-" + Guid.NewGuid().ToString("N"));
+            string runDir = Path.Combine(Path.GetTempPath(), "ixralia-test-" + Guid.NewGuid().ToString("N"));
             int port = FreePort(), stubPort = FreePort();
             BaseUrl = "http://127.0.0.1:" + port;
             StubUrl = "http://127.0.0.1:" + stubPort;
@@ -40,11 +40,11 @@ namespace Ixralia.Api.Tests
             info.EnvironmentVariables["FASTCGI_PORT"] = FreePort().ToString();
             info.EnvironmentVariables["MEMCACHED_PORT"] = FreePort().ToString();
             info.EnvironmentVariables["STUB_PORT"] = stubPort.ToString();
-            StubState = Path.Combine(temp, "stubs");
+            StubState = Path.Combine(runDir, "stubs");
             info.EnvironmentVariables["STUB_STATE"] = StubState;
-            info.EnvironmentVariables["DATA_DIR"] = Path.Combine(temp, "data");
+            info.EnvironmentVariables["DATA_DIR"] = Path.Combine(runDir, "data");
             // Mono keeps the compiled pages under TMPDIR: a folder of its own keeps this run apart from another one
-            info.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(temp, "tmp")).FullName;
+            info.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(runDir, "tmp")).FullName;
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };

@@ -21,8 +21,8 @@ namespace Ixralia.Api.Tests
         {
             using (var c = server.Client("admin", "Admin@123"))
             {
-                foreach (var d in new[] { "2026-03-01", "2026-01-01", "2026-02-01" })
-                    c.Post("/api/Milepost/SaveEvent", new { Name = "Mile " + d, EventDate = d });
+                foreach (var date in new[] { "2026-03-01", "2026-01-01", "2026-02-01" })
+                    c.Post("/api/Milepost/SaveEvent", new { Name = "Mile " + date, EventDate = date });
                 var page = c.Post("/api/Milepost/GetEventInfoList", new { Keyword = "Mile ", PageIndex = 1, PageSize = 2 })["Body"];
                 Assert.Equal(3, (int)page["TotalCount"]);
                 Assert.Equal(new[] { "Mile 2026-01-01", "Mile 2026-02-01" }, page["List"].Select(e => (string)e["Name"]));

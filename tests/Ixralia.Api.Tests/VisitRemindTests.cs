@@ -36,8 +36,8 @@ namespace Ixralia.Api.Tests
                 var list = client.Get("/api/Remind/GetList")["Body"]["List"];
                 var researcher = list.Single(p => (string)p["Flag"] == "SendEthicsResearcherEmail");
                 Assert.Contains(list, p => (string)p["Flag"] == "SendEthicsClerkEmail");
-                var one = client.Get("/api/Remind/GetRemind?id=" + (string)researcher["Id"])["Body"]["Entity"];
-                Assert.Equal((string)researcher["Title"], (string)one["Title"]);
+                var fetched = client.Get("/api/Remind/GetRemind?id=" + (string)researcher["Id"])["Body"]["Entity"];
+                Assert.Equal((string)researcher["Title"], (string)fetched["Title"]);
             }
         }
     }
